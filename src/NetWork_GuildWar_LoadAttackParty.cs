@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Loads an opponent's attack party, heroes, items and Kabbalah skills into the enemy party state.
+/// </summary>
+class NetWork_GuildWar_LoadAttackParty : NetWork_Base
+{
+	public NetWork_GuildWar_LoadAttackParty()
+	{
+		this.packet_code = PacketCode.COMM_PROTOCOL_GUILDWAR_LOADATTACK_PARTY;
+	}
+
+	public void Send(long user_seq, bool isRetry = false)
+	{
+		// A first load resets the whole enemy party; a retry only clears its lists.
+		if (!isRetry)
+		{
+			Singleton<AccountInfo>.instance.EnemyParty.InitParty(EnemyPartyInfo.eEnemyParty.GuildWar);
+		}
+		else
+		{
+			Singleton<AccountInfo>.instance.EnemyParty.ClearList();
+		}
+		Singleton<AccountInfo>.instance.EnemyParty.UserSeq = user_seq;
+		base.packet.Add(packet_string.target_seq, user_seq);
+		Singleton<NetWorkObject>.instance.Send(this);
+	}
+
+	public override void Recv(string Packet)
+	{
+		JSONObject root = JSONObject.Create(Packet, -2, false, false);
+
+        int result = 0;
+		root.GetField(ref result, packet_string.result, null);
+		// 559 shows a guard timer popup instead of an error, and the callback still gets 559.
+		if (result != 0 && result != 559)
+		{
+			this.ErrorResult((ErrorCode)result, Packet);
+			return;
+		}
+		if (result == 559)
+		{
+			string s = string.Empty;
+			root.GetField(ref s, packet_string.time, null);
+			DateTime dateTime;
+			if (!DateTime.TryParse(s, out dateTime))
+			{
+				dateTime = DateTime.MaxValue;
+			}
+			TimeSpan timeSpan = dateTime.Subtract(AccountInfo.ServerTime);
+			Utility.Game.sharedSB.Length = 0;
+			Utility.Game.sharedSB.AppendFormat(Localization.Get("GW_AttackedGuard"), timeSpan.Minutes, timeSpan.Seconds);
+			Singleton_AssetUI<PopupMessagebox>.instance.OpenPopup(MessageBoxType.MBT_Confirm, null, null, Utility.Game.sharedSB.ToString(), null, null, false);
+			Utility.Game.sharedSB.Length = 0;
+		}
+		else
+		{
+			JSONObject field = root.GetField(packet_string.info);
+			if (field != null)
+			{
+				field.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.iPower, packet_string.power_guage, null);
+				field.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.lLeaderHeroSeq, packet_string.leader_hero_seq, null);
+				field.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.iLevel, packet_string.level, null);
+				// One dictionary is shared by every hero; items are added after the heroes point
+				// to it.
+				Dictionary<long, EquipmentInfo> dictionary = new Dictionary<long, EquipmentInfo>();
+				JSONObject field2 = field.GetField(packet_string.hero_info);
+				if (field2 != null)
+				{
+					for (int i = 0; i < field2.Count; i++)
+					{
+						int num = 0;
+						field2[i].GetField(ref num, packet_string.party_slot, null);
+						JSONObject field3 = field2[i].GetField(packet_string.hero);
+						if (field3 != null)
+						{
+							HeroInfo heroInfo = RecvNetData.ReadHeroData(field3);
+							// Slots are 1-based; a slot of 0 or one past the seq array would throw
+							// here.
+							Singleton<AccountInfo>.instance.EnemyParty.HeroSeq[num - 1] = heroInfo.uid;
+							// A hero uid repeated in the reply throws on Add.
+							Singleton<AccountInfo>.instance.EnemyParty.Heroes.Add(heroInfo.uid, heroInfo);
+							heroInfo.DicItems = dictionary;
+							heroInfo.SlotNum = 1;
+						}
+					}
+				}
+				JSONObject field4 = field.GetField(packet_string.item_info);
+				if (field4 != null)
+				{
+					for (int j = 0; j < field4.Count; j++)
+					{
+						EquipmentInfo equipmentInfo = RecvNetData.ReadItemData(field4[j]);
+						// A repeated item uid throws on Add.
+						dictionary.Add(equipmentInfo.uid, equipmentInfo);
+					}
+				}
+				JSONObject field5 = field.GetField(packet_string.Kavala);
+				if (field5 != null)
+				{
+					for (int k = 0; k < field5.Count; k++)
+					{
+						int grade;
+						int skillLevel;
+						RecvNetData.ReadKavalaData(field5[k], out grade, out skillLevel);
+						Singleton<AccountInfo>.instance.EnemyParty.Kabbalah.AddSkill(grade, skillLevel, 0);
+					}
+				}
+			}
+		}
+		if (this.netCallback != null)
+		{
+			this.netCallback((ErrorCode)result);
+		}
+		this.ClearData();
+	}
+}

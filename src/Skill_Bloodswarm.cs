@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Utility;
+
+/// <summary>
+/// Protective zone centred on the ally most targeted by enemies. Allies inside it may have
+/// non-skill damage fully cancelled with chance fRate.
+/// </summary>
+public class Skill_Bloodswarm : Skill
+{
+	private Unit TargetAlly;
+
+	private float fStartTime;
+
+	private CryptoFloat encryptedForSeconds = new CryptoFloat(Skill_Bloodswarm.name_ForSeconds, 0f);
+
+	private CryptoFloat encryptedRadius = new CryptoFloat(Skill_Bloodswarm.name_Radius, 0f);
+
+	private CryptoFloat encryptedRate = new CryptoFloat(Skill_Bloodswarm.name_Rate, 0f);
+
+	private Vector3 vCenterPos = Vector3.zero;
+
+	private int iEffIndex_Swam = 3274;
+
+	private int iEffIndex_Shield = 3278;
+
+	private static readonly string name_ForSeconds = "Skill_Bloodswarm_FS";
+
+	private static readonly string name_Radius = "Skill_Bloodswarm_Radius";
+
+	private static readonly string name_Rate = "Skill_Bloodswarm_Rate";
+
+	private float fForSeconds
+	{
+		get
+		{
+			return (float)this.encryptedForSeconds.value;
+		}
+		set
+		{
+			this.encryptedForSeconds.value = value;
+		}
+	}
+
+	private float fRadius
+	{
+		get
+		{
+			return (float)this.encryptedRadius.value;
+		}
+		set
+		{
+			this.encryptedRadius.value = value;
+		}
+	}
+
+	private float fRate
+	{
+		get
+		{
+			return (float)this.encryptedRate.value;
+		}
+		set
+		{
+			this.encryptedRate.value = value;
+		}
+	}
+
+	public override void SetParameters(float fSkillLevel)
+	{
+		base.SetParameters(fSkillLevel);
+		this.fForSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel);
+		this.fRadius = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, (double)fSkillLevel);
+		this.fRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, (double)fSkillLevel) * 0.01f;
+		int num = 0;
+		if (int.TryParse(this.Res_Skill.Param4, out num))
+		{
+			this.iEffIndex_Swam = num;
+		}
+		if (this.iEffIndex_Swam > 0)
+		{
+			base.PrecacheEffect(this.iEffIndex_Swam, 1);
+		}
+		if (int.TryParse(this.Res_Skill.Param5, out num))
+		{
+			this.iEffIndex_Shield = num;
+		}
+		if (this.iEffIndex_Shield > 0)
+		{
+			base.PrecacheEffect(this.iEffIndex_Shield, 2);
+		}
+		this.fStartTime = -1f;
+	}
+
+	public override bool IsUsableAI()
+	{
+		return base.IsUsableAI() && Utility.Math.IsInRandom(0.9f, 1f);
+	}
+
+	public override void Action()
+	{
+		Dictionary<Unit, int> dictionary = new Dictionary<Unit, int>();
+		for (int i = 0; i < this.GC.GetCurrentAreaUnitNum(); i++)
+		{
+			Unit currentAreaUnit = this.GC.GetCurrentAreaUnit(i);
+			if (this.Owner.IsCanTarget(currentAreaUnit, true, true, false, true, false))
+			{
+				dictionary.Add(currentAreaUnit, 0);
+			}
+		}
+		Unit unit = null;
+		// This counts how many enemies currently target each ally and keeps the ally with the
+		// most. On a tie, the earlier one stays.
+		for (int j = 0; j < this.GC.GetCurrentAreaUnitNum(); j++)
+		{
+			Unit currentAreaUnit2 = this.GC.GetCurrentAreaUnit(j);
+			if (this.Owner.IsCanTarget(currentAreaUnit2, false, true, false, true, false) && currentAreaUnit2.unitTarget != null && currentAreaUnit2.unitTarget.GetTeamIndex() == this.Owner.GetTeamIndex())
+			{
+				// The ContainsKey check skips targets that the ally filter rejected.
+				if (dictionary.ContainsKey(currentAreaUnit2.unitTarget))
+				{
+					dictionary[currentAreaUnit2.unitTarget]++;
+					if (unit == null)
+					{
+						unit = currentAreaUnit2.unitTarget;
+					}
+					else if (dictionary[unit] < dictionary[currentAreaUnit2.unitTarget])
+					{
+						unit = currentAreaUnit2.unitTarget;
+					}
+				}
+			}
+		}
+		// With no targeted ally, base.Action is skipped so the skill is not used.
+		if (unit == null)
+		{
+			dictionary.Clear();
+			return;
+		}
+		this.TargetAlly = unit;
+		// The centre is captured once, so the zone does not follow the ally afterwards.
+		this.vCenterPos = unit.GetFeetPosition();
+		dictionary.Clear();
+		base.Action();
+	}
+
+	public override Unit GetLookatTarget()
+	{
+		return this.TargetAlly;
+	}
+
+	public override bool Active()
+	{
+		if (!base.Active())
+		{
+			return false;
+		}
+		if (this.TargetAlly == null)
+		{
+			return false;
+		}
+		// The effect lasts half a second longer than the zone.
+		Effect effect = Singleton<EffectPool>.instance.GetEffect(this.iEffIndex_Swam, null, false, false, false, 0f, this.fForSeconds + 0.5f);
+		if (effect != null)
+		{
+			effect.PlayEffect(this.vCenterPos);
+		}
+		this.fStartTime = Time.time;
+		return true;
+	}
+
+	public override void SkillEnd()
+	{
+		base.SkillEnd();
+		this.TargetAlly = null;
+	}
+
+	public override bool TakeDamage(Unit Attacker, Unit Victim, ref float fDamage, bool IsCritical, Skill sk, bool bEvasion, bool bPiercing, ref float fOriDamage, bool isDirectly)
+	{
+		if (sk == null || !sk.IsSkillAttack())
+		{
+			if (Utility.Math.IsInRandom(this.fRate, 1f))
+			{
+				fDamage = 0f;
+				fOriDamage = 0f;
+			}
+		}
+		return true;
+	}
+
+	protected override void Tick()
+	{
+		// While fStartTime is -1, this branch runs every frame and only clears targets.
+		if (this.fStartTime + this.fForSeconds < Time.time)
+		{
+			this.fStartTime = -1f;
+			if (this.Targets.Count > 0)
+			{
+				this.RemoveAllTargets();
+			}
+		}
+		else
+		{
+			for (int i = 0; i < this.GC.GetCurrentAreaUnitNum(); i++)
+			{
+				Unit currentAreaUnit = this.GC.GetCurrentAreaUnit(i);
+				// Allies entering the radius get the shield effect and allies leaving it lose it,
+				// which keeps Targets equal to the allies inside.
+				if (currentAreaUnit.GetTeamIndex() == this.Owner.GetTeamIndex())
+				{
+					Skill.TargetElement targetElement = this.FindTarget(currentAreaUnit);
+					float num = Vector3.Distance(this.vCenterPos, currentAreaUnit.GetFeetPosition());
+					if (num <= this.fRadius)
+					{
+						if (targetElement == null)
+						{
+							Effect effect = Singleton<EffectPool>.instance.GetEffect(this.iEffIndex_Shield, currentAreaUnit.thisGameObject, true, false, true, 0f, 0f);
+							this.AddTarget(currentAreaUnit, effect, Skill.EPlayEffectPosition.Feet, false, false);
+						}
+					}
+					else if (targetElement != null)
+					{
+						this.RemoveTarget(currentAreaUnit);
+					}
+				}
+			}
+		}
+	}
+}
