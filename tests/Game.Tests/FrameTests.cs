@@ -1,0 +1,1 @@
+public class Frame { [Xunit.Fact] public void Builds() { } }
