@@ -11,6 +11,8 @@ using UnityEngine;
 //=============================================
 public class AccountInfo : Singleton<AccountInfo>
 {
+    public enum eDice { Colorless, Odd, Even }
+    public static class eRaidStateType { public const SBigBossInfo.eStatus NoneEvent = SBigBossInfo.eStatus.None; }
     private const float fCheckTerm = (float)0.3f;
 
     public int WorldIndex;

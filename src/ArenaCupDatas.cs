@@ -10,6 +10,7 @@ public class ArenaCupDatas : Singleton<ArenaCupDatas>
     public enum ECupStatus
     {
         Ready = 0,
+        Wait = Ready,
         Start = 1,
         End = 2,
     }

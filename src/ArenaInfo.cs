@@ -1,4 +1,3 @@
-using Utility;
 using System;
 using System.Collections.Generic;
 using ClientNet;

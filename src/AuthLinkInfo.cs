@@ -14,7 +14,10 @@ public static class AuthLinkInfo
 		GOOGLEPLAYGAMES,
 		GAMECENTER,
 		KAKAO,
+		NONE,
+		EMPTY,
 	}
+	public static class LinkType { public const EType GUEST = EType.GUEST; }
 
 	static _KakaoDelegate		AuthCallback;
 	static EType				loginLinkType	= EType.GUEST;

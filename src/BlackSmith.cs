@@ -57,6 +57,8 @@ public class BlackSmith : MonoBehaviour
         UserEnter,
         Success,
         Failed,
+        AfterEnchantSuccess = Success,
+        AfterEnchantFail = Failed,
     }
 
     /// <summary>

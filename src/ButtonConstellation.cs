@@ -5,6 +5,7 @@ using UnityEngine;
 /// </summary>
 public class ButtonConstellation : MonoBehaviour
 {
+    public static class EType { public const ResCreature.eConstellation None = ResCreature.eConstellation.None; }
     /// <summary>
     /// Indexed by the eConstellation value, so the order must match that enum;
     /// ButtonConstellationBuff reads it by the Scale and Snake values.

@@ -12,7 +12,7 @@ public class CNetworkManager : MonoBehaviour
 {
     public static bool isReleaseServer { get { return true; } }
 
-    public string ServerIP = "192.168.182.232";
+    public string ServerIP = string.Empty;
 
     private NetWork.ClientNetUnityService gameserver = null;
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Text;
+namespace ClientNet;
 
 /// <summary>
 /// Byte buffer in host byte order: a 2-byte size at offset 0, the protocol id at offset 2, then the

@@ -15,6 +15,8 @@ public class EnemyPartyInfo
 		ArenaFriendly,		// 경기장 친선전
 		GuildWar,			// 타이탄의 탑
 		ArenaCup,			// 아레나 컵[통합경기장]
+		Arena = ArenaNormal,
+		Hostile = ArenaNormal,
 	};
 
 	public eEnemyParty			ePartyKind;

@@ -1,6 +1,4 @@
 using System;
-using AllData;
-using AllMessage;
 using Utility;
 using UnityEngine;
 using ClientNet;

@@ -31,7 +31,8 @@ public enum ConfigType
 	/// Kept last so its value equals the number of keys. A key inserted anywhere else shifts the
 	/// values of all keys after it.
 	/// </summary>
-	CT_Max
+	CT_Max,
+	MAX = CT_Max
 }
 
 public enum EShopMainCategory 
@@ -44,7 +45,7 @@ public enum ECharacterAction
 	/// <summary>
 	/// MAX equals the number of actions before it.
 	/// </summary>
-	Attack, Died, Skill_01, Skill_02, Skill_03, Leader, Ultimate, Attack_A, Attack_B, Attack_C, MAX
+	Idle = -1, Attack, Died, Skill_01, Skill_02, Skill_03, Leader, Ultimate, Attack_A, Attack_B, Attack_C, MAX
 }
 
 public enum EPictorialBookHeroFilter

@@ -23,6 +23,8 @@ public class GuildInfo
 		None = 0,
 		MasterOutDays,	// 3일 대표
 		AllOutDays,		// 7일 전체
+		NormalNotice = None,
+		BrokerNotice = MasterOutDays,
 	};
 
 	public enum eBigBossSummonState

@@ -6,6 +6,9 @@ using System.Collections.Generic;
 /// </summary>
 public class HeroInfo : ItemInfo
 {
+	public enum eRoleType { None, Defense, MeleeDeal, RangeDeal, Support }
+	/// <summary>Effect indices of the drops a unit shows when it dies (AddDeadDropItem).</summary>
+	public enum DROP_TYPE { Gold = 4001, PQ_LUCKY = 4002, PQ_KEY = 4003 }
 	public static class StringKey
 	{
 		public static readonly string Hero          = "HI_Hero";

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Utility.Voodoo;
 using System;
 
 public class InAppBillingHandler : Singleton<InAppBillingHandler>

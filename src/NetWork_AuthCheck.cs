@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using EUIPublicPlatform;
 
 /// <summary>
 /// Account authentication; on success stores the login token and the server list for the player to

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using ClientNet;
-using PublicDefine;
 /// <summary>
 /// Holds one team's slot assignments for the current battle mode, stored in EncryptedPlayerPrefs
 /// under keys built by ChangePartyType. A slot value of "0", a missing key or an unparsable value

@@ -40,6 +40,7 @@ public class PersonalRaidRankInfo
 
 public class PersonalRaidInfo
 {
+    public static class eStatus { public const SBigBossInfo.eStatus Confirm = SBigBossInfo.eStatus.None; }
     public List<PersonalRaidRankInfo> ListRankInfo = new List<PersonalRaidRankInfo>();
 
     public SBigBossInfo.eStatus Status;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Utility;
-using DataStructs;
 
 public class PopupShadowbox : Singleton_AssetUI<PopupShadowbox>
 {

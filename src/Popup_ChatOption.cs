@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Utility;
-using DataStructs;
 
 public class Popup_ChatOption : Singleton_AssetUI<Popup_ChatOption>
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityStandardAssets.Water;
 
 using Utility;
-using DataStructs;
 
 /// <summary>
 /// 유저가 설정하는 그래픽 설정과 관련된 Class 입니다.

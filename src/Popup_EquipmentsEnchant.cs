@@ -1,5 +1,4 @@
 using UnityEngine;
-using PBNameSpace;
 
 /// <summary>
 /// Popup with two modes for one item, enchant and spell grant; ui_type chooses what the confirm

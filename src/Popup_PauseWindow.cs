@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rio;
 
 public class Popup_PauseWindow : SingletonUiInterface
 {

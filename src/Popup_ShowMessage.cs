@@ -1,9 +1,7 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// 2015.08.03 타이틀 메세지 처리

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using PBNameSpace;
 
 /// <summary>
 /// Spell-stone list shown as rows of 3 in a wrap of 7 reused row objects, filtered by option and

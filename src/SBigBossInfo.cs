@@ -7,6 +7,7 @@ public class SBigBossInfo
 		None,
 		Find,
 		Open,
+		NULL = None,
 	}
 
 	public eStatus Status;

@@ -1,4 +1,3 @@
-using Protocol;
 
 public class SkillInfo
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 //공격력 감소 디버프
 public class Skill_AllES : Skill

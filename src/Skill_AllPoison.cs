@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 //틱데미지 - 도트 데미지
 public class Skill_AllPoison : Skill

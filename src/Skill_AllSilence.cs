@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 //침묵 - 스킬 사용 못함
 public class Skill_AllSilence : Skill

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 //봉인 - 봉인에 걸리면 패시브 스킬 사용이 불가능해짐.
 public class Skill_Allseal : Skill

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Boss passive that grows stronger the longer it lives: every fTickSeconds its attack rating rises

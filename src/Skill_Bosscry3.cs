@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Boss passive whose attack rating rises every fTickSeconds without limit, while the share of

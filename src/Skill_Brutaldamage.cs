@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Passive that adds bonus damage when the owner hits a victim whose HP share is below a threshold.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Same as the low-HP bonus skill, but boss victims use their own threshold and rate.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Temporary buff that becomes usable only when the owner's HP share is at or below fActiveHpRate

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Attack aimed at the enemy with the highest attack power that does area damage around it, either

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Dash form of the parent attack: it rushes toward TargetEnemy and hits only when the dash ends.

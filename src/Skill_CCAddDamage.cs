@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Extra ordinary-weapon damage against a victim whose current crowd-control state matches this

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Global;
 
 /// <summary>
 /// 직접 죽으면, 주변 유닛들에게 광역 데미지를 공격

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Global;
 
 /// <summary>
 /// 소환수의 공격력, 반사 데미지, 소환수에게 돌려줌.

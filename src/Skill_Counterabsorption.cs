@@ -1,5 +1,4 @@
 using UnityEngine;
-using Global;
 
 /// <summary>
 /// 맞은 대미지 X% 만큼 흡혈피를 얻고 상대에게 되돌려줌

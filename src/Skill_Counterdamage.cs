@@ -1,5 +1,4 @@
 using UnityEngine;
-using Global;
 
 /// <summary>
 /// 적에게 공격을 당하면 X%대미지 만큼 되돌려줌.

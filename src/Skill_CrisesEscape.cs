@@ -1,5 +1,4 @@
 using UnityEngine;
-using Global;
 
 /// <summary>
 /// 연속적으로 X회 데미지를 받으면, X초 동안 은신

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ClientCommon;
 
 /// <summary>
 /// Passive skill: while the owner lives, an allied death puts a timed debuff on every enemy the

@@ -1,5 +1,4 @@
 using System;
-using ClientCommon;
 
 /// <summary>
 /// Passive: the owner's hits deal extra damage for each debuff on the victim.

@@ -1,6 +1,5 @@
 using System;
 using Utility;
-using ClientCommon;
 
 /// <summary>
 /// Aura: lowers attack speed of targetable units, optionally only of one race, rechecked every 0.5

@@ -1,6 +1,5 @@
 using System;
 using Utility;
-using ClientCommon;
 
 /// <summary>
 /// Aura: lowers life drain of targetable units, optionally filtered by race, rechecked every 0.5 s.

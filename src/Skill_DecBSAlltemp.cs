@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Utility;
-using ClientCommon;
 
 /// <summary>
 /// Timed: on activation lowers life drain of every targetable unit for fForSeconds.

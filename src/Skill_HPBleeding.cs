@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClientCommon;
 using Utility;
 
 public class Skill_HPBleeding : Skill

@@ -1,7 +1,5 @@
-using JsonFx.Json;
 using UnityEngine;
 using LitJson;
-using EffectNumber;
 
 /// <summary>
 /// Zone skill: while active, allies inside the radius take less damage and get the same added

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using TalnoMex.ClientNet.Sys;
 using System;
 
 

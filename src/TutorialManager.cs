@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using GameDBData;
 
 public class TutorialManager : Singleton<TutorialManager>
 {

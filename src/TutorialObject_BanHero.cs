@@ -1,8 +1,4 @@
 using UnityEngine;
-using Logic;
-using Protocol;
-using ClientCommon;
-using UnityEngine.UI;
 
 /// <summary>
 /// Highlights the ban-hero area: the drag panel is raised one above the highlight panel so the

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Logic;
-using Protocol;
-using ClientCommon;
 
 public class TutorialObject_GuildWarParty : TutorialObject_PartyCountWait
 {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Logic;
-using Protocol;
-using ClientCommon;
 
 public class TutorialObject_WorldMap : TutorialObject
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClientCommon;
 
 /// <summary>
 /// One row of the arena ranking list; SetData must run before either button handler, since both

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JsonFx.Json;
 
 /// <summary>
 /// Top-level arena window; switches between the league, battle and rank tabs and keeps the goods

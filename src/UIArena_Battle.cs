@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClientCommon;
 
 /// <summary>
 /// Battle tab with three sub-lists (normal, instructor, history) sharing one wrapped scroll list

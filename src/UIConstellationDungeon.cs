@@ -5,10 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using LitJson;
 using ClientNet;
-using ClientNet.Lib;
-using ClientNet.Data;
-using ClientNet.Protocol;
-using ClientNet.Constant;
 
 /// <summary>
 /// 각성던전

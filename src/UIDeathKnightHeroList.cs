@@ -4,7 +4,6 @@ using System;
 using Facebook.Unity;
 
 using ClientNet;
-using JsonFx.Json;
 
 public class UIDeathKnightHeroList : MonoBehaviour {
 	

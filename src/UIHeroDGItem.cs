@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClientNet.Constant;
 
 // 영웅 던전 ui item
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Universe;
 
 /// <summary>
 /// 영웅, 출전, 스킬 창 관리

@@ -10,7 +10,7 @@ public class UILaboratory : MonoBehaviour, IManagerUI
 {
 	protected GameObject mGo;
 
-	[HideInInspectorAttribute]
+	[HideInInspector]
 	public GameObject cachedGameObject
 	{
 		get

@@ -1,9 +1,5 @@
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using HighSpeedRenewal;
-using SpriteOffsetCorrection;
-using Opcode.PackData.GamePlayData;
 
 using ePartyClass = Party.eFriendType;
 using eHeroRole = HeroInfo.eRoleType;

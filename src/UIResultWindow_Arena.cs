@@ -1,8 +1,6 @@
 using UnityEngine;
-using JsonFx.Json;
 using System.Collections;
 using System.Collections.Generic;
-using UnitySDK;
 
 /// <summary>
 /// 투기장 경기 결과를  처리 한다..

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClientNet.Constant;
 
 public class UIStarDGDropInfoItem : MonoBehaviour
 {

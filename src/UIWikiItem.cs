@@ -1,5 +1,3 @@
-using ClientCommon;
-using ClientData;
 using UnityEngine;
 
 // 관전하기, 좋아요, 싫어요, 댓글, 삭제

@@ -1,6 +1,4 @@
 using System;
-using ClientCommon;
-using ClientData;
 using UnityEngine;
 
 // 공략 View 페이지 전환 리스트 

@@ -105,7 +105,8 @@ public class Unit : AIPath
 
 		Oppression,
 
-		Max
+		Max,
+		NONE = None
 	}
 
 	public enum AttackActionResult

@@ -1,7 +1,5 @@
 using System;
-using Pathfinding.Util;
 using UnityEngine;
-using Pathfinding.ClipperLib;
 using System.Collections.Generic;
 using Pathfinding;
 

@@ -1,0 +1,95 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using System.Collections;
+
+/// <summary>
+/// Root of the loading scene: frees what the last scene left, then loads the lobby, or the battle
+/// map set by SetLoadSceneInfo (its mode is the one SceneController.SetMapInfo stored).
+/// </summary>
+public class LoadingController : MonoBehaviour
+{
+	public static readonly string TitleScene		= "Title";
+	public static readonly string LoadingScene		= "Loading";
+	public static readonly string MainLobbyScene	= "MainLobby";
+
+	/// <summary>The battle map to load next; null loads the lobby.</summary>
+	public static ResMap LoadMapInfo = null;
+
+	public UISlider ProcessBar;
+	public UILabel LbTip;
+
+	public static void SetLoadSceneInfo(ResMap map)
+	{
+		LoadMapInfo = map;
+	}
+
+	public static void GarbageCollect(bool bUnloadAssets = true)
+	{
+		if (bUnloadAssets)
+			Resources.UnloadUnusedAssets();
+		System.GC.Collect();
+	}
+
+	/// <summary>Finds each material's shader again by name (bundle materials lose theirs).</summary>
+	public static void ReassignShaders(GameObject go)
+	{
+		if (go == null)
+			return;
+		Renderer[] renderers = go.GetComponentsInChildren<Renderer>(true);
+		for (int i = 0; i < renderers.Length; ++i)
+			ReassignShaders(renderers[i]);
+	}
+
+	public static void ReassignShaders()
+	{
+		Object[] renderers = FindObjectsOfType(typeof(Renderer));
+		for (int i = 0; i < renderers.Length; ++i)
+			ReassignShaders((Renderer)renderers[i]);
+	}
+
+	static void ReassignShaders(Renderer r)
+	{
+		Material[] mats = r.sharedMaterials;
+		if (mats == null)
+			return;
+		for (int i = 0; i < mats.Length; ++i)
+		{
+			if (mats[i] == null || mats[i].shader == null)
+				continue;
+			Shader shader = Shader.Find(mats[i].shader.name);
+			if (shader != null)
+				mats[i].shader = shader;
+		}
+	}
+
+	/// <summary>The scene that Start will load: the map's scene, or the lobby.</summary>
+	public static string NextSceneName
+	{
+		get { return LoadMapInfo != null ? LoadMapInfo.SceneName : MainLobbyScene; }
+	}
+
+	void Start()
+	{
+		StartCoroutine(Load());
+	}
+
+	IEnumerator Load()
+	{
+		Time.timeScale = 1.0f;
+		if (ProcessBar != null)
+			ProcessBar.value = 0f;
+		yield return null;
+
+		GarbageCollect(true);
+		if (ProcessBar != null)
+			ProcessBar.value = 0.5f;
+		yield return null;
+
+		string next = NextSceneName;
+		if (LoadMapInfo != null)
+			SceneController.MapInfo = LoadMapInfo;
+		if (ProcessBar != null)
+			ProcessBar.value = 1f;
+		SceneManager.LoadScene(next);
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using PD.Common;
+using Xunit;
+
+/// <summary>A reply reaches its request class through NetWorkObject (GetPacket, then RecvParser with the wire form).</summary>
+public class NetworkTests
+{
+    static string DayCheckReply(int result)
+    {
+        return NetWorkObject.EncodePacket("{\"result\":" + result + ",\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_DAY_CHECK
+            + ",\"time\":\"2020-05-06 07:08:09\",\"connectpackage_reward_index\":{},"
+            + "\"attendance\":{\"is_success\":1,\"attendance_count\":3},\"kakao_info\":{\"friend_invite_count\":2}}");
+    }
+
+    [Fact]
+    public void DayCheckReplyRunsRecvAndCallback()
+    {
+        ErrorCode got = ErrorCode.Network_Fail;
+        NetWork_Base request = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_DAY_CHECK, c => got = c);
+        Assert.IsType<NetWork_DayCheck>(request);
+
+        Singleton<NetWorkObject>.instance.RecvParser(DayCheckReply(0), false);
+
+        Assert.Equal(ErrorCode.SUCCESS, got);
+        Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 9), AccountInfo.instance.account.lastDayCheckDate);
+        Assert.Equal(3, AccountInfo.instance.attendance.attendanceToday);
+    }
+
+    [Fact]
+    public void ErrorResultRunsHandlingErrorThenCallback()
+    {
+        ErrorCode got = ErrorCode.Network_Fail;
+        NetWork_Base request = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_DAY_CHECK, c => got = c);
+        request.packet.Add(packet_string.time, 1);
+
+        Singleton<NetWorkObject>.instance.RecvParser(DayCheckReply((int)ErrorCode.ERROR_Not_Enough_Crystal), false);
+
+        Assert.Equal(ErrorCode.ERROR_Not_Enough_Crystal, got);
+        Assert.Empty(request.packet);
+        Assert.Null(request.netCallback);
+    }
+}
