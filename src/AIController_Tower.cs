@@ -19,7 +19,7 @@ public class AIController_Tower : AIController
 		while (IsContinue(State.HuntTarget))
 		{
 			// Paused units hold the state without attacking until the pause clears.
-			while (Owner.PauseState != Unit.ePAUSESTATE.NONE)
+			while (Owner.PauseState != Unit.EPauseState.None)
 			{
 				yield return null;
 			}

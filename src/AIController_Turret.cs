@@ -58,7 +58,7 @@ public class AIController_Turret : AIController
 		
 		while (IsContinue(State.HuntTarget))
 		{
-			while (Owner.PauseState != Unit.ePAUSESTATE.NONE)
+			while (Owner.PauseState != Unit.EPauseState.None)
 			{
 				yield return null;
 			}

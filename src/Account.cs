@@ -53,7 +53,7 @@ public class Account
 
     public ResArenaLeague.eLeague ArenaRank;
     public int RaidRank;
-    public int RaidScore_Stacked;
+    public long RaidScore_Stacked;
     public int GuildWarRemainCount;
     public eGuildWarRoll GuildWarRoll;
     public int GuildOutCount;

@@ -340,7 +340,7 @@ public class ActionController : MonoBehaviour
 					
 		// A paused owner held one count on PauseCallerCount; the skill event gives it back before
 		// activating.
-		if( Owner.PauseState != Unit.EUnitPauseState.NONE )
+		if( Owner.PauseState != Unit.EPauseState.None )
 			Owner.GC.PauseCallerCount--;
 		
 		Owner.SkillActive();

@@ -45,7 +45,7 @@ public class AreaTrigger : MonoBehaviour
     void Start()
     {
         GameObject gameController;
-        Utility.Game.eBattleMode battleMode = SceneController.Mode;
+        eBattleMode battleMode = SceneController.Mode;
         gameController = GameObject.FindGameObjectWithTag(GameController.tagName);
         if (gameController != null)
         {

@@ -10,10 +10,10 @@ public class ArenaCupBattleItem
     public string defUserName = string.Empty;
     public ArenaCupUserInfo.SHeroInfo[] atkHeroes = new ArenaCupUserInfo.SHeroInfo[0];
     public ArenaCupUserInfo.SHeroInfo[] defHeroes = new ArenaCupUserInfo.SHeroInfo[0];
-    public int atkKillCount;
-    public int atkDeathCount;
-    public int defKillCount;
-    public int defDeathCount;
+    public byte atkKillCount;
+    public byte atkDeathCount;
+    public byte defKillCount;
+    public byte defDeathCount;
     public bool isAtkWin;
     public bool isBestPoint;
     public int point;

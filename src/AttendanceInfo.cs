@@ -23,7 +23,7 @@ public class AttendanceInfo
 	{
 		switch (attendanceType)
 		{
-			case ResAttendanceData.eAttendanceType.Attendance:
+			case ResAttendanceData.eAttendanceType.Basic:
 				return continuousAttendanceCount;
 			default:
 				return 0;

@@ -7,6 +7,7 @@ public static class ChatData
     public class Paragraph
     {
         public string text;
+        public string color;   // NGUI colour code put before each shown line, e.g. "[ffffff]"
         public string[] lines;
         public ChatColliderData[] colliderDatas;
         public UIChatCollider[] uiColliders;

@@ -15,9 +15,9 @@ public class ChatManager : Singleton<ChatManager>
 	}
 	public enum eChatSendType { Normal, Guild, Whisper, Shout }
 
-	public static int optionFlag = 1023;
+	public static eChatType optionFlag = (eChatType)1023;
 	/// <summary>Languages whose chat is shown, bits of Game.eLanguage.</summary>
-	public static int langFlag = ~0;
+	public static Utility.Game.eLanguage langFlag = Utility.Game.eLanguage.All;
 	public static bool CanUseChatUI = true;
 
 	public eChatSendType chatSendType = eChatSendType.Normal;
@@ -35,7 +35,7 @@ public class ChatManager : Singleton<ChatManager>
 	UIChatTop_Shout chatTopShout;
 
 	public static bool IsInstantiate() { return s_Instance != null; }
-	public static bool CheckOnNotice(eChatType type) { return (optionFlag & (int)type) != 0; }
+	public static bool CheckOnNotice(eChatType type) { return (optionFlag & type) != 0; }
 
 	protected override void Awake()
 	{

@@ -12,7 +12,7 @@ public class CryptoFloat
 	int mask;
 	int masked;
 
-	public CryptoFloat(string name, float value)
+	public CryptoFloat(string name, float value = 0f)
 	{
 		this.name = name;
 		this.value = value;
@@ -64,9 +64,9 @@ public static class EncryptedPlayerPrefs
 
 	public static void SetString(string key, string value) { PlayerPrefs.SetString(key, Utility.PacketCryptoServiceProvider.Encrypt(value, KeyOf(key))); }
 
-	public static string GetString(string key)
+	public static string GetString(string key, string defaultValue = "")
 	{
-		return PlayerPrefs.HasKey(key) ? Utility.PacketCryptoServiceProvider.Decrypt(PlayerPrefs.GetString(key), KeyOf(key)) : string.Empty;
+		return PlayerPrefs.HasKey(key) ? Utility.PacketCryptoServiceProvider.Decrypt(PlayerPrefs.GetString(key), KeyOf(key)) : defaultValue;
 	}
 
 	public static void SetInt(string key, int value) { SetString(key, value.ToString()); }

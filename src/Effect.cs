@@ -21,6 +21,12 @@ public class Effect : MonoBehaviour
     /// </summary>
     public const float SmothDisable = 1.5f;
 
+    /// <summary>Copies precached for an effect of each kind.</summary>
+    public enum ePoolingState { Effect = 1, Bullet = 3, Projectile = 3 }
+
+    /// <summary>Named effect indices.</summary>
+    public enum type { Hiding_01 = (int)EffectNumber.eFX.Hide, Barghest_Skill_02_Damage = (int)EffectNumber.eFX.BaseDamage }
+
     [HideInInspector]
     public GameObject cachedGameObject = null;
     [HideInInspector]
@@ -156,6 +162,8 @@ public class Effect : MonoBehaviour
         bExistOwner = false;
     }
     
+    public bool PlayEffect(Transform trParent) { return PlayEffect(trParent, Vector3.zero, Vector3.zero, Vector3.zero); }
+
     public bool PlayEffect(Transform trParent, Vector3 mLocation, Vector3 mRot, Vector3 mScale)
 	{
         // An inactive parent would hide the effect, so it is returned to the pool at once; still

@@ -12,7 +12,7 @@ public class FX_DragableTexture : MonoBehaviour
 	GameObject mGo;
 	Transform mTrans;
 	public GameObject cachedGameObject { get { if (mGo == null) mGo = gameObject; return mGo; } }
-	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
+	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } set { mTrans = value; } }
 
 	public float Dist
 	{

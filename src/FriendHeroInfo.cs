@@ -53,13 +53,15 @@ public class FriendInfo_Simple
 /// <summary>
 /// An enemy or story unit to spawn: creature index, grade, level and skill level.
 /// </summary>
-public class NPCInfo
+public class NPCInfo : HeroInfo
 {
-    public long uid;
-    public int index;
-    public int grade;
-    public int level;
     public int allSkillLevel;
+
+    public NPCInfo(long InUID, long iResIndex) : base(InUID, (int)iResIndex) { }
+    public NPCInfo(eNPC_TYPE type, int iResIndex) : base((long)type, iResIndex) { }
+
+    /// <summary>Every skill of an NPC has the one level its spawn data gives.</summary>
+    public override int GetSkillLevel(int index) { return allSkillLevel; }
 }
 
 /// <summary>
@@ -85,6 +87,7 @@ public class SGuildWarBot
     public int hero_index;
     public int grade;
     public int level;
+    public int power;
 }
 
 /// <summary>
@@ -104,7 +107,7 @@ public class SGuildHistory
 /// </summary>
 public class SGuildPost
 {
-    public long write_index;
+    public int write_index;
     public long user_seq;
     public string nickname = string.Empty;
     public int level;
@@ -182,6 +185,13 @@ public class KakaoChatInfo
     public long id;
     public string title = string.Empty;
     public int memberCount;
+
+    public KakaoChatInfo(SimpleJSON.JSONNode node)
+    {
+        id = node["id"].AsLong;
+        title = node["title"].Value ?? string.Empty;
+        memberCount = node["member_count"].AsInt;
+    }
 }
 
 /// <summary>
@@ -194,6 +204,18 @@ public class KakaoFriendInfo
     public bool appRegistered;
     public bool allowedTalkMessaging;
     public bool isValidUser;
+    public string nickname = string.Empty;
+
+    public KakaoFriendInfo(SimpleJSON.JSONNode node)
+    {
+        id = node["id"].AsLong;
+        nickname = node["nickname"].Value ?? string.Empty;
+        uuid = node["uuid"].Value ?? string.Empty;
+        appRegistered = node["app_registered"].AsBool;
+        allowedTalkMessaging = node["allowed_talk_messaging"].AsBool;
+        // A friend the platform hands without a uuid can be neither invited nor messaged.
+        isValidUser = uuid.Length > 0;
+    }
 }
 
 /// <summary>

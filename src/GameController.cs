@@ -819,7 +819,7 @@ public class GameController : MonoBehaviour
         return null;
     }
 
-    protected void ChangeStateAIControllers(AIController.State InState, int iTeamIndex, bool bIsDied )
+    protected void ChangeStateAIControllers(AIController.State InState, int iTeamIndex = -1, bool bIsDied = false )
     {
         for (int i = 0; i < GetCurrentAreaUnitNum(); ++i)
         {
@@ -835,7 +835,7 @@ public class GameController : MonoBehaviour
         }
     }
 
-    protected bool CheckStateAIControllers(AIController.State InState, bool bIsDied)
+    protected bool CheckStateAIControllers(AIController.State InState, bool bIsDied = false)
     {
         for (int i = 0; i < GetCurrentAreaUnitNum(); ++i)
         {
@@ -1564,7 +1564,7 @@ public class GameController : MonoBehaviour
         return Result;
     }
 
-    public Unit GetUnit_Far( Unit Owner, bool bFriendly, bool bCheckHidden = false, bool bExcludeMinion = false )
+    public Unit GetUnit_Far( Unit Owner, bool bFriendly = false, bool bCheckHidden = false, bool bExcludeMinion = false )
     {
         float farDistance = float.MinValue;
         Unit Result = null;
@@ -1985,7 +1985,7 @@ public class GameController : MonoBehaviour
     }
 
 
-    public bool Attack( Unit Attacker, Unit Victim, Skill sk, float fFrequency = 1.0f )
+    public bool Attack( Unit Attacker, Unit Victim, Skill sk = null, float fFrequency = 1.0f )
     {
         return CalculateGameManager.instance.GetCalculateGame().Attack(Attacker, Victim, sk, fFrequency);
     }
@@ -2123,7 +2123,7 @@ public class GameController : MonoBehaviour
             Unit ut = GetUnit( i );
             // Skips the caller and any unit that is already paused, so the unit using the ultimate
             // keeps acting.
-            if (ut != Caller && Unit.PauseState.PAUSE_NONE == ut.PauseState)
+            if (ut != Caller && Unit.EPauseState.None == ut.PauseState)
             {
                 ut.Pause();
             }

@@ -158,6 +158,8 @@ public static class EffectNumber
         Stun = 1010,
         Distract = 1011,
         Chain = 1012,
+        Freeze = Ice, Stern = Stun, Petrification = Petrifaction, Airborne = Levitation,
+        Silence = (int)eFX.Silence, Posion = (int)eFX.Poison, Blind = (int)eFX.Blind,
     }
 }
 

@@ -56,7 +56,7 @@ public class GuildMarkItem : MonoBehaviour
         callbackClicked = InCallbackClicked;
     }
 
-    public void SetData(int i, bool bBlock)
+    public void SetData(int i, bool bBlock = false)
     {
         ClearCheckMark();        
 

@@ -7,8 +7,8 @@ using System.Collections.Generic;
 public class HeroInfo : ItemInfo
 {
 	public enum eRoleType { None, Defense, MeleeDeal, RangeDeal, Support }
-	/// <summary>Effect indices of the drops a unit shows when it dies (AddDeadDropItem).</summary>
-	public enum DROP_TYPE { Gold = 4001, PQ_LUCKY = 4002, PQ_KEY = 4003 }
+	/// <summary>Effect indices of the drops a unit shows when it dies (AddDeadDropItem), as GameController's map drops use them.</summary>
+	public enum DROP_TYPE { Gold = 10, PQ_LUCKY = 11, PQ_KEY = 12, PQ_CRYSTAL = 13 }
 	public static class StringKey
 	{
 		public static readonly string Hero          = "HI_Hero";

@@ -175,7 +175,7 @@ public class UnitDamageHUDManager : Singleton<UnitDamageHUDManager>
         Pool[Pool.Count - 1].Set(ut, fAmount, InType, bIsCritical, bIsSkill, cc, 0);
     }
 
-    public void Active(Unit ut, Transform utTrans, float fAmount, float fAddHeight)
+    public void Active(Unit ut, Transform utTrans, float fAmount, float fAddHeight = 0f)
     {
         for (int i = 0; i < Pool.Count; i++)
         {

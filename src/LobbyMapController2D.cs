@@ -523,7 +523,7 @@ public struct SUIState
     /// When true, the UI that was open before is kept when this state opens.
     /// </summary>
     public bool DontDestroyPreviosUI;
-    public SUIState(eUI InState, BoolDelegate InSpecialFunc, bool InDontDestroyPreviosUI)
+    public SUIState(eUI InState, BoolDelegate InSpecialFunc = null, bool InDontDestroyPreviosUI = false)
     {
         state = InState;
         specialFunc = InSpecialFunc;

@@ -79,7 +79,7 @@ public class LobbyMapObject : MonoBehaviour
 			switch(UIType)
 			{
 				case eUI.UI_TREASURE_SHOP:
-					SpLeftMark.cachedGameObject.SetActive(Singleton<AccountInfo>.instance.TreasureShop.bIsForceRefresh());
+					SpLeftMark.cachedGameObject.SetActive(Singleton<AccountInfo>.instance.TreasureShop.bIsForceRefresh(false));
 				break;
 				case eUI.UI_DESTINY_TEMPLE:
 					SpLeftMark.cachedGameObject.SetActive(Singleton<AccountInfo>.instance.account.RefreshedDiceCount());

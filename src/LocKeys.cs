@@ -249,6 +249,7 @@ public static class LocKeys
 	public const string ItemHold_HoldOn = "ItemHold_HoldOn";
 	public const string ItemHold_SetItemHoldOff = "ItemHold_SetItemHoldOff";
 	public const string ItemHold_SetItemHoldOn = "ItemHold_SetItemHoldOn";
+	public const string Kabbalah = "Kabbalah";
 	public const string KakaoGameFriendName = "KakaoGameFriendName";
 	public const string KakaoGameFriendName2 = "KakaoGameFriendName2";
 	public const string KeyDesc = "KeyDesc";
@@ -273,7 +274,8 @@ public static class LocKeys
 	public const string LOC_Msg_SkillLowTicket = "LOC_Msg_SkillLowTicket";
 	public const string LOC_No = "LOC_No";
 	public const string LOC_Notice = "LOC_Notice";
-	public const string LOC_Pentagon = "LOC_Pentagon";
+	/// <summary>Radar chart label formats, in UIStatusPentagon order: attack, HP, range, speed, defense.</summary>
+	public static readonly string[] LOC_Pentagon = { "LOC_Pentagon_ATK", "LOC_Pentagon_HP", "LOC_Pentagon_Range", "LOC_Pentagon_Speed", "LOC_Pentagon_DEF" };
 	public const string LOC_SkillPoint = "LOC_SkillPoint";
 	public const string LOC_SkillReset = "LOC_SkillReset";
 	public const string LOC_SkillTypeHero = "LOC_SkillTypeHero";

@@ -282,7 +282,7 @@ public class Minion_Marionette : Minion
     /// Order matters: position is placed before Spawn, HP copies the owner's max HP after spawning,
     /// and fLifeTime must be set before UpdateSummonType starts the life timer.
     /// </summary>
-    public void Summon(Vector3 vOwnerPos, float life, eSummonType InSummonType, eSummonLocation InSummonLoc, string NeedSkillAction, bool InUseOwnerAttackPower = false)
+    public void Summon(Vector3 vOwnerPos, float life, eSummonType InSummonType, eSummonLocation InSummonLoc, string NeedSkillAction = null, bool InUseOwnerAttackPower = false)
     {
         base.bUseOwnerAttackPower = InUseOwnerAttackPower;
 

@@ -48,10 +48,19 @@ public class MissionInfo
         public List<Mission> GetMissions() { return missions; }
         public bool IsTimeLimited() { return expiredTime > DateTime.MinValue; }
         public bool IsExpired() { return IsTimeLimited() && AccountInfo.ServerTime >= expiredTime; }
-        public bool IsRewarded() { return rewarded > 0 || (missions.Count > 0 && GetRewardedMissionCount() == missions.Count); }
+        public bool IsRewarded() { return rewarded > 0; }
+        /// <summary>The group's own reward is claimable once every mission's reward is taken.</summary>
+        public bool CanRequestReward() { return !IsRewarded() && missions.Count > 0 && GetRewardedMissionCount() == missions.Count; }
         public int GetTotalMissionCount() { return missions.Count; }
         public int GetRewardedMissionCount() { return missions.FindAll(m => m.IsRewarded()).Count; }
         public bool HasRewardableMission() { return missions.Exists(m => m.IsRewardable()); }
+        /// <summary>Locked while the mission's pre-mission (0 = none) in this group is not rewarded.</summary>
+        public bool IsMissionLocked(Mission m)
+        {
+            if (m.resMission == null || m.resMission.pre_mission_index == 0) return false;
+            Mission pre = missions.Find(x => x.index == m.resMission.pre_mission_index);
+            return pre != null && !pre.IsRewarded();
+        }
     }
 
     public class MissionGroupSet
@@ -81,7 +90,7 @@ public class MissionInfo
     public static void Return(MissionGroup g) { g.resMissionGroup = null; g.isNew = false; poolGroup.Push(g); }
     public static void Return(MissionGroupSet s) { s.groups.Clear(); poolSet.Push(s); }
 
-    public bool hasNewMission;
+    public int hasNewMission;
     readonly List<MissionGroupSet> sets = new List<MissionGroupSet>();
     readonly List<int> rewardableNotifyBuffer = new List<int>();
 
@@ -108,7 +117,7 @@ public class MissionInfo
 
     public bool HasMissionGroup(int groupIndex) { return GetMissionGroups().Exists(g => g.index == groupIndex); }
 
-    public bool HasNotice() { return hasNewMission || GetMissionGroups().Exists(g => g.HasRewardableMission()); }
+    public bool HasNotice() { return hasNewMission != 0 || GetMissionGroups().Exists(g => g.HasRewardableMission()); }
 
     public List<MissionGroup> GetTimeLimitedGroups() { return GetMissionGroups().FindAll(g => g.IsTimeLimited()); }
 

@@ -4,6 +4,9 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 
+// The request classes are internal; the tests drive them as the game does.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Game.Tests")]
+
 /// <summary>
 /// The game's link to its server. Hands out one request object per packet code, sends requests
 /// over HTTP (NetWork.WebClient) or TCP (CNetworkManager) and routes each reply, by the code it
@@ -57,6 +60,13 @@ public class NetWorkObject : Singleton<NetWorkObject>
             }
             return s_Types;
         }
+    }
+
+    /// <summary>The request object for a code with its callback left as it is (to read its last reply).</summary>
+    public NetWork_Base GetPacket(PacketCode code)
+    {
+        NetWork_Base packet;
+        return m_Parser.TryGetValue(code, out packet) ? packet : GetPacket(code, null);
     }
 
     /// <summary>The request object for a code (one per code, kept between calls), with the callback set.</summary>

@@ -64,8 +64,8 @@ internal class NetWork_ArenaEnd : NetWork_Base
 		my.iTrophyCount = iNowTrophy;
 		my.eLeague = eNewLeague;
 		account.Arena.CurMyInfo = my;
-		if (eNewLeague != eOldLeague)
-			account.Arena.eLeagueChange = (eNewLeague > eOldLeague) ? NetWork_League_Load.eLeagueStatus.LEAGUE_UP : NetWork_League_Load.eLeagueStatus.LEAGUE_DOWN;
+		account.Arena.eLeagueChange = (eNewLeague == eOldLeague) ? NetWork_League_Load.eLeagueStatus.LEAGUE_NONE
+			: (eNewLeague > eOldLeague) ? NetWork_League_Load.eLeagueStatus.LEAGUE_UP : NetWork_League_Load.eLeagueStatus.LEAGUE_DOWN;
 		if (eNewLeague > account.Arena.eBestLeague)
 			account.Arena.eBestLeague = eNewLeague;
 		if (iNowTrophy > account.Arena.iBestTrophyCount)

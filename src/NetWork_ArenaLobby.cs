@@ -15,7 +15,7 @@ internal class NetWork_ArenaLobby : NetWork_Base
 		packet_code = PacketCode.COMM_PROTOCOL_ARENA_LOBBY;
 	}
 
-	public void Send( long UserSeq, int UserDbIndex, bool isfriendwar )
+	public void Send( long UserSeq, int UserDbIndex, bool isfriendwar = false )
 	{
 		bFriendly = isfriendwar;
 		packet.Add(NetWork_Base.packet_string.select_user_seq, UserSeq);

@@ -119,7 +119,7 @@ public class NetWork_InstantComplete : NetWork_Base
                 item_list[i].GetField(ref firstItemtype, packet_string.first_item_type);
 
                 ItemInfo item = RecvNetData.RecvItem((ResItem.eType)itemType, itemInfo);
-                NetDataManager.AutoResultData.AddGetItemData(item);
+                NetDataManager.AutoResultData.AddGetItemData(item, 0);
             }
         }
 

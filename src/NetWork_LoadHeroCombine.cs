@@ -60,7 +60,7 @@ public class NetWork_LoadHeroCombine : NetWork_Base
 			
 			// The key is built from the table data type and the formula index; formulas with no
 			// matching item are ignored.
-			int combineKey = HeroCombineInfoEx.CalcIndex(ResHeroCombineItem.EDataType.Table, formula_index);
+			int combineKey = HeroCombineInfoEx.CalcIndex(ResHeroCombineItem.EDataType.Table, formula_index, 0);
 			HeroCombineItem combineItem = Singleton<AccountInfo>.instance.HeroCombineEx.GetHeroCombineItem(combineKey);
 			if(null != combineItem)
 			{

@@ -530,7 +530,7 @@ internal class NetWork_StoryModeEnd : NetWork_Base
             {
                 // 컨텐츠 오픈 체크
                 ResLockContents unlock_contents = ResourceManager.instance.CheckUnlockContents(SceneController.MapInfo.Index);
-                if(unlock_contents.content != ResLockContents.CONTENTS.NONE)
+                if(unlock_contents.content != ResLockContents.eContents.None)
                 {
                     Singleton_AssetUI<Popup_ShowMessage>.instance.PushMessage(Localization.Get(LocKeys.OpenContents), unlock_contents.GetContentsName());
                     Utility.Game.sharedSB.Length = 0;

@@ -69,7 +69,8 @@ internal class NetWork_PersonalRaidEnd : NetWork_Base
 			if (record != null)
 				record.Set(raid.iLastFloor, raid.iLastFloor, raid.lLastTime);
 		}
-		if (RecvNetData.ReadPersonalRaid_StateInfo(clear) != 0)
+		// The raid's state moves only when the reply reports it.
+		if (clear.HasField(packet_string.boss_status) && RecvNetData.ReadPersonalRaid_StateInfo(clear) != 0)
 			RecvNetData.ReadPersonalRaid_PlayInfo(clear);
 
 		AccountInfo.instance.AddRewardables(json);

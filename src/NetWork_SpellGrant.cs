@@ -42,7 +42,7 @@ class NetWork_SpellGrant : NetWork_Base
 		// counts are updated regardless.
 		if(Singleton<AccountInfo>.instance.Items.ContainsKey(item_seq) == true)
 		{
-			Item item = Singleton<AccountInfo>.instance.Items[item_seq];
+			EquipmentInfo item = Singleton<AccountInfo>.instance.Items[item_seq];
 			double spell_value = 0.0d;
 			jsonRecv.GetField(ref spell_value, packet_string.spell_value);
 

@@ -136,7 +136,7 @@ public class PictorialBookHeroData
 			int iConstellationIndex = (int)creature.Constellation - 1;
 
 			// 유효하지 않은 수호성 번호
-			if (iConstellationIndex < 0 || iConstellationIndex >= (int)ResCreature.eConstellation.Max)
+			if (iConstellationIndex < 0 || iConstellationIndex >= (int)ResCreature.eConstellation.MAX)
 				continue;
 
 
@@ -148,21 +148,21 @@ public class PictorialBookHeroData
                 // A group that has a death-knight form adds that form to the DeathKnight filter,
                 // once per group, even though several heroes in the group can reach this point.
                 ResCreature deathcreature = Singleton<ResourceManager>.instance.GetResDeathKnightCharInfo(creature.GroupID);
-                bool bData = mHeroFilterData[(int)EPictorialBookHeroFilter.HeroDeathKnight].isExistData(creature.Constellation, creature.Race, creature.GroupID, deathcreature.Index);
+                bool bData = mHeroFilterData[(int)EPictorialBookHeroFilter.DeathKnight].isExistData(creature.Constellation, creature.Race, creature.GroupID, deathcreature.Index);
                 if (bData == false)
                 {
-                    mHeroFilterData[(int)EPictorialBookHeroFilter.HeroDeathKnight].AddData(creature.Constellation, creature.Race, creature.GroupID, deathcreature.Index);
+                    mHeroFilterData[(int)EPictorialBookHeroFilter.DeathKnight].AddData(creature.Constellation, creature.Race, creature.GroupID, deathcreature.Index);
                 }
             }
             // Birth grades 2, 3 and 4 each get their own filter; every other grade shares
             // HeroBirthGrade_2.
             int iGrade = HeroInfo.GetHeroBirthGrade(creature.Index);
 			if (iGrade == 2)				// 블라드
-                iGroupID = (int)EPictorialBookHeroFilter.HeroBirthGrade_Blade;
+                iGroupID = (int)EPictorialBookHeroFilter.HeroBirthGrade_2;
 			else if (iGrade == 3)			// 신화
-                iGroupID = (int)EPictorialBookHeroFilter.HeroBirthGrade_Myth;
+                iGroupID = (int)EPictorialBookHeroFilter.HeroBirthGrade_3;
 			else if (iGrade == 4)			// 레전드
-                iGroupID = (int)EPictorialBookHeroFilter.HeroBirthGrade_Legend;
+                iGroupID = (int)EPictorialBookHeroFilter.HeroBirthGrade_4;
 			else							// 레어, 에픽, 전설
                 iGroupID = (int)EPictorialBookHeroFilter.HeroBirthGrade_2;
 

@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// In-battle popup to turn each party skill's auto use on or off (and, in a guild raid, the raid
-/// members' auto summon). The choices live in PlayerController.pc.AutoSkillFlag: bit N is party
-/// slot N.
+/// members' auto summon), through PlayerController's auto skill flags.
 /// </summary>
 public class Popup_AutoSkills : Singleton_AssetUI<Popup_AutoSkills>
 {
@@ -62,34 +61,38 @@ public class Popup_AutoSkills : Singleton_AssetUI<Popup_AutoSkills>
 	public void OnClickToggle(int row)
 	{
 		if (row < 0 || row >= rowSlots.Count) return;
-		PlayerController.pc.AutoSkillFlag ^= 1 << rowSlots[row];
+		SetAuto(rowSlots[row], !PlayerController.pc.IsAutoSkill(rowSlots[row]));
 		UpdateRows();
+	}
+
+	static void SetAuto(int slot, bool bAuto)
+	{
+		PlayerController.pc.SetAutoSkill((PlayerController.eAutoSkill)(1 << slot), bAuto);
 	}
 
 	public void OnClickAllOn()
 	{
 		for (int i = 0; i < rowSlots.Count; ++i)
-			PlayerController.pc.AutoSkillFlag |= 1 << rowSlots[i];
+			SetAuto(rowSlots[i], true);
 		UpdateRows();
 	}
 
 	public void OnClickAllOff()
 	{
 		for (int i = 0; i < rowSlots.Count; ++i)
-			PlayerController.pc.AutoSkillFlag &= ~(1 << rowSlots[i]);
+			SetAuto(rowSlots[i], false);
 		UpdateRows();
 	}
 
 	// Sent upwards by AutoSummonGuild's button.
 	public void OnClickAutoSummonRaid()
 	{
-		PlayerController.pc.AutoSkillFlag ^= (int)PlayerController.eAutoSkill.GUILDRAID_MEMBER_SUMMON;
+		PlayerController.pc.SetAutoSkill(PlayerController.eAutoSkill.GUILDRAID_MEMBER_SUMMON, !PlayerController.CheckAutoSkillFlag(PlayerController.pc.AutoSkillFlag, PlayerController.eAutoSkill.GUILDRAID_MEMBER_SUMMON));
 		UpdateRows();
 	}
 
 	public void OnClickClose()
 	{
-		PlayerPrefs.SetInt(Utility.PrefKeys.AutoSkillFlagKey, PlayerController.pc.AutoSkillFlag);
 		CloseWindow(true);
 	}
 }

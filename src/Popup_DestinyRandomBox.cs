@@ -25,12 +25,12 @@ public class Popup_DestinyRandomBox : Singleton_AssetUI<Popup_DestinyRandomBox>
 	int refIndex;
 	bool isChkEnabledSameItem;
 
-	public void OpenUI(int[] InItemIndexes, string InTitle, ResultDelegate InGambleDele, int InRefIndex = 0, bool InChkEnabledSameItem = false)
+	public void OpenUI(int[] InItemIndexes, string InTitle, ResultDelegate InGambleDele, int InRefIndex = 0, bool isChkEnabledSameItem = false)
 	{
 		itemIndexes = InItemIndexes;
 		gambleDele = InGambleDele;
 		refIndex = InRefIndex;
-		isChkEnabledSameItem = InChkEnabledSameItem;
+		this.isChkEnabledSameItem = isChkEnabledSameItem;
 		LbTitle.text = InTitle;
 
 		for (int i = 0; i < items.Count; ++i)

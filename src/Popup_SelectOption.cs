@@ -24,7 +24,7 @@ public class Popup_SelectOption : SingletonUiInterface {
     /// Set from the type of the first entry in indexGroup, and it decides which row prefab and fill
     /// callback are used. If no group is found, the value from the last open is kept.
     /// </summary>
-    public ResItem.eType selectType = ResItem.eType.NONE; //refItem의 type
+    public ResItem.eType selectType = ResItem.eType.None; //refItem의 type
 
     /// <summary>
     /// The candidate indices to choose from. UpdateList and the fill callbacks assume this is not

@@ -380,6 +380,7 @@ cachedSoundTake;
 		Scale,                          // 치명확률 5
 		Horn,                           // 치명데미지 6
 		MAX,
+		Notting = None, Max = MAX, End = MAX,
 	}
 
 	public enum eClass

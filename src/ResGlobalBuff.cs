@@ -76,6 +76,7 @@ public class ResGlobalBuff
         LuckygoldProb_Up,
         CrystalProb_Up,
         KeyProb_Up,
+        GoldPrice, Dia, GoldGain, ExpGain, StoryDropPlus, BossFindRatePlus,
     }
 
     /// <summary>

@@ -106,6 +106,9 @@ public class ResItem
 	/// Stored as ints in table rows, so new types go before Max and existing numbers stay. Max is
 	/// one past the last real type, so a loop to Max covers 0 to 42.
 	/// </summary>
+	/// <summary>Effect indices of the currency drops (gold, key, crystal), as HeroInfo.DROP_TYPE.</summary>
+	public enum eJewelType { NONE = 0, GOLD = 10, KEY = 12, CRYSTAL = 13 }
+
 	public enum eType : int
 	{
         None = 0,

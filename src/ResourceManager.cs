@@ -601,6 +601,13 @@ public class ResourceManager : Singleton<ResourceManager>
 
     public ResTreasureShop GetResTreasureShop() { return shopData.TreasureShopData; }
 
+    public ResShop GetResShop(int productID)
+    {
+        foreach (ResShop r in Arr(shopData?.ShopData))
+            if (r.ProductID == productID) return r;
+        return null;
+    }
+
     public string GetInAppProductID(int index)
     {
         foreach (ResInAppProduct r in Arr(shopData?.InAppProductData))
@@ -689,7 +696,9 @@ public class ResourceManager : Singleton<ResourceManager>
         StageInfo stage = Singleton<AccountInfo>.instance.stage;
         if (stage.LastMapIndex() > lockInfo.stage_index) return true;
         ResMap map = GetResMap(lockInfo.stage_index);
-        return map != null && stage.IsClearedMap(map);
+        // An Easy stage is cleared exactly when it lies before the Easy frontier (above); other
+        // difficulties go by their stars.
+        return map != null && map.Difficulty != (int)Game.eDifficulty.EASY && stage.IsClearedMap(map);
     }
 
     /// <summary>The content that clearing `mapIndex` opens (content None when none).</summary>
@@ -802,7 +811,7 @@ public class ResourceManager : Singleton<ResourceManager>
     }
 
     /// <summary>Number of trophy steps reached by a guild's trophy points.</summary>
-    public int GetMyGuildMarkGrade(int trophyPoint)
+    public int GetMyGuildMarkGrade(long trophyPoint)
     {
         int grade = 0;
         foreach (int p in Arr(accountData?.GuildMarkTrophyPoints))
@@ -811,7 +820,7 @@ public class ResourceManager : Singleton<ResourceManager>
     }
 
     /// <summary>Raid rank mark (1-based) whose value band holds the score; 0 when none.</summary>
-    public byte GetResRaidMarkInfo(int score)
+    public byte GetResRaidMarkInfo(long score)
     {
         ResRaidRankMark[] rows = Arr(accountData?.RaidMarkData);
         for (int i = 0; i < rows.Length; ++i)

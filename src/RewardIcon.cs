@@ -20,7 +20,7 @@ public class RewardIcon : MonoBehaviour
 		}
 		SpIcon.spriteName = item.IconName;
 		SpIcon.cachedGameObject.SetActive(true);
-		LbRewardCount.text = Utility.Game.GetMultiPlyValueFormat(item.iSub_Value);
+		LbRewardCount.text = Utility.Game.GetMultiPlyValueFormat(item.iCount);
 		LbRewardCount.cachedGameObject.SetActive(bShowCount);
 	}
 

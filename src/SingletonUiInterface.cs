@@ -59,6 +59,8 @@ public class SingletonUiInterface : MonoBehaviour
 		cachedGameObject.SetActive(true);
 	}
 
+	public void OpenWindow(object resultDele) { OpenWindow(resultDele as ResultDelegate); }
+
 	/// <summary>
 	/// Hides the window (bLive keeps it shown) and reports bConfirm to the delegate given to OpenWindow.
 	/// </summary>

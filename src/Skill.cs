@@ -325,6 +325,8 @@ public class Skill : MonoBehaviour
 		SetParameters( fSkillLevel );
 	}
 
+	protected void PrecacheEffect( int index, Effect.ePoolingState count ) { PrecacheEffect( index, (int)count ); }
+
 	protected void PrecacheEffect( int index, int count = 1 )
 	{
 		if( index > 0 )

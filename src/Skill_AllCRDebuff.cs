@@ -26,11 +26,11 @@ public class Skill_AllCRDebuff : Skill
 	{
 		base.SetParameters(fSkillLevel);
 		
-		fDamageRate = Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel) * 0.01f;
-		fForSeconds = Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel);
+		fDamageRate = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel) * 0.01f;
+		fForSeconds = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel);
 
 		// Stored negative so it adds as a reduction: a table value of 20 becomes -0.2.
-		fDecCriticalStrikeRate	= Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * -0.01f;
+		fDecCriticalStrikeRate	= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * -0.01f;
 
 		int iTemp = 0;
 		// Param4 overrides the damage effect only when it parses as an int; otherwise the default

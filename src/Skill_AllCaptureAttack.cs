@@ -52,7 +52,7 @@ public class Skill_AllCaptureAttack : Skill
 	{
 		base.SetParameters(fSkillLevel);
 
-		fPullSec				= Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel);
+		fPullSec				= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel);
 		// The evaluated value is truncated to an int before scaling, so 37.9 becomes 0.37.
 		fPullDamageRate			= (int)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel) * 0.01f;
 		fRadiusDamageRate		= (int)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * 0.01f;

@@ -30,11 +30,11 @@ public class Skill_AllDefDebuff : Skill
 	{
 		base.SetParameters(fSkillLevel);
 		
-		fDamageRate		= Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel) * 0.01f;
+		fDamageRate		= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel) * 0.01f;
 		// Duration is truncated to whole seconds, so 4.7 becomes 4.
 		fForSeconds		= (int)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel);
 		// Stored negative so it acts as a reduction: 30 becomes -0.3.
-		fDecDefRate		= Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * -0.01f;
+		fDecDefRate		= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * -0.01f;
 
 		int iTemp = 0;
 		if(int.TryParse(Res_Skill.Param4, out iTemp)) iEffIndex_Debuff		= iTemp;

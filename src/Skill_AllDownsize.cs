@@ -32,14 +32,14 @@ public class Skill_AllDownsize : Skill
 	{
 		base.SetParameters(fSkillLevel);
 		
-		fForSeconds				= Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel);
-		fDamageRate				= Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel) * 0.01f;
+		fForSeconds				= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel);
+		fDamageRate				= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel) * 0.01f;
 		// Used as a scale factor: 80 shrinks a unit to 0.8 of its size, and leaving multiplies by
 		// 1/0.8 = 1.25 to restore it. A zero value would make the restore divide by zero.
-		fDecSize				= Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * 0.01f;
+		fDecSize				= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * 0.01f;
 		// Both reductions are stored negative, so 25 becomes -0.25.
-		fDecDefense				= Utility.MathEvaluator.Evaluate(Res_Skill.Param4, fSkillLevel) * -0.01f;
-		fDecDebuffResistRate	= Utility.MathEvaluator.Evaluate(Res_Skill.Param5, fSkillLevel) * -0.01f;
+		fDecDefense				= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param4, fSkillLevel) * -0.01f;
+		fDecDebuffResistRate	= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param5, fSkillLevel) * -0.01f;
 		
 		int iTemp = 0;
 		// No default here: without a parsable Param6 the size effect stays zero and never plays.

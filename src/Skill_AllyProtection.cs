@@ -63,7 +63,7 @@ public class Skill_AllyProtection : Skill
 			
 			if(ut.isSummon || !Owner.IsCanTarget(ut,true,true,false,true)) continue;
 			
-			if(ut.CC_State != Unit.CC.eNone)
+			if(ut.CC_State != Unit.ECrowdControl.None)
 				return true;
 		}
 		
@@ -127,7 +127,7 @@ public class Skill_AllyProtection : Skill
 	
 	float GetShieldAmount()
 	{
-		return Owner.GetMaxHP()*fShieldHPRate;
+		return (float)Owner.GetMaxHP()*fShieldHPRate;
 	}
 	
 	public override bool TakeDamage(Unit Attacker, Unit Victim, ref float fDamage, bool IsCritical, Skill sk, bool bEvasion, bool bPiercing, ref float fOriDamage, bool isDirectly)

@@ -150,7 +150,7 @@ public class Skill_CountSuicidebomb : Skill
                     {
                         // Damage scales with the bomber's max HP, not the victim's. For example,
                         // max HP 1000 at rate 0.3 gives 300 per unit before TakeDamage adjusts it.
-                        fDamage = Targets[i].Target.GetMaxHP() * fDamageRate;
+                        fDamage = (float)Targets[i].Target.GetMaxHP() * fDamageRate;
                         fDamageReal = fDamage;
 
                         // These flags are reset for each victim because TakeDamage writes them

@@ -146,7 +146,7 @@ public class Skill_Deepenburned : Skill
 		float fRange = fRadius;
 		// Damage scales with the caster's own max HP. For example, 2000 HP at 0.05 deals 100 per
 		// enemy per tick.
-		float fDamage = Target.GetMaxHP() * fDamageRateMaxHP;
+		float fDamage = (float)Target.GetMaxHP() * fDamageRateMaxHP;
         float fOriDamage = fDamage;
 
         for (int i=0;i< GC.GetCurrentAreaUnitNum();i++)

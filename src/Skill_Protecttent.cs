@@ -1,5 +1,6 @@
 using UnityEngine;
 using LitJson;
+using eFX = EffectNumber.eFX;
 
 /// <summary>
 /// Zone skill: while active, allies inside the radius take less damage and get the same added

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
+using eFX = EffectNumber.eFX;
 
 /// <summary>
 /// Deals area damage to enemies around the owner's feet.

@@ -298,7 +298,7 @@ public class StageInfo
         
         switch (map.Mode)
         {
-            case Utility.Game.eBattleMode.STORY:
+            case eBattleMode.STORY:
                 {
                     int Continent = map.Continent;
                     int SubStage = GetStory_SubStage(map.Continent, map.Difficulty);

@@ -85,6 +85,7 @@ public struct TutorialData
     {
         Notify,
         Contents,
+        Total,
     }
 
 

@@ -174,7 +174,7 @@ public abstract class UIAllySlots_Base:MonoBehaviour
 		return -1;
 	}
 
-	public virtual int CheckBanHero(HeroInfo hInfo, long OwnerUID, int HeroIndex, int HeroGrade, int HeroLevel, int HeroDeathKnightLevel, bool isSelected)
+	public virtual int CheckBanHero(HeroInfo hInfo, long OwnerUID, int HeroIndex = 0, int HeroGrade = 0, int HeroLevel = 0, int HeroDeathKnightLevel = 0, bool isRecover = false)
 	{
 		return -1;
 	}

@@ -682,7 +682,7 @@ public class UIBattleMain : MonoBehaviour
             Singleton<AutoRestartManager>.instance.bForceStop = false;
 
             bool isAuto = Singleton<AutoRestartManager>.instance.IsAutoOn();
-            Singleton<AutoRestartManager>.instance.AutoOnOff(isAuto, bSave: false, bToast: false);
+            Singleton<AutoRestartManager>.instance.AutoOnOff(isAuto, false, false);
 
             FxAutoRestart.SetActive(isAuto);
 
@@ -788,7 +788,7 @@ public class UIBattleMain : MonoBehaviour
 
 		if (bResult)
         {
-            Singleton<AutoRestartManager>.instance.AutoOnOff(!Singleton<AutoRestartManager>.instance.IsAutoOn(), bSave: false, bToast: false);
+            Singleton<AutoRestartManager>.instance.AutoOnOff(!Singleton<AutoRestartManager>.instance.IsAutoOn(), false, false);
 
             bool isAuto = Singleton<AutoRestartManager>.instance.IsAutoOn();
             Singleton<AutoRestartManager>.instance.bForceStop = false;

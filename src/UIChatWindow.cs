@@ -437,10 +437,10 @@ public class UIChatWindow : MonoBehaviour
     /// 서버에게 전송 후 응답내용
     /// </summary>
     /// <param name="Code">성공이 아니면 보내지 않는다.</param>
-    private void NetCallbackMegaphone(ClientNet.ErrorCode Code)
+    private void NetCallbackMegaphone(ErrorCode Code)
     {
         // Any failure discards the shout; the input text stays so the user can retry.
-        if (Code != ClientNet.ErrorCode.ERROR_SUCCESS)
+        if (Code != ErrorCode.ERROR_SUCCESS)
         {
             WorldChatText = string.Empty;
             return;

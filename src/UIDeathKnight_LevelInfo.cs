@@ -160,7 +160,7 @@ public class UIDeathKnight_LevelInfo : MonoBehaviour {
 	/// found, InHeroIndex stays -1 and iStartIndex moves past the end. Example: start 0, hero in
 	/// slot 2 gives start 3.
 	/// </summary>
-	public void GetMaterialHeroInfo(ref int iStartIndex, ref int InHeroIndex, ref int InHeroGrade, ref int InHeroLevel) {
+	public void GetMaterialHeroInfo(ref int iStartIndex, out int InHeroIndex, out int InHeroGrade, out int InHeroLevel) {
 		InHeroIndex = -1;
 		InHeroGrade = 0;
 		InHeroLevel = 0;

@@ -17,7 +17,7 @@ public static class UIEquipmentInfoSetter
 	/// <param name="lbSetOption">set option label</param>
 	/// <param name="equipments">item object</param>
 	/// <param name="updateMainOptionColor">apply option label color</param>
-	public static void Set(EquipmentInfo info, UILabel lbEnchant, UILabel lbItemName, UILabel lbMainOption, UIEquipBonusOptions bonusOptions, UILabel lbSetOption, UIEquipments equipments, bool updateMainOptionColor)
+	public static void Set(EquipmentInfo info, UILabel lbEnchant, UILabel lbItemName, UILabel lbMainOption, UIEquipBonusOptions bonusOptions, UILabel lbSetOption, UIEquipments equipments, bool updateMainOptionColor = false)
 	{
 		// A null info leaves all labels untouched, including the set option label.
 		if(info == null)

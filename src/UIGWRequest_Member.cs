@@ -96,6 +96,6 @@ public class UIGWRequest_Member : UnityEngine.MonoBehaviour
 
   public void OnClick_ShowDefenceParty()
   {
-    Popup_DefenceParty.instance.OpenPopup(this.Member, (Utility.Callback) null);
+    Popup_DefenceParty.instance.OpenPopup(this.Member, (ResultDelegate) null);
   }
 }

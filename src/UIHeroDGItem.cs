@@ -76,7 +76,7 @@ public class UIHeroDGItem : MonoBehaviour
 	
 	void OnClick_HeroInfo(int iHeroIndex)
 	{
-		Singleton_AssetUI<Popup_HeroInfo>.instance.OpenPopup(iHeroIndex);
+		Singleton_AssetUI<Popup_HeroInfo>.instance.OpenPopup(iHeroIndex, 1, 0);
 	}
 
 	void SetFillAmount()

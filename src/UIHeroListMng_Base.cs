@@ -85,7 +85,7 @@ public class UIHeroListMng_Base : MonoBehaviour
 	public void InitUI(eUIType InUi_Type,
 		UIHeroInfo.SelectCallback CallbackSelectHero,
 		UIHeroInfo_Helper.SelectCallback CallbackSelectHelper,
-		IntDelegate CallbackPartyChange)
+		IntDelegate CallbackPartyChange = null)
 	{
 		Ui_Type = InUi_Type;
 		OnSelectHero = CallbackSelectHero;

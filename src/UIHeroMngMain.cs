@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using AssetBundles;
 
 public class UIHeroMngMain : MonoBehaviour, IManagerUI {
     public static class StringKeys

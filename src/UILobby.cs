@@ -293,13 +293,13 @@ public class UILobby : MonoBehaviour, IManagerUI
                     // avoid leaving text behind for other users.
                     Utility.Game.sharedSB.Length = 0;
                     Utility.Game.sharedSB.AppendFormat(Localization.Get(LocKeys.ContentsLock), Localization.Get(diffTag), stage.Name);
-                    Singleton_AssetUI<Popup_TooltipCenter>.instance.ShowTooltip(Utility.Game.sharedSB.ToString(), Popup_TooltipCenter.ePosition.Up, 1.3f);
+                    Singleton_AssetUI<Popup_TooltipCenter>.instance.ShowTooltip(Utility.Game.sharedSB.ToString(), 0, 1.3f);
                     Utility.Game.sharedSB.Length = 0;
                 }
             }
             else
             {
-                Singleton_AssetUI<Popup_TooltipCenter>.instance.ShowTooltip(Localization.Get(LocKeys.ContentsForceLock), Popup_TooltipCenter.ePosition.Up, 1.3f);
+                Singleton_AssetUI<Popup_TooltipCenter>.instance.ShowTooltip(Localization.Get(LocKeys.ContentsForceLock), 0, 1.3f);
             }
         }
     }
@@ -569,7 +569,7 @@ public class UILobby : MonoBehaviour, IManagerUI
         {
             Utility.Game.sharedSB.AppendFormat(Localization.Get(LocKeys.Msg_BigbossOpenTooltip), remain.Minutes, remain.Seconds);
         }
-        Singleton_AssetUI<Popup_Tooltip>.instance.ShowTooltip(Localization.Get(LocKeys.LOC_Notice), Utility.Game.sharedSB.ToString(), Popup_Tooltip.ePosition.Up, 4.0f);
+        Singleton_AssetUI<Popup_Tooltip>.instance.ShowTooltip(Localization.Get(LocKeys.LOC_Notice), Utility.Game.sharedSB.ToString(), 0, 4.0f);
         Utility.Game.sharedSB.Length = 0;
     }
 
@@ -964,7 +964,7 @@ public class UILobby : MonoBehaviour, IManagerUI
         }
         else
         {
-            KakaoHandler.ShowErrorMessage(str);
+            KakaoHandler.ShowErrorMessage(str, null);
         }
     }
 
@@ -994,7 +994,7 @@ public class UILobby : MonoBehaviour, IManagerUI
         }
         else
         {
-            KakaoHandler.ShowErrorMessage(str);
+            KakaoHandler.ShowErrorMessage(str, null);
         }
     }
 
@@ -1194,7 +1194,7 @@ public class UILobby : MonoBehaviour, IManagerUI
     {
         Utility.Game.sharedSB.Length = 0;
         Utility.Game.sharedSB.AppendFormat(Localization.Get(LocKeys.ConnectPackageReward), Singleton<AccountInfo>.instance.package.rewardItemCount);
-        Singleton_AssetUI<Popup_Tooltip>.instance.ShowTooltip(Localization.Get(LocKeys.ConnectPackage), Utility.Game.sharedSB.ToString(), Popup_Tooltip.ePosition.Up, 4.0f);
+        Singleton_AssetUI<Popup_Tooltip>.instance.ShowTooltip(Localization.Get(LocKeys.ConnectPackage), Utility.Game.sharedSB.ToString(), 0, 4.0f);
         Utility.Game.sharedSB.Length = 0;
     }
 

@@ -328,7 +328,7 @@ public class UIResultWindow : MonoBehaviour
             }
             else
             {
-                AccountInfo.ShowPopup_GetItem_Full(this.iFirstItemMail, new ResultDelegate(this.PopupResult_NextProcess), eGetItemLoc.Battle, false);
+                AccountInfo.ShowPopup_GetItem_Full(this.iFirstItemMail, new ResultDelegate(this.PopupResult_NextProcess), eGetItemLoc.Battle);
             }
             while (!this.bNextProcess)
             {
@@ -442,7 +442,7 @@ public class UIResultWindow : MonoBehaviour
         }
         else if (this.iGetItemMail > 0)
         {
-            AccountInfo.ShowPopup_GetItem_Full(this.iGetItemMail, new ResultDelegate(this.PopupResult_NextProcess), eGetItemLoc.Battle, false);
+            AccountInfo.ShowPopup_GetItem_Full(this.iGetItemMail, new ResultDelegate(this.PopupResult_NextProcess), eGetItemLoc.Battle);
         }
     }
 
@@ -562,7 +562,7 @@ public class UIResultWindow : MonoBehaviour
         }
         // The price is checked first, so the mode-specific popups appear only when the player can
         // pay.
-        return (Singleton<AccountInfo>.instance.CheckEnoughPrice(consume, (long) this.TryEnterMap_BuffKey.AppliedValue, false) && this.CheckStartMode());
+        return (Singleton<AccountInfo>.instance.CheckEnoughPrice(consume, (int) this.TryEnterMap_BuffKey.AppliedValue, false) && this.CheckStartMode());
     }
 
     private bool CheckStartMode()

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Utility;
 
 /// <summary>
 /// Guild raid result window. The end request is sent only when the player leaves or retries, and

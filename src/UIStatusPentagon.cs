@@ -37,7 +37,7 @@ public class UIStatusPentagon : MonoBehaviour
 		stat.SetStats(hInfo, InSlotNum, 0);
 
 		float atk = stat.AttackPower;
-		float hp = stat.MaxHP;
+		float hp = (float)stat.MaxHP;
 		float atkRG = stat.AttackRange;
 		float atkSP = stat.AttackSpeed;
 		float def = stat.Defense;

@@ -710,7 +710,7 @@ public class UISummon : MonoBehaviour, IManagerUI
 			}
 
 			NetWork_SpellsBook_Use pkt = (NetWork_SpellsBook_Use)Singleton<NetWorkObject>.instance.GetPacket( PacketCode.COMM_PROTOCOL_SPELLSBOOK_USE, NetUseSpellsBook );
-			pkt.Send( SelectedBook.ItemIndex, 1 );
+			pkt.Send( SelectedBook.ItemIndex, 1, 0 );
 		}
 	}
 
@@ -763,7 +763,7 @@ public class UISummon : MonoBehaviour, IManagerUI
 			}
 
 			NetWork_SpellsBook_Use pkt = (NetWork_SpellsBook_Use)Singleton<NetWorkObject>.instance.GetPacket( PacketCode.COMM_PROTOCOL_SPELLSBOOK_USE, NetUseSpellsBook );
-			pkt.Send( SelectedBook.ItemIndex, UISummon.ManySummonCount );
+			pkt.Send( SelectedBook.ItemIndex, UISummon.ManySummonCount, 0 );
 		}
 	}
 

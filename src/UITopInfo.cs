@@ -181,7 +181,7 @@ public class UITopInfo : MonoBehaviour
         PropertyTables.cachedTransform.localPosition = tv;
     }
 
-    public void ActiveReturn(bool bButton, string strTitle, bool bBG)
+    public void ActiveReturn(bool bButton, string strTitle, bool bBG = true)
     {
         ReturnButton.SetActive(bButton);
         LbTopTitle.text = strTitle;

@@ -1756,7 +1756,7 @@ public class Unit : AIPath
 		}
 		if (acController != null)
 		{
-			acController.SetActiveShadow(b: false);
+			acController.SetActiveShadow(false);
 			acController.ReturnEffectToPool();
 			acController.enabled = false;
 		}
@@ -1851,7 +1851,7 @@ public class Unit : AIPath
 		{
 			acController.enabled = true;
 			acController.CachedEffect();
-			acController.SetActiveShadow(b: true);
+			acController.SetActiveShadow(true);
 		}
 		iReturnResIndex = resCreature.Index;
 		if (delegate_ChangeModel != null)
@@ -1971,7 +1971,7 @@ public class Unit : AIPath
 		}
 	}
 
-	public Vector3 GetSkillEventBoneLocation(int index)
+	public Vector3 GetSkillEventBoneLocation(int index = 0)
 	{
 		if (acController != null && acController.RangeSkillData != null && acController.RangeSkillData.Length > index && acController.RangeSkillData[index] != null)
 		{
@@ -1994,7 +1994,7 @@ public class Unit : AIPath
 	/// Despawning also marks the unit dead, removes it from the area list and clears buffs, skills,
 	/// dash and crowd control. Respawning goes through PostSpawn.
 	/// </summary>
-	public virtual void Spawn(bool b)
+	public virtual void Spawn(bool b = true)
 	{
 		bIsSpawned = b;
 		if (thisGameObject.activeSelf != b)
@@ -2012,7 +2012,7 @@ public class Unit : AIPath
 			Singleton<UnitInfoHUDManager>.instance.DeActive(this);
 			if (acController != null)
 			{
-				acController.SetActiveShadow(b: false);
+				acController.SetActiveShadow(false);
 			}
 			GC.RemoveCurrentAreaUnit(this);
 			RemoveAllBuffer();
@@ -2045,7 +2045,7 @@ public class Unit : AIPath
 		{
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
-				componentsInChildren[i].TurnOffEffect(0f, immediately: false);
+				componentsInChildren[i].TurnOffEffect(0f, false);
 			}
 		}
 	}
@@ -2083,7 +2083,7 @@ public class Unit : AIPath
 		{
 			acController.enabled = true;
 			acController.CachedEffect();
-			acController.SetActiveShadow(b: true);
+			acController.SetActiveShadow(true);
 		}
 		if ((bool)daController)
 		{
@@ -2366,7 +2366,7 @@ public class Unit : AIPath
 		}
 		Singleton<UnitInfoHUDManager>.instance.Active(this);
 		SetHP(GetMaxHP());
-		Effect effect = Singleton<EffectPool>.instance.GetEffect(9, base.gameObject, activeEmission: true, bLoop: true, bLight: true);
+		Effect effect = Singleton<EffectPool>.instance.GetEffect(9, base.gameObject, true, true, true);
 		effect.PlayEffect(GetFeetPosition());
 		Singleton<SoundManager>.instance.Active(thisGameObject, SoundKeys.sound_combat_levelup);
 	}
@@ -2583,7 +2583,7 @@ public class Unit : AIPath
 		}
 	}
 
-	public bool PlayAnimation(string szAnim, float fTargetWeight, float fFadeLength, bool bIsLoop)
+	public bool PlayAnimation(string szAnim, float fTargetWeight = 1f, float fFadeLength = 0.2f, bool bIsLoop = false)
 	{
 		if (UnitAnim == null || PauseState == EPauseState.Pause || isDied)
 		{
@@ -3282,7 +3282,7 @@ public class Unit : AIPath
 		{
 			if ((bool)acController)
 			{
-				acController.SetActiveShadow(b: false);
+				acController.SetActiveShadow(false);
 			}
 			thisGameObject.SetActive(value: false);
 			DiedTime = 0f;
@@ -4101,7 +4101,7 @@ public class Unit : AIPath
 		}
 	}
 
-	public void ShowDamageHUD(float fDamage, bool bEvasion, bool bCrit, bool bSkillDamage, bool bResist, int iStep, ECrowdControl cc)
+	public void ShowDamageHUD(float fDamage, bool bEvasion, bool bCrit, bool bSkillDamage, bool bResist, int iStep = 0, ECrowdControl cc = ECrowdControl.None)
 	{
 		if (bResist)
 		{
@@ -4134,7 +4134,7 @@ public class Unit : AIPath
 
 	public void ShowHealHUD(float fHeal, bool bCrit)
 	{
-		Singleton<UnitDamageHUDManager>.instance.Active(this, fHeal, UnitDamageHUDManager.UDH_Type.Heal, bCrit, bSkillDamage: false, ECrowdControl.None);
+		Singleton<UnitDamageHUDManager>.instance.Active(this, fHeal, UnitDamageHUDManager.UDH_Type.Heal, bCrit, false, ECrowdControl.None);
 	}
 
 	public void Heal(Unit Healer, ref double dAmount, Skill sk, Unit BloodSuckTarget)

@@ -785,7 +785,7 @@ public class UnitStat
 		// The slot's gear values are taken as the starting table and set bonuses are then added
 		// into it in place.
 		dicEquips = hInfo.GetEquipmentsOptionValues_Slot(iSlotNum);
-		List<ResSetOption> heroEquipSetOption_Slot = hInfo.GetHeroEquipSetOption_Slot(iSlotNum, blocking: true);
+		List<ResSetOption> heroEquipSetOption_Slot = hInfo.GetHeroEquipSetOption_Slot(iSlotNum, true);
 		for (int i = 0; i < heroEquipSetOption_Slot.Count; i++)
 		{
 			for (int j = 0; j < heroEquipSetOption_Slot[i].StatOptions.Length; j++)

@@ -1,4 +1,4 @@
-/// <summary>Field names of the server's JSON packets; each key's string is its own name.</summary>
+/// <summary>Field names of the server's JSON packets; each key's string is its own name (an array_ key is a format taking the index).</summary>
 public class packet_string
 {
     public const string
@@ -19,19 +19,19 @@ public class packet_string
         after_trans_lv = "after_trans_lv", after_ultimateskill_level = "after_ultimateskill_level",
         apply_end_time = "apply_end_time", apply_start_time = "apply_start_time", arcanum = "arcanum",
         arena = "arena", arena_grade = "arena_grade", arena_point = "arena_point",
-        arena_rank = "arena_rank", arena_slot = "arena_slot", array_after_stat_ = "array_after_stat_",
-        array_area_ = "array_area_", array_constellation_ = "array_constellation_",
-        array_del_hero_seq_ = "array_del_hero_seq_", array_del_item_seq_ = "array_del_item_seq_",
-        array_dg_type_level_ = "array_dg_type_level_",
-        array_dg_type_max_level_ = "array_dg_type_max_level_",
-        array_helper_check_point_ = "array_helper_check_point_",
-        array_helper_db_index_ = "array_helper_db_index_",
-        array_helper_hero_seq_ = "array_helper_hero_seq_", array_helper_seq_ = "array_helper_seq_",
-        array_hero_seq_ = "array_hero_seq_", array_is_bot_ = "array_is_bot_",
-        array_item_index_ = "array_item_index_", array_item_seq_ = "array_item_seq_",
-        array_option_type_ = "array_option_type_", array_option_value_ = "array_option_value_",
-        array_skill_level_ = "array_skill_level_", array_slot_ = "array_slot_",
-        array_stat_ = "array_stat_", array_stat_slot_ = "array_stat_slot_",
+        arena_rank = "arena_rank", arena_slot = "arena_slot", array_after_stat_ = "array_after_stat_{0}",
+        array_area_ = "array_area_{0}", array_constellation_ = "array_constellation_{0}",
+        array_del_hero_seq_ = "array_del_hero_seq_{0}", array_del_item_seq_ = "array_del_item_seq_{0}",
+        array_dg_type_level_ = "array_dg_type_level_{0}",
+        array_dg_type_max_level_ = "array_dg_type_max_level_{0}",
+        array_helper_check_point_ = "array_helper_check_point_{0}",
+        array_helper_db_index_ = "array_helper_db_index_{0}",
+        array_helper_hero_seq_ = "array_helper_hero_seq_{0}", array_helper_seq_ = "array_helper_seq_{0}",
+        array_hero_seq_ = "array_hero_seq_{0}", array_is_bot_ = "array_is_bot_{0}",
+        array_item_index_ = "array_item_index_{0}", array_item_seq_ = "array_item_seq_{0}",
+        array_option_type_ = "array_option_type_{0}", array_option_value_ = "array_option_value_{0}",
+        array_skill_level_ = "array_skill_level_{0}", array_slot_ = "array_slot_{0}",
+        array_stat_ = "array_stat_{0}", array_stat_slot_ = "array_stat_slot_{0}",
         arrived_state = "arrived_state", as_point = "as_point", attack_log = "attack_log",
         attack_point = "attack_point", attendance = "attendance",
         attendance_continue_count = "attendance_continue_count", attendance_count = "attendance_count",
@@ -223,4 +223,5 @@ public class packet_string
         winnerscup_slot = "winnerscup_slot", winnerscup_time = "winnerscup_time",
         world_index = "world_index", world_name = "world_name", world_num = "world_num",
         write_index = "write_index", write_time = "write_time";
+    public const string item_expand_count = "item_expand_count", array_kakao_id_ = "array_kakao_id_{0}", kakao_id = "kakao_id", chat_id = "chat_id", chat_list = "chat_list", category2 = "category2", max_key = "max_key", research_list = "research_list", winnerscup = "winnerscup", league_rank = "league_rank", group_num = "group_num", battle_log = "battle_log", target_killcount = "target_killcount", target_count = "target_count", array_target_hero_seq_ = "array_target_hero_seq_{0}", last_round = "last_round", user_list = "user_list", match_num = "match_num", quarter_match_num = "quarter_match_num", semi_match_num = "semi_match_num";
 }

@@ -1,3 +1,4 @@
+global using NetWork; // the replies name RecvNetData both with and without its namespace
 using System;
 
 namespace NetWork
@@ -90,7 +91,7 @@ namespace NetWork
             if (json.GetField(ref iTemp, packet_string.skill_point)) hero.skillPoint = iTemp;
             if (json.GetField(ref iTemp, packet_string.deathknight_floor)) hero.DeathKnightLevel = iTemp;
             if (json.GetField(ref iTemp, packet_string.hold)) hero.IsHoldHero = iTemp > 0;
-            for (int i = 1; json.GetField(ref iTemp, packet_string.array_skill_level_ + i); i++)
+            for (int i = 1; json.GetField(ref iTemp, string.Format(packet_string.array_skill_level_, i)); i++)
                 hero.AddSkillLevel(i, iTemp);
             return hero;
         }
@@ -110,8 +111,8 @@ namespace NetWork
             json.GetField(ref item.iSub_Value, packet_string.sub_value);
             if (json.GetField(ref iTemp, packet_string.option_type_main) && json.GetField(ref fTemp, packet_string.option_value_main))
                 item.GetMainOption().SetOptionValue(iTemp, fTemp);
-            for (int i = 0; i < EquipmentInfo.NumBonusOption && json.GetField(ref iTemp, packet_string.array_option_type_ + (i + 1))
-                && json.GetField(ref fTemp, packet_string.array_option_value_ + (i + 1)); i++)
+            for (int i = 0; i < EquipmentInfo.NumBonusOption && json.GetField(ref iTemp, string.Format(packet_string.array_option_type_, i + 1))
+                && json.GetField(ref fTemp, string.Format(packet_string.array_option_value_, i + 1)); i++)
                 item.GetBonusOption(i).SetOptionValue(iTemp, fTemp);
             int spell = 0;
             if (json.GetField(ref spell, packet_string.spell_index) && spell > 0 && json.GetField(ref iTemp, packet_string.option_type) && json.GetField(ref fTemp, packet_string.spell_value))

@@ -100,6 +100,8 @@ namespace Utility
             All = 63,
         }
 
+        public enum eDifficulty { NONE = 0, EASY = 1, NORMAL = 2, HARD = 3, HELL = 4 }
+
         public const int NormalAreaNum = 3;
         public const int Max_Area = 3;
         public const int Max_Area_HeroDungeon = 7;
@@ -130,6 +132,7 @@ namespace Utility
             green = 3,
             red = 4,
             END = 5,
+            Blue, OptionOff,
         }
 
         public const int HeroMaxGrade = 6;
@@ -2344,7 +2347,7 @@ namespace Utility
             }
         }
 
-        public static void GameExit(bool bResult)
+        public static void GameExit(bool bResult = false)
         {
             Application.Quit();
         }

@@ -5,7 +5,7 @@ namespace Utility
 	public static partial class Math
 	{
 		/// <summary>True with chance fRate out of fMax.</summary>
-		public static bool IsInRandom(float fRate, float fMax)
+		public static bool IsInRandom(float fRate, float fMax = 1f)
 		{
 			return Random.Range(0f, fMax) < fRate;
 		}

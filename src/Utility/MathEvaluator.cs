@@ -16,7 +16,7 @@ namespace Utility
 		public const string str_bracket_end = ")";
 
 		/// <summary>The formula at a level; an empty formula is 0.</summary>
-		public static double Evaluate(string expr, float level)
+		public static double Evaluate(string expr, double level)
 		{
 			return new Parser(expr, name =>
 			{

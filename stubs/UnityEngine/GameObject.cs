@@ -54,7 +54,8 @@ namespace UnityEngine
         public T GetComponent<T>() { foreach (var c in m_Components) if (c is T t && !c.m_Destroyed) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c; return null; }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in m_Components) if (c is T t && !c.m_Destroyed) l.Add(t); return l.ToArray(); }
-        public T GetComponentInChildren<T>() { foreach (var go in Runtime.Subtree(this)) if (go.activeInHierarchy) { var c = go.GetComponent<T>(); if (c != null) return c; } return default; }
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) { foreach (var go in Runtime.Subtree(this)) if (includeInactive || go.activeInHierarchy) { var c = go.GetComponent<T>(); if (c != null) return c; } return default; }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {

@@ -178,4 +178,10 @@ namespace UnityEngine
             }
         }
     }
+
+    /// <summary>Unity's JSON utility: fills an existing object's serialized fields from JSON.</summary>
+    public static class JsonUtility
+    {
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) { Serialization.FillFromJson(objectToOverwrite, json); }
+    }
 }

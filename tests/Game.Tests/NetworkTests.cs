@@ -2,6 +2,9 @@ using System;
 using PD.Common;
 using Xunit;
 
+// The game runs on one thread: its singletons and request objects are shared, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>A reply reaches its request class through NetWorkObject (GetPacket, then RecvParser with the wire form).</summary>
 public class NetworkTests
 {

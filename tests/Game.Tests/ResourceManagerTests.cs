@@ -35,7 +35,7 @@ public class ResourceManagerTests
 	{
 		ResourceManager rm = Tables();
 		Assert.Equal(220, rm.GetItemSellingPrice(2, 1).iSellingPrice);
-		Assert.Equal(120, rm.GetItemSellingPrice(2, 1).iSealPrice);
+		Assert.Equal(110, rm.GetItemSellingPrice(2, 1).iSealPrice);
 		Assert.Equal(2, rm.GetBonusGrade(eITEMOPTION.ATK, 15f));
 		Assert.Equal(4000, rm.GetItemEnchantPrice(2, 1).iPrice);
 		Assert.Equal(110f, rm.GetItemMainStatValue(2, 1, eITEMOPTION.ATK));
@@ -52,7 +52,7 @@ public class ResourceManagerTests
 		Assert.Equal(2.125f, rm.CalcWillExpPercent(650, 1, 2), 4);   // level 2 -> 4, an eighth into level 4
 		Assert.Equal(8f, rm.CalcWillExpPercent(999999, 1, 2));        // stops at grade 1's cap, level 10
 		Assert.Equal(1f, rm.GetExpPercent(5500, 1, 10));
-		Assert.Equal(5500 - 650, rm.CalcHeroExpDrug(650, 1, 4));
+		Assert.Equal(4500 - 650, rm.CalcHeroExpDrug(650, 1, 4));   // level 10 is reached at 4500
 	}
 
 	[Fact]

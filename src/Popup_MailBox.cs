@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Mail box: loads the account's mail from the server and lists it; each row claims its mail.
+/// callbackClosed tells screens that mail may have changed what the account holds.
+/// </summary>
+public class Popup_MailBox : Singleton_AssetUI<Popup_MailBox>
+{
+	public static EmptyDelegate callbackClosed;
+
+	public UIGrid Grid;
+	public UIScrollView Scroll;
+	public UILabel LbCount;
+	public GameObject GoEmpty;
+
+	readonly List<SMailBoxItem> mails = new List<SMailBoxItem>();
+	readonly List<UIMailBoxItem> rows = new List<UIMailBoxItem>();
+
+	public void OpenMailBox()
+	{
+		mails.Clear();
+		NetWork_LoadMessage packet = (NetWork_LoadMessage)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_MESSAGE, NetAck_LoadMessage);
+		packet.Send(0, 0, mails);
+	}
+
+	void NetAck_LoadMessage(ErrorCode Code)
+	{
+		if (Code != ErrorCode.SUCCESS) return;
+		UpdateList();
+		if (!cachedGameObject.activeSelf)
+			OpenWindow();
+	}
+
+	void UpdateList()
+	{
+		GameObject prefab = ResourceManager.LoadData<GameObject>(AssetBundleNames.UICommon, typeof(UIMailBoxItem).Name);
+		while (rows.Count < mails.Count)
+		{
+			UIMailBoxItem row = NGUITools.AddChild(Grid.gameObject, prefab).GetComponent<UIMailBoxItem>();
+			row.ClickDelegate = OnClickReceive;
+			rows.Add(row);
+		}
+		for (int i = 0; i < rows.Count; ++i)
+		{
+			rows[i].cachedGameObject.SetActive(i < mails.Count);
+			if (i < mails.Count) rows[i].SetMailData(mails[i]);
+		}
+		LbCount.text = mails.Count.ToString();
+		GoEmpty.SetActive(mails.Count == 0);
+		Grid.Reposition();
+		Scroll.ResetPosition();
+		if (MainLobbyController.mc != null) MainLobbyController.mc.UpdateHaveMailBox();
+	}
+
+	/// <summary>
+	/// Claims a mail (itemIndex: the option chosen for a select-option or hero mail). The server
+	/// protocol of this game has no mail claim request (PacketCode has none), so only the mail is
+	/// reported; nothing is sent.
+	/// </summary>
+	public void OnClickReceive(long mailIndex, int itemIndex = 0)
+	{
+		Debug.LogWarning("Popup_MailBox: no mail claim request in the protocol (mail " + mailIndex + ", item " + itemIndex + ")");
+	}
+
+	public void RemoveMailItem(long mailIndex)
+	{
+		mails.RemoveAll(m => m.iIndex == mailIndex);
+		UpdateList();
+	}
+
+	public override void CloseWindow(bool bConfirm = false, bool bMuteCloseSound = false, bool bLive = false)
+	{
+		base.CloseWindow(bConfirm, bMuteCloseSound, bLive);
+		if (callbackClosed != null)
+			callbackClosed();
+	}
+
+	public void OnClickClose()
+	{
+		CloseWindow();
+	}
+}

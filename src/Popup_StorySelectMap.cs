@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Stage list of a story continent at the chosen difficulty; each UIMapItem row starts its stage.
+/// </summary>
+public class Popup_StorySelectMap : Singleton_AssetUI<Popup_StorySelectMap>
+{
+	public UIScrollView Scroll;
+	public UITable Table;
+	public UILabel LbContinent;
+
+	readonly List<UIMapItem> rows = new List<UIMapItem>();
+	int continent;
+	int difficulty;
+
+	public override void Init()
+	{
+		base.Init();
+		// UIMapItem finds its table as its parent and the scroll view as the table's parent.
+		Table.transform.parent = Scroll.transform;
+	}
+
+	public void OpenWindow(int InContinent, ResultDelegate resultDele = null)
+	{
+		continent = InContinent;
+		difficulty = Singleton<AccountInfo>.instance.stage.LoadLastDifficultyOfStoryContinent(continent);
+		UpdateList();
+		OpenWindow(resultDele);
+	}
+
+	public void OnClickDifficulty(int InDifficulty)
+	{
+		difficulty = InDifficulty;
+		UpdateList();
+	}
+
+	void UpdateList()
+	{
+		List<ResMap> maps = Singleton<ResourceManager>.instance.GetMapsInContinent(continent, difficulty);
+		while (rows.Count < maps.Count)
+			rows.Add(UIMapItem.CreateGameObject(Table.transform).GetComponent<UIMapItem>());
+		for (int i = 0; i < rows.Count; ++i)
+		{
+			rows[i].gameObject.SetActive(i < maps.Count);
+			if (i < maps.Count) rows[i].SetMapInfo(maps[i], 0f);
+		}
+		LbContinent.text = continent.ToString();
+		Table.Reposition();
+		Scroll.ResetPosition();
+	}
+
+	public void OnClickClose()
+	{
+		CloseWindow();
+	}
+}

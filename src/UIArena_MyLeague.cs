@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Arena "my league" tab: the player's league, rank and trophies and the league's ranking,
+/// loaded from the server on open.
+/// </summary>
+public class UIArena_MyLeague : MonoBehaviour
+{
+	public UILabel LbLeague;
+	public UILabel LbMyRank;
+	public UILabel LbMyTrophy;
+	public UIScrollView ScrollList;
+	public UIGrid Grid;
+
+	readonly List<UIArenaList_Rank> rows = new List<UIArenaList_Rank>();
+
+	protected GameObject mGo;
+	[HideInInspector]
+	public GameObject cachedGameObject { get { if (mGo == null) mGo = gameObject; return mGo; } }
+
+	public void OpenUI()
+	{
+		cachedGameObject.SetActive(true);
+		NetWork_League_Load packet = (NetWork_League_Load)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LEAGUE_LOAD, NetAck_League);
+		Singleton<NetWorkObject>.instance.Send(packet);
+	}
+
+	void NetAck_League(ErrorCode Code)
+	{
+		if (Code != ErrorCode.SUCCESS) return;
+		ArenaInfo arena = Singleton<AccountInfo>.instance.Arena;
+		SArenaRankInfo me = arena.CurMyInfo;
+		LbLeague.text = me != null ? Localization.Get(me.eLeague.ToString()) : string.Empty;
+		LbMyRank.text = me != null ? me.iRank.ToString() : "-";
+		LbMyTrophy.text = me != null ? Utility.Game.GetMoneyFormatString(me.iTrophyCount) : "0";
+		UIArena_Rank.FillRankRows(rows, Grid, arena.ListLeagueRanking, false);
+		ScrollList.ResetPosition();
+	}
+
+	public void CloseUI()
+	{
+		cachedGameObject.SetActive(false);
+	}
+}

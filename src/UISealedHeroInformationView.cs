@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Details of the sealed hero picked in the sealed hero inventory.
+/// </summary>
+public class UISealedHeroInformationView : MonoBehaviour
+{
+	public UIHeroInfo uiHeroInfo;
+	public UILabel LbName;
+	public UILabel LbLevel;
+
+	public void Open(HeroInfo hInfo)
+	{
+		if (hInfo == null) { Close(); return; }
+		uiHeroInfo.SetData(hInfo);
+		LbName.text = hInfo.name;
+		LbLevel.text = "Lv." + hInfo.level;
+		gameObject.SetActive(true);
+	}
+
+	public void Close()
+	{
+		gameObject.SetActive(false);
+	}
+}
