@@ -1,1 +1,0 @@
-public class Frame { [Xunit.Fact] public void Builds() { } }
