@@ -85,7 +85,7 @@ public class AssetBundlePatcher : MonoBehaviour {
         else if (Application.isConsolePlatform)
 			return Application.streamingAssetsPath;
 		else // For standalone player.
-			return  Utility.Game.AppendString("file://", Application.streamingAssetsPath);
+			return  Utility.Game.AppendString("file://", Application.streamingAssetsPath + "/");
     }
 	public static string GetPlatformFolderForAssetBundles(RuntimePlatform platform)
 	{

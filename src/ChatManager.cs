@@ -43,10 +43,94 @@ public class ChatManager : Singleton<ChatManager>
 		{
 			s_Instance = gameObject.GetComponent<ChatManager>();
 			DontDestroyOnLoad(gameObject);
+			Singleton<NetWorkObject>.instance.OnTcpRecv += OnTcpRecv;
 		}
 		else if (s_Instance != this)
 		{
 			Destroy(this);
+		}
+	}
+
+	protected override void OnDestroy()
+	{
+		if (s_Instance == this && NetWorkObject.s_Instance != null)
+			NetWorkObject.s_Instance.OnTcpRecv -= OnTcpRecv;
+		base.OnDestroy();
+	}
+
+	void Update()
+	{
+		// The chat link is up once the server took the token: the player is in channel 1 until he picks another.
+		if (iChannel <= 0 && IsConnect() && Singleton<NetWorkObject>.instance.TcpState >= NetWorkObject.eTcpState.Ready)
+		{
+			iChannel = 1;
+			if (chatWindow != null && chatWindow.gameObject.activeSelf)
+			{
+				chatWindow.UpdateChannel();
+				chatWindow.StartNotice();
+			}
+		}
+	}
+
+	const int MaxParagraphs = 50;
+
+	/// <summary>A chat line from the server (TCP): "nickname : text" in its channel's colour, in the chat window and the chat line.</summary>
+	void OnTcpRecv(PacketCode code, string json)
+	{
+		eChatType type;
+		switch (code)
+		{
+			case PacketCode.TCP_PROTOCOL_CHAT_NORMAL: type = eChatType.CHAT_NORMAL; break;
+			case PacketCode.TCP_PROTOCOL_CHAT_GUILD: type = eChatType.CHAT_GUILD; break;
+			case PacketCode.TCP_PROTOCOL_CHAT_WHISPER: type = eChatType.CHAT_WHISPER; break;
+			case PacketCode.TCP_PROTOCOL_CHAT_WORLD: type = eChatType.CHAT_SHOUT; break;
+			default: return;
+		}
+		JSONObject jso = JSONObject.Create(json);
+		long userSeq = 0; int lang = 0; string text = string.Empty, nick = string.Empty;
+		jso.GetField(ref userSeq, packet_string.user_seq);
+		jso.GetField(ref lang, packet_string.lang_type);
+		jso.GetField(ref text, packet_string.text);
+		jso.GetField(ref nick, packet_string.nickname);
+		bool mine = userSeq == Singleton<NetWorkObject>.instance.m_UserSeq;
+		if (!CheckOnNotice(type) || CheckBanUser(userSeq) || (lang != 0 && (langFlag & (Utility.Game.eLanguage)lang) == 0 && !mine))
+			return;
+		if (mine) nick = Me;
+
+		string color = mine ? UIChatWindow.ColorTable.My : UIChatWindow.ColorTable.Other;
+		if (type == eChatType.CHAT_GUILD) color = UIChatWindow.ColorTable.Guild;
+		else if (type == eChatType.CHAT_WHISPER) color = UIChatWindow.ColorTable.Whisper;
+		else if (type == eChatType.CHAT_SHOUT) color = UIChatWindow.ColorTable.Shout;
+
+		ChatData.Paragraph p = new ChatData.Paragraph();
+		p.text = nick + " : " + NGUIText.StripSymbols(text);
+		p.color = color;
+		if (!mine && !string.IsNullOrEmpty(nick))
+			p.colliderDatas = new ChatColliderData[] { new ChatColliderData { type = ChatColliderData.eType.NICKNAME, text = nick } };
+		BetterList<ChatData.Paragraph> list = type == eChatType.CHAT_SHOUT ? ChatData.mParagraphShout : ChatData.mParagraphs;
+		list.Add(p);
+		if (list.size > MaxParagraphs)
+		{
+			if (list[0].uiColliders != null && chatWindow != null)
+				foreach (UIChatCollider col in list[0].uiColliders) chatWindow.textChat.ReturnCollider(col);
+			list.RemoveAt(0);
+		}
+
+		if (type == eChatType.CHAT_SHOUT)
+		{
+			shoutQueue.Enqueue(p.text);
+			if (chatTopShout != null) chatTopShout.PushMessage(p.text);
+		}
+		else if (chatTop != null)
+			chatTop.PushMessage(p.text, color);
+		if (chatWindow != null)
+		{
+			chatWindow.textChat.Rebuild();
+			if (type == eChatType.CHAT_SHOUT)
+			{
+				chatWindow.shoutChat.Rebuild();
+				chatWindow.UpdateShoutChatLine(p.text, color);
+			}
 		}
 	}
 

@@ -54,6 +54,9 @@ public class CustomAssetBundleManager : Singleton<CustomAssetBundleManager>
 		if (loadedBundles.ContainsKey(name))
 			yield break;
 		StartDownload(name);
+		WWW www;
+		if (downloadingWWWs.TryGetValue(name, out www))
+			yield return www;
 		string error;
 		while (GetLoadedAssetBundle(name, out error) == null && string.IsNullOrEmpty(error))
 			yield return null;

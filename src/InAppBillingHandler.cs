@@ -151,6 +151,7 @@ public class InAppBillingHandler : Singleton<InAppBillingHandler>
         string[] param = { strProductID, GameProductID, payload };
         jo.Call("RequestPurchase", param);
 #else
+        StoreBilling.RequestPurchase(gameObject, strProductID, GameProductID, payload);
 #endif
     }
 
@@ -220,6 +221,7 @@ public class InAppBillingHandler : Singleton<InAppBillingHandler>
             jo.Call("TryRestorePurchase");
         }
 #else
+        StoreBilling.TryRestorePurchase(gameObject);
 #endif
     }
 

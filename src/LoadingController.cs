@@ -73,6 +73,34 @@ public class LoadingController : MonoBehaviour
 		StartCoroutine(Load());
 	}
 
+	/// <summary>
+	/// The battle calculation is the server's: fetched from VersionChecker.dllURL before a battle as
+	/// GameController.DownloadDYN does (again once used more than dllDownloadCount times).
+	/// </summary>
+	IEnumerator DownloadCalculateGame()
+	{
+		VersionChecker vc = Singleton<VersionChecker>.instance;
+		CalculateGameManager calc = CalculateGameManager.instance;
+		if (string.IsNullOrEmpty(vc.dllURL))
+			yield break;
+		if (calc.bytes != null && (vc.dllDownloadCount <= 0 || calc.count <= vc.dllDownloadCount))
+		{
+			++calc.count;
+			yield break;
+		}
+		using (WWW www = new WWW(vc.dllURL))
+		{
+			yield return www;
+			if (string.IsNullOrEmpty(www.error))
+			{
+				calc.bytes = www.bytes;
+				calc.count = 0;
+			}
+			else
+				Debug.LogError("Battle calculation download: " + vc.dllURL + " : " + www.error);
+		}
+	}
+
 	IEnumerator Load()
 	{
 		Time.timeScale = 1.0f;
@@ -87,7 +115,10 @@ public class LoadingController : MonoBehaviour
 
 		string next = NextSceneName;
 		if (LoadMapInfo != null)
+		{
 			SceneController.MapInfo = LoadMapInfo;
+			yield return StartCoroutine(DownloadCalculateGame());
+		}
 		if (ProcessBar != null)
 			ProcessBar.value = 1f;
 		SceneManager.LoadScene(next);

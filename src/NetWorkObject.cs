@@ -62,6 +62,12 @@ public class NetWorkObject : Singleton<NetWorkObject>
         }
     }
 
+    // The session (account ids, requests, the TCP link) lasts the whole run.
+    public override void Init()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+
     /// <summary>The request object for a code with its callback left as it is (to read its last reply).</summary>
     public NetWork_Base GetPacket(PacketCode code)
     {
@@ -167,6 +173,10 @@ public class NetWorkObject : Singleton<NetWorkObject>
     {
         WebGlCreate();
         tcp.ServerIP = _webgl_uri;
+        // The selected world's tcp_port goes with the address (host:port); the socket takes it over its default.
+        NetWork_AuthCheck.SServer server = ((NetWork_AuthCheck)GetPacket(NetWork_AuthCheck.packetCode)).GetSelectServerInfo();
+        if (server != null && server.TcpPort > 0 && !string.IsNullOrEmpty(_webgl_uri) && _webgl_uri.IndexOf(':') < 0)
+            tcp.ServerIP = _webgl_uri + ":" + server.TcpPort;
         if (!tcp.IsTryConnect())
             return;
         TcpState = eTcpState.UnReady;

@@ -23,7 +23,7 @@ public class UIArena_MyLeague : MonoBehaviour
 	{
 		cachedGameObject.SetActive(true);
 		NetWork_League_Load packet = (NetWork_League_Load)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LEAGUE_LOAD, NetAck_League);
-		Singleton<NetWorkObject>.instance.Send(packet);
+		packet.Send();
 	}
 
 	void NetAck_League(ErrorCode Code)
@@ -31,7 +31,7 @@ public class UIArena_MyLeague : MonoBehaviour
 		if (Code != ErrorCode.SUCCESS) return;
 		ArenaInfo arena = Singleton<AccountInfo>.instance.Arena;
 		SArenaRankInfo me = arena.CurMyInfo;
-		LbLeague.text = me != null ? Localization.Get(me.eLeague.ToString()) : string.Empty;
+		LbLeague.text = me != null ? Utility.Game.GetArenaLeagueName(me.eLeague) : string.Empty;
 		LbMyRank.text = me != null ? me.iRank.ToString() : "-";
 		LbMyTrophy.text = me != null ? Utility.Game.GetMoneyFormatString(me.iTrophyCount) : "0";
 		UIArena_Rank.FillRankRows(rows, Grid, arena.ListLeagueRanking, false);

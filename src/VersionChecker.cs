@@ -32,6 +32,12 @@ public class VersionChecker : Singleton<VersionChecker>
     public string[] ignoreExceptions = new string[0], updateExceptions = new string[0], receiptErrors = new string[0];
     public string[] replaceStrings = new string[0];
 
+    // The server's values are kept for the whole run (the battle calculation is fetched at each battle's loading).
+    public override void Init()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+
     public IEnumerator CheckVersion()
     {
         isChecked = false;

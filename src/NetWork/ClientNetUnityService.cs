@@ -29,6 +29,12 @@ namespace NetWork
         {
             if (client != null)
                 return false;
+            int colon = host.LastIndexOf(':');
+            if (colon > 0 && int.TryParse(host.Substring(colon + 1), out int hostPort))
+            {
+                port = hostPort;
+                host = host.Substring(0, colon);
+            }
             TcpClient c = client = new TcpClient();
             Task.Run(async () =>
             {

@@ -32,6 +32,12 @@ namespace NetWork
             }
         }
 
+        // Requests in flight outlive a scene change.
+        public override void Init()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
         /// <summary>bSilent: a request whose reply may be lost without telling the player.</summary>
         public void Send(PacketCode code, Dictionary<string, object> packet, bool bSilent)
         {

@@ -146,6 +146,7 @@ public class UITable : MonoBehaviour
 }
 
 /// Moves its panel's content under a clip region: drag, scroll, drag amounts and spring back inside the content bounds.
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
 	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }

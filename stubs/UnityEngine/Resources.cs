@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -38,7 +39,7 @@ namespace UnityEngine
         static Object LoadUncached(string path, Type type)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
-            if (type == typeof(TextAsset) || type == typeof(Object) && FindClass(name) == null)
+            if (type == typeof(TextAsset) || type == typeof(Object) && FindClass(name) == null && Layout(name) == null)
             {
                 var file = FindFile(path);
                 if (file != null) return new TextAsset(File.ReadAllBytes(file)) { name = name };
@@ -69,11 +70,30 @@ namespace UnityEngine
         {
             var go = new GameObject(name) { m_Asset = true };
             go.m_Scene = -1;
-            var t = FindClass(name) ?? fallback;
-            if (t == null) { Debug.LogWarning("Resources: no class named " + name + "; the prefab is an empty GameObject."); return go; }
+            var layout = Layout(name);
+            // Children first, as the prefab holds them when its root wakes: each "$children" entry is a prefab name.
+            if (layout != null && layout.RootElement.TryGetProperty("$children", out var kids))
+                foreach (var k in kids.EnumerateArray())
+                {
+                    var child = Prefab(k.GetString(), null);
+                    child.m_Asset = false;
+                    child.transform.SetParent(go.transform, false);
+                }
+            var t = FindClass(name) ?? (layout != null && layout.RootElement.TryGetProperty("$class", out var cls) ? FindClass(cls.GetString()) : null) ?? fallback;
+            if (t == null) { if (layout == null) Debug.LogWarning("Resources: no class named " + name + "; the prefab is an empty GameObject."); return go; }
             var c = go.AddComponent(t);
-            if (c != null) Serialization.Deserialize(c, new HashSet<Type>(), 0);
+            if (c != null) Serialization.Deserialize(c, new HashSet<Type>(), 0, layout?.RootElement.Clone());
             return go;
+        }
+
+        // A prefab's layout, <name>.json when it holds "$class" (the class of a prefab not named after it) or
+        // "$children" (the prefab names of its child objects); its other values fill the class's fields.
+        static JsonDocument Layout(string name)
+        {
+            var file = Path.Combine(EngineHost.ResourcesPath, name + ".json");
+            if (!File.Exists(file)) return null;
+            var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+            return doc.RootElement.ValueKind == JsonValueKind.Object && (doc.RootElement.TryGetProperty("$class", out _) || doc.RootElement.TryGetProperty("$children", out _)) ? doc : null;
         }
 
         static string FindFile(string path)

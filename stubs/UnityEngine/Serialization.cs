@@ -136,33 +136,94 @@ namespace UnityEngine
         }
 
         // Deserialized objects: JSON fill from <ResourcesPath>/<Type>.json, then the editor-style wiring of null fields.
-        internal static void Deserialize(Component c, HashSet<Type> path, int depth)
+        // In that JSON a Component field may hold an object (its child's own fields, nested the same way) and a
+        // Component/GameObject array field a list of child names or objects (the children the editor put there);
+        // such an object may name extra components of that child in "$add" ("Class", or "Name/Class" on a child of it).
+        internal static void Deserialize(Component c, HashSet<Type> path, int depth, JsonElement? spec = null)
         {
-            FillFromFile(c);
+            var file = FillFromFile(c);
+            if (spec.HasValue) FillFromJson(c, spec.Value.GetRawText());
+            // "$add" in a class's own file: components every object of that class carries (as [RequireComponent]).
+            if (Find(file, "$add") is JsonElement req && req.ValueKind == JsonValueKind.Array)
+                foreach (var a in req.EnumerateArray())
+                    if (Runtime.FindType(a.GetString()) is Type at && typeof(Component).IsAssignableFrom(at) && c.GetComponent(at) == null) c.gameObject.AddComponent(at);
             path.Add(c.GetType());
             foreach (var f in Fields(c.GetType()))
             {
-                if (IsStandIn(f.DeclaringType) || f.IsDefined(typeof(HideInInspector))) continue;
+                if (IsStandIn(f.DeclaringType)) continue;
                 var ft = f.FieldType;
-                if (ft != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract || s_EngineBase.Contains(ft) && ft != typeof(Transform))) continue;
+                // Unity never leaves a serialized string, array, list or serializable class null.
+                if (f.GetValue(c) == null && !typeof(Object).IsAssignableFrom(ft))
+                    f.SetValue(c, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : New(ft));
+                if (f.IsDefined(typeof(HideInInspector))) continue;
+                JsonElement? sub = Find(spec, f.Name) ?? Find(file, f.Name);
+                if (ft.IsArray && Wirable(ft.GetElementType()))
+                {
+                    if (f.GetValue(c) is object[] cur0 && Array.Exists(cur0, o => o is Object u && u) || sub?.ValueKind != JsonValueKind.Array) continue;
+                    var items = new List<JsonElement>(sub.Value.EnumerateArray());
+                    var arr = Array.CreateInstance(ft.GetElementType(), items.Count);
+                    for (int i = 0; i < items.Count; i++)
+                        arr.SetValue(WireChild(c, ft.GetElementType(), items[i].ValueKind == JsonValueKind.String ? items[i].GetString() : f.Name + i, path, depth, items[i].ValueKind == JsonValueKind.Object ? items[i] : (JsonElement?)null), i);
+                    f.SetValue(c, arr);
+                    continue;
+                }
+                if (!Wirable(ft)) continue;
                 if (f.GetValue(c) is Object cur && cur) continue;
-                if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform) && (path.Contains(ft) || depth >= MaxWireDepth)) continue;
-                var child = new GameObject(f.Name);
-                child.transform.SetParent(c.transform, false);
-                if (ft == typeof(GameObject)) { f.SetValue(c, child); continue; }
-                if (ft == typeof(Transform)) { f.SetValue(c, child.transform); continue; }
-                var comp = child.AddComponent(ft);
-                f.SetValue(c, comp);
-                if (comp != null) Deserialize(comp, path, depth + 1);
+                // A field of a type being deserialized further up points back at that ancestor, as the editor wires it.
+                if (typeof(Component).IsAssignableFrom(ft) && path.Contains(ft) && sub == null)
+                {
+                    for (var t = c.transform.parent; t != null; t = t.parent) if (t.gameObject.GetComponent(ft) is Component up && up) { f.SetValue(c, up); break; }
+                    continue;
+                }
+                if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform) && (path.Contains(ft) || depth >= MaxWireDepth) && sub?.ValueKind != JsonValueKind.Object) continue;
+                f.SetValue(c, WireChild(c, ft, f.Name, path, depth, sub?.ValueKind == JsonValueKind.Object ? sub : null));
             }
             path.Remove(c.GetType());
         }
+        static bool Wirable(Type ft) => ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (!s_EngineBase.Contains(ft) || ft == typeof(Transform));
+        static JsonElement? Find(JsonElement? spec, string name) => spec?.ValueKind == JsonValueKind.Object && spec.Value.TryGetProperty(name, out var v) ? v : (JsonElement?)null;
+        static readonly HashSet<GameObject> s_PathMade = new HashSet<GameObject>();
+        static object WireChild(Component owner, Type ft, string name, HashSet<Type> path, int depth, JsonElement? spec)
+        {
+            // "$parent": the path, under the owner, of the object that holds this one (made if missing, e.g. a wrap
+            // content inside its scroll view); an object already made at that place by such a path is taken.
+            var parent = owner.transform;
+            if (Find(spec, "$parent") is JsonElement pp && pp.ValueKind == JsonValueKind.String)
+                foreach (var n in pp.GetString().Split('/'))
+                {
+                    var next = parent.Find(n);
+                    if (next == null) { next = new GameObject(n).transform; next.SetParent(parent, false); s_PathMade.Add(next.gameObject); }
+                    parent = next;
+                }
+            var found = parent.Find(name);
+            var child = found != null && s_PathMade.Remove(found.gameObject) ? found.gameObject : new GameObject(name);
+            if (child != found?.gameObject) child.transform.SetParent(parent, false);
+            // "$add": class names of further components the editor put on that object (e.g. a button's label).
+            if (Find(spec, "$add") is JsonElement add && add.ValueKind == JsonValueKind.Array)
+                foreach (var a in add.EnumerateArray())
+                {
+                    // "Name/Class" puts the component on a child object of that name.
+                    string[] p = a.GetString().Split('/');
+                    var on = child;
+                    if (p.Length > 1) { on = new GameObject(p[0]); on.transform.SetParent(child.transform, false); }
+                    if (Runtime.FindType(p[p.Length - 1]) is Type at && typeof(Component).IsAssignableFrom(at)) on.AddComponent(at);
+                }
+            if (ft == typeof(GameObject)) return child;
+            if (ft == typeof(Transform)) return child.transform;
+            var comp = child.AddComponent(ft);
+            if (comp != null) Deserialize(comp, path, depth + 1, spec);
+            return comp;
+        }
 
         static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = false, Converters = { new JsonStringEnumConverter() }, AllowTrailingCommas = true, ReadCommentHandling = JsonCommentHandling.Skip };
-        static void FillFromFile(Component c)
+        static JsonElement? FillFromFile(Component c)
         {
             var file = Path.Combine(EngineHost.ResourcesPath, c.GetType().Name + ".json");
-            if (File.Exists(file)) FillFromJson(c, File.ReadAllText(file));
+            if (!File.Exists(file)) return null;
+            string json = File.ReadAllText(file);
+            FillFromJson(c, json);
+            using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+            return doc.RootElement.Clone();
         }
         internal static void FillFromJson(object target, string json)
         {
@@ -172,7 +233,7 @@ namespace UnityEngine
             foreach (var p in doc.RootElement.EnumerateObject())
             {
                 var f = Array.Find(fields, x => x.Name == p.Name);
-                if (f == null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                if (f == null || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType())) continue;
                 try { f.SetValue(target, JsonSerializer.Deserialize(p.Value.GetRawText(), f.FieldType, s_Json)); }
                 catch (Exception e) { Debug.LogWarning("JSON field " + p.Name + " of " + target.GetType().Name + ": " + e.Message); }
             }
