@@ -114,6 +114,14 @@ public class LoadingController : MonoBehaviour
 		yield return null;
 
 		string next = NextSceneName;
+		if (LoadMapInfo == null)
+		{
+			// The lobby shows the account's heroes and items: a world just entered (or a battle) asks them anew.
+			bool loaded = false;
+			AccountDataController.RequestAccountData(delegate (bool bResult) { loaded = true; });
+			while (!loaded)
+				yield return null;
+		}
 		if (LoadMapInfo != null)
 		{
 			SceneController.MapInfo = LoadMapInfo;

@@ -44,6 +44,7 @@ public class MainLobbyController : MonoBehaviour
 		{ eUI.UI_PICTORIAL_BOOK,	new ScreenInfo(typeof(UIPictorialBook),			AssetBundleNames.UIHeroMng) },
 		{ eUI.UI_PARTY,				new ScreenInfo(typeof(UIPartyMng_Normal),		AssetBundleNames.UIHeroMng) },
 		{ eUI.UI_ARENA,				new ScreenInfo(typeof(UIArenaMng),				AssetBundleNames.UIArena) },
+		{ eUI.UI_ARENA_CUP,			new ScreenInfo(typeof(UIArenaCupMng),			AssetBundleNames.UIArenaCup) },
 		{ eUI.UI_ARENA_CUP_PARTY,	new ScreenInfo(typeof(UIPartyMng_ArenaCup),		AssetBundleNames.UIArenaCup) },
 		{ eUI.UI_GUILD,				new ScreenInfo(typeof(UIGuildMng),				AssetBundleNames.UIGuild) },
 		{ eUI.UI_GUILDRAID,			new ScreenInfo(typeof(UIGuildRaidMng),			AssetBundleNames.UIGuild) },

@@ -97,6 +97,7 @@ public class ResourceManager : Singleton<ResourceManager>
         public int RandomEvoMinGrade = 1;
         public int RandomEvoMaxGrade = 5;
         public ResConstellResetPrice[] ConstellResetPrices;
+        public int[] TreasureInitDays;   // the day of the month each treasure track resets
     }
     ExtraData extra = new ExtraData();
 
@@ -183,11 +184,14 @@ public class ResourceManager : Singleton<ResourceManager>
         TreasureDataStorage treasure = LoadStorage<TreasureDataStorage>();
         treasureMaps = Arr(treasure?.TreasureMapsNormal);
         treasureMapsHell = treasure?.TreasureMapsHell;
+        Singleton<AccountInfo>.instance.stage.SetTreasureStageNum(treasureMaps.Length);   // a slot per track, sized by the table
         MissionDataStorage missions = LoadStorage<MissionDataStorage>();
         if (missions != null && missions.datas != null) listMissionGroup = new List<ResMissionGroup>(missions.datas);
 
         TextAsset extraText = LoadData<TextAsset>(AssetBundleNames.Gd_7, StringKeys.ResourceManagerData, ".json");
         if (extraText != null) JsonUtility.FromJsonOverwrite(extraText.text, extra);
+        StageInfo stage = Singleton<AccountInfo>.instance.stage;
+        for (int i = 0; i < Arr(extra.TreasureInitDays).Length && i < stage.treasureInitTimer.Length; ++i) stage.treasureInitTimer[i] = extra.TreasureInitDays[i];
         for (int i = 0; i < Arr(extra.StarRewardCounts).Length; ++i)
             listStarReward.Add(new ResStarReward { iStarCount = extra.StarRewardCounts[i], iRewardIndex = extra.StarRewardItems[i] });
         for (int i = 0; i < Arr(extra.ArenaBanHeroes).Length; ++i) dicArenaBan[i] = extra.ArenaBanHeroes[i];
@@ -230,6 +234,39 @@ public class ResourceManager : Singleton<ResourceManager>
     public void Create3DModel(ResCreature res, out GameObject model, out Material mtrl, bool bBundle = false)
     {
         Create3DModel(res.ResMeshPath, res.ResMtrlPath, out model, out mtrl, bBundle);
+        if (model != null && model.GetComponent<Animation>() == null)
+            AddCharacterParts(model, res);
+    }
+
+    /// <summary>
+    /// Art is blank: a character model that comes as a bare placeholder gets what every character model
+    /// carries, its collider, action controller (melee, no effects) and the clips the unit plays. An
+    /// attack clip's event lands the hit (ActionController.AttackEvent), a skill clip's starts the skill
+    /// (SkillEvent), each at 40% of the clip.
+    /// </summary>
+    static void AddCharacterParts(GameObject model, ResCreature res)
+    {
+        model.AddComponent<CharacterController>();
+        ActionController ac = model.AddComponent<ActionController>();
+        ac.ActionDatas = new ActionController.ActionData[0];
+        ac.RangeAttackData = new ActionController.ProjectileInfo[0];
+        Animation anim = model.AddComponent<Animation>();
+        AddClip(anim, Unit.AnimationString.Idle, 1f, null);
+        AddClip(anim, Unit.AnimationString.Run, 1f, null);
+        AddClip(anim, Unit.AnimationString.Die, 1f, null);
+        AddClip(anim, Unit.AnimationString.Attack, 1f, "AttackEvent");
+        List<string> skills = new List<string>(res.SkillAnims) { res.UltimateSkill_Anim, res.RaceSkill_Anim, res.LeaderSkill_Anim, res.HeroSkill_Anim };
+        foreach (string name in skills)
+            if (!string.IsNullOrEmpty(name) && anim[name] == null)
+                AddClip(anim, name, 1.2f, "SkillEvent");
+    }
+
+    static void AddClip(Animation anim, string name, float length, string eventName)
+    {
+        AnimationClip clip = new AnimationClip { name = name, length = length };
+        if (eventName != null)
+            clip.AddEvent(new AnimationEvent { time = length * 0.4f, functionName = eventName });
+        anim.AddClip(clip, name);
     }
 
     public void Create3DModel(string meshPath, string mtrlPath, out GameObject model, out Material mtrl, bool bBundle = false)

@@ -1,21 +1,21 @@
 namespace Utility
 {
-	/// <summary>PlayerPrefs keys: each key's string is its own name.</summary>
+	/// <summary>PlayerPrefs keys: each key's string is its own name; a party's slot key holds {0} for the slot number.</summary>
 	public static class PrefKeys
 	{
 		public const string ArenaCupDefLeaderSlotKey = "ArenaCupDefLeaderSlotKey";
-		public const string ArenaCupDefSlotKey = "ArenaCupDefSlotKey";
+		public const string ArenaCupDefSlotKey = "ArenaCupDefSlotKey{0}";
 		public const string ArenaCupLeaderSlotKey = "ArenaCupLeaderSlotKey";
-		public const string ArenaCupSlotKey = "ArenaCupSlotKey";
+		public const string ArenaCupSlotKey = "ArenaCupSlotKey{0}";
 		public const string ArenaDefLeaderHeroKey = "ArenaDefLeaderHeroKey";
-		public const string ArenaDefSlotKey = "ArenaDefSlotKey";
+		public const string ArenaDefSlotKey = "ArenaDefSlotKey{0}";
 		public const string ArenaLeaderHeroKey = "ArenaLeaderHeroKey";
-		public const string ArenaSlotKey = "ArenaSlotKey";
+		public const string ArenaSlotKey = "ArenaSlotKey{0}";
 		public const string AutoRestart = "AutoRestart";
 		public const string AutoSkillFlagKey = "AutoSkillFlagKey";
 		public const string BattleSpeedKey = "BattleSpeedKey";
 		public const string BigBossLeaderHeroKey = "BigBossLeaderHeroKey";
-		public const string BigBossSlotKey = "BigBossSlotKey";
+		public const string BigBossSlotKey = "BigBossSlotKey{0}";
 		public const string ChatOption = "ChatOption";
 		public const string ChatOptionLang = "ChatOptionLang";
 		public const string EQItemSetFlag = "EQItemSetFlag";
@@ -23,11 +23,11 @@ namespace Utility
 		public const string EnchantPopupState = "EnchantPopupState";
 		public const string EquipSort = "EquipSort";
 		public const string GuildRaidLeaderHeroKey = "GuildRaidLeaderHeroKey";
-		public const string GuildRaidSlotKey = "GuildRaidSlotKey";
+		public const string GuildRaidSlotKey = "GuildRaidSlotKey{0}";
 		public const string GuildWarDefLeaderSlotKey = "GuildWarDefLeaderSlotKey";
-		public const string GuildWarDefSlotKey = "GuildWarDefSlotKey";
+		public const string GuildWarDefSlotKey = "GuildWarDefSlotKey{0}";
 		public const string GuildWarLeaderSlotKey = "GuildWarLeaderSlotKey";
-		public const string GuildWarSlotKey = "GuildWarSlotKey";
+		public const string GuildWarSlotKey = "GuildWarSlotKey{0}";
 		public const string HasSpellFlag = "HasSpellFlag";
 		public const string HeroCategoryState = "HeroCategoryState";
 		public const string HeroConstellationFlag = "HeroConstellationFlag";
@@ -46,7 +46,7 @@ namespace Utility
 		public const string PartyFormationKey = "PartyFormationKey";
 		public const string PartyListCategory = "PartyListCategory";
 		public const string PersonalRaidLeaderSlotKey = "PersonalRaidLeaderSlotKey";
-		public const string PersonalRaidSlotKey = "PersonalRaidSlotKey";
+		public const string PersonalRaidSlotKey = "PersonalRaidSlotKey{0}";
 		public const string PlatformSeq = "PlatformSeq";
 		public const string RedFrescaCycle = "RedFrescaCycle";
 		public const string RedFrescaNotToday = "RedFrescaNotToday";
@@ -56,11 +56,11 @@ namespace Utility
 		public const string SpellGradeFlag = "SpellGradeFlag";
 		public const string SpellOptionFlag = "SpellOptionFlag";
 		public const string StarDLeaderHeroKey = "StarDLeaderHeroKey";
-		public const string StarDSlotKey = "StarDSlotKey";
+		public const string StarDSlotKey = "StarDSlotKey{0}";
 		public const string StoryLeaderHeroKey = "StoryLeaderHeroKey";
-		public const string StorySlotKey = "StorySlotKey";
+		public const string StorySlotKey = "StorySlotKey{0}";
 		public const string TreasureLeaderHeroKey = "TreasureLeaderHeroKey";
-		public const string TreasureSlotKey = "TreasureSlotKey";
+		public const string TreasureSlotKey = "TreasureSlotKey{0}";
 		/// <summary>Key of the camera mode saved per battle mode ({0}).</summary>
 		public const string Format_CameraMode = "CameraMode_{0}";
 

@@ -14,7 +14,7 @@ using ClientNet;
 /// PacketCryptoServiceProvider and CLZF2) and answers `result` 0, the request's `protocol` and the
 /// fields of replies/&lt;PacketCode name&gt;.json where that file exists, encoded the same way.
 /// Usage: GameServer [--port 5080] [--tcp-port 50001] [--replies DIR] [--dll DIR]
-/// In reply files "{server}" stands for this server's HTTP address and "{host}" for its host; "{tcp_port}" (quoted) for its TCP port;
+/// In reply files "{server}" stands for this server's HTTP address and "{host}" for its host; "{tcp_port}" (quoted) for its TCP port; "{now}" for the current time;
 /// keys starting with "//" are comments.
 /// </summary>
 static class Program
@@ -52,7 +52,7 @@ static class Program
     static string ReadFile(string name)
     {
         string path = Path.Combine(replies, name);
-        return File.Exists(path) ? File.ReadAllText(path).Replace("{server}", ServerURL).Replace("{host}", IPAddress.Loopback.ToString()).Replace("\"{tcp_port}\"", tcpPort.ToString()) : null;
+        return File.Exists(path) ? File.ReadAllText(path).Replace("{server}", ServerURL).Replace("{host}", IPAddress.Loopback.ToString()).Replace("\"{tcp_port}\"", tcpPort.ToString()).Replace("{now}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")) : null;
     }
 
     /// <summary>The reply JSON for a request: result 0, its protocol, then the reply file's fields.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's animation types (legacy Animation with its clips and states, Animator,
 // AnimationCurve). No poses are computed: states keep time against Time.time so that playback starts,
-// loops and ends as in Unity; clip events are held but not sent.
+// loops and ends as in Unity; clip events whose time is passed are sent to the object, as Unity sends them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +36,7 @@ namespace UnityEngine
     {
         float m_Time, m_Clock;
         bool m_Enabled;
+        internal readonly List<AnimationEvent> m_Due = new List<AnimationEvent>();   // passed, not sent yet
 
         internal AnimationState(AnimationClip clip, string name, WrapMode mode) { this.clip = clip; this.name = name; wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : mode; }
 
@@ -55,12 +56,28 @@ namespace UnityEngine
             float now = Time.time, dt = now - m_Clock;
             m_Clock = now;
             if (!m_Enabled || dt <= 0f) return;
+            float from = m_Time;
             m_Time += dt * speed;
+            Passed(from, m_Time);
             bool past = speed >= 0f ? m_Time >= length : m_Time <= 0f;
             if (!past || wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong) return;
             if (wrapMode == WrapMode.ClampForever) { m_Time = speed >= 0f ? length : 0f; return; }
             m_Enabled = false;
             m_Time = 0f;
+        }
+
+        // Events with from <= time < to (every turn of a looping clip; a clip's end event once it is reached).
+        void Passed(float from, float to)
+        {
+            if (speed <= 0f || length <= 0f && to <= from) return;
+            bool loop = (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong) && length > 0f;
+            int last = loop ? (int)(to / length) : 0;
+            foreach (var e in clip.events)
+                for (int k = loop ? (int)(from / length) : 0; k <= last; k++)
+                {
+                    float t = k * length + e.time;
+                    if (t >= from && (t < to || !loop && t <= to && to >= length)) m_Due.Add(e);
+                }
         }
 
         internal void Start(float fromTime) { m_Clock = Time.time; m_Time = fromTime; m_Enabled = true; }
@@ -127,6 +144,21 @@ namespace UnityEngine
         }
         public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
             => PlayQueued(animation, queue, mode);
+
+        // Each frame the playing states move on and the events they passed go to the object's scripts.
+        void Update()
+        {
+            foreach (var st in m_States.ToArray())
+            {
+                _ = st.enabled;
+                while (st.m_Due.Count > 0 && gameObject.activeInHierarchy)
+                {
+                    var e = st.m_Due[0];
+                    st.m_Due.RemoveAt(0);
+                    gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
 
         public void Stop() { m_Queue.Clear(); foreach (var s in m_States) s.Halt(); }
         public void Stop(string name) => GetState(name)?.Halt();

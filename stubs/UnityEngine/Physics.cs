@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's physics: colliders, character controller and rigidbody hold their
-// values; there is no physics world, so casts hit nothing.
+// values; rays hit the boxes around the live colliders, and trigger colliders report what enters and
+// leaves their box (each frame after FixedUpdate). Nothing pushes or blocks.
 namespace UnityEngine
 {
     public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
@@ -11,10 +12,78 @@ namespace UnityEngine
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { s_Ignored[layer1, layer2] = s_Ignored[layer2, layer1] = ignore; }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => false;
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { hitInfo = default; return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => false;
+        // The nearest live collider on the mask's layers whose box the ray enters within maxDistance.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            hitInfo = default;
+            float best = maxDistance;
+            bool any = false;
+            foreach (Collider c in Live())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) == 0 || !Enter(ray, c.bounds, out float d, out Vector3 n) || d > best) continue;
+                best = d; any = true;
+                hitInfo = new RaycastHit { point = ray.origin + ray.direction * d, normal = n, distance = d, collider = c };
+            }
+            return any;
+        }
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out _, maxDistance, layerMask);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
+
+        static System.Collections.Generic.List<Collider> Live()
+        {
+            var l = new System.Collections.Generic.List<Collider>();
+            foreach (Object o in Runtime.FindObjects(typeof(Collider))) if (o is Collider c && c.enabled) l.Add(c);
+            return l;
+        }
+
+        // Slab test: distance along the ray to where it enters the box (0 when it starts inside) and that face's normal.
+        static bool Enter(Ray r, Bounds b, out float dist, out Vector3 normal)
+        {
+            float tmin = 0f, tmax = float.PositiveInfinity;
+            normal = -r.direction;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = r.origin[i], d = r.direction[i], lo = b.min[i], hi = b.max[i];
+                if (System.Math.Abs(d) < 1e-8f) { if (o < lo || o > hi) { dist = 0f; return false; } continue; }
+                float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                Vector3 n = Vector3.zero; n[i] = -1f;
+                if (t1 > t2) { (t1, t2) = (t2, t1); n[i] = 1f; }
+                if (t1 > tmin) { tmin = t1; normal = n; }
+                tmax = System.Math.Min(tmax, t2);
+                if (tmin > tmax) { dist = 0f; return false; }
+            }
+            dist = tmin;
+            return true;
+        }
+
+        // Trigger contacts: a trigger collider and another collider whose boxes overlap, one of them moved by a body
+        // (Rigidbody or CharacterController) and their layers not set to ignore each other.
+        static readonly System.Collections.Generic.HashSet<(Collider, Collider)> s_Contacts = new System.Collections.Generic.HashSet<(Collider, Collider)>();
+        internal static void StepTriggers()
+        {
+            var live = Live();
+            var now = new System.Collections.Generic.HashSet<(Collider, Collider)>();
+            foreach (Collider t in live)
+            {
+                if (!t.isTrigger) continue;
+                foreach (Collider o in live)
+                {
+                    if (o == t || o.isTrigger || o.gameObject == t.gameObject || s_Ignored[t.gameObject.layer, o.gameObject.layer]) continue;
+                    if (!(o is CharacterController) && o.GetComponent<Rigidbody>() == null && t.GetComponent<Rigidbody>() == null) continue;
+                    if (t.bounds.Intersects(o.bounds)) now.Add((t, o));
+                }
+            }
+            foreach (var p in now)
+                if (s_Contacts.Add(p)) Tell(p, "OnTriggerEnter");
+            foreach (var p in new System.Collections.Generic.List<(Collider, Collider)>(s_Contacts))
+                if (!now.Contains(p)) { s_Contacts.Remove(p); Tell(p, "OnTriggerExit"); }
+        }
+        static void Tell((Collider t, Collider o) p, string message)
+        {
+            if (Object.IsAlive(p.t) && p.t.gameObject.activeInHierarchy) p.t.gameObject.SendMessage(message, p.o, SendMessageOptions.DontRequireReceiver);
+            if (Object.IsAlive(p.o) && p.o.gameObject.activeInHierarchy) p.o.gameObject.SendMessage(message, p.t, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public static class Physics2D
@@ -27,6 +96,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
 
         // World-space box around the collider's local box (its center and size through the transform).
         protected virtual void LocalBox(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.zero; }

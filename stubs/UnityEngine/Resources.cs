@@ -81,8 +81,14 @@ namespace UnityEngine
                 }
             var t = FindClass(name) ?? (layout != null && layout.RootElement.TryGetProperty("$class", out var cls) ? FindClass(cls.GetString()) : null) ?? fallback;
             if (t == null) { if (layout == null) Debug.LogWarning("Resources: no class named " + name + "; the prefab is an empty GameObject."); return go; }
+            // "$tag": the tag the prefab's root object carries.
+            if (layout != null && layout.RootElement.TryGetProperty("$tag", out var tag)) go.tag = tag.GetString();
             var c = go.AddComponent(t);
             if (c != null) Serialization.Deserialize(c, new HashSet<Type>(), 0, layout?.RootElement.Clone());
+            // "$add": class names of further components the root object carries.
+            if (layout != null && layout.RootElement.TryGetProperty("$add", out var adds))
+                foreach (var a in adds.EnumerateArray())
+                    if (FindClass(a.GetString()) is Type at && go.AddComponent(at) is Component ac) Serialization.Deserialize(ac, new HashSet<Type>(), 0);
             return go;
         }
 
@@ -93,7 +99,7 @@ namespace UnityEngine
             var file = Path.Combine(EngineHost.ResourcesPath, name + ".json");
             if (!File.Exists(file)) return null;
             var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
-            return doc.RootElement.ValueKind == JsonValueKind.Object && (doc.RootElement.TryGetProperty("$class", out _) || doc.RootElement.TryGetProperty("$children", out _)) ? doc : null;
+            return doc.RootElement.ValueKind == JsonValueKind.Object && (doc.RootElement.TryGetProperty("$class", out _) || doc.RootElement.TryGetProperty("$children", out _) || doc.RootElement.TryGetProperty("$add", out _) || doc.RootElement.TryGetProperty("$tag", out _)) ? doc : null;
         }
 
         static string FindFile(string path)

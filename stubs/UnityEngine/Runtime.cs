@@ -188,6 +188,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.ProcessPending();
             Phase(null, true);
             Phase("FixedUpdate", false);
+            Physics.StepTriggers();
             Phase("Update", false);
             Invoker.Run();
             Coroutines.Run(false);
@@ -231,7 +232,8 @@ namespace UnityEngine
                 var pt = ps[0].ParameterType;
                 if (arg is string s && pt != typeof(string) && pt != typeof(object))
                 {
-                    try { arg = pt.IsEnum ? Enum.Parse(pt, s, true) : Convert.ChangeType(s, pt, System.Globalization.CultureInfo.InvariantCulture); } catch { }
+                    // A GameObject parameter takes the object at that path (a handler wired with an object argument).
+                    try { arg = pt == typeof(GameObject) ? GameObject.Find(s) : pt.IsEnum ? Enum.Parse(pt, s, true) : Convert.ChangeType(s, pt, System.Globalization.CultureInfo.InvariantCulture); } catch { }
                 }
                 if (arg == null && pt.IsValueType) arg = Activator.CreateInstance(pt);
                 args = new[] { arg };

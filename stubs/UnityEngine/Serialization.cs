@@ -15,7 +15,7 @@ namespace UnityEngine
     internal static class Serialization
     {
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        const int MaxWireDepth = 4, MaxCopyDepth = 7;
+        const int MaxWireDepth = 6, MaxCopyDepth = 7;
         static readonly HashSet<Type> s_EngineBase = new HashSet<Type> { typeof(object), typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(GameObject), typeof(ValueType) };
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
@@ -150,13 +150,16 @@ namespace UnityEngine
             path.Add(c.GetType());
             foreach (var f in Fields(c.GetType()))
             {
-                if (IsStandIn(f.DeclaringType)) continue;
+                // A stand-in's own fields (e.g. an input's label) are wired only where the JSON names them.
+                if (IsStandIn(f.DeclaringType) && (Find(spec, f.Name) ?? Find(file, f.Name)) == null) continue;
                 var ft = f.FieldType;
                 // Unity never leaves a serialized string, array, list or serializable class null.
                 if (f.GetValue(c) == null && !typeof(Object).IsAssignableFrom(ft))
                     f.SetValue(c, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : New(ft));
                 if (f.IsDefined(typeof(HideInInspector))) continue;
                 JsonElement? sub = Find(spec, f.Name) ?? Find(file, f.Name);
+                // null: a reference the asset leaves empty (a prefab's field that the script fills from the scene).
+                if (sub?.ValueKind == JsonValueKind.Null) continue;
                 if (ft.IsArray && Wirable(ft.GetElementType()))
                 {
                     if (f.GetValue(c) is object[] cur0 && Array.Exists(cur0, o => o is Object u && u) || sub?.ValueKind != JsonValueKind.Array) continue;
@@ -182,22 +185,30 @@ namespace UnityEngine
         }
         static bool Wirable(Type ft) => ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (!s_EngineBase.Contains(ft) || ft == typeof(Transform));
         static JsonElement? Find(JsonElement? spec, string name) => spec?.ValueKind == JsonValueKind.Object && spec.Value.TryGetProperty(name, out var v) ? v : (JsonElement?)null;
-        static readonly HashSet<GameObject> s_PathMade = new HashSet<GameObject>();
         static object WireChild(Component owner, Type ft, string name, HashSet<Type> path, int depth, JsonElement? spec)
         {
-            // "$parent": the path, under the owner, of the object that holds this one (made if missing, e.g. a wrap
-            // content inside its scroll view); an object already made at that place by such a path is taken.
             var parent = owner.transform;
-            if (Find(spec, "$parent") is JsonElement pp && pp.ValueKind == JsonValueKind.String)
-                foreach (var n in pp.GetString().Split('/'))
+            GameObject child = null;
+            // "$ref": the path of the object the editor linked here (from the owner, ".." going up), e.g. a wrap
+            // content inside its scroll view or a sibling panel; made there if missing. An object already there is
+            // taken, given the field's component if it lacks one.
+            if (Find(spec, "$ref") is JsonElement r && r.ValueKind == JsonValueKind.String)
+            {
+                var parts = r.GetString().Split('/');
+                for (int i = 0; i < parts.Length - 1; i++)
                 {
-                    var next = parent.Find(n);
-                    if (next == null) { next = new GameObject(n).transform; next.SetParent(parent, false); s_PathMade.Add(next.gameObject); }
+                    var next = parts[i] == ".." ? parent.parent : parent.Find(parts[i]);
+                    if (next == null) { next = new GameObject(parts[i]).transform; next.SetParent(parent, false); }
                     parent = next;
                 }
-            var found = parent.Find(name);
-            var child = found != null && s_PathMade.Remove(found.gameObject) ? found.gameObject : new GameObject(name);
-            if (child != found?.gameObject) child.transform.SetParent(parent, false);
+                name = parts[parts.Length - 1];
+                child = parent.Find(name)?.gameObject;
+                if (child != null && ft != typeof(GameObject) && ft != typeof(Transform) && child.GetComponent(ft) is Component have && have) return have;
+            }
+            if (child == null) { child = new GameObject(name); child.transform.SetParent(parent, false); }
+            // "$tag" and "$layer": the tag and layer the editor gave that object.
+            if (Find(spec, "$tag") is JsonElement tag) child.tag = tag.GetString();
+            if (Find(spec, "$layer") is JsonElement layer) child.layer = layer.GetInt32();
             // "$add": class names of further components the editor put on that object (e.g. a button's label).
             if (Find(spec, "$add") is JsonElement add && add.ValueKind == JsonValueKind.Array)
                 foreach (var a in add.EnumerateArray())
@@ -206,7 +217,8 @@ namespace UnityEngine
                     string[] p = a.GetString().Split('/');
                     var on = child;
                     if (p.Length > 1) { on = new GameObject(p[0]); on.transform.SetParent(child.transform, false); }
-                    if (Runtime.FindType(p[p.Length - 1]) is Type at && typeof(Component).IsAssignableFrom(at)) on.AddComponent(at);
+                    // An editor-put component is deserialized like the others (its own fields wired).
+                    if (Runtime.FindType(p[p.Length - 1]) is Type at && typeof(Component).IsAssignableFrom(at) && on.AddComponent(at) is Component added) Deserialize(added, path, depth + 1);
                 }
             if (ft == typeof(GameObject)) return child;
             if (ft == typeof(Transform)) return child.transform;

@@ -4,29 +4,36 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 using PD.Common;
+using UnityEngine;
 using Xunit;
 
+/// <summary>
+/// Arena, arena cup and event map, played from the lobby's menu against the game server stand-in
+/// (started in-process, its reply files as the server's answers).
+/// </summary>
 public class ArenaTests
 {
 	static string server;
-	static string StartServer()
+
+	static void StartServer()
 	{
-		if (server != null) return server;
-		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-		var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
-		int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
-		string dir = AppContext.BaseDirectory;
-		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		Thread.Sleep(500);
-		return server = "http://127.0.0.1:" + port + "/";
+		if (server == null)
+		{
+			var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+			var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
+			int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
+			string dir = AppContext.BaseDirectory;
+			MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+			string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
+			new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
+			Thread.Sleep(500);
+			server = "http://127.0.0.1:" + port + "/";
+		}
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
+		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 	}
 
 	static void Frames(int n, Func<bool> until = null)
@@ -38,65 +45,136 @@ public class ArenaTests
 		}
 	}
 
-	static string Screen()
+	static ErrorCode Request(PacketCode code)
 	{
-		var sb = new StringBuilder();
-		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
-		return sb.ToString();
+		ErrorCode got = ErrorCode.Network_Fail;
+		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code, c => got = c);
+		packet.GetType().GetMethod("Send", Type.EmptyTypes).Invoke(packet, null);
+		Frames(300, () => got != ErrorCode.Network_Fail);
+		return got;
+	}
+
+	// The lobby as the player reaches it: the account's heroes loaded, the lobby scene's root made.
+	static MainLobbyController Lobby()
+	{
+		StartServer();
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
+		MainLobbyController.StackOpenUI.Clear();
+		MainLobbyController mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
+		Frames(5);
+		return mc;
+	}
+
+	static T Active<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).OrderBy(c => c.name).ToArray() is T[] a && a.Length > 0 ? a[0] : null;
+	}
+
+	static void ClickTab(SimpleTabs tabs, int index)
+	{
+		tabs.OnClickTabs(tabs.TabSprites[index].gameObject);
+		Frames(60);
 	}
 
 	[Fact]
-	public void Probe()
+	public void Arena_LeagueOpponentsPartyAndStart()
 	{
-		var w = new StreamWriter("/tmp/jobsC/probe.log") { AutoFlush = true };
-		Console.SetOut(w);
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		var fx = ButtonConstellationBuff.GetResLoad_FX_UI_SlotColor();
-		Console.WriteLine("fx " + fx + " children " + fx.transform.childCount + " rqm " + fx.GetComponentInChildren<RenderQueueModifier>());
-		var slot = Resources.Load<GameObject>("UIAllySlots_Normal");
-		ErrorCode got = ErrorCode.Network_Fail;
-		((NetWork_LoadHeroInfo)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, c => got = c)).Send();
-		Frames(300, () => got == ErrorCode.SUCCESS);
-		got = ErrorCode.Network_Fail;
-		((NetWork_DefenceParty_Load)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD, c => got = c)).Send();
-		Frames(300, () => got == ErrorCode.SUCCESS);
-		MainLobbyController.StackOpenUI.Clear();
-		var mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
-		Frames(5);
-		Console.WriteLine("--- open arena");
+		MainLobbyController mc = Lobby();
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD));
+		UIArenaMng.eLastTab = UIArenaMng.eArenaTab.MyLeage;
 		mc.OpenMenu(eUI.UI_ARENA);
 		Frames(60);
-		Console.WriteLine(Screen());
-		var arena = (UIArenaMng)mc.GetUI(eUI.UI_ARENA);
-		for (int tab = 1; tab <= 2; tab++)
-		{
-			Console.WriteLine("--- tab " + tab);
-			arena.Tabs.OnClickTabs(arena.Tabs.TabSprites[tab].gameObject);
-			Frames(60);
-			Console.WriteLine(Screen());
-		}
-		Console.WriteLine("--- fight Rival");
-		arena.Tabs.OnClickTabs(arena.Tabs.TabSprites[1].gameObject);
+		UIArenaMng arena = (UIArenaMng)mc.GetUI(eUI.UI_ARENA);
+		Assert.Equal("Bronze 3", arena.MyLeagueTab.LbLeague.text);
+		Assert.Equal("3", arena.MyLeagueTab.LbMyRank.text);
+		Assert.Equal(3, Singleton<AccountInfo>.instance.Arena.ListLeagueRanking.Count);
+
+		ClickTab(arena.Tabs, (int)UIArenaMng.eArenaTab.Battle);
+		ClickTab(arena.BattleTab.Tabs, (int)UIArena_Battle.eArenaBattleTab.Normal);
+		UIArenaList_NormalBattle row = Active<UIArenaList_NormalBattle>();
+		Assert.Equal("Lv.5 Rival", row.LbName.text);
+
+		row.OnClick_Battle();
 		Frames(60);
-		UnityEngine.Object.FindObjectsOfType<UIArenaList_NormalBattle>().First(r => r.gameObject.activeInHierarchy).OnClick_Battle();
+		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
+		Assert.Equal(eBattleMode.ARENA, SceneController.Mode);
+		Assert.Equal(2001, Singleton<AccountInfo>.instance.EnemyParty.UserSeq);
+
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		account.account.BattleStone = 10;
+		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
+		((UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY)).OnClick_BattleStart();
+		Frames(5);
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();   // the party is not full: start anyway
+		Frames(60, () => LoadingController.LoadMapInfo != null && LoadingController.LoadMapInfo.Index == 9001);
+		Assert.Equal(9, account.account.BattleStone);
+		Assert.Equal(9001, LoadingController.LoadMapInfo.Index);
+	}
+
+	[Fact]
+	public void Arena_WithoutDefenceParty_BattleAndRankTabsStayShut()
+	{
+		MainLobbyController mc = Lobby();
+		Singleton<AccountInfo>.instance.Arena.bSetDefParty = false;
+		UIArenaMng.eLastTab = UIArenaMng.eArenaTab.MyLeage;
+		mc.OpenMenu(eUI.UI_ARENA);
 		Frames(60);
-		Console.WriteLine("ui " + MainLobbyController.GetCurrentUI() + " mode " + SceneController.Mode);
-		var party = (UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY);
-		Console.WriteLine(Screen());
-		party.OnClick_BattleStart();
+		UIArenaMng arena = (UIArenaMng)mc.GetUI(eUI.UI_ARENA);
+		ClickTab(arena.Tabs, (int)UIArenaMng.eArenaTab.Battle);
+		ClickTab(arena.Tabs, (int)UIArenaMng.eArenaTab.Rank);
+		Assert.Equal(UIArenaMng.eArenaTab.MyLeage, UIArenaMng.eLastTab);
+		Assert.True(arena.MyLeagueTab.gameObject.activeSelf);
+		Assert.False(arena.BattleTab.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ArenaCup_GroupListed_FightOpensTheCupPartyAgainstTheTarget()
+	{
+		MainLobbyController mc = Lobby();
+		mc.OpenMenu(eUI.UI_ARENA_CUP);
 		Frames(60);
-		Console.WriteLine(Screen());
-		Singleton<VersionChecker>.instance.dllURL = server + "dll/BattleCalc.dll";
-		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
-		EngineHost.RegisterScene("Loading", typeof(LoadingController));
-		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
-		EngineHost.DefaultSceneRoot = _ => typeof(SceneController);
-		Frames(30 * 120, () => GameController.gc != null && GameController.gc.battleState == GameController.BattleState.BattleExit);
-		Console.WriteLine("state " + (GameController.gc != null ? GameController.gc.GetType().Name + " " + GameController.gc.battleState.ToString() : "no gc"));
-		Frames(30 * 10);
-		Console.WriteLine(Screen());
-		w.Flush();
+		ArenaCupDatas cup = Singleton<ArenaCupDatas>.instance;
+		Assert.Equal(ArenaCupInfo.ERoundState.RoundOf16, cup.eCurRoundState);
+		UIArenaCupUserItem[] rows = UnityEngine.Object.FindObjectsOfType<UIArenaCupUserItem>().Where(r => r.gameObject.activeInHierarchy).ToArray();
+		Assert.Equal(2, rows.Length);
+
+		UIArenaCupUserItem rival = rows.First(r => r.GetComponentsInChildren<UILabel>().Any(l => l.text == "Rival"));
+		rival.OnClick_Fight();
+		Frames(60);
+		Assert.Equal(eUI.UI_ARENA_CUP_PARTY, MainLobbyController.GetCurrentUI());
+		Assert.Equal(eBattleMode.ARENACUP, SceneController.Mode);
+		EnemyPartyInfo enemy = Singleton<AccountInfo>.instance.EnemyParty;
+		Assert.Equal(2001, enemy.UserSeq);
+		Assert.Equal(201, enemy.HeroSeq[0]);
+		Assert.True(enemy.HeroIsBot[6]);
+	}
+
+	static void LoadEventMaps(string start, string end)
+	{
+		Network_Load_Event_Map load = (Network_Load_Event_Map)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_EVENT_MAP, null);
+		load.Recv("{\"result\":0,\"event_info\":[{\"event_id\":1,\"start_time\":\"" + start + "\",\"end_time\":\"" + end + "\"}]}");
+	}
+
+	[Fact]
+	public void EventMap_OpenWindowOffersTheTablesMap_ClosedWindowRefusesTheStart()
+	{
+		StartServer();
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_EVENT_MAP));
+		StageInfo stage = Singleton<AccountInfo>.instance.stage;
+		Assert.NotNull(stage.currentEventMap);
+		Assert.True(Singleton<ResourceManager>.instance.IsContainEventMap(stage.currentEventMap.eventID, 8001));
+
+		DateTime now = AccountInfo.ServerTime;
+		LoadEventMaps(now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss"), now.AddSeconds(1).ToString("yyyy-MM-dd HH:mm:ss"));
+		Assert.Null(stage.currentEventMap);   // two seconds or less left: too late to enter
+
+		GameObject go = UIMapItem.CreateEventMapGameObject();
+		UIMapItem item = go.GetComponent<UIMapItem>();
+		item.resMap = Singleton<ResourceManager>.instance.GetResMap(8001);
+		MainLobbyController.StackOpenUI.Clear();
+		item.OnStart();
+		Frames(5);
+		Assert.Equal(Localization.Get(LocKeys.NotEnterEventMapDesc), Singleton_AssetUI<PopupMessagebox>.instance.LbDesc.text);
+		Assert.Equal(0, MainLobbyController.StackOpenUI.Count);
 	}
 }

@@ -1,85 +1,179 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Text;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+/// <summary>
+/// Lobby menus of the collection side (hero statistics, pictorial book, friends, account skills and
+/// spells, creator), opened through MainLobbyController against the game server stand-in.
+/// </summary>
 public class CollectionTests
 {
-	static bool registered;
+	static string server;
 
-	static void Frames(int n) { for (int i = 0; i < n; i++) { EngineHost.RunFrame(1f / 30f); if (EngineHost.WaitingOnOutside) System.Threading.Thread.Sleep(5); } }
-
-	static string StartServer()
+	static void Frames(int n, Func<bool> until = null)
 	{
-		var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0); l.Start();
-		int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-		var t = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0); t.Start();
-		int tcp = ((System.Net.IPEndPoint)t.LocalEndpoint).Port; t.Stop();
+		for (int i = 0; i < n && (until == null || !until()); i++)
+		{
+			EngineHost.RunFrame(1f / 30f);
+			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
+		}
+	}
+
+	/// <summary>The server stand-in in this process, and the account's log-in loads replied once.</summary>
+	static void StartServer()
+	{
+		if (server != null) return;
+		int Free() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
+		int port = Free(), tcp = Free();
 		string dir = AppContext.BaseDirectory;
-		var main = System.Reflection.Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
 		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-		new System.Threading.Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		System.Threading.Thread.Sleep(500);
-		return "http://127.0.0.1:" + port + "/";
+		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
+		Thread.Sleep(500);
+		server = "http://127.0.0.1:" + port + "/";
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
+		EngineHost.ResourcesPath = Path.Combine(dir, "Resources");
+		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
+		foreach (PacketCode code in new[] { PacketCode.COMM_PROTOCOL_SELECT_WORLD, PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO,
+			PacketCode.COMM_PROTOCOL_LOAD_STORYMODE_STAGE, PacketCode.COMM_PROTOCOL_LOAD_PICTORIAL_BOOK, PacketCode.COMM_PROTOCOL_LOADSPELL, PacketCode.COMM_PROTOCOL_LOAD_FRIEND_LIST })
+			Reply(code);
 	}
 
-	static void Reply(PacketCode code, string fields)
+	/// <summary>A reply as the server stand-in sends it (its reply file), or with an error result.</summary>
+	static void Reply(PacketCode code, int result = 0)
 	{
+		string file = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", code + ".json")).Trim();
+		string json = "{\"result\":" + result + ",\"protocol\":" + (int)code + "," + file.Substring(1);
 		Singleton<NetWorkObject>.instance.GetPacket(code);
-		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + fields + "}"), false);
+		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket(json), false);
 	}
 
-	static string ReplyFile(string name)
+	/// <summary>The lobby after log-in, loaded afresh.</summary>
+	static MainLobbyController Lobby()
 	{
-		string f = File.ReadAllText("/work/main/stubs/GameServer/replies/" + name + ".json");
-		return f.Trim().TrimStart('{').TrimEnd('}');
+		StartServer();
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		return MainLobbyController.mc;
 	}
 
-	static string Screen()
+	static T Open<T>(eUI ui) where T : MonoBehaviour
 	{
-		var sb = new StringBuilder();
-		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
-		return sb.ToString();
+		MainLobbyController lobby = Lobby();
+		lobby.OpenMenu(ui);
+		T screen = (T)lobby.GetUI(ui);
+		Assert.True(screen.gameObject.activeInHierarchy);
+		return screen;
 	}
 
-	static string Tree(Transform t, int d)
+	static string Text(Component root, string path) { return root.transform.Find(path).GetComponent<UILabel>().text; }
+	static bool Active(Component root, string path) { return root.transform.Find(path).gameObject.activeSelf; }
+
+	// #9 hero statistics
+	[Fact]
+	public void HeroStatistics_ShowsTheRankedHeroesOfTheServersPage()
 	{
-		var sb = new StringBuilder();
-		sb.Append(' ', d * 2).Append(t.name).Append(t.gameObject.activeSelf ? "" : " (off)");
-		var l = t.GetComponent<UILabel>(); if (l != null) sb.Append(" '" + l.text + "'");
-		sb.AppendLine();
-		foreach (Transform c in t) sb.Append(Tree(c, d + 1));
-		return sb.ToString();
+		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
+		Frames(300, () => Active(screen, "GoGraphArea"));
+
+		Assert.Equal("Hero 1001", Text(screen, "Graph0/LbName"));
+		Assert.Equal("45.50%", Text(screen, "Graph0/LbValue"));
+		Assert.Equal("24.50%", Text(screen, "Graph2/LbValue"));
+		Assert.False(Active(screen, "Graph3"));
+		Assert.Equal("Rank 1~Rank 3", Text(screen, "LbRankRange"));
+		Assert.Equal("Bronze league", Text(screen, "Category1/LbMainButton"));
+		Assert.Equal("Master league", Text(screen, "Category1/Bt5/Label"));
 	}
 
 	[Fact]
-	public void Probe()
+	public void HeroStatistics_NextPageStopsAtTheServersLastPage()
 	{
-		var w = new StreamWriter("/tmp/jobsB/probe.log") { AutoFlush = true };
-		Console.SetOut(w);
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		if (!registered) { EngineHost.RegisterScene("Title0", typeof(CollectionTests)); EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController)); registered = true; }
-		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, ReplyFile("COMM_PROTOCOL_LOAD_HERO_INFO"));
-		foreach (var c in new[] { "COMM_PROTOCOL_SELECT_WORLD", "COMM_PROTOCOL_LOAD_ITEM_INFO", "COMM_PROTOCOL_LOAD_STORYMODE_STAGE", "COMM_PROTOCOL_LOAD_PICTORIAL_BOOK", "COMM_PROTOCOL_LOADSPELL" })
-			try { Reply(Enum.Parse<PacketCode>(c), ReplyFile(c)); } catch (Exception e) { Console.WriteLine(c + ": " + e); }
-		SceneManager.LoadScene("MainLobby");
+		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
+		Frames(300, () => Active(screen, "GoGraphArea"));
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		screen.OnClickNextPage();
+		screen.OnClickPrevPage();
+
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+	}
+
+	[Fact]
+	public void HeroStatistics_AnErrorReplyShowsNoData()
+	{
+		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
+		Frames(300, () => Active(screen, "GoGraphArea"));
+
+		screen.OnSelectTab(1);
+		Reply(PacketCode.COMM_PROTOCOL_LOAD_STATISTICS_CONTENTS, (int)ErrorCode.ERROR_Not_Enough_Crystal);
+
+		Assert.True(Active(screen, "GoNoData"));
+		Assert.False(Active(screen, "Graph0"));
+		Assert.False(Active(screen, "Category1"));
+	}
+
+	// #10 pictorial book
+	[Fact]
+	public void PictorialBook_BirthGradeOpensTheListOfItsHeroes()
+	{
+		UIPictorialBook book = Open<UIPictorialBook>(eUI.UI_PICTORIAL_BOOK);
 		Frames(5);
-		foreach (eUI ui in new[] { eUI.UI_HERO_STATISTICS, eUI.UI_PICTORIAL_BOOK, eUI.UI_FRIENDS, eUI.UI_ACCOUNT_SKILL, eUI.UI_SPELL_HOUSE, eUI.UI_CREATOR })
-		{
-			Console.WriteLine("--- open " + ui);
-			try { MainLobbyController.mc.OpenMenu(ui); Frames(5); } catch (Exception e) { Console.WriteLine(e); }
-			Frames(30);
-			Console.WriteLine("sent: " + (Singleton<NetWorkObject>.instance.LastSendPacket == null ? "" : Singleton<NetWorkObject>.instance.LastSendPacket.packet_code.ToString()));
-			Console.WriteLine(Screen());
-			if (ui == eUI.UI_HERO_STATISTICS) Console.WriteLine(Tree(MainLobbyController.mc.GetUI(ui).transform, 0));
-			try { MainLobbyController.mc.PopUIStack(); Frames(2); } catch (Exception e) { Console.WriteLine(e); }
-		}
-		w.Flush();
+		Assert.True(Active(book, "GmBirthGradeSelect"));
+
+		// The table's hero indices carry no birth grade digit (HeroInfo.GetHeroBirthGrade gives 0): all fall in the last filter.
+		book.OnClickHeroBirthGrade(book.transform.Find("BtGrade2").gameObject);
+		Frames(60, () => Active(book, "GmPictoralBookList"));
+
+		Assert.False(Active(book, "GmBirthGradeSelect"));
+		// The first row heads the heroes of the first race (Alliance) of the first constellation.
+		Assert.True(Active(book, "UIPictorialBookList/WrapContent/Row0"));
+		Assert.Equal(Localization.Get(ButtonRace.GetRaceNameKey(ResCreature.eRace.Alliance)), Text(book, "UIPictorialBookList/WrapContent/Row0/RaceType"));
+	}
+
+	// #22 friends
+	[Fact]
+	public void Friends_ListShowsTheFriendsAndSendsHeartsToAll()
+	{
+		UIFriendMng screen = Open<UIFriendMng>(eUI.UI_FRIENDS);
+		Frames(5);
+		Assert.Equal("Friend (01/30)", Text(screen, "FriendGame/LbFriendCount"));
+
+		ErrorCode got = ErrorCode.Network_Fail;
+		screen.FriendGame.OnClick_SendHeartAll();
+		NetWork_Base heart = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_SEND_HEART_FRIEND);
+		NetworkDelegate screens = heart.netCallback;
+		heart.netCallback = c => { got = c; screens(c); };
+		Frames(300, () => got != ErrorCode.Network_Fail);
+
+		Assert.Equal(ErrorCode.SUCCESS, got);
+	}
+
+	// #24 creator
+	[Fact]
+	public void Creator_CreditsScrollToTheEndAndTheLogoCallsTheBoss()
+	{
+		UICreator screen = Open<UICreator>(eUI.UI_CREATOR);
+		screen.transform.Find("Boss").gameObject.SetActive(false); // hidden in the prefab
+		Transform mover = screen.transform.Find("Mover");
+		Frames(30);
+		Assert.True(mover.localPosition.y > -475f);
+		Assert.False(Active(screen, "FilmDragCollider"));
+
+		Frames(30 * 60);
+		Assert.Equal(2368f, mover.localPosition.y);
+		Assert.True(Active(screen, "FilmDragCollider"));
+
+		for (int i = 0; i < 5; i++) screen.OnClick_Logo();
+		Assert.False(Active(screen, "Boss"));
+		screen.OnClick_Logo();
+		Assert.True(Active(screen, "Boss"));
 	}
 }

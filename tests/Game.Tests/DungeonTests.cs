@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using PD.Common;
 using Xunit;
 
 /// <summary>
@@ -46,8 +47,11 @@ public class DungeonTests
 	{
 		StartServer();
 		MainLobbyController.StackOpenUI.Clear();
-		MainLobbyController mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
-		Frames(2);
+		Func<string, Type> other = EngineHost.DefaultSceneRoot;
+		EngineHost.DefaultSceneRoot = name => name == "MainLobby" ? typeof(MainLobbyController) : other?.Invoke(name);
+		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
+		Frames(3);
+		MainLobbyController mc = MainLobbyController.mc;
 		mc.OpenMenu(ui);
 		return (T)mc.GetUI(ui);
 	}
@@ -60,12 +64,65 @@ public class DungeonTests
 		return sb.ToString();
 	}
 
+	static void ClickWith(UIButton button, Action handler)
+	{
+		UIButton.current = button;   // as the button's onClick runs its handler
+		try { handler(); } finally { UIButton.current = null; }
+	}
+
 	[Fact]
-	public void StarDungeon_OpensOnTheWeeksDungeons()
+	public void StarDungeon_ListsTheChosenDaysDungeonsAndStartsItsParty()
 	{
 		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
 		Frames(200, () => ui.IsEnableStarDungeon(0) && ui.Tabs.CurrentTab == 0);
-		Console.WriteLine(Screen(ui));
 		Assert.True(ui.IsEnableStarDungeon(6));
+
+		ClickWith(ui.BtConstellation[2], ui.OnClick_Constellation);
+		Frames(5);
+		UIAwakeDGItem awaken = ui.Table.GetComponentInChildren<UIAwakeDGItem>();
+		Console.WriteLine(Screen(ui));
+		Assert.Equal(ResourceManager.instance.GetResMap(2001).Name, awaken.LbName.text);
+
+		ui.Tabs.OnClickTabs(ui.Tabs.TabSprites[1].gameObject);
+		Frames(100, () => ui.Table.GetComponentInChildren<UIHeroDGItem>() != null);
+		UIHeroDGItem hero = ui.Table.GetComponentInChildren<UIHeroDGItem>();
+		Assert.Equal(ResourceManager.instance.GetResCreature(1001).Name, hero.LbName.text);
+		hero.OnClick_Start();
+		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
+		Assert.Equal(eBattleMode.STAR_HERO_DUNGEON, SceneController.Mode);
+	}
+
+	[Fact]
+	public void StarDungeon_FailedAwakenLoadAsksNoHeroList()
+	{
+		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
+		NetWork_Base awaken = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_AWAKENDG_LIST);
+		int before = Singleton<NetWorkObject>.instance.PacketNum;
+		awaken.ErrorResult(ErrorCode.ERROR_Not_Enough_Crystal);   // the reply's error, before the server answers
+		Frames(60);
+		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);   // no hero list asked
+		Assert.Equal(99, ui.Tabs.CurrentTab);   // no list shown
+	}
+
+	[Fact]
+	public void TreasureHouse_ShowsAGatePerTrackWithTheRepliedFloors()
+	{
+		UITreasureHouse ui = Open<UITreasureHouse>(eUI.UI_TREASURE_HOUSE);
+		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
+		Frames(3);
+		UITreasureGate[] gates = ui.GateGrid.GetComponentsInChildren<UITreasureGate>();
+		Assert.Equal(ResourceManager.instance.treasureMaps.Length, gates.Length);
+		Assert.Equal(new[] { 1, 1, 1, 1 }, AccountInfo.instance.stage.treasureStage);
+		Assert.All(gates, g => Assert.False(string.IsNullOrEmpty(g.LbTimer.text)));   // each track's next reset
+	}
+
+	[Fact]
+	public void Laboratory_ListsTheResourcesToResearch()
+	{
+		UILaboratory ui = Open<UILaboratory>(eUI.UI_LABORATORY);
+		Frames(200, () => ui.GetComponentsInChildren<UILab_Resource>().Length > 0 && ui.GetComponentInChildren<UILab_Resource>().LbItemName.text.Length > 0);
+		string screen = Screen(ui);
+		Assert.Contains(ResourceManager.instance.GetResItem(1).Name, screen);
+		Assert.Contains(ResourceManager.instance.GetResItem(2).Name, screen);
 	}
 }

@@ -1,63 +1,140 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+/// <summary>The hero screens (heroes, equipment, summon, combine) opened from the lobby against the server stand-in.</summary>
 public class HeroTests
 {
-	static bool registered;
-
-	static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.RunFrame(1f / 30f); }
-
-	static void Load(PacketCode code, string fields)
+	static string server;
+	static string StartServer()
 	{
-		Singleton<NetWorkObject>.instance.GetPacket(code, null);
-		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + fields + "}"), false);
+		if (server != null) return server;
+		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+		var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
+		int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
+		string dir = AppContext.BaseDirectory;
+		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
+		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
+		Thread.Sleep(500);
+		return server = "http://127.0.0.1:" + port + "/";
 	}
 
-	static string Reply(string name)
+	static void Frames(int n, Func<bool> until = null)
 	{
-		string f = File.ReadAllText("/work/main/stubs/GameServer/replies/" + name + ".json");
-		return f.Trim().TrimStart('{').TrimEnd('}');
+		for (int i = 0; i < n && (until == null || !until()); i++)
+		{
+			EngineHost.RunFrame(1f / 30f);
+			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
+		}
 	}
 
-	static string Screen()
+	static ErrorCode got;
+	static void Request(PacketCode code)
 	{
-		var sb = new StringBuilder();
-		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
-		return sb.ToString();
+		got = ErrorCode.Network_Fail;
+		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code, c => got = c);
+		Singleton<NetWorkObject>.instance.Send(packet);
+		Frames(300, () => got != ErrorCode.Network_Fail);
 	}
 
-	static string Tree(Transform t, int d = 0)
+	// The account as the world entry leaves it (heroes 1-3, equipment 101-103, story cleared to 1003), then the lobby scene.
+	static void Lobby()
 	{
-		if (!t.gameObject.activeInHierarchy) return "";
-		var sb = new StringBuilder(new string(' ', d * 2) + t.name + " [" + string.Join(",", t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name)) + "]\n");
-		foreach (Transform c in t) sb.Append(Tree(c, d + 1));
-		return sb.ToString();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
+		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		account.Heroes.Clear();
+		account.Items.Clear();
+		account.stage.SetStoryContinentNum(14);
+		account.stage.SetEasyStage(1003);
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
+		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
+		MainLobbyController.StackOpenUI.Clear();
+		UIHeroMngMain.IsVisit = false;
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+	}
+
+	static T Open<T>(eUI ui) where T : MonoBehaviour
+	{
+		MainLobbyController.mc.OpenMenu(ui);
+		Frames(30);
+		return (T)MainLobbyController.mc.GetUI(ui);
 	}
 
 	[Fact]
-	public void Probe()
+	public void HeroScreen_ListsTheAccountsHeroesAndShowsThePickedOne()
 	{
-		var w = new StreamWriter("/tmp/jobsA/probe.log") { AutoFlush = true };
-		Console.SetOut(w);
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		if (!registered) { EngineHost.RegisterScene("Title0", typeof(HeroTests)); EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController)); registered = true; }
-		Load(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, Reply("COMM_PROTOCOL_LOAD_HERO_INFO"));
-		Load(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO, Reply("COMM_PROTOCOL_LOAD_ITEM_INFO"));
-		Console.WriteLine("heroes " + Singleton<AccountInfo>.instance.Heroes.Count);
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		Console.WriteLine("--- open hero");
-		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
-		Frames(5);
-		Console.WriteLine(Screen());
-		Console.WriteLine(Tree(MainLobbyController.mc.GetUI(eUI.UI_HERO).transform));
-		w.Flush();
+		Lobby();
+		UIHeroMngMain main = Open<UIHeroMngMain>(eUI.UI_HERO);
+
+		UIHeroInfo[] shown = main.HeroListBottom.uiHeroItems.Where(i => i.gameObject.activeSelf && i.hInfo != null).ToArray();
+		Assert.Equal(3, shown.Length);
+		HeroInfo picked = shown.First(i => i.hInfo.heroIndex == 1002).hInfo;
+		shown.First(i => i.hInfo == picked).SendMessage("OnClick");
+		Assert.Same(picked, main.SelectedHeroInfo);
+		Assert.Equal(ResourceManager.instance.GetResCreature(1002).Name, main.LbHeroName.text);
+	}
+
+	[Fact]
+	public void HeroLock_RefusedForAHeroInTheArenaDefenceParty()
+	{
+		Lobby();
+		Request(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD);   // heroes 1-3 defend in the arena
+		UIHeroMngMain main = Open<UIHeroMngMain>(eUI.UI_HERO);
+		Assert.True(Singleton<AccountInfo>.instance.Arena.IsHeroInDefParty(main.SelectedHeroInfo.uid));
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		main.OnClickHeroLock();
+
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.False(main.SelectedHeroInfo.IsHoldHero);
+	}
+
+	[Fact]
+	public void EquipmentTab_ListsTheAccountsEquipment()
+	{
+		Lobby();
+		UIHeroMngMain main = Open<UIHeroMngMain>(eUI.UI_HERO);
+		SimpleTabs tabs = main.HeroStateWindow.Tabs;
+
+		tabs.OnClickTabs(tabs.TabSprites[2].gameObject);
+		Frames(3);
+
+		Assert.True(main.HeroStateWindow.EquipInfo.gameObject.activeInHierarchy);
+		Assert.Equal(3, Singleton<AccountInfo>.instance.Items.Count);
+		Assert.Equal(UIHeroMngMain.ESlotType.Equipments, main.HeroStateWindow.GetSlotType());
+	}
+
+	[Fact]
+	public void SummonScreen_LoadsTheSoulStones()
+	{
+		Lobby();
+		Singleton<AccountInfo>.instance.DicSoulStoneCounts.Clear();
+		UISummon summon = Open<UISummon>(eUI.UI_HERO_SUMMON);
+
+		Assert.True(summon.gameObject.activeInHierarchy);
+		Assert.Equal(5, Singleton<AccountInfo>.instance.DicSoulStoneCounts.Values.Sum());
+	}
+
+	[Fact]
+	public void CombineScreen_OpensAfterItsLoad()
+	{
+		Lobby();
+		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
+
+		Assert.True(combine.gameObject.activeInHierarchy);
+		Assert.Equal(PacketCode.COMM_PROTOCOL_LOAD_HERO_COMBINE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
 	}
 }

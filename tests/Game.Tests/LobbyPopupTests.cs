@@ -4,28 +4,42 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using PD.Common;
 using Xunit;
 
+/// <summary>
+/// The lobby's popups against the game server stand-in (started in-process): shop and purchase,
+/// mail box, quests, missions, memorandum, chat, language, the first-play tutorial, the dodge game.
+/// </summary>
 public class LobbyPopupTests
 {
 	static string server;
-	static string StartServer()
+	static int tcpPort;
+
+	static int FreePort()
 	{
-		if (server != null) return server;
 		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
 		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-		var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
-		int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
-		string dir = AppContext.BaseDirectory;
-		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		Thread.Sleep(500);
-		return server = "http://127.0.0.1:" + port + "/";
+		return port;
+	}
+
+	static void StartServer()
+	{
+		if (server == null)
+		{
+			int port = FreePort(); tcpPort = FreePort();
+			string dir = AppContext.BaseDirectory;
+			MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+			string[] args = { "--port", port.ToString(), "--tcp-port", tcpPort.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
+			new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
+			Thread.Sleep(500);
+			server = "http://127.0.0.1:" + port + "/";
+		}
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
+		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 	}
 
 	static void Frames(int n, Func<bool> until = null)
@@ -37,107 +51,276 @@ public class LobbyPopupTests
 		}
 	}
 
-	static void Load(PacketCode code, string file)
+	/// <summary>The select-world reply (the account), with its text changed by edit.</summary>
+	static void SelectWorld(Func<string, string> edit = null)
 	{
-		string f = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", file + ".json")).Trim().TrimStart('{').TrimEnd('}');
+		string f = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", "COMM_PROTOCOL_SELECT_WORLD.json")).Trim().TrimStart('{').TrimEnd('}');
+		if (edit != null) f = edit(f);
+		PacketCode code = PacketCode.COMM_PROTOCOL_SELECT_WORLD;
 		Singleton<NetWorkObject>.instance.GetPacket(code, null);
 		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + f + "}"), false);
 	}
 
-	static string Screen()
+	static MainLobbyController Lobby()
 	{
-		var sb = new StringBuilder();
-		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
-		return sb.ToString();
-	}
-
-	static void Step(string name, Action a, int frames = 60)
-	{
-		Console.WriteLine("--- " + name);
-		try { a(); Frames(frames); } catch (Exception e) { Console.WriteLine(e); }
-		Console.WriteLine(Screen().Replace("\r", ""));
-	}
-
-	[Fact]
-	public void Probe2()
-	{
-		var w = new StreamWriter("/tmp/jobsF/probe2.log") { AutoFlush = true };
-		Console.SetOut(w);
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		Load(PacketCode.COMM_PROTOCOL_SELECT_WORLD, "COMM_PROTOCOL_SELECT_WORLD");
-		MainLobbyController.StackOpenUI.Clear();
-		var mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
-		Frames(5);
-		Step("mail", () => mc.TopInfo.OnClickMail());
-		Step("mail close", () => Popup_MailBox.instance.OnClickClose(), 5);
-		Step("attendance", () => Popup_Attendance.instance.OpenWindow(null));
-		Step("attendance close", () => Popup_Attendance.instance.OnClickClose(), 5);
-		Step("quest", () => mc.lobby.OnClickQuest());
-		Step("quest close", () => Popup_Quest.instance.CloseWindow(), 5);
-		Step("mission", () => mc.lobby.OnClickMission());
-		Step("mission close", () => Popup_Mission.instance.CloseWindow(), 5);
-		Step("memo", () => mc.lobby.OnClick_Memorandum());
-		Step("memo close", () => Popup_Memorendum.instance.OnClickClose(), 5);
-		Step("config", () => mc.TopInfo.OnClickOption());
-		Step("config close", () => Popup_ConfigurationNew.instance.OnClickClose(), 5);
-		Step("chat", () => mc.TopInfo.OnClickChat());
-		w.Flush();
-	}
-
-	[Fact]
-	public void Probe()
-	{
-		var w = new StreamWriter("/tmp/jobsF/probe.log") { AutoFlush = true };
-		Console.SetOut(w);
-		try
+		StartServer();
+		MainLobbyController mc = MainLobbyController.mc;
+		if (mc == null || mc.TopInfo == null || mc.lobby == null)
 		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
-			EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-			Load(PacketCode.COMM_PROTOCOL_SELECT_WORLD, "COMM_PROTOCOL_SELECT_WORLD");
+			SelectWorld();
 			MainLobbyController.StackOpenUI.Clear();
-			var mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
+			EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
+			SceneManager.LoadScene("MainLobby");
 			Frames(5);
-			var iap = new ResInAppProduct { encryptedIndex = "p64eEhHjsNiR1p2Fjbw0LQ==" };
-			try { Console.WriteLine("row-key id: " + Utility.PacketCryptoServiceProvider.Decrypt("iinEGO/JAhAygIgKLMLL7A==", iap.currentKeyBytes)); } catch (Exception e) { Console.WriteLine(e.Message); }
-			Console.WriteLine("enc: " + Utility.PacketCryptoServiceProvider.Encrypt("crystal_100", ResInAppProduct.key));
-			Console.WriteLine("--- shop");
-			Popup_Shop.instance.OpenUI(ResItem.eType.None, EShopMainCategory.Key);
-			Frames(100, () => Popup_Shop.instance.gameObject.activeSelf);
-			Frames(5);
-			Console.WriteLine(Screen());
-			var acc = Singleton<AccountInfo>.instance.account;
-			Console.WriteLine("--- buy gold; gold " + acc.Gold + " crystal " + acc.Crystal_Total);
-			GameObject.Find("Popup_Shop(Clone)/Wr_Product/UIShop_ProductInfo0").SendMessage("OnClick");
-			Frames(3);
-			Console.WriteLine(Screen());
-			Popup_ShopBuyConfirm.instance.OnClickBuy();
-			Frames(100, () => acc.Gold != 10000);
-			Frames(3);
-			Console.WriteLine("gold " + acc.Gold + " crystal " + acc.Crystal_Total);
-			Console.WriteLine("--- package");
-			Popup_Shop.instance.OnSelectMainCategory(0);
-			Frames(3);
-			Console.WriteLine(Screen());
-			GameObject.Find("Popup_Shop(Clone)/Wr_Product/UIShop_ProductInfo0").SendMessage("OnClick");
-			Frames(3);
-			Console.WriteLine(Screen());
-			Popup_ShopBuyConfirm.instance.OnClickBuy();
-			Frames(3);
-			Console.WriteLine(Screen());
-			Console.WriteLine("link " + AuthLinkInfo.GetLinkType() + " tutorial " + TutorialManager.isTutorial);
-			var sp = Popup_Shop.instance.ListProduct[0][0];
-			Console.WriteLine("max " + sp.iMaxCount + " buy " + sp.iBuyCount + " price " + sp.GetBuyPrice() + " cons " + sp.resShop.ConsumeType);
-			Singleton<InAppBillingHandler>.instance.RequestPurchase("1");
-			Frames(30);
-			Console.WriteLine(Screen());
-			PopupMessagebox.instance.OnClick_Confirm();
-			Frames(100, () => PopupMessagebox.instance.gameObject.activeSelf);
-			Frames(3);
-			Console.WriteLine("msg: " + PopupMessagebox.instance.Desc + " active " + PopupMessagebox.instance.gameObject.activeSelf);
 		}
-		catch (Exception e) { Console.WriteLine(e); }
-		w.Flush();
+		return MainLobbyController.mc;
 	}
+
+	static string Label(string path) { GameObject go = GameObject.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
+
+	#region Shop (#25)
+	static Account OpenShop(EShopMainCategory category)
+	{
+		Lobby();
+		Account acc = Singleton<AccountInfo>.instance.account;
+		acc.Gold = 10000; acc.Crystal_Total = 100;
+		Popup_Shop.instance.OpenUI(ResItem.eType.None, category);
+		Frames(200, () => Popup_Shop.instance.gameObject.activeSelf);
+		Popup_Shop.instance.OnSelectMainCategory((int)category);
+		Frames(2);
+		return acc;
+	}
+
+	/// <summary>Taps the first product of the shown category and its confirm popup's buy button.</summary>
+	static void BuyFirstProduct()
+	{
+		GameObject.Find("Popup_Shop(Clone)/Wr_Product/UIShop_ProductInfo0").SendMessage("OnClick");
+		Frames(2);
+		Popup_ShopBuyConfirm.instance.OnClickBuy();
+		Frames(2);
+	}
+
+	static PopupMessagebox WaitMessage(string desc)
+	{
+		Frames(200, () => PopupMessagebox.IsInstantiate() && PopupMessagebox.instance.gameObject.activeSelf && PopupMessagebox.instance.Desc == desc);
+		return PopupMessagebox.instance;
+	}
+
+	[Fact]
+	public void Shop_InGameCurrencyPurchase_TakesTheServerReply()
+	{
+		Account acc = OpenShop(EShopMainCategory.Key);
+		Assert.Equal("Shop 2", Label("Popup_Shop(Clone)/Wr_Product/UIShop_ProductInfo0/Lb_Name"));
+
+		BuyFirstProduct();
+		Frames(200, () => acc.Gold != 10000);
+
+		Assert.Equal(11000, acc.Gold);
+		Assert.Equal(90, acc.Crystal_Total);
+		Assert.Equal(1, Popup_Shop.instance.GetProductInfo(2).iBuyCount);
+	}
+
+	[Fact]
+	public void Shop_NotEnoughCrystals_SendsNoPurchase()
+	{
+		Account acc = OpenShop(EShopMainCategory.Key);
+		acc.Crystal_Total = 5;
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		BuyFirstProduct();
+		Frames(10);
+
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(10000, acc.Gold);
+		Assert.Equal(5, acc.Crystal_Total);
+	}
+
+	[Fact]
+	public void Shop_RealMoneyPurchase_EndsUnpaidThroughTheFailurePath()
+	{
+		Account acc = OpenShop(EShopMainCategory.Package);
+		BuyFirstProduct();
+		// A guest is warned first; going on opens the purchase at the server, then the store answers.
+		WaitMessage(Localization.Get(LocKeys.WarningGuestPurchase)).OnClick_Confirm();
+
+		WaitMessage(string.Format(Localization.Get(LocKeys.IAP_FailedPurchase), "unpaid"));
+		Assert.Equal(string.Format(Localization.Get(LocKeys.IAP_FailedPurchase), "unpaid"), PopupMessagebox.instance.Desc);
+		Assert.Equal(100, acc.Crystal_Total);
+	}
+
+	[Fact]
+	public void Shop_PaidReceipt_IsCheckedByTheServerAndCredited()
+	{
+		Account acc = OpenShop(EShopMainCategory.Package);
+		StoreBilling.SetPaidForTest(true);
+		BuyFirstProduct();
+		WaitMessage(Localization.Get(LocKeys.WarningGuestPurchase)).OnClick_Confirm();
+
+		WaitMessage(Localization.Get(LocKeys.IAP_SuccessPurchase));
+		Assert.Equal(Localization.Get(LocKeys.IAP_SuccessPurchase), PopupMessagebox.instance.Desc);
+		Assert.Equal(200, acc.Crystal_Total);
+	}
+	#endregion
+
+	#region Mail box, quests, missions, memorandum (#26)
+	[Fact]
+	public void MailBox_ListsTheRepliedMail()
+	{
+		Lobby().TopInfo.OnClickMail();
+		Frames(200, () => Popup_MailBox.IsInstantiate() && Popup_MailBox.instance.LbCount.text.Length > 0);
+
+		Assert.Equal("2", Label("Popup_MailBox(Clone)/LbCount"));
+		string[] messages = Popup_MailBox.instance.GetComponentsInChildren<UIMailBoxItem>().Select(m => m.LbMessage.text).ToArray();
+		Assert.Equal(new[] { "Welcome gift: 500 gold", "Login gift: 10 crystals" }, messages);
+		Popup_MailBox.instance.OnClickClose();
+	}
+
+	[Fact]
+	public void QuestsAndMissions_ShowTheirProgressFromTheReply()
+	{
+		MainLobbyController mc = Lobby();
+		mc.lobby.OnClickQuest();
+		Frames(200, () => !string.IsNullOrEmpty(Label("Popup_Quest(Clone)/WrapContent/quest_000/LbTitle")));
+		Assert.Equal("Quest 1", Label("Popup_Quest(Clone)/WrapContent/quest_000/LbTitle"));
+		Assert.Equal("(0/1)", Label("Popup_Quest(Clone)/WrapContent/quest_000/LbQulify"));
+		Popup_Quest.instance.CloseWindow();
+
+		mc.lobby.OnClickMission();
+		Frames(200, () => !string.IsNullOrEmpty(Label("Popup_Mission(Clone)/missionView/wrapContent/UIMission0000/LbTitle")));
+		Assert.Equal("Mission 11", Label("Popup_Mission(Clone)/missionView/wrapContent/UIMission0000/LbTitle"));
+		Assert.Equal("(1/3)", Label("Popup_Mission(Clone)/missionView/wrapContent/UIMission0000/LbQualify"));
+		Popup_Mission.instance.CloseWindow();
+	}
+
+	[Fact]
+	public void Memorandum_OpensOnThePrologue()
+	{
+		Lobby().lobby.OnClick_Memorandum();
+		Frames(2);
+
+		Assert.Equal("Long ago the continent was at peace.", Label("Popup_Memorendum(Clone)/uiMemorandum/PrologueDesc"));
+		Popup_Memorendum.instance.OnClickClose();
+	}
+	#endregion
+
+	#region Chat (#27)
+	static UIChatWindow OpenChatConnected()
+	{
+		Lobby();
+		NetWorkObject net = Singleton<NetWorkObject>.instance;
+		if (net.TcpState != NetWorkObject.eTcpState.Enable)
+		{
+			NetWorkObject._webgl_uri = "127.0.0.1:" + tcpPort;
+			net.Connect();
+			Frames(300, () => net.TcpState == NetWorkObject.eTcpState.Enable && ChatManager.instance.GetChannel() > 0);
+		}
+		Lobby().TopInfo.OnClickChat();
+		Frames(2);
+		return UnityEngine.Object.FindObjectOfType<UIChatWindow>();
+	}
+
+	[Fact]
+	public void Chat_SentLineComesBackIntoTheWindow()
+	{
+		UIChatWindow chat = OpenChatConnected();
+		Assert.Equal("1 " + Localization.Get(LocKeys.Channel), chat.LbChannel.text);
+
+		chat.input_normal.value = "hello all";
+		chat.OnSumit_Normal();
+		Frames(300, () => chat.textChat.textLabel.text.Contains("hello all"));
+
+		Assert.Contains(UIChatWindow.ColorTable.My + "Guest : hello all", chat.textChat.textLabel.text);
+		Assert.Equal(string.Empty, chat.input_normal.value);
+	}
+
+	[Fact]
+	public void Chat_LinesOfBlockedUsersAreNotShown()
+	{
+		UIChatWindow chat = OpenChatConnected();
+		ChatManager.instance.BanUsers[77] = true;
+		int before = ChatData.mParagraphs.size;
+		foreach (long user in new long[] { 77, 78 })
+			Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)PacketCode.TCP_PROTOCOL_CHAT_NORMAL
+				+ ",\"user_seq\":" + user + ",\"nickname\":\"User" + user + "\",\"lang_type\":1,\"text\":\"hi\"}"), true);
+		Frames(2);
+
+		Assert.Equal(before + 1, ChatData.mParagraphs.size);
+		Assert.EndsWith("User78 : hi", chat.textChat.textLabel.text);
+	}
+	#endregion
+
+	#region Language (#28)
+	[Fact]
+	public void Language_ChoosingKoreanChangesLocalizationAndTheTexts()
+	{
+		StartServer();
+		Utility.Game.SetLanguage(Utility.Game.eLanguage.English);
+		UILocalize yes = new GameObject("LbYes").AddComponent<UILabel>().gameObject.AddComponent<UILocalize>();
+		yes.key = LocKeys.LOC_Yes;
+		Frames(1);
+		Assert.Equal("Yes", yes.GetComponent<UILabel>().text);
+
+		Popup_SelectLanguage popup = Popup_SelectLanguage.instance;
+		foreach (Utility.Game.eLanguage lang in new[] { Utility.Game.eLanguage.English, Utility.Game.eLanguage.Korean })
+		{
+			SelectLanguageItem item = SelectLanguageItem.CreateGameObject(popup.Tables.transform).GetComponent<SelectLanguageItem>();
+			item.language = lang;
+			item.toggle.value = lang == Utility.Game.eLanguage.Korean;
+		}
+		popup.OpenWindow(null, null);
+		popup.OnClickConfirm();
+
+		Assert.Equal("Korean", Localization.language);
+		Assert.Equal(Utility.Game.eLanguage.Korean, Utility.Game.LanguageConfig);
+		Assert.Equal("예", yes.GetComponent<UILabel>().text);
+		Assert.False(popup.gameObject.activeSelf);
+		Utility.Game.SetLanguage(Utility.Game.eLanguage.English);
+	}
+	#endregion
+
+	#region Tutorial (#29)
+	[Fact]
+	public void NewAccount_EntersTheForcedTutorial_AFinishedOneDoesNot()
+	{
+		StartServer();
+		SelectWorld(f => f.Replace("\"tutorial\": 262143", "\"tutorial\": 0"));
+		Assert.True(TutorialManager.isTutorial);
+		Assert.Equal(TutorialManager.eTutorial.ForceTutorial, TutorialManager.instance.CurrentStep);
+		TutorialManager.instance.CloseTutorial();
+
+		SelectWorld();
+		Assert.False(TutorialManager.isTutorial);
+		Assert.True(TutorialManager.CheckTutorialClear(TutorialManager.eTutorial.ForceTutorial));
+	}
+	#endregion
+
+	#region Dodge mini game (#30)
+	[Fact]
+	public void Dodge_NamesFallAfterStart_AndAHitEndsTheRound()
+	{
+		StartServer();
+		GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("KvGameMain"));
+		KvGameMain game = go.GetComponent<KvGameMain>();
+		KvBlock[] blocks = go.GetComponentsInChildren<KvBlock>(true);
+		Assert.Equal(20, blocks.Length);
+
+		game.StartGame();
+		Frames(120);
+		KvBlock falling = blocks.FirstOrDefault(b => b.LbName.gameObject.activeSelf);
+		Assert.NotNull(falling);
+		Assert.True(falling.LbName.transform.localPosition.y < 0f);
+		Assert.False(string.IsNullOrEmpty(falling.LbName.text));
+		string timer = go.GetComponentsInChildren<UILabel>().First(l => l.name == "LbTimer").text;
+		Assert.NotEqual("00:00:00", timer);
+		Assert.False(go.transform.Find("BtStart").gameObject.activeSelf);
+
+		falling.SendMessage("OnTriggerEnter2D", null, SendMessageOptions.RequireReceiver);
+		float y = falling.LbName.transform.localPosition.y;
+		Frames(30);
+		Assert.Equal(y, falling.LbName.transform.localPosition.y);
+		Assert.Equal(timer, go.GetComponentsInChildren<UILabel>().First(l => l.name == "LbTimer").text);
+		Assert.True(go.transform.Find("BtStart").gameObject.activeSelf);
+		UnityEngine.Object.Destroy(go);
+	}
+	#endregion
 }

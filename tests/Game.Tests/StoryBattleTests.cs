@@ -39,8 +39,7 @@ public class StoryBattleTests
 	[Fact]
 	public void StoryStage_OneSideFalls_AndTheEndReplyReachesTheAccount()
 	{
-		var log = new StreamWriter("/tmp/battlerun-test.log") { AutoFlush = true };
-		Console.SetOut(log);
+		if (Environment.GetEnvironmentVariable("BATTLERUN_LOG") is string lp) Console.SetOut(new StreamWriter(lp) { AutoFlush = true });
 		string server = StartServer();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
 		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -63,12 +62,18 @@ public class StoryBattleTests
 		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
 		ResMap map = Singleton<ResourceManager>.instance.GetResMap(1001);
 		Console.WriteLine("map " + map.Index + " scene " + map.SceneName + " spawn " + map.SpawnIndex);
+		for (int m = 1001; m < 1100; m++) { var mm = Singleton<ResourceManager>.instance.GetResMap(m); if (mm != null) Console.WriteLine("MAP " + m + " " + mm.SceneName + " spawn " + mm.SpawnIndex + " cont " + mm.Continent + " st " + mm.Stage + " mode " + mm.Mode); }
+		Singleton<SpawnManager>.instance.SetSpawnData(map.SpawnIndex);
+		for (int a = 0; a < 5; a++) foreach (var sd in Singleton<SpawnManager>.instance.GetAreaSpawnData(a)) Console.WriteLine("SPAWN area " + sd.AreaIndex + " sp " + sd.SpawnPointIndex + " unit " + sd.UnitIndex + " lv " + sd.UnitLevel + " wave " + sd.Wave + " t " + sd.SpawnTime);
 		SceneController.SetMapInfo(map, eBattleMode.STORY);
 		LoadingController.SetLoadSceneInfo(map);
+		for (int i = 0; i < account.PartyManager.party.GetSlotCount(); i++) Console.WriteLine("SLOT " + i + " " + account.PartyManager.party.GetPartySlotUID(i, true));
 		SceneManager.LoadScene(LoadingController.LoadingScene);
 
 		Frames(10);
 		Console.WriteLine("calc " + CalculateGameManager.instance.GetCalculateGame());
+		Console.WriteLine("CAM " + UnityEngine.Object.FindObjectsOfType<CameraMover>().Length + " SPS " + (GameObject.Find("SpawnPoints") != null) + " scene " + SceneManager.GetActiveScene().name);
+		foreach (var u in UnityEngine.Object.FindObjectsOfType<Unit>()) Console.WriteLine("UNIT " + u.name + " cc " + (u.characterCtrl != null) + " stat " + (u.stat != null) + " tag " + u.tag + " hp " + u.GetHP() + " ai " + u.GetAIState());
 		Frames(30 * 120, () => GameController.gc != null && GameController.gc.battleState == GameController.BattleState.BattleExit);
 		Console.WriteLine("state " + (GameController.gc != null ? GameController.gc.battleState.ToString() : "no gc"));
 		Frames(30 * 20);

@@ -63,6 +63,10 @@ namespace UnityEngine.SceneManagement
                 if (c != null) Serialization.Deserialize(c, new HashSet<Type>(), 0);
             }
             else Debug.LogError("Scene '" + name + "' has no root class.");
+            // The scene's other objects (its scene file) are in place and awake when the root class wakes.
+            var others = new List<GameObject>();
+            SceneFile.Build(name, others);
+            foreach (var go in others) Serialization.Activate(go);
             Serialization.Activate(root);
             var scene = new Scene(handle);
             try { sceneLoaded?.Invoke(scene, LoadSceneMode.Single); } catch (Exception e) { Debug.LogException(e); }

@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Arena cup (winners cup) screen: loads the player's league round (its group's players and the
+/// bracket), lists the group with a fight button per player, and opens the defence party, battle
+/// log, reward and league select from the command menu.
+/// </summary>
+public class UIArenaCupMng : MonoBehaviour, IManagerUI
+{
+	public UILabel LbLeagueName;
+	public UILabel LbRoundName;
+	public UIArenaCupCommandMenu CommandMenu;
+	public UIArenaCupListOfMatches ListOfMatches;
+	public UIArenaCupLeagueMover LeagueMover;
+	public UIGrid UserGrid;
+
+	readonly List<UIArenaCupUserItem> rows = new List<UIArenaCupUserItem>();
+
+	public void OpenUI()
+	{
+		gameObject.SetActive(true);
+		ArenaCupInfo cup = Singleton<AccountInfo>.instance.ArenaCup;
+		LeagueMover.SetData(cup.eLeagueRank, cup.iLeagueGrade, Refresh);
+		LeagueMover.OnClickLeagueMove();
+	}
+
+	public void CloseUI(bool bDontDestroy)
+	{
+		gameObject.SetActive(false);
+	}
+
+	/// <summary>Shows the loaded league: its name and round, the group's players and the bracket.</summary>
+	public void Refresh()
+	{
+		ArenaCupDatas datas = Singleton<ArenaCupDatas>.instance;
+		LbLeagueName.text = datas.GetLocLeagueName(datas.eLeagueRank, datas.iLeagueGrade, false);
+		LbRoundName.text = datas.GetLocRoundName(datas.eCurRoundState, datas.iGroupNum);
+		CommandMenu.Refresh();
+
+		List<ArenaCupUserInfo> users = datas.ListUserInfo.FindAll(u => u.iRoundOf16GroupNum == datas.iGroupNum || datas.eCurRoundState != ArenaCupInfo.ERoundState.RoundOf16);
+		GameObject prefab = ResourceManager.LoadData<GameObject>(AssetBundleNames.UIArenaCup, typeof(UIArenaCupUserItem).Name);
+		while (rows.Count < users.Count)
+			rows.Add(NGUITools.AddChild(UserGrid.gameObject, prefab).GetComponent<UIArenaCupUserItem>());
+		for (int i = 0; i < rows.Count; ++i)
+		{
+			rows[i].gameObject.SetActive(i < users.Count);
+			if (i < users.Count) rows[i].SetData(users[i], datas.eCurRoundState);
+		}
+		UserGrid.Reposition();
+
+		// The bracket reads the cup data when it is enabled.
+		ListOfMatches.gameObject.SetActive(false);
+		ListOfMatches.gameObject.SetActive(true);
+	}
+
+	public void OnClick_DefParty()
+	{
+		MainLobbyController.mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(9002), eBattleMode.ARENACUP_DEFENSEPARTY, eUI.UI_ARENA_CUP_PARTY);
+	}
+
+	public void OnClick_BattleLog()
+	{
+		Popup_ArenaCupBattleLog.instance.OpenUI();
+	}
+
+	public void OnClick_Reward()
+	{
+		Popup_ArenaCupReward.instance.OpenUI();
+	}
+
+	public void OnClick_LeagueOfGod()
+	{
+		Popup_ArenaCupLeagueSelect.instance.OpenUI(delegate (bool bResult) { if (bResult) Refresh(); });
+	}
+
+	public void ReturnMenu()
+	{
+		if (MainLobbyController.mc != null)
+			MainLobbyController.mc.PopUIStack();
+	}
+}

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>From the title scene to the lobby (job 1), and the lobby's opening chain (job 2).</summary>
+public class StartFlowTests
+{
+	static string server;
+	static string StartServer()
+	{
+		if (server != null) return server;
+		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+		var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
+		int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
+		string dir = AppContext.BaseDirectory;
+		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
+		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
+		Thread.Sleep(500);
+		return server = "http://127.0.0.1:" + port + "/";
+	}
+
+	static void Frames(int n, Func<bool> until)
+	{
+		for (int i = 0; i < n && !until(); i++)
+		{
+			EngineHost.RunFrame(1f / 30f);
+			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
+		}
+	}
+
+	static bool Shown<T>() where T : MonoBehaviour
+	{
+		T ui = UnityEngine.Object.FindObjectOfType<T>();
+		return ui != null && ui.gameObject.activeInHierarchy;
+	}
+
+	/// <summary>Plays the title as a player taps it: the agreement's two toggles, "touch to start", the first server.</summary>
+	static MainLobbyController EnterLobby()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
+		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		EngineHost.RegisterScene("Title", typeof(TitleController));
+		EngineHost.RegisterScene("Loading", typeof(LoadingController));
+		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
+		PlayerPrefs.DeleteKey("AgreeTerms");
+		MainLobbyController before = MainLobbyController.mc;
+		SceneManager.LoadScene("Title");
+		Frames(900, Shown<Popup_Agreement>);
+		foreach (UIToggle toggle in Popup_Agreement.instance.Toggles)
+			toggle.SendMessage("OnClick");
+		TitleController title = UnityEngine.Object.FindObjectOfType<TitleController>();
+		Frames(300, () => title.Step == TitleController.eStep.WaitTouch);
+		EventDelegate.Execute(title.BtStart.onClick);
+		Frames(900, Shown<UIServerItem>);
+		UnityEngine.Object.FindObjectOfType<UIServerItem>().SendMessage("OnClick");
+		Frames(900, () => MainLobbyController.mc != null && MainLobbyController.mc != before && MainLobbyController.mc.bCompleteRefresh);
+		return MainLobbyController.mc;
+	}
+
+	[Fact]
+	public void TitleToLobby_AsAGuest_TopInfoShowsTheAccountFromTheServer()
+	{
+		MainLobbyController mc = EnterLobby();
+
+		Assert.NotNull(mc);
+		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+		Assert.Equal("Guest", mc.lobby.uiAccount.LbName.text);
+		string[] goods = mc.TopInfo.PropertyInfos.Select(p => p.LbCost.text).ToArray();
+		Assert.Contains("10,000", goods);	// gold
+		Assert.Contains("100", goods);		// crystals
+		Assert.Contains("10", goods);		// battle stones
+	}
+
+	[Fact]
+	public void LobbyNotice_TickedNotToday_IsNotShownAgainThatDay()
+	{
+		MainLobbyController mc = MainLobbyController.mc != null && MainLobbyController.mc.lobby != null ? MainLobbyController.mc : EnterLobby();
+		EncryptedPlayerPrefs.DeleteKey(Utility.PrefKeys.NoticeVersionKey);
+		Singleton<AccountInfo>.instance.SetNoticeData(7, "Maintenance at noon");
+		mc.lobby.DoNotice();
+		Frames(10, Shown<Popup_Notice>);
+		Assert.True(Shown<Popup_Notice>());
+		Assert.Equal("Maintenance at noon", Popup_Notice.instance.LbNoticeText.text);
+
+		Popup_Notice.instance.ChkNotSeeToday();
+		Popup_Notice.instance.CloseWindow();
+		Singleton<AccountInfo>.instance.SetNoticeData(7, "Maintenance at noon");
+		mc.lobby.DoNotice();
+		Frames(10, () => false);
+
+		Assert.False(Shown<Popup_Notice>());
+	}
+}
