@@ -141,6 +141,8 @@ public class ResourceManager : Singleton<ResourceManager>
 
         accountData = LoadStorage<AccountDataStorage>();
         balanceData = accountData?.BalanceData;
+        // The hero power formula reads its per-grade tables from HeroInfo.
+        if (accountData != null) { HeroInfo.HeroPowerValues = accountData.HeroPowerValues; HeroInfo.DKPowerValues = accountData.DKPowerValues; }
         arenaData = LoadStorage<ArenaDataStorage>();
         foreach (ResArenaInstructor r in Arr(arenaData?.ArenaInstructor)) dicInstructor[r.iLevel] = r;
         heroPriceData = LoadStorage<HeroPriceDataStorage>();
@@ -185,6 +187,9 @@ public class ResourceManager : Singleton<ResourceManager>
         treasureMaps = Arr(treasure?.TreasureMapsNormal);
         treasureMapsHell = treasure?.TreasureMapsHell;
         Singleton<AccountInfo>.instance.stage.SetTreasureStageNum(treasureMaps.Length);   // a slot per track, sized by the table
+        int continents = 0;
+        foreach (ResMap r in dicMap.Values) continents = Mathf.Max(continents, r.Continent);
+        Singleton<AccountInfo>.instance.stage.SetStoryContinentNum(continents);   // story progress per continent of the map table
         MissionDataStorage missions = LoadStorage<MissionDataStorage>();
         if (missions != null && missions.datas != null) listMissionGroup = new List<ResMissionGroup>(missions.datas);
 

@@ -89,6 +89,7 @@ namespace UnityEngine
             if (layout != null && layout.RootElement.TryGetProperty("$add", out var adds))
                 foreach (var a in adds.EnumerateArray())
                     if (FindClass(a.GetString()) is Type at && go.AddComponent(at) is Component ac) Serialization.Deserialize(ac, new HashSet<Type>(), 0);
+            Serialization.ResolveRefs();
             return go;
         }
 

@@ -142,7 +142,7 @@ namespace UnityEngine
         internal static void Deserialize(Component c, HashSet<Type> path, int depth, JsonElement? spec = null)
         {
             var file = FillFromFile(c);
-            if (spec.HasValue) FillFromJson(c, spec.Value.GetRawText());
+            if (spec.HasValue) FillFromJson(c, spec.Value.GetRawText(), c);
             // "$add" in a class's own file: components every object of that class carries (as [RequireComponent]).
             if (Find(file, "$add") is JsonElement req && req.ValueKind == JsonValueKind.Array)
                 foreach (var a in req.EnumerateArray())
@@ -209,6 +209,8 @@ namespace UnityEngine
             // "$tag" and "$layer": the tag and layer the editor gave that object.
             if (Find(spec, "$tag") is JsonElement tag) child.tag = tag.GetString();
             if (Find(spec, "$layer") is JsonElement layer) child.layer = layer.GetInt32();
+            // "$active": false for an object the editor left inactive (it wakes when first activated).
+            if (Find(spec, "$active") is JsonElement act) child.m_ActiveSelf = act.GetBoolean();
             // "$add": class names of further components the editor put on that object (e.g. a button's label).
             if (Find(spec, "$add") is JsonElement add && add.ValueKind == JsonValueKind.Array)
                 foreach (var a in add.EnumerateArray())
@@ -233,11 +235,12 @@ namespace UnityEngine
             var file = Path.Combine(EngineHost.ResourcesPath, c.GetType().Name + ".json");
             if (!File.Exists(file)) return null;
             string json = File.ReadAllText(file);
-            FillFromJson(c, json);
+            FillFromJson(c, json, c);
             using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             return doc.RootElement.Clone();
         }
-        internal static void FillFromJson(object target, string json)
+        // owner: the component being deserialized; references inside its lists are resolved by ResolveRefs.
+        internal static void FillFromJson(object target, string json, Component owner = null)
         {
             using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             if (doc.RootElement.ValueKind != JsonValueKind.Object) return;
@@ -246,8 +249,49 @@ namespace UnityEngine
             {
                 var f = Array.Find(fields, x => x.Name == p.Name);
                 if (f == null || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType())) continue;
+                if (owner != null && p.Value.ValueKind == JsonValueKind.Array && RefElement(f.FieldType) is Type et) { f.SetValue(target, RefList(f.FieldType, et, p.Value, owner)); continue; }
                 try { f.SetValue(target, JsonSerializer.Deserialize(p.Value.GetRawText(), f.FieldType, s_Json)); }
                 catch (Exception e) { Debug.LogWarning("JSON field " + p.Name + " of " + target.GetType().Name + ": " + e.Message); }
+            }
+        }
+
+        // A list of a serializable class holding references, e.g. "onClick": [{"mTarget": "" or "Path/From/Root[:Class]", "mMethodName": "OnClickX"}]: set by ResolveRefs once the tree is built.
+        static readonly List<(object obj, FieldInfo f, Component owner, string path)> s_Refs = new List<(object, FieldInfo, Component, string)>();
+        static Type RefElement(Type t)
+        {
+            var et = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+            return et != null && !typeof(Object).IsAssignableFrom(et) && Serializable(et) && et.IsClass && et != typeof(string) && Array.Exists(Fields(et), f => typeof(Object).IsAssignableFrom(f.FieldType)) ? et : null;
+        }
+        static object RefList(Type ft, Type et, JsonElement items, Component owner)
+        {
+            var l = new List<object>();
+            foreach (var item in items.EnumerateArray())
+            {
+                var e = New(et);
+                FillFromJson(e, item.GetRawText(), owner);
+                foreach (var f in Fields(et))
+                    if (typeof(Object).IsAssignableFrom(f.FieldType) && item.ValueKind == JsonValueKind.Object && item.TryGetProperty(f.Name, out var r) && r.ValueKind == JsonValueKind.String) s_Refs.Add((e, f, owner, r.GetString()));
+                l.Add(e);
+            }
+            if (ft.IsArray) { var a = Array.CreateInstance(et, l.Count); for (int i = 0; i < l.Count; i++) a.SetValue(l[i], i); return a; }
+            var list = (IList)Activator.CreateInstance(ft);
+            foreach (var e in l) list.Add(e);
+            return list;
+        }
+        // Called once a prefab or scene object tree is complete.
+        internal static void ResolveRefs()
+        {
+            var refs = s_Refs.ToArray();
+            s_Refs.Clear();
+            foreach (var (obj, f, owner, r) in refs)
+            {
+                int k = r.LastIndexOf(':');
+                string path = k < 0 ? r : r.Substring(0, k);
+                var t = owner.transform.root.Find(path);
+                Type want = k < 0 ? f.FieldType : Runtime.FindType(r.Substring(k + 1));
+                Object v = t == null || want == null ? null : want == typeof(GameObject) ? t.gameObject : want == typeof(Transform) ? t : t.gameObject.GetComponent(want);
+                if (v != null && f.FieldType.IsInstanceOfType(v)) f.SetValue(obj, v);
+                else Debug.LogWarning("Reference '" + r + "' in " + owner.name + "/" + owner.GetType().Name + " found nothing.");
             }
         }
     }

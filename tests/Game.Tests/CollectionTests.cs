@@ -26,7 +26,7 @@ public class CollectionTests
 		}
 	}
 
-	/// <summary>The server stand-in in this process, and the account's log-in loads replied once.</summary>
+	/// <summary>The server stand-in in this process (started once).</summary>
 	static void StartServer()
 	{
 		if (server != null) return;
@@ -38,9 +38,19 @@ public class CollectionTests
 		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
 		Thread.Sleep(500);
 		server = "http://127.0.0.1:" + port + "/";
+	}
+
+	/// <summary>The account as a fresh log-in leaves it (whatever other tests left behind): cleared as the world entry does, then its loads replied.</summary>
+	static void LogIn()
+	{
+		StartServer();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
-		EngineHost.ResourcesPath = Path.Combine(dir, "Resources");
+		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
+		TutorialManager.isTutorial = false;
+		UIHeroMngMain.IsVisit = false;
+		Singleton<AccountInfo>.instance.Clear();
+		Singleton<AccountInfo>.instance.DeathKnightHeroes.Clear();
 		foreach (PacketCode code in new[] { PacketCode.COMM_PROTOCOL_SELECT_WORLD, PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO,
 			PacketCode.COMM_PROTOCOL_LOAD_STORYMODE_STAGE, PacketCode.COMM_PROTOCOL_LOAD_PICTORIAL_BOOK, PacketCode.COMM_PROTOCOL_LOADSPELL, PacketCode.COMM_PROTOCOL_LOAD_FRIEND_LIST })
 			Reply(code);
@@ -58,7 +68,7 @@ public class CollectionTests
 	/// <summary>The lobby after log-in, loaded afresh.</summary>
 	static MainLobbyController Lobby()
 	{
-		StartServer();
+		LogIn();
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
 		Frames(5);
@@ -161,7 +171,6 @@ public class CollectionTests
 	public void Creator_CreditsScrollToTheEndAndTheLogoCallsTheBoss()
 	{
 		UICreator screen = Open<UICreator>(eUI.UI_CREATOR);
-		screen.transform.Find("Boss").gameObject.SetActive(false); // hidden in the prefab
 		Transform mover = screen.transform.Find("Mover");
 		Frames(30);
 		Assert.True(mover.localPosition.y > -475f);

@@ -59,7 +59,11 @@ public class GuildTests
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
 		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		EngineHost.RegisterScene("Loading", typeof(LoadingController));
 		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
+		EngineHost.DefaultSceneRoot = _ => typeof(SceneController);
+		Singleton<VersionChecker>.instance.dllURL = server + "dll/BattleCalc.dll";
+		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
 		Load(PacketCode.COMM_PROTOCOL_SELECT_WORLD, "COMM_PROTOCOL_SELECT_WORLD");
 		if (Singleton<AccountInfo>.instance.Heroes.Count == 0) Load(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, "COMM_PROTOCOL_LOAD_HERO_INFO");
 		return LobbyScene();
@@ -111,6 +115,11 @@ public class GuildTests
 		Step("raid practice go", () => { Fill(); mc.GetUI(eUI.UI_PARTY).SendMessage("OnClick_BattleStart"); }, 30);
 		Step("confirm", () => GameObject.Find("UI Root/Camera/PopupMessagebox(Clone)").SendMessage("OnClick_Confirm"), 30);
 		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+		Frames(30 * 90, () => GameController.gc != null && GameController.gc.battleState == GameController.BattleState.BattleExit);
+		Console.WriteLine("battle " + (GameController.gc != null ? GameController.gc.GetType().Name + " " + GameController.gc.battleState : "none") + " scene " + SceneManager.GetActiveScene().name);
+		Frames(30 * 10);
+		Console.WriteLine(Screen());
+		return;
 		mc = LobbyScene();
 		Step("war", () => mc.lobby.OnClick_GuildWar(), 120);
 		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);

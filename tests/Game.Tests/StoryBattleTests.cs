@@ -5,31 +5,32 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using PD.Common;
 using Xunit;
 
-/// <summary>A story stage played from the party screen's start to the result window's end reply.</summary>
+/// <summary>
+/// A story stage as the party screen starts it: the loading scene fetches the server's battle
+/// calculation, the map scene's controller spawns both sides, they fight until one falls, and the
+/// result window's end request comes back into the account. The game server stand-in runs in-process.
+/// </summary>
 public class StoryBattleTests
 {
 	static string StartServer()
 	{
-		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-		var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
-		int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
-		string dir = AppContext.BaseDirectory;
-		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
+		int Free() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
+		string dir = AppContext.BaseDirectory, port = Free().ToString();
+		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+		string[] args = { "--port", port, "--tcp-port", Free().ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
 		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
 		Thread.Sleep(500);
 		return "http://127.0.0.1:" + port + "/";
 	}
 
-	static void Frames(int n, Func<bool> until = null)
+	static void Frames(int n, Func<bool> until)
 	{
-		for (int i = 0; i < n && (until == null || !until()); i++)
+		for (int i = 0; i < n && !until(); i++)
 		{
 			EngineHost.RunFrame(1f / 30f);
 			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
@@ -37,45 +38,44 @@ public class StoryBattleTests
 	}
 
 	[Fact]
-	public void StoryStage_OneSideFalls_AndTheEndReplyReachesTheAccount()
+	public void StoryStage_EnemiesFall_AndTheEndReplyReachesTheAccount()
 	{
 		if (Environment.GetEnvironmentVariable("BATTLERUN_LOG") is string lp) Console.SetOut(new StreamWriter(lp) { AutoFlush = true });
-		string server = StartServer();
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
 		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		EngineHost.RegisterScene("Title", typeof(TitleController));
-		EngineHost.RegisterScene("Loading", typeof(LoadingController));
-		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
+		EngineHost.RegisterScene(LoadingController.LoadingScene, typeof(LoadingController));
 		EngineHost.DefaultSceneRoot = _ => typeof(SceneController);
 
 		VersionChecker vc = Singleton<VersionChecker>.instance;
 		vc.StartCoroutine(vc.CheckVersion());
 		Frames(300, () => vc.isChecked);
-		Console.WriteLine("dll " + vc.dllURL + " " + vc.className);
-		ErrorCode got = ErrorCode.Network_Fail;
-		((NetWork_LoadHeroInfo)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, c => got = c)).Send();
-		Frames(300, () => got == ErrorCode.SUCCESS);
-		Assert.Equal(ErrorCode.SUCCESS, got);
+		ErrorCode world = ErrorCode.Network_Fail, heroes = ErrorCode.Network_Fail, end = ErrorCode.Network_Fail;
+		((NetWork_SelectWorld)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_SELECT_WORLD, c => world = c))
+			.Send(new NetWork_AuthCheck.SServer { WorldIndex = 1, DBIndex = 1, UserSeq = 1001 }, "Guest", 1);
+		Frames(300, () => world == ErrorCode.SUCCESS);
+		((NetWork_LoadHeroInfo)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, c => heroes = c)).Send();
+		Frames(300, () => heroes == ErrorCode.SUCCESS);
 
+		// What the world map and the party screen set before the loading scene (UIPartyMng_Normal.CompletedFadeOut).
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		account.PartyManager.ChangePartyType(eBattleMode.STORY);
 		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
 		ResMap map = Singleton<ResourceManager>.instance.GetResMap(1001);
-		Console.WriteLine("map " + map.Index + " scene " + map.SceneName + " spawn " + map.SpawnIndex);
-		for (int m = 1001; m < 1100; m++) { var mm = Singleton<ResourceManager>.instance.GetResMap(m); if (mm != null) Console.WriteLine("MAP " + m + " " + mm.SceneName + " spawn " + mm.SpawnIndex + " cont " + mm.Continent + " st " + mm.Stage + " mode " + mm.Mode); }
-		Singleton<SpawnManager>.instance.SetSpawnData(map.SpawnIndex);
-		for (int a = 0; a < 5; a++) foreach (var sd in Singleton<SpawnManager>.instance.GetAreaSpawnData(a)) Console.WriteLine("SPAWN area " + sd.AreaIndex + " sp " + sd.SpawnPointIndex + " unit " + sd.UnitIndex + " lv " + sd.UnitLevel + " wave " + sd.Wave + " t " + sd.SpawnTime);
 		SceneController.SetMapInfo(map, eBattleMode.STORY);
 		LoadingController.SetLoadSceneInfo(map);
-		for (int i = 0; i < account.PartyManager.party.GetSlotCount(); i++) Console.WriteLine("SLOT " + i + " " + account.PartyManager.party.GetPartySlotUID(i, true));
 		SceneManager.LoadScene(LoadingController.LoadingScene);
 
-		Frames(10);
-		Console.WriteLine("calc " + CalculateGameManager.instance.GetCalculateGame());
-		Console.WriteLine("CAM " + UnityEngine.Object.FindObjectsOfType<CameraMover>().Length + " SPS " + (GameObject.Find("SpawnPoints") != null) + " scene " + SceneManager.GetActiveScene().name);
-		foreach (var u in UnityEngine.Object.FindObjectsOfType<Unit>()) Console.WriteLine("UNIT " + u.name + " cc " + (u.characterCtrl != null) + " stat " + (u.stat != null) + " tag " + u.tag + " hp " + u.GetHP() + " ai " + u.GetAIState());
-		Frames(30 * 120, () => GameController.gc != null && GameController.gc.battleState == GameController.BattleState.BattleExit);
-		Console.WriteLine("state " + (GameController.gc != null ? GameController.gc.battleState.ToString() : "no gc"));
-		Frames(30 * 20);
+		NetWork_StoryModeEnd endRequest = null;
+		Frames(30 * 120, () => (endRequest = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_STORYMODE_END) as NetWork_StoryModeEnd) != null
+			&& account.account.Gold != 10000);
+
+		Assert.NotNull(CalculateGameManager.instance.GetCalculateGame());
+		Unit[] units = UnityEngine.Object.FindObjectsOfType<Unit>();
+		Assert.Equal(2, units.Count(u => u.GetTeamIndex() == 1));
+		Assert.All(units.Where(u => u.GetTeamIndex() == 1), u => Assert.True(u.isDied));
+		Assert.Contains(units, u => u.GetTeamIndex() == 0 && !u.isDied);
+		Assert.Equal(GameController.BattleState.BattleExit, GameController.gc.battleState);
+		Assert.Equal(10400, account.account.Gold);   // the end reply's now_gold
+		Assert.Equal(400, endRequest.IncGold);
 	}
 }

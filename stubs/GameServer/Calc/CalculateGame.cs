@@ -18,7 +18,8 @@ namespace BattleCalc
 		bool bChecked;
 
 		public void Init() { ghosts.Clear(); bChecked = false; }
-		public IEnumerator End(GameController gc) { yield return null; }
+		// The battle's last step (GameController.BattleTick): the controller closes it (result window, end request).
+		public IEnumerator End(GameController gc) { yield return null; gc.Exit(); }
 		public IEnumerator WhySoSerious() { bChecked = true; yield return null; }
 		public void NetEnd(NetWork_Base net)
 		{

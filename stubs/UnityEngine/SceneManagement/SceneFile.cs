@@ -22,6 +22,7 @@ namespace UnityEngine.SceneManagement
             using var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             if (doc.RootElement.TryGetProperty("objects", out var objects))
                 foreach (var o in objects.EnumerateArray()) roots.Add(Make(o, null));
+            Serialization.ResolveRefs();
         }
 
         static GameObject Make(JsonElement spec, Transform parent)
@@ -46,7 +47,7 @@ namespace UnityEngine.SceneManagement
                     foreach (var f in Serialization.Fields(t))
                         if (f.GetValue(comp) == null && !typeof(Object).IsAssignableFrom(f.FieldType))
                             f.SetValue(comp, f.FieldType == typeof(string) ? "" : f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType, true));
-                    Serialization.FillFromJson(comp, c.Value.GetRawText());
+                    Serialization.FillFromJson(comp, c.Value.GetRawText(), comp);
                     foreach (var v in c.Value.EnumerateObject())
                     {
                         PropertyInfo pi = t.GetProperty(v.Name, BindingFlags.Instance | BindingFlags.Public);

@@ -61,6 +61,7 @@ namespace UnityEngine.SceneManagement
             {
                 var c = root.AddComponent(rootType);
                 if (c != null) Serialization.Deserialize(c, new HashSet<Type>(), 0);
+                Serialization.ResolveRefs();
             }
             else Debug.LogError("Scene '" + name + "' has no root class.");
             // The scene's other objects (its scene file) are in place and awake when the root class wakes.
