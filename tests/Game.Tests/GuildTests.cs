@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 using PD.Common;
 using Xunit;
 
-/// <summary>Guild, guild raid, guild war and personal raid, opened from the lobby against the server stand-in.</summary>
+/// <summary>Guild, guild raid, guild war and personal raid, played from the lobby against the server stand-in.</summary>
 public class GuildTests
 {
 	static string server;
@@ -46,6 +46,7 @@ public class GuildTests
 		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + f + "}"), false);
 	}
 
+	// Texts of the active labels, one "path: text" per line.
 	static string Screen()
 	{
 		var sb = new StringBuilder();
@@ -54,7 +55,11 @@ public class GuildTests
 		return sb.ToString();
 	}
 
-	// The lobby after log-in: the select-world reply read, the lobby scene loaded.
+	static string Message() { return GameObject.Find("PopupMessagebox(Clone)/LbDesc")?.GetComponent<UILabel>().text; }
+	static void Confirm() { GameObject.Find("PopupMessagebox(Clone)").SendMessage("OnClick_Confirm"); Frames(30); }
+	static string Scene() { return SceneManager.GetActiveScene().name; }
+
+	// The lobby after log-in: the select-world reply read (no guild yet), the lobby scene loaded.
 	static MainLobbyController Lobby()
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
@@ -66,17 +71,27 @@ public class GuildTests
 		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
 		Load(PacketCode.COMM_PROTOCOL_SELECT_WORLD, "COMM_PROTOCOL_SELECT_WORLD");
 		if (Singleton<AccountInfo>.instance.Heroes.Count == 0) Load(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, "COMM_PROTOCOL_LOAD_HERO_INFO");
-		return LobbyScene();
-	}
-
-	static MainLobbyController LobbyScene()
-	{
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
 		Frames(5);
 		return MainLobbyController.mc;
 	}
 
+	// The guild building, its create tab and the make popup, as the player fills it.
+	static UIGuildMng MakeGuild(MainLobbyController mc, string name)
+	{
+		mc.MapController2D.OnClickGuildMng();
+		Frames(30);
+		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
+		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
+		Popup_GuildMake.instance.Input_GuildName.value = name;
+		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
+		Popup_GuildMake.instance.OnClick_Confirm();
+		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
+		return guild;
+	}
+
+	// The player's heroes shared out over the party's teams.
 	static void Fill()
 	{
 		PartyManager pm = Singleton<AccountInfo>.instance.PartyManager;
@@ -90,49 +105,195 @@ public class GuildTests
 		pm.SetCurPartyNumber(0);
 	}
 
-	static void PlayerClick(GameObject go) { go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver); }
-
-	static void Step(string name, Action a, int frames = 60)
+	// Start on the open party screen; a not-full party asks first, and the player fights anyway.
+	static void StartBattle(MonoBehaviour party)
 	{
-		Console.WriteLine("--- " + name);
-		try { a(); Frames(frames); } catch (Exception e) { Console.WriteLine(e); }
-		Console.WriteLine(Screen().Replace("\r", ""));
+		party.SendMessage("OnClick_BattleStart");
+		Frames(10);
+		if (GameObject.Find("PopupMessagebox(Clone)") != null) Confirm();
+		Frames(90, () => Scene() != "MainLobby");
 	}
 
 	[Fact]
-	public void Probe()
+	public void Guild_FindThenMake_TheInfoPageShowsTheGuildAndItsMembers()
 	{
-		var w = new StreamWriter("/tmp/jobsD/probe.log") { AutoFlush = true };
-		Console.SetOut(w);
 		MainLobbyController mc = Lobby();
-		Step("guild", () => mc.MapController2D.OnClickGuildMng());
-		var g = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
-		Step("create tab", () => g.Tabs.OnClickTabs(g.Tabs.TabSprites[5].gameObject));
-		Step("make", () => { Popup_GuildMake.instance.Input_GuildName.value = "DawnRiders"; Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome"; Popup_GuildMake.instance.OnClick_Confirm(); }, 120);
-		Step("raid", () => { mc.PopUIStack(); mc.lobby.OnClick_GuildRaid(); }, 90);
-		var r = (UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID);
-		Step("raid practice", () => r.MainPage.OnClickPracticeMode(), 90);
-		Step("raid practice go", () => { Fill(); mc.GetUI(eUI.UI_PARTY).SendMessage("OnClick_BattleStart"); }, 30);
-		Step("confirm", () => GameObject.Find("UI Root/Camera/PopupMessagebox(Clone)").SendMessage("OnClick_Confirm"), 30);
-		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
-		Frames(30 * 90, () => GameController.gc != null && GameController.gc.battleState == GameController.BattleState.BattleExit);
-		Console.WriteLine("battle " + (GameController.gc != null ? GameController.gc.GetType().Name + " " + GameController.gc.battleState : "none") + " scene " + SceneManager.GetActiveScene().name);
-		Frames(30 * 10);
-		Console.WriteLine(Screen());
-		return;
-		mc = LobbyScene();
-		Step("war", () => mc.lobby.OnClick_GuildWar(), 120);
+		mc.MapController2D.OnClickGuildMng();
+		Frames(30);
+		Assert.Contains("GuildFind/WrapContent/guild_001/LbGuildName: Night Watch", Screen());
+
+		MakeGuild(mc, "DawnRiders");
+
+		Assert.Equal(501, Singleton<AccountInfo>.instance.guild.uid);
+		Assert.Equal(9500, Singleton<AccountInfo>.instance.account.Gold);
+		string screen = Screen();
+		Assert.Contains("GuildInfo/LbGuildName: Local Guild", screen);
+		Assert.Contains("GuildInfo/LbMyGrade: Guild master", screen);
+		Assert.Contains("GuildInfo/WrapContent/member_000/LbNickname: Rival", screen);
+	}
+
+	[Fact]
+	public void GuildMake_ANameWithASpaceIsRefused()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "Dawn Riders");
+		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
+		Assert.Equal("Guild fail info", Message());
+		Confirm();
+	}
+
+	[Fact]
+	public void GuildMake_GoldShortOfTheCostIsRefused()
+	{
+		MainLobbyController mc = Lobby();
+		Singleton<AccountInfo>.instance.account.Gold = 100;
+		MakeGuild(mc, "DawnRiders");
+		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
+		Assert.Equal("Guild low gold", Message());
+		Confirm();
+	}
+
+	[Fact]
+	public void GuildMain_NotAMemberReply_LeavesTheGuild()
+	{
+		Lobby();
+		Singleton<AccountInfo>.instance.guild.uid = 501;
+		ErrorCode got = ErrorCode.SUCCESS;
+		Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOADGUILD_MAIN, c => got = c);
+		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":" + (int)ErrorCode.ERROR_not_guild_member + ",\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_LOADGUILD_MAIN + "}"), false);
+		Assert.Equal(ErrorCode.ERROR_not_guild_member, got);
+		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
+	}
+
+	[Fact]
+	public void GuildRaid_BossPageThenPractice_StartsThePracticeBattle()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "DawnRiders");
+		mc.PopUIStack();
+		mc.lobby.OnClick_GuildRaid();
+		Frames(60);
+		string screen = Screen();
+		Assert.Contains("MainPage/LbBossname: Monster 5001", screen);
+		Assert.Contains("MainPage/uiMembers/LbMyPracticeCount: (5/5)", screen);
+
+		((UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID)).MainPage.OnClickPracticeMode();
+		Frames(30);
+		Fill();
+		StartBattle(mc.GetUI(eUI.UI_PARTY));
+
+		Assert.Equal(eBattleMode.GUILDRAID_PRACTICE, SceneController.Mode);
+		Assert.Equal(2001, SceneController.MapInfo.Index);
+		Assert.Equal(LoadingController.LoadingScene, Scene());
+	}
+
+	[Fact]
+	public void GuildRaid_NoPlaysLeft_TheStartIsRefused()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "DawnRiders");
+		mc.PopUIStack();
+		mc.lobby.OnClick_GuildRaid();
+		Frames(60);
+		Singleton<AccountInfo>.instance.guild.members[Singleton<NetWorkObject>.instance.m_UserSeq].RaidPlayCount = 0;
+		((UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID)).MainPage.OnClickStart();
+		Frames(30);
+		Fill();
+		mc.GetUI(eUI.UI_PARTY).SendMessage("OnClick_BattleStart");
+		Frames(30);
+		Assert.Equal("No enough play count", Message());
+		Assert.Equal("MainLobby", Scene());
+		Confirm();
+	}
+
+	[Fact]
+	public void GuildWar_AttackAGuild_AutoPartyAndStart()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "DawnRiders");
+		mc.PopUIStack();
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
 		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
-		Step("war crest", () => PlayerClick(war.transform.Find("Guild1").gameObject), 120);
-		Step("war attack", () => war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack(), 90);
-		Step("war battle", () => { Fill(); mc.GetUI(eUI.UI_GUILDWAR_PARTY).SendMessage("OnClick_BattleStart"); }, 30);
-		Step("confirm", () => GameObject.Find("UI Root/Camera/PopupMessagebox(Clone)").SendMessage("OnClick_Confirm"), 30);
-		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
-		mc = LobbyScene();
-		Step("personal", () => mc.lobby.OnClick_PersonalRaid(), 90);
-		Step("personal enter", () => ((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).OnClick_Enter(), 90);
-		Step("personal battle", () => { Fill(); mc.GetUI(eUI.UI_PARTY).SendMessage("OnClick_BattleStart"); }, 30);
-		Step("confirm", () => GameObject.Find("UI Root/Camera/PopupMessagebox(Clone)").SendMessage("OnClick_Confirm"), 30);
-		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+		Assert.Contains("UIGuildWar(Clone)/Guild1/LbName: Night Watch", Screen());
+
+		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
+		Frames(30);
+		Assert.Contains("UIGuildWarMap/LbGuildName: Night Watch", Screen());
+		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
+		Frames(60);
+		Assert.Equal(eUI.UI_GUILDWAR_PARTY, MainLobbyController.GetCurrentUI());
+		Assert.Contains("EnemySlots/LbDeckPower: 1,500", Screen());
+
+		MonoBehaviour party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
+		party.SendMessage("OnClick_AutoParty");
+		Confirm();
+		Assert.True(Singleton<AccountInfo>.instance.PartyManager.party.GetExistSlotCount() > 0);
+		StartBattle(party);
+
+		Assert.Equal(eBattleMode.GUILDWAR, SceneController.Mode);
+		Assert.Equal(LoadingController.LoadingScene, Scene());
+	}
+
+	[Fact]
+	public void GuildWar_NeverInAGuild_CannotEnter()
+	{
+		MainLobbyController mc = Lobby();
+		mc.lobby.OnClick_GuildWar();
+		Frames(10);
+		Assert.Equal("Guild war can not enter", Message());
+		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+		Confirm();
+	}
+
+	[Fact]
+	public void GuildWar_NoAttacksLeft_TheStartIsRefused()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "DawnRiders");
+		mc.PopUIStack();
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
+		Frames(30);
+		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
+		Frames(60);
+		Singleton<AccountInfo>.instance.account.GuildWarRemainCount = 0;
+		mc.GetUI(eUI.UI_GUILDWAR_PARTY).SendMessage("OnClick_BattleStart");
+		Frames(10);
+		Assert.Equal("Gw low attack count", Message());
+		Assert.Equal("MainLobby", Scene());
+		Confirm();
+	}
+
+	[Fact]
+	public void PersonalRaid_BossPageThenEnter_StartsTheRaidOnTheBossMap()
+	{
+		MainLobbyController mc = Lobby();
+		mc.lobby.OnClick_PersonalRaid();
+		Frames(30);
+		string screen = Screen();
+		Assert.Contains("UIPersonalRaidMng(Clone)/LbBossName: Monster 5001", screen);
+		Assert.Contains("UIPersonalRaidMng(Clone)/LbClearCount: (19/19)", screen);
+
+		((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).OnClick_Enter();
+		Frames(30);
+		Assert.Equal(eBattleMode.PERSONALRAID, SceneController.Mode);
+		Assert.Equal(2001, SceneController.MapInfo.Index);
+		Fill();
+		StartBattle(mc.GetUI(eUI.UI_PARTY));
+		Assert.Equal(LoadingController.LoadingScene, Scene());
+	}
+
+	[Fact]
+	public void PersonalRaid_NoBossOpen_EnterIsOff()
+	{
+		MainLobbyController mc = Lobby();
+		Singleton<AccountInfo>.instance.PersonalRaid.Status = SBigBossInfo.eStatus.None;
+		mc.lobby.OnClick_PersonalRaid();
+		Frames(30);
+		Assert.False(((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).BtEnter.isEnabled);
+		Assert.Contains("UIPersonalRaidMng(Clone)/LbRemainTime: 00:00:00", Screen());
 	}
 }
