@@ -62,14 +62,13 @@ public class SingletonUiInterface : MonoBehaviour
 	public void OpenWindow(object resultDele) { OpenWindow(resultDele as ResultDelegate); }
 
 	/// <summary>
-	/// Hides the window (bLive keeps it shown) and reports bConfirm to the delegate given to OpenWindow.
+	/// Hides the window (bLive: kept for the next open, as every window here is) and reports bConfirm to the delegate given to OpenWindow.
 	/// </summary>
 	public virtual void CloseWindow(bool bConfirm = false, bool bMuteCloseSound = false, bool bLive = false)
 	{
 		if (!bMuteCloseSound)
 			Singleton<SoundManager>.instance.Active(null, SoundKeys.sound_lobby_touch_close, eSoundType.SoundsUI);
-		if (!bLive)
-			cachedGameObject.SetActive(false);
+		cachedGameObject.SetActive(false);
 		ResultDelegate dele = resultDelegate;
 		resultDelegate = null;
 		if (dele != null)

@@ -12,6 +12,8 @@ public class TitleController : MonoBehaviour
 	public enum eStep { VersionCheck, Patch, Agreement, WaitTouch, Login, ServerSelect, SelectWorld, Done, Error }
 
 	static readonly string PrefKey_Agreement = "AgreeTerms";
+	/// <summary>The forced tutorial's battle map.</summary>
+	public static readonly int TutorialMapIndex = 1000;
 
 	public UISlider ProcessBar;
 	public UILabel LbProcess;
@@ -182,7 +184,14 @@ public class TitleController : MonoBehaviour
 		}
 		step = eStep.Done;
 		MainLobbyController.StackOpenUI.Clear();
-		LoadingController.SetLoadSceneInfo(null);
+		// A new account (the world's tutorial flag unset) plays the forced tutorial's battle before the lobby.
+		ResMap map = null;
+		if (TutorialManager.isTutorial && TutorialManager.instance.CurrentStep == TutorialManager.eTutorial.ForceTutorial)
+		{
+			map = Singleton<ResourceManager>.instance.GetResMap(TutorialMapIndex);
+			SceneController.SetMapInfo(map, eBattleMode.TUTORIAL);
+		}
+		LoadingController.SetLoadSceneInfo(map);
 		SceneManager.LoadScene(LoadingController.LoadingScene);
 	}
 }

@@ -14,13 +14,15 @@ using ClientNet;
 /// PacketCryptoServiceProvider and CLZF2) and answers `result` 0, the request's `protocol` and the
 /// fields of replies/&lt;PacketCode name&gt;.json where that file exists, encoded the same way.
 /// Usage: GameServer [--port 5080] [--tcp-port 50001] [--replies DIR] [--dll DIR]
+/// A --replies folder holds only what differs: each reply takes the default folder's fields, then its own.
 /// In reply files "{server}" stands for this server's HTTP address and "{host}" for its host; "{tcp_port}" (quoted) for its TCP port; "{now}" for the current time;
 /// keys starting with "//" are comments.
 /// </summary>
 static class Program
 {
     static int port = 5080, tcpPort = 50001;
-    static string replies = Path.Combine(AppContext.BaseDirectory, "replies");
+    static readonly string defaults = Path.Combine(AppContext.BaseDirectory, "replies");
+    static string replies = defaults;
     static string dlls = Path.Combine(AppContext.BaseDirectory, "dll");
     static readonly List<Stream> clients = new List<Stream>();
 
@@ -49,9 +51,10 @@ static class Program
 
     static string ServerURL { get { return "http://" + IPAddress.Loopback + ":" + port + "/"; } }
 
-    static string ReadFile(string name)
+    static string ReadFile(string name, string dir = null)
     {
-        string path = Path.Combine(replies, name);
+        string path = Path.Combine(dir ?? replies, name);
+        if (dir == null && !File.Exists(path)) path = Path.Combine(defaults, name);
         return File.Exists(path) ? File.ReadAllText(path).Replace("{server}", ServerURL).Replace("{host}", IPAddress.Loopback.ToString()).Replace("\"{tcp_port}\"", tcpPort.ToString()).Replace("{now}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")) : null;
     }
 
@@ -61,8 +64,8 @@ static class Program
         JsonObject reply = echo ? (JsonObject)request.DeepClone() : new JsonObject();
         reply["result"] = 0;
         reply["protocol"] = (int)code;
-        string file = ReadFile(code + ".json");
-        if (file != null)
+        foreach (string file in new[] { ReadFile(code + ".json", defaults), replies == defaults ? null : ReadFile(code + ".json", replies) })
+            if (file != null)
             foreach (KeyValuePair<string, JsonNode> field in JsonNode.Parse(file).AsObject())
                 if (!field.Key.StartsWith("//"))
                     reply[field.Key] = field.Value == null ? null : field.Value.DeepClone();

@@ -45,6 +45,9 @@ public class EventDelegate
 	public delegate void Callback();
 	[SerializeField] MonoBehaviour mTarget;
 	[SerializeField] string mMethodName;
+	// The arguments the editor set for the method (e.g. the item a button stands for).
+	[SerializeField] Parameter[] mParameters;
+	[Serializable] public class Parameter { public Object obj; }
 	Callback mCallback;
 	public bool oneShot;
 
@@ -68,9 +71,10 @@ public class EventDelegate
 	{
 		if (mCallback != null) { mCallback(); return true; }
 		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
-		var m = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+		int n = mParameters == null ? 0 : mParameters.Length;
+		var m = Array.Find(mTarget.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), x => x.Name == mMethodName && x.GetParameters().Length == n);
 		if (m == null) return false;
-		m.Invoke(mTarget, null);
+		m.Invoke(mTarget, n == 0 ? null : Array.ConvertAll(mParameters, p => (object)p.obj));
 		return true;
 	}
 

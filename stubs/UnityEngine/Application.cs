@@ -35,7 +35,7 @@ namespace UnityEngine
 
     public sealed class PlayerPrefs
     {
-        static System.Collections.Generic.Dictionary<string, (char type, string value)> s_Data;
+        internal static System.Collections.Generic.Dictionary<string, (char type, string value)> s_Data;
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
         static System.Collections.Generic.Dictionary<string, (char type, string value)> Data
         {

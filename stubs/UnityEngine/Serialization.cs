@@ -160,14 +160,16 @@ namespace UnityEngine
                 JsonElement? sub = Find(spec, f.Name) ?? Find(file, f.Name);
                 // null: a reference the asset leaves empty (a prefab's field that the script fills from the scene).
                 if (sub?.ValueKind == JsonValueKind.Null) continue;
-                if (ft.IsArray && Wirable(ft.GetElementType()))
+                // An array or a List<> of components: the children the JSON names.
+                if (ObjectList(ft) is Type et && Wirable(et))
                 {
-                    if (f.GetValue(c) is object[] cur0 && Array.Exists(cur0, o => o is Object u && u) || sub?.ValueKind != JsonValueKind.Array) continue;
+                    if (f.GetValue(c) is IList cur0 && System.Linq.Enumerable.Any(System.Linq.Enumerable.Cast<object>(cur0), o => o is Object u && u) || sub?.ValueKind != JsonValueKind.Array) continue;
                     var items = new List<JsonElement>(sub.Value.EnumerateArray());
-                    var arr = Array.CreateInstance(ft.GetElementType(), items.Count);
+                    var arr = Array.CreateInstance(et, items.Count);
                     for (int i = 0; i < items.Count; i++)
-                        arr.SetValue(WireChild(c, ft.GetElementType(), items[i].ValueKind == JsonValueKind.String ? items[i].GetString() : f.Name + i, path, depth, items[i].ValueKind == JsonValueKind.Object ? items[i] : (JsonElement?)null), i);
-                    f.SetValue(c, arr);
+                        arr.SetValue(WireChild(c, et, items[i].ValueKind == JsonValueKind.String ? items[i].GetString() : f.Name + i, path, depth, items[i].ValueKind == JsonValueKind.Object ? items[i] : (JsonElement?)null), i);
+                    if (ft.IsArray) f.SetValue(c, arr);
+                    else { var l = (IList)Activator.CreateInstance(ft); foreach (var o in arr) l.Add(o); f.SetValue(c, l); }
                     continue;
                 }
                 if (!Wirable(ft)) continue;
@@ -183,6 +185,7 @@ namespace UnityEngine
             }
             path.Remove(c.GetType());
         }
+        static Type ObjectList(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
         static bool Wirable(Type ft) => ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (!s_EngineBase.Contains(ft) || ft == typeof(Transform));
         static JsonElement? Find(JsonElement? spec, string name) => spec?.ValueKind == JsonValueKind.Object && spec.Value.TryGetProperty(name, out var v) ? v : (JsonElement?)null;
         static object WireChild(Component owner, Type ft, string name, HashSet<Type> path, int depth, JsonElement? spec)
@@ -215,16 +218,25 @@ namespace UnityEngine
             if (Find(spec, "$add") is JsonElement add && add.ValueKind == JsonValueKind.Array)
                 foreach (var a in add.EnumerateArray())
                 {
-                    // "Name/Class" puts the component on a child object of that name.
-                    string[] p = a.GetString().Split('/');
+                    // "Name/Class" puts the component on a child object of that name ("A/B/Class" deeper down; a child
+                    // of that name already made is taken).
+                    // An entry may be an object: {"$class": "Name/Class", its fields...} (e.g. a button's onClick).
+                    bool obj = a.ValueKind == JsonValueKind.Object;
+                    string[] p = (obj ? a.GetProperty("$class") : a).GetString().Split('/');
                     var on = child;
-                    if (p.Length > 1) { on = new GameObject(p[0]); on.transform.SetParent(child.transform, false); }
+                    for (int i = 0; i < p.Length - 1; i++)
+                    {
+                        var next = i < p.Length - 2 ? on.transform.Find(p[i])?.gameObject : null;
+                        if (next == null) { next = new GameObject(p[i]); next.transform.SetParent(on.transform, false); }
+                        on = next;
+                    }
                     // An editor-put component is deserialized like the others (its own fields wired).
-                    if (Runtime.FindType(p[p.Length - 1]) is Type at && typeof(Component).IsAssignableFrom(at) && on.AddComponent(at) is Component added) Deserialize(added, path, depth + 1);
+                    if (Runtime.FindType(p[p.Length - 1]) is Type at && typeof(Component).IsAssignableFrom(at) && on.AddComponent(at) is Component added) Deserialize(added, path, depth + 1, obj ? a : (JsonElement?)null);
                 }
             if (ft == typeof(GameObject)) return child;
             if (ft == typeof(Transform)) return child.transform;
-            var comp = child.AddComponent(ft);
+            // A component that "$add" already put there (or one it required) is the one linked.
+            var comp = child.GetComponent(ft) is Component had && had ? had : child.AddComponent(ft);
             if (comp != null) Deserialize(comp, path, depth + 1, spec);
             return comp;
         }
@@ -248,7 +260,7 @@ namespace UnityEngine
             foreach (var p in doc.RootElement.EnumerateObject())
             {
                 var f = Array.Find(fields, x => x.Name == p.Name);
-                if (f == null || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType())) continue;
+                if (f == null || typeof(Object).IsAssignableFrom(f.FieldType) || ObjectList(f.FieldType) is Type lt && typeof(Object).IsAssignableFrom(lt)) continue;
                 if (owner != null && p.Value.ValueKind == JsonValueKind.Array && RefElement(f.FieldType) is Type et) { f.SetValue(target, RefList(f.FieldType, et, p.Value, owner)); continue; }
                 try { f.SetValue(target, JsonSerializer.Deserialize(p.Value.GetRawText(), f.FieldType, s_Json)); }
                 catch (Exception e) { Debug.LogWarning("JSON field " + p.Name + " of " + target.GetType().Name + ": " + e.Message); }

@@ -1,13 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Threading;
 using PD.Common;
 using UnityEngine;
 using Xunit;
+using static GameHost;
 
 /// <summary>
 /// Arena, arena cup and event map, played from the lobby's menu against the game server stand-in
@@ -15,49 +11,11 @@ using Xunit;
 /// </summary>
 public class ArenaTests
 {
-	static string server;
-
-	static void StartServer()
-	{
-		if (server == null)
-		{
-			var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-			var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
-			int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
-			string dir = AppContext.BaseDirectory;
-			MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-			string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-			new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-			Thread.Sleep(500);
-			server = "http://127.0.0.1:" + port + "/";
-		}
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-	}
-
-	static void Frames(int n, Func<bool> until = null)
-	{
-		for (int i = 0; i < n && (until == null || !until()); i++)
-		{
-			EngineHost.RunFrame(1f / 30f);
-			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
-		}
-	}
-
-	static ErrorCode Request(PacketCode code)
-	{
-		ErrorCode got = ErrorCode.Network_Fail;
-		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code, c => got = c);
-		packet.GetType().GetMethod("Send", Type.EmptyTypes).Invoke(packet, null);
-		Frames(300, () => got != ErrorCode.Network_Fail);
-		return got;
-	}
+	public ArenaTests() { Fresh(); }
 
 	// The lobby as the player reaches it: the account's heroes loaded, the lobby scene's root made.
 	static MainLobbyController Lobby()
 	{
-		StartServer();
 		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
 		MainLobbyController.StackOpenUI.Clear();
 		MainLobbyController mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
@@ -158,7 +116,6 @@ public class ArenaTests
 	[Fact]
 	public void EventMap_OpenWindowOffersTheTablesMap_ClosedWindowRefusesTheStart()
 	{
-		StartServer();
 		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_EVENT_MAP));
 		StageInfo stage = Singleton<AccountInfo>.instance.stage;
 		Assert.NotNull(stage.currentEventMap);

@@ -10,9 +10,10 @@ using Xunit;
 /// </summary>
 public class BattleTests
 {
+	public BattleTests() { GameHost.Fresh(); }
+
 	static ICalculateGame Calc()
 	{
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		if (CalculateGameManager.instance.GetCalculateGame() == null)
 		{
 			Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
@@ -33,7 +34,6 @@ public class BattleTests
 	[Fact]
 	public void SpawnSet_SplitByAreaWithItsUnits()
 	{
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		SpawnManager sm = Singleton<SpawnManager>.instance;
 		sm.SetSpawnData(3);
 		List<SpawnData> area0 = sm.GetAreaSpawnData(0);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -130,6 +131,35 @@ public class CollectionTests
 		Assert.False(Active(screen, "Category1"));
 	}
 
+	// #9 wiki: the hero screen's analysis button, the board tab, a like and the comments of a post
+	[Fact]
+	public void Wiki_BoardListsThePostsOfTheHeroAndALikeAndTheCommentsReachTheServer()
+	{
+		UIHeroMngMain heroes = Open<UIHeroMngMain>(eUI.UI_HERO);
+		Frames(30);
+		if (Popup_HeroAnalysis.IsInstantiate()) UnityEngine.Object.DestroyImmediate(Popup_HeroAnalysis.instance.gameObject);
+		heroes.OnClickAnalysis();
+		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
+		analysis.OnSelectTab((int)Popup_HeroAnalysis.eState.Board);
+		Frames(300, () => Active(analysis, "UIWikiList/WikiItemParents/UIWikiItem0"));
+
+		Component post = analysis.transform.Find("UIWikiList/WikiItemParents/UIWikiItem0");
+		Assert.Equal("Strong in the front row.", Text(post, "LbContents"));
+		Assert.Equal("Lv.5 Rival", Text(post, "LbUserInfo"));
+		Assert.False(Active(analysis, "UIWikiList/WikiItemParents/UIWikiItem1"));
+
+		post.GetComponent<UIWikiItem>().OnClickLike();
+		Frames(300, () => Text(post, "LbLikeCount") == "3");
+		Assert.Equal("3", Text(post, "LbLikeCount"));
+
+		post.GetComponent<UIWikiItem>().OnClickComment();
+		Popup_WikiComment comments = Popup_WikiComment.instance;
+		Frames(300, () => Active(comments, "UICommentList/WikiItemParents/UICommentItem0"));
+		Assert.Equal("Agreed.", Text(comments, "UICommentList/WikiItemParents/UICommentItem0/LbContents"));
+		comments.CloseWindow();
+		analysis.ClosePopup();
+	}
+
 	// #10 pictorial book
 	[Fact]
 	public void PictorialBook_BirthGradeOpensTheListOfItsHeroes()
@@ -164,6 +194,89 @@ public class CollectionTests
 		Frames(300, () => got != ErrorCode.Network_Fail);
 
 		Assert.Equal(ErrorCode.SUCCESS, got);
+	}
+
+	[Fact]
+	public void PictorialBook_RewardBoxClaimsTheOwnedAwakeningsReward()
+	{
+		Open<UIPictorialBook>(eUI.UI_PICTORIAL_BOOK);
+		Frames(5);
+		// Hero 1001 is gained (as a summon or a battle reward records it). Had it been in the log-in load, the grade page's
+		// red dots would have thrown: group 1001 has no birth grade digit (see the report).
+		PictorialBookInfo book = Singleton<AccountInfo>.instance.Pictorial;
+		book.SetAwaken(1001, 0);
+		Assert.True(book.CanTakeReward(1001, 0));
+
+		// The row's reward button opens this popup with the group's heroes (see the report: no hero row shows with the table's indices).
+		Popup_PictorialBookReward.instance.OpenPopup(new List<int> { 1001 });
+		Component row = Popup_PictorialBookReward.instance.transform.Find("Reward0");
+		Assert.True(Active(row, "SpBoxOpen"));
+		Assert.False(Active(Popup_PictorialBookReward.instance, "Reward1"));
+
+		row.GetComponent<UIPictorialBookRewardInfo>().OnSelectedBox();
+		Frames(300, () => !book.CanTakeReward(1001, 0));
+		Frames(30);
+
+		Assert.False(book.CanTakeReward(1001, 0));
+		Assert.True(book.HasHero(1001, 0));
+		Assert.False(Popup_PictorialBookReward.instance.gameObject.activeSelf);
+	}
+
+	// #22 friends: the manage tab
+	[Fact]
+	public void Friends_ManageTabAcceptsARequestAndSearchesByName()
+	{
+		UIFriendMng screen = Open<UIFriendMng>(eUI.UI_FRIENDS);
+		screen.OnSelectTab((int)UIFriendMng.eFriendTab.FRIEND_MANAGE);
+		Frames(300, () => screen.FriendManage.RecGrid.transform.childCount > 0);
+		Assert.False(screen.FriendGame.gameObject.activeSelf);
+		Assert.Equal("(1/30)", Text(screen, "FriendManage/LbWaitCount"));
+		Transform request = screen.FriendManage.WaitGrid.transform.GetChild(0);
+		Assert.Equal("Lv.5 Rival", Text(request, "LbName"));
+
+		request.GetComponent<UIFriendMember_Other>().OnClick_Accept();
+		Frames(300, () => Singleton<AccountInfo>.instance.DicFriends.ContainsKey(2001));
+		Frames(5);
+		Assert.True(Singleton<AccountInfo>.instance.DicFriends.ContainsKey(2001));
+		Assert.Equal("(0/30)", Text(screen, "FriendManage/LbWaitCount"));
+		Assert.False(request.gameObject.activeSelf);
+
+		// A name shorter than four bytes sends nothing; a longer one lists the match.
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+		screen.FriendManage.InputName.value = "abc";
+		screen.FriendManage.OnClick_FindFriend();
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		screen.FriendManage.InputName.value = "Stranger";
+		screen.FriendManage.OnClick_FindFriend();
+		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
+		Frames(60);
+		Assert.Equal("Lv.3 Stranger", Text(screen.FriendManage.RecGrid.transform.GetChild(0), "LbName"));
+	}
+
+	[Fact]
+	public void Friends_DeleteDropsTheFriendAndAVisitShowsTheirHeroes()
+	{
+		UIFriendMng screen = Open<UIFriendMng>(eUI.UI_FRIENDS);
+		Frames(5);
+		UIFriendMember friend = screen.transform.Find("FriendGame/WrapContent/member_000").GetComponent<UIFriendMember>();
+		Assert.Equal("Lv.4 Friend", Text(friend, "LbName"));
+
+		friend.OnClickDelete();
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(300, () => Singleton<AccountInfo>.instance.DicFriends.Count == 0);
+		Frames(5);
+		Assert.Equal("Friend (00/30)", Text(screen, "FriendGame/LbFriendCount"));
+
+		Popup_VisitUser.instance.OpenPopup(2001, 1, "Rival", 5, 1001, 3, 3, 0);
+		Assert.Equal("Lv.5 Rival", Text(Popup_VisitUser.instance, "LbAccoutInfo"));
+		Popup_VisitUser.instance.OnClick_VisitUser();
+		Frames(300, () => UIHeroMngMain.IsVisit);
+		Frames(30);
+
+		UIHeroMngMain visited = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
+		Assert.True(visited.gameObject.activeInHierarchy);
+		Assert.Contains(visited.SelectedHeroInfo.uid, new long[] { 201, 202 }); // the visited account's heroes
+		Assert.False(visited.RightButtons.activeSelf);
 	}
 
 	// #24 creator

@@ -1,13 +1,9 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using PD.Common;
 using Xunit;
+using static GameHost;
 
 /// <summary>
 /// Star dungeon, treasure house and shop, laboratory, destiny temple and kabbalah, death knight:
@@ -15,40 +11,12 @@ using Xunit;
 /// </summary>
 public class DungeonTests
 {
-	static string server;
-	static void StartServer()
-	{
-		if (server == null)
-		{
-			int Free() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
-			int port = Free(), tcp = Free();
-			string dir = AppContext.BaseDirectory;
-			MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-			string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-			new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-			Thread.Sleep(500);
-			server = "http://127.0.0.1:" + port + "/";
-		}
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-	}
-
-	static void Frames(int n, Func<bool> until = null)
-	{
-		for (int i = 0; i < n && (until == null || !until()); i++)
-		{
-			EngineHost.RunFrame(1f / 30f);
-			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
-		}
-	}
+	public DungeonTests() { Fresh(); }
 
 	// The lobby scene's root, then the menu opened as a lobby button opens it.
 	static T Open<T>(eUI ui) where T : MonoBehaviour
 	{
-		StartServer();
 		MainLobbyController.StackOpenUI.Clear();
-		Func<string, Type> other = EngineHost.DefaultSceneRoot;
-		EngineHost.DefaultSceneRoot = name => name == "MainLobby" ? typeof(MainLobbyController) : other?.Invoke(name);
 		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
 		Frames(3);
 		MainLobbyController mc = MainLobbyController.mc;
@@ -124,5 +92,61 @@ public class DungeonTests
 		string screen = Screen(ui);
 		Assert.Contains(ResourceManager.instance.GetResItem(1).Name, screen);
 		Assert.Contains(ResourceManager.instance.GetResItem(2).Name, screen);
+	}
+
+	// The account's heroes as the log-in loads them (the server stand-in's reply).
+	static void LoadHeroes()
+	{
+		TutorialManager.isTutorial = false;
+		ErrorCode got = ErrorCode.Network_Fail;
+		((NetWork_LoadHeroInfo)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, c => got = c)).Send();
+		Frames(300, () => got != ErrorCode.Network_Fail);
+		Assert.Equal(ErrorCode.SUCCESS, got);
+	}
+
+	[Fact]
+	public void DeathKnight_ShowsTheLinesDeathKnightAndEnchantsTheOwnedHero()
+	{
+		LoadHeroes();
+		// Plus a grade-3 hero of the birth-grade-3 group that the growth price consumes (index 3xxxxxxx).
+		JSONObject reply = JSONObject.Create("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":9,\"hero_index\":30001002,\"grade\":3,\"level\":1}]}");
+		foreach (HeroInfo h in AccountInfo.instance.Heroes.Values) reply.GetField("HeroInfo").Add(JSONObject.Create("{\"hero_seq\":" + h.uid + ",\"hero_index\":" + h.heroIndex + ",\"grade\":" + h.grade + ",\"level\":1}"));
+		AccountInfo.instance.Heroes.Clear();   // as the request's Send does
+		new NetWork_LoadHeroInfo().Recv(reply.ToString());
+		AccountInfo.instance.account.Gold = 10000;
+		UIDeathKnightMain ui = Open<UIDeathKnightMain>(eUI.UI_DEATH_KNIGHT);
+		Frames(3);
+		// The knight's line: its death knight (2001) listed, the owned knight the target.
+		UIHeroInfo row = ui.transform.Find("uiOwnHeroList/WrapContent/UIHeroInfo_000").GetComponent<UIHeroInfo>();
+		Assert.Equal(ResourceManager.instance.GetResCreature(2001).IconName, row.transform.Find("SpUnitIcon").GetComponent<UISprite>().spriteName);
+
+		ui.OnClickDeathKnightControl();
+		string prices = Screen(ui.transform.Find("uiDeathKnightControl/uiEnchant"));
+		Assert.Contains("5,000", prices);
+		Assert.Contains(ResourceManager.instance.GetResCreature(30001002).Name, prices);
+		ui.OnClickDeathKnightEnchant();
+		PopupMessagebox box = Singleton_AssetUI<PopupMessagebox>.instance;
+		Assert.Equal(Localization.Get(LocKeys.DK_EnchantConfirm), box.Desc);
+		ErrorCode got = ErrorCode.Network_Fail;
+		box.OnClick_Confirm();
+		NetWork_Base enchant = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_ENCHANT_DEATHKNIGHT);
+		NetworkDelegate screens = enchant.netCallback;
+		enchant.netCallback = c => { got = c; screens(c); };
+		Frames(300, () => got != ErrorCode.Network_Fail);
+		Assert.Equal(ErrorCode.SUCCESS, got);
+		Assert.Equal(2, AccountInfo.instance.Heroes[1].DeathKnightLevel);   // the reply's floor
+		Assert.Equal(5000, AccountInfo.instance.account.Gold);
+	}
+
+	[Fact]
+	public void DeathKnight_ContractRefusesAHeroBelowTheLinesMaxGrade()
+	{
+		LoadHeroes();
+		UIDeathKnightMain ui = Open<UIDeathKnightMain>(eUI.UI_DEATH_KNIGHT);
+		Frames(3);
+		int before = Singleton<NetWorkObject>.instance.PacketNum;
+		ui.OnClickDeathKnightEvolution();   // the owned knight is grade 3, level 1, never awakened
+		Assert.Equal(Localization.Get(LocKeys.DK_EvolutionErr3), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
+		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 }

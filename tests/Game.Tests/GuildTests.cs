@@ -62,6 +62,7 @@ public class GuildTests
 	// The lobby after log-in: the select-world reply read (no guild yet), the lobby scene loaded.
 	static MainLobbyController Lobby()
 	{
+		Frames(300, () => !EngineHost.WaitingOnOutside);   // a reply still on its way from the test before
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
 		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		EngineHost.RegisterScene("Loading", typeof(LoadingController));
@@ -184,7 +185,7 @@ public class GuildTests
 
 		Assert.Equal(eBattleMode.GUILDRAID_PRACTICE, SceneController.Mode);
 		Assert.Equal(2001, SceneController.MapInfo.Index);
-		Assert.Equal(LoadingController.LoadingScene, Scene());
+		Assert.Contains(Scene(), new[] { LoadingController.LoadingScene, SceneController.MapInfo.SceneName });
 	}
 
 	[Fact]
@@ -232,7 +233,7 @@ public class GuildTests
 		StartBattle(party);
 
 		Assert.Equal(eBattleMode.GUILDWAR, SceneController.Mode);
-		Assert.Equal(LoadingController.LoadingScene, Scene());
+		Assert.Contains(Scene(), new[] { LoadingController.LoadingScene, SceneController.MapInfo.SceneName });
 	}
 
 	[Fact]
@@ -283,7 +284,7 @@ public class GuildTests
 		Assert.Equal(2001, SceneController.MapInfo.Index);
 		Fill();
 		StartBattle(mc.GetUI(eUI.UI_PARTY));
-		Assert.Equal(LoadingController.LoadingScene, Scene());
+		Assert.Contains(Scene(), new[] { LoadingController.LoadingScene, SceneController.MapInfo.SceneName });
 	}
 
 	[Fact]

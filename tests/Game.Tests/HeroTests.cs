@@ -137,4 +137,75 @@ public class HeroTests
 		Assert.True(combine.gameObject.activeInHierarchy);
 		Assert.Equal(PacketCode.COMM_PROTOCOL_LOAD_HERO_COMBINE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
 	}
+
+	// The hero screen on hero seq 2 (1002) with the given tab open.
+	static UIHeroMngMain HeroTab(int tab)
+	{
+		Lobby();
+		UIHeroMngMain main = Open<UIHeroMngMain>(eUI.UI_HERO);
+		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == 2).SendMessage("OnClick");
+		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[tab].gameObject);
+		Frames(3);
+		return main;
+	}
+
+	// Level up with hero seq 1 as the material: the growth tab's enchant list, the material row, start.
+	static UIHeroMngMain LevelUpWithGold(int gold)
+	{
+		UIHeroMngMain main = HeroTab(3);
+		Singleton<AccountInfo>.instance.account.Gold = gold;
+		main.HeroStateWindow.GrowupInfo.OnClickEnchantType();
+		Frames(2);
+		main.HeroStateWindow.GrowupInfo.GetComponentsInChildren<UIHeroInfo>().First(i => i.hInfo != null && i.hInfo.uid == 1).SendMessage("OnClick");
+		main.HeroGrowupSlots.OnClickStart();
+		Frames(150, () => Singleton<AccountInfo>.instance.Heroes[2].level == 2);
+		Frames(90);   // the enchant effects end (buttons enabled again)
+		return main;
+	}
+
+	[Fact]
+	public void LevelUp_SpendsGoldAndUsesUpTheMaterial()
+	{
+		LevelUpWithGold(10000);
+
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		Assert.Equal(PacketCode.COMM_PROTOCOL_HEROENCHANT, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
+		Assert.Equal(2, account.Heroes[2].level);
+		Assert.Equal(9700, account.account.Gold);
+		Assert.False(account.Heroes.ContainsKey(1));
+	}
+
+	[Fact]
+	public void LevelUp_RefusedWhenGoldIsShort()
+	{
+		UIHeroMngMain main = HeroTab(3);
+		Singleton<AccountInfo>.instance.account.Gold = 100;   // the material costs 300
+		main.HeroStateWindow.GrowupInfo.OnClickEnchantType();
+		Frames(2);
+		main.HeroStateWindow.GrowupInfo.GetComponentsInChildren<UIHeroInfo>().First(i => i.hInfo != null && i.hInfo.uid == 1).SendMessage("OnClick");
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		main.HeroGrowupSlots.OnClickStart();
+		Frames(5);
+
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(1, Singleton<AccountInfo>.instance.Heroes[2].level);
+	}
+
+	[Fact]
+	public void SkillUp_SpendsTheSkillPointOnTheUltimate()
+	{
+		UIHeroMngMain main = HeroTab(1);
+		HeroInfo hero = Singleton<AccountInfo>.instance.Heroes[2];
+		int ultimate = ResourceManager.instance.GetResCreature(hero.heroIndex).UltimateSkill;
+		Assert.Equal(0, hero.GetSkillLevel(ultimate));
+
+		main.HeroStateWindow.SkillInfo.GetComponentsInChildren<UIHeroSkillUpItem>().First(i => i.LbSkillType.text == Localization.Get(LocKeys.LOC_SkillTypeUltimate)).SendMessage("OnClick");
+		Popup_HeroSkillUp.instance.OnClickSkillUp();
+		Frames(120, () => hero.skillPoint == 0);
+		Frames(75);   // the skill up effect ends (buttons enabled again)
+
+		Assert.Equal(0, hero.skillPoint);
+		Assert.Equal(1, hero.GetSkillLevel(ultimate));
+	}
 }

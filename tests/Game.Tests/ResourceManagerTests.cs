@@ -1,14 +1,12 @@
-using System;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 /// <summary>ResourceManager's rule-carrying look-ups over the game's own tables (src/Resources).</summary>
 public class ResourceManagerTests
 {
+	public ResourceManagerTests() { GameHost.Fresh(); }
+
 	static ResourceManager Tables()
 	{
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		return Singleton<ResourceManager>.instance;
 	}
 

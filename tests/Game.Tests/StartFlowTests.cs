@@ -1,41 +1,13 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static GameHost;
 
 /// <summary>From the title scene to the lobby (job 1), and the lobby's opening chain (job 2).</summary>
 public class StartFlowTests
 {
-	static string server;
-	static string StartServer()
-	{
-		if (server != null) return server;
-		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-		var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
-		int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
-		string dir = AppContext.BaseDirectory;
-		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		Thread.Sleep(500);
-		return server = "http://127.0.0.1:" + port + "/";
-	}
-
-	static void Frames(int n, Func<bool> until)
-	{
-		for (int i = 0; i < n && !until(); i++)
-		{
-			EngineHost.RunFrame(1f / 30f);
-			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
-		}
-	}
+	public StartFlowTests() { Fresh(); }
 
 	static bool Shown<T>() where T : MonoBehaviour
 	{
@@ -46,11 +18,6 @@ public class StartFlowTests
 	/// <summary>Plays the title as a player taps it: the agreement's two toggles, "touch to start", the first server.</summary>
 	static MainLobbyController EnterLobby()
 	{
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		EngineHost.RegisterScene("Title", typeof(TitleController));
-		EngineHost.RegisterScene("Loading", typeof(LoadingController));
-		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
 		PlayerPrefs.DeleteKey("AgreeTerms");
 		MainLobbyController before = MainLobbyController.mc;
 		SceneManager.LoadScene("Title");

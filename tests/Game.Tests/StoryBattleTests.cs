@@ -1,14 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Threading;
 using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static GameHost;
 
 /// <summary>
 /// A story stage as the party screen starts it: the loading scene fetches the server's battle
@@ -17,35 +14,12 @@ using Xunit;
 /// </summary>
 public class StoryBattleTests
 {
-	static string StartServer()
-	{
-		int Free() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
-		string dir = AppContext.BaseDirectory, port = Free().ToString();
-		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
-		string[] args = { "--port", port, "--tcp-port", Free().ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		Thread.Sleep(500);
-		return "http://127.0.0.1:" + port + "/";
-	}
-
-	static void Frames(int n, Func<bool> until)
-	{
-		for (int i = 0; i < n && !until(); i++)
-		{
-			EngineHost.RunFrame(1f / 30f);
-			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
-		}
-	}
+	public StoryBattleTests() { Fresh(); }
 
 	[Fact]
 	public void StoryStage_EnemiesFall_AndTheEndReplyReachesTheAccount()
 	{
 		if (Environment.GetEnvironmentVariable("BATTLERUN_LOG") is string lp) Console.SetOut(new StreamWriter(lp) { AutoFlush = true });
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		EngineHost.RegisterScene(LoadingController.LoadingScene, typeof(LoadingController));
-		EngineHost.DefaultSceneRoot = _ => typeof(SceneController);
-
 		VersionChecker vc = Singleton<VersionChecker>.instance;
 		vc.StartCoroutine(vc.CheckVersion());
 		Frames(300, () => vc.isChecked);

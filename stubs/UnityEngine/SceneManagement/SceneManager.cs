@@ -26,7 +26,7 @@ namespace UnityEngine.SceneManagement
     {
         static readonly Dictionary<int, string> s_Names = new Dictionary<int, string> { { Runtime.DontDestroySceneHandle, "DontDestroyOnLoad" } };
         static int s_NextHandle = 1;
-        static string s_Pending;
+        internal static string s_Pending;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 

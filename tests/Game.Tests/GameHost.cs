@@ -1,0 +1,71 @@
+// Use: a test class that drives the engine or the game's singletons calls GameHost.Fresh() in its constructor (each test then
+// starts as a fresh player start); Frames, Request and Reply drive it, the server stand-in (GameHost.Server) runs once per process.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using PD.Common;
+using UnityEngine;
+
+public static class GameHost
+{
+	public static readonly string Server = Start();
+	static readonly string Prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + Environment.ProcessId);
+
+	// The server stand-in on free ports, and the engine set up as the player sets it up (scenes in build order).
+	static string Start()
+	{
+		int Free() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
+		string dir = AppContext.BaseDirectory, port = Free().ToString();
+		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+		string[] args = { "--port", port, "--tcp-port", Free().ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
+		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
+		Thread.Sleep(500);
+		string url = "http://127.0.0.1:" + port + "/";
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+		EngineHost.ResourcesPath = Path.Combine(dir, "Resources");
+		EngineHost.RegisterScene("Title", typeof(TitleController));
+		EngineHost.RegisterScene(LoadingController.LoadingScene, typeof(LoadingController));
+		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
+		EngineHost.DefaultSceneRoot = _ => typeof(SceneController);
+		return url;
+	}
+
+	/// <summary>A fresh player start on a fresh install: no objects, no PlayerPrefs, the game's static state as a new process has it.</summary>
+	public static void Fresh()
+	{
+		EngineHost.PersistentDataPath = Prefs;
+		EngineHost.Reset();
+		if (Directory.Exists(Prefs)) Directory.Delete(Prefs, true);
+		CalculateGameManager.Clear();
+	}
+
+	public static void Frames(int n, Func<bool> until = null)
+	{
+		for (int i = 0; i < n && (until == null || !until()); i++)
+		{
+			EngineHost.RunFrame(1f / 30f);
+			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
+		}
+	}
+
+	/// <summary>The request sent as the game sends it (its own Send()), run until the server's reply came back.</summary>
+	public static ErrorCode Request(PacketCode code)
+	{
+		ErrorCode got = ErrorCode.Network_Fail;
+		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code, c => got = c);
+		packet.GetType().GetMethod("Send", Type.EmptyTypes).Invoke(packet, null);
+		Frames(300, () => got != ErrorCode.Network_Fail);
+		return got;
+	}
+
+	/// <summary>The server stand-in's reply file for the code, with that result, fed through NetWorkObject.</summary>
+	public static void Reply(PacketCode code, int result = 0)
+	{
+		string file = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", code + ".json")).Trim();
+		Singleton<NetWorkObject>.instance.GetPacket(code);
+		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":" + result + ",\"protocol\":" + (int)code + "," + file.Substring(1)), false);
+	}
+}
