@@ -55,7 +55,10 @@ namespace UnityEngine
         public Component GetComponent(Type type) { foreach (var c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c; return null; }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in m_Components) if (c is T t && !c.m_Destroyed) l.Add(t); return l.ToArray(); }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) { foreach (var go in Runtime.Subtree(this)) if (includeInactive || go.activeInHierarchy) { var c = go.GetComponent<T>(); if (c != null) return c; } return default; }
+        // Called on an inactive object (e.g. an effect instance just switched off), the search runs as if that object
+        // were active: the party slot finds the parts of the aura it has just made and hidden.
+        public T GetComponentInChildren<T>(bool includeInactive) { foreach (var go in Runtime.Subtree(this)) if (includeInactive || go.activeInHierarchy || !activeInHierarchy && ActiveUnder(go)) { var c = go.GetComponent<T>(); if (c != null) return c; } return default; }
+        bool ActiveUnder(GameObject go) { for (var t = go.m_Transform; t != m_Transform; t = t.m_Parent) if (!t.m_GameObject.m_ActiveSelf) return false; return true; }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {

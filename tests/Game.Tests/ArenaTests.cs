@@ -11,8 +11,6 @@ using static GameHost;
 /// </summary>
 public class ArenaTests
 {
-	public ArenaTests() { Fresh(); }
-
 	// The lobby as the player reaches it: the account's heroes loaded, the lobby scene's root made.
 	static MainLobbyController Lobby()
 	{

@@ -10,8 +10,6 @@ using Xunit;
 /// </summary>
 public class BattleTests
 {
-	public BattleTests() { GameHost.Fresh(); }
-
 	static ICalculateGame Calc()
 	{
 		if (CalculateGameManager.instance.GetCalculateGame() == null)

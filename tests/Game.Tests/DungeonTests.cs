@@ -11,8 +11,6 @@ using static GameHost;
 /// </summary>
 public class DungeonTests
 {
-	public DungeonTests() { Fresh(); }
-
 	// The lobby scene's root, then the menu opened as a lobby button opens it.
 	static T Open<T>(eUI ui) where T : MonoBehaviour
 	{

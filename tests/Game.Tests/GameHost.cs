@@ -1,5 +1,5 @@
-// Use: a test class that drives the engine or the game's singletons calls GameHost.Fresh() in its constructor (each test then
-// starts as a fresh player start); Frames, Request and Reply drive it, the server stand-in (GameHost.Server) runs once per process.
+// Use: every test starts as a fresh player start (GameHost.Fresh, run by the assembly attribute below); drive it with
+// `using static GameHost;` Frames, Request and Reply. The server stand-in runs once per process (Server, GAME_SERVER_URL).
 using System;
 using System.IO;
 using System.Net;
@@ -8,6 +8,10 @@ using System.Reflection;
 using System.Threading;
 using PD.Common;
 using UnityEngine;
+
+[assembly: FreshStart]
+
+sealed class FreshStartAttribute : Xunit.Sdk.BeforeAfterTestAttribute { public override void Before(MethodInfo test) => GameHost.Fresh(); }
 
 public static class GameHost
 {

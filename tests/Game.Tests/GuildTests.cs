@@ -272,6 +272,7 @@ public class GuildTests
 	public void PersonalRaid_BossPageThenEnter_StartsTheRaidOnTheBossMap()
 	{
 		MainLobbyController mc = Lobby();
+		Singleton<AccountInfo>.instance.PersonalRaid.clearCount = 0;
 		mc.lobby.OnClick_PersonalRaid();
 		Frames(30);
 		string screen = Screen();
@@ -296,5 +297,34 @@ public class GuildTests
 		Frames(30);
 		Assert.False(((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).BtEnter.isEnabled);
 		Assert.Contains("UIPersonalRaidMng(Clone)/LbRemainTime: 00:00:00", Screen());
+	}
+
+	[Fact]
+	public void PersonalRaidEnd_ANewRecordMovesTheRecordAndTheClearsLeft()
+	{
+		MainLobbyController mc = Lobby();
+		PersonalRaidInfo raid = Singleton<AccountInfo>.instance.PersonalRaid;
+		raid.clearCount = 0;
+		raid.iRankFloor = 0;
+		Load(PacketCode.COMM_PROTOCOL_PERSONALRAID_END, "COMM_PROTOCOL_PERSONALRAID_END");
+		Assert.Equal(1, raid.iRankFloor);
+		Assert.Equal(90, raid.lRankTime);
+		mc.lobby.OnClick_PersonalRaid();
+		Frames(30);
+		Assert.Contains("UIPersonalRaidMng(Clone)/LbClearCount: [FF0000](18/19)", Screen());
+	}
+
+	[Fact]
+	public void PersonalRaidEnd_NoNewRecordKeepsTheRecord()
+	{
+		Lobby();
+		PersonalRaidInfo raid = Singleton<AccountInfo>.instance.PersonalRaid;
+		raid.iRankFloor = 5;
+		Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_PERSONALRAID_END, null);
+		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_PERSONALRAID_END
+			+ ",\"personalraid\":{\"clear_count\":2,\"floor\":1,\"time\":120,\"is_newrecord\":0}}"), false);
+		Assert.Equal(5, raid.iRankFloor);
+		Assert.Equal(1, raid.iLastFloor);
+		Assert.Equal(2, raid.clearCount);
 	}
 }

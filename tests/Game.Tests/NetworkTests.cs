@@ -8,8 +8,6 @@ using Xunit;
 /// <summary>A reply reaches its request class through NetWorkObject (GetPacket, then RecvParser with the wire form).</summary>
 public class NetworkTests
 {
-	public NetworkTests() { GameHost.Fresh(); }
-
     static string DayCheckReply(int result)
     {
         return NetWorkObject.EncodePacket("{\"result\":" + result + ",\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_DAY_CHECK

@@ -5,8 +5,6 @@ using Xunit;
 /// <summary>Replies whose reading carries rules, handed to the request's Recv as NetWorkObject hands them.</summary>
 public class RequestReplyTests
 {
-	public RequestReplyTests() { GameHost.Fresh(); }
-
 	static ErrorCode got;
 
 	static T Request<T>(PacketCode code) where T : NetWork_Base

@@ -3,8 +3,6 @@ using Xunit;
 /// <summary>ResourceManager's rule-carrying look-ups over the game's own tables (src/Resources).</summary>
 public class ResourceManagerTests
 {
-	public ResourceManagerTests() { GameHost.Fresh(); }
-
 	static ResourceManager Tables()
 	{
 		return Singleton<ResourceManager>.instance;

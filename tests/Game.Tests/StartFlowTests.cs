@@ -7,8 +7,6 @@ using static GameHost;
 /// <summary>From the title scene to the lobby (job 1), and the lobby's opening chain (job 2).</summary>
 public class StartFlowTests
 {
-	public StartFlowTests() { Fresh(); }
-
 	static bool Shown<T>() where T : MonoBehaviour
 	{
 		T ui = UnityEngine.Object.FindObjectOfType<T>();

@@ -14,8 +14,6 @@ using static GameHost;
 /// </summary>
 public class StoryBattleTests
 {
-	public StoryBattleTests() { Fresh(); }
-
 	[Fact]
 	public void StoryStage_EnemiesFall_AndTheEndReplyReachesTheAccount()
 	{
