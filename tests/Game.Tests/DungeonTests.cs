@@ -147,4 +147,65 @@ public class DungeonTests
 		Assert.Equal(Localization.Get(LocKeys.DK_EvolutionErr3), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
 		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
+
+	// The treasure house after its enter reply, then the track's world map opened from its gate (the gate's tap and the fade).
+	static UITreasure_WorldMap OpenTreasureTrack(int track)
+	{
+		UITreasureHouse house = Open<UITreasureHouse>(eUI.UI_TREASURE_HOUSE);
+		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
+		house.GateGrid.GetComponentsInChildren<UITreasureGate>()[track].OnClick_Enter();
+		Frames(30);
+		Console.WriteLine("DBG title=" + house.TreasureTitle.activeSelf + " map=" + house.WorldMap.gameObject.activeSelf + " house=" + house.gameObject.activeInHierarchy + " changing=" + ScreenChanger.isChanging);
+		return house.WorldMap;
+	}
+
+	[Fact]
+	public void Treasure_WorldMapShowsTheTracksMapsAndEntersTheCurrentOneThroughTheParty()
+	{
+		UITreasure_WorldMap map = OpenTreasureTrack(1);
+		Assert.True(map.gameObject.activeInHierarchy);
+		Assert.Equal(Localization.Get("Race_Nature"), map.LbTitle.text);
+		Assert.Equal(ResourceManager.instance.treasureMaps[1].Datas[0].Name, map.MapItems_0[0].LbMapName.text);
+		Assert.All(map.MapItems_0, i => Assert.True(i.gameObject.activeSelf));   // ten maps, one page
+
+		map.MapItems_0[1].SendMessage("OnClick");   // the current floor (the reply's level 1)
+		Popup_TreasureMap popup = Popup_TreasureMap.instance;
+		Assert.Equal(ResourceManager.instance.GetResMap(7012).Name, popup.LbMapName.text);
+		Assert.Equal(Localization.Get(LocKeys.Enter), popup.LbButton.text);
+		popup.OnClick_EnterMap();
+		Frames(5);
+		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
+		Assert.Equal(eBattleMode.TREASURE, SceneController.Mode);
+		Assert.Equal(7012, SceneController.MapInfo.Index);
+	}
+
+	[Fact]
+	public void Treasure_MapPastTheCurrentFloorCannotBeEntered()
+	{
+		UITreasure_WorldMap map = OpenTreasureTrack(0);
+		map.MapItems_0[5].SendMessage("OnClick");
+		Popup_TreasureMap popup = Popup_TreasureMap.instance;
+		Assert.False(popup.EnterButton.isEnabled);
+		Assert.Equal(Localization.Get(LocKeys.NotEnter), popup.LbButton.text);
+	}
+
+	[Fact]
+	public void Treasure_HellModeOpensOnlyAfterEveryNormalMapIsCleared()
+	{
+		UITreasureHouse house = Open<UITreasureHouse>(eUI.UI_TREASURE_HOUSE);
+		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
+		house.OnClick_HellMode();
+		Assert.Equal(UITreasureHouse.eTreasureDifficulty.Normal, UITreasureHouse.SelectedDifficulty);
+
+		for (int i = 0; i < 3; i++) AccountInfo.instance.stage.treasureClearedStage[i] = ResourceManager.instance.treasureMaps[i].Datas.Length;
+		house.OnClick_HellMode();
+		Assert.Equal(UITreasureHouse.eTreasureDifficulty.Hell, UITreasureHouse.SelectedDifficulty);
+		house.OnClick_EnterHellMode();
+		Frames(30);
+		Assert.Equal(ResourceManager.instance.treasureMapsHell.Datas[0].Name, house.WorldMap.MapItems_0[0].LbMapName.text);
+		Assert.False(house.WorldMap.MapItems_0[5].gameObject.activeSelf);   // five hell floors a page
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_TREASUREDUNGEON_RANK));
+		Assert.Equal("Rival", NetDataManager.TreasureHellRankList[0].strNickName);
+		Assert.Equal(-1, AccountInfo.instance.stage.treasureHellClearedStage);   // no record of the player's own
+	}
 }

@@ -1,78 +1,45 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PD.Common;
 using Xunit;
+using static GameHost;
 
 /// <summary>
-/// The lobby's popups against the game server stand-in (started in-process): shop and purchase,
-/// mail box, quests, missions, memorandum, chat, language, the first-play tutorial, the dodge game.
+/// The lobby's popups against the game server stand-in (GameHost): shop and purchase, mail box,
+/// quests, missions, memorandum, chat, language, the first-play tutorial, the dodge game.
 /// </summary>
 public class LobbyPopupTests
 {
-	static string server;
-	static int tcpPort;
-
-	static int FreePort()
-	{
-		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-		return port;
-	}
-
-	static void StartServer()
-	{
-		if (server == null)
-		{
-			int port = FreePort(); tcpPort = FreePort();
-			string dir = AppContext.BaseDirectory;
-			MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-			string[] args = { "--port", port.ToString(), "--tcp-port", tcpPort.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-			new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-			Thread.Sleep(500);
-			server = "http://127.0.0.1:" + port + "/";
-		}
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-	}
-
-	static void Frames(int n, Func<bool> until = null)
-	{
-		for (int i = 0; i < n && (until == null || !until()); i++)
-		{
-			EngineHost.RunFrame(1f / 30f);
-			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
-		}
-	}
-
 	/// <summary>The select-world reply (the account), with its text changed by edit.</summary>
-	static void SelectWorld(Func<string, string> edit = null)
+	static void SelectWorld(Func<string, string> edit)
 	{
 		string f = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", "COMM_PROTOCOL_SELECT_WORLD.json")).Trim().TrimStart('{').TrimEnd('}');
-		if (edit != null) f = edit(f);
 		PacketCode code = PacketCode.COMM_PROTOCOL_SELECT_WORLD;
 		Singleton<NetWorkObject>.instance.GetPacket(code, null);
-		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + f + "}"), false);
+		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + edit(f) + "}"), false);
+	}
+
+	/// <summary>Logs in at the server and picks its first world in the server list, as the title does.</summary>
+	static void PickServer()
+	{
+		NetWork_AuthCheck auth = null;
+		((NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode, c => auth = (NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode)))
+			.Send(AuthLinkInfo.EType.GUEST, string.Empty, string.Empty, string.Empty);
+		Frames(300, () => auth != null);
+		Popup_ServerSelect.instance.OpenWindow(auth.servers, null);
+		UnityEngine.Object.FindObjectOfType<UIServerItem>().SendMessage("OnClick");
 	}
 
 	static MainLobbyController Lobby()
 	{
-		StartServer();
-		MainLobbyController mc = MainLobbyController.mc;
-		if (mc == null || mc.TopInfo == null || mc.lobby == null)
-		{
-			SelectWorld();
-			MainLobbyController.StackOpenUI.Clear();
-			EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
-			SceneManager.LoadScene("MainLobby");
-			Frames(5);
-		}
+		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
 		return MainLobbyController.mc;
 	}
 
@@ -206,14 +173,10 @@ public class LobbyPopupTests
 	#region Chat (#27)
 	static UIChatWindow OpenChatConnected()
 	{
-		Lobby();
+		PickServer();
 		NetWorkObject net = Singleton<NetWorkObject>.instance;
-		if (net.TcpState != NetWorkObject.eTcpState.Enable)
-		{
-			NetWorkObject._webgl_uri = "127.0.0.1:" + tcpPort;
-			net.Connect();
-			Frames(300, () => net.TcpState == NetWorkObject.eTcpState.Enable && ChatManager.instance.GetChannel() > 0);
-		}
+		net.Connect();
+		Frames(300, () => net.TcpState == NetWorkObject.eTcpState.Enable && ChatManager.instance.GetChannel() > 0);
 		Lobby().TopInfo.OnClickChat();
 		Frames(2);
 		return UnityEngine.Object.FindObjectOfType<UIChatWindow>();
@@ -253,7 +216,6 @@ public class LobbyPopupTests
 	[Fact]
 	public void Language_ChoosingKoreanChangesLocalizationAndTheTexts()
 	{
-		StartServer();
 		Utility.Game.SetLanguage(Utility.Game.eLanguage.English);
 		UILocalize yes = new GameObject("LbYes").AddComponent<UILabel>().gameObject.AddComponent<UILocalize>();
 		yes.key = LocKeys.LOC_Yes;
@@ -279,16 +241,61 @@ public class LobbyPopupTests
 	#endregion
 
 	#region Tutorial (#29)
+	/// <summary>The server stand-in answers from stubs/GameServer/replies-new (a new account) until disposed.</summary>
+	sealed class NewAccountServer : IDisposable
+	{
+		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
+		readonly object old = replies.GetValue(null);
+		public NewAccountServer() { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-new")); }
+		public void Dispose() { replies.SetValue(null, old); }
+	}
+
+	[Fact]
+	public void NewAccount_PlaysTheTutorialBattle_NamesItself_AndReachesTheLobby()
+	{
+		using (new NewAccountServer())
+		{
+			// The title as a player taps it: the agreement, touch to start, the first world (no character there yet).
+			SceneManager.LoadScene("Title");
+			Frames(900, () => Popup_Agreement.IsInstantiate() && Popup_Agreement.instance.gameObject.activeSelf);
+			foreach (UIToggle toggle in Popup_Agreement.instance.Toggles) toggle.SendMessage("OnClick");
+			TitleController title = UnityEngine.Object.FindObjectOfType<TitleController>();
+			Frames(300, () => title.Step == TitleController.eStep.WaitTouch);
+			EventDelegate.Execute(title.BtStart.onClick);
+			Frames(300, () => UnityEngine.Object.FindObjectOfType<UIServerItem>() != null);
+			UnityEngine.Object.FindObjectOfType<UIServerItem>().SendMessage("OnClick");
+
+			Frames(900, () => GameController.gc is GameController_Tutorial && Popup_NPCmessage.IsInstantiate() && Popup_NPCmessage.instance.gameObject.activeInHierarchy);
+			Assert.Equal(eBattleMode.TUTORIAL, SceneController.Mode);
+			Assert.Equal("Follow me.", Popup_NPCmessage.instance.LbNpcMsg.text);
+			Popup_NPCmessage.instance.BtNext.SendMessage("OnClick");
+			Frames(5);
+			Popup_NPCmessage.instance.BtNext.SendMessage("OnClick");
+			Frames(5);
+
+			UIInput input = Popup_TutorialNickname.instance.GetComponentInChildren<UIInput>(true);
+			input.value = "Abc";
+			Popup_TutorialNickname.instance.OnClick_Confirm();
+			Assert.Equal("That name cannot be used. Try another (4 to 14 letters).", Popup_NPCmessage.instance.LbNpcMsg.text);
+			input.value = "Commander";
+			Popup_TutorialNickname.instance.OnClick_Confirm();
+			Frames(900, () => SceneManager.GetActiveScene().name == "MainLobby" && MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh);
+		}
+		// The forced tutorial's bit is set only by the server's answer to COMPLETE_TUTORIAL.
+		Assert.True(TutorialManager.CheckTutorialClear(TutorialManager.eTutorial.ForceTutorial));
+		Assert.False(TutorialManager.isTutorial);
+		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+	}
+
 	[Fact]
 	public void NewAccount_EntersTheForcedTutorial_AFinishedOneDoesNot()
 	{
-		StartServer();
 		SelectWorld(f => f.Replace("\"tutorial\": 262143", "\"tutorial\": 0"));
 		Assert.True(TutorialManager.isTutorial);
 		Assert.Equal(TutorialManager.eTutorial.ForceTutorial, TutorialManager.instance.CurrentStep);
 		TutorialManager.instance.CloseTutorial();
 
-		SelectWorld();
+		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
 		Assert.False(TutorialManager.isTutorial);
 		Assert.True(TutorialManager.CheckTutorialClear(TutorialManager.eTutorial.ForceTutorial));
 	}
@@ -298,7 +305,6 @@ public class LobbyPopupTests
 	[Fact]
 	public void Dodge_NamesFallAfterStart_AndAHitEndsTheRound()
 	{
-		StartServer();
 		GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("KvGameMain"));
 		KvGameMain game = go.GetComponent<KvGameMain>();
 		KvBlock[] blocks = go.GetComponentsInChildren<KvBlock>(true);
