@@ -108,6 +108,8 @@ public class LoadingController : MonoBehaviour
 			ProcessBar.value = 0f;
 		yield return null;
 
+		// Meshes the last scene gave back to the pool went with that scene's objects: drop them.
+		MeshPool.instance.DestroyUnused();
 		GarbageCollect(true);
 		if (ProcessBar != null)
 			ProcessBar.value = 0.5f;

@@ -42,22 +42,22 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 		ClearModel();
 		CloseDragModel();
 		CloseBackground();
-		ShowCamera(false);
+		DetachCamera();
 		CloseWindow();
 	}
 
 	public override void OpenWindow(ResultDelegate resultDele = null)
 	{
 		base.OpenWindow(resultDele);
-		ShowCamera(true);
+		DetachCamera();
+		modelCamera.gameObject.SetActive(true);
 	}
 
 	/// <summary>The model camera stands beside the window: the summon effect plays through it while the window is closed.</summary>
-	void ShowCamera(bool bShow)
+	void DetachCamera()
 	{
 		if (modelCamera.transform.parent == cachedTransform)
 			modelCamera.transform.SetParent(cachedTransform.parent, false);
-		modelCamera.gameObject.SetActive(bShow);
 	}
 
 	void ClearModel()

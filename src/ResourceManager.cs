@@ -147,6 +147,8 @@ public class ResourceManager : Singleton<ResourceManager>
         foreach (ResArenaInstructor r in Arr(arenaData?.ArenaInstructor)) dicInstructor[r.iLevel] = r;
         heroPriceData = LoadStorage<HeroPriceDataStorage>();
         foreach (ResHeroAwake r in Arr(heroPriceData?.HeroAwakeData)) dicHeroAwake[r.RealHeroIndex] = r;
+        // The combine recipes of the table go to the account's combine info (the event ones come with the combine load).
+        Singleton<AccountInfo>.instance.HeroCombineEx.InitTableData(Arr(heroPriceData?.HeroCombineData), Arr(heroPriceData?.HeroCombineCoolTimeData), Arr(heroPriceData?.HeroCombinePlusRewardData));
         deathKnightData = LoadStorage<HeroDeathKnightDataStorage>();
         foreach (ResDeathKnightGrowth r in Arr(deathKnightData?.resDeathKnightGrowthInfos))
         {

@@ -10,16 +10,19 @@ public class ArenaProbeJobsC2
 		MainLobbyController.StackOpenUI.Clear();
 		MainLobbyController mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
 		Frames(5);
-		Console.WriteLine("heroes " + Singleton<AccountInfo>.instance.Heroes.Count);
 		mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(9001), eBattleMode.ARENA, eUI.UI_PARTY);
 		Frames(30);
 		var wrap = UnityEngine.Object.FindObjectsOfType<UIWrapContent>().First(w => w.name == "HeroWrap");
-		Console.WriteLine("wrap children " + wrap.transform.childCount + " cb=" + (wrap.onInitializeItem != null) + " max=" + wrap.maxIndex + " active=" + wrap.gameObject.activeInHierarchy);
-		var lb = UnityEngine.Object.FindObjectsOfType<UIHeroListMng_Base>()[0];
-		var bf = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public;
-		var di = (System.Collections.IList)typeof(UIHeroListMng_Base).GetField("DataIndexing", bf).GetValue(lb);
-		Console.WriteLine("DI " + di.Count + " cat=" + typeof(UIHeroListMng_Base).GetField("CurrentCategory", bf).GetValue(lb));
-		foreach (var h in Singleton<AccountInfo>.instance.Heroes.Values) Console.WriteLine("hero " + h.uid + " idx " + h.heroIndex + " type " + Singleton<ResourceManager>.instance.GetResCreature(h.heroIndex)?.Type);
-		for (int i = 0; i < wrap.transform.childCount; i++) { var c = wrap.transform.GetChild(i); Console.WriteLine(c.name + " " + c.gameObject.activeSelf + " " + c.localPosition); }
+		for (int i = 0; i < 3; i++) wrap.transform.GetChild(i).gameObject.SendMessage("OnClick");
+		Frames(5);
+		foreach (var m in UnityEngine.Object.FindObjectsOfType<CharacterController>()) Console.WriteLine("CC on " + m.gameObject.name + " anim=" + (m.GetComponent<Animation>() != null));
+		foreach (var m in UnityEngine.Object.FindObjectsOfType<Animation>()) Console.WriteLine("Anim on " + m.gameObject.name + " cc=" + (m.GetComponent<CharacterController>() != null) + " parent=" + m.transform.parent?.name);
+		Singleton<AccountInfo>.instance.account.BattleStone = 10;
+		((UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY)).OnClick_BattleStart();
+		Frames(5);
+		foreach (var m in UnityEngine.Object.FindObjectsOfType<Animation>()) Console.WriteLine("Anim2 on " + m.gameObject.name + " cc=" + (m.GetComponent<CharacterController>() != null) + " parent=" + m.transform.parent?.name);
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(200);
+		Console.WriteLine("state " + GameController.gc?.battleState);
 	}
 }

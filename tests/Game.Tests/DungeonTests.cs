@@ -73,9 +73,7 @@ public class DungeonTests
 	[Fact]
 	public void TreasureHouse_ShowsAGatePerTrackWithTheRepliedFloors()
 	{
-		UITreasureHouse ui = Open<UITreasureHouse>(eUI.UI_TREASURE_HOUSE);
-		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
-		Frames(3);
+		UITreasureHouse ui = OpenTreasureHouse();
 		UITreasureGate[] gates = ui.GateGrid.GetComponentsInChildren<UITreasureGate>();
 		Assert.Equal(ResourceManager.instance.treasureMaps.Length, gates.Length);
 		Assert.Equal(new[] { 1, 1, 1, 1 }, AccountInfo.instance.stage.treasureStage);
@@ -148,14 +146,25 @@ public class DungeonTests
 		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
-	// The treasure house after its enter reply, then the track's world map opened from its gate (the gate's tap and the fade).
-	static UITreasure_WorldMap OpenTreasureTrack(int track)
+	// The treasure house after its enter reply; the screens' statics as a new process has them (a world map left open
+	// by an earlier test would reopen itself).
+	static UITreasureHouse OpenTreasureHouse()
 	{
+		UIWorldMap.iAutoOpen = 0;
+		UITreasure_WorldMap.SelectedMapDataIndex = UITreasure_WorldMap.SelectedRaceDataIndex = -1;
+		UITreasureHouse.SelectedDifficulty = UITreasureHouse.eTreasureDifficulty.Normal;
 		UITreasureHouse house = Open<UITreasureHouse>(eUI.UI_TREASURE_HOUSE);
 		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
+		Frames(3);
+		return house;
+	}
+
+	// The track's world map opened from its gate (the gate's tap and the fade).
+	static UITreasure_WorldMap OpenTreasureTrack(int track)
+	{
+		UITreasureHouse house = OpenTreasureHouse();
 		house.GateGrid.GetComponentsInChildren<UITreasureGate>()[track].OnClick_Enter();
 		Frames(30);
-		Console.WriteLine("DBG title=" + house.TreasureTitle.activeSelf + " map=" + house.WorldMap.gameObject.activeSelf + " house=" + house.gameObject.activeInHierarchy + " changing=" + ScreenChanger.isChanging);
 		return house.WorldMap;
 	}
 
@@ -192,20 +201,80 @@ public class DungeonTests
 	[Fact]
 	public void Treasure_HellModeOpensOnlyAfterEveryNormalMapIsCleared()
 	{
-		UITreasureHouse house = Open<UITreasureHouse>(eUI.UI_TREASURE_HOUSE);
-		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
+		UITreasureHouse house = OpenTreasureHouse();   // the reply: every normal map cleared before
+		int[] cleared = (int[])AccountInfo.instance.stage.treasureClearedStage.Clone();
+		AccountInfo.instance.stage.treasureClearedStage[2] = 9;
 		house.OnClick_HellMode();
 		Assert.Equal(UITreasureHouse.eTreasureDifficulty.Normal, UITreasureHouse.SelectedDifficulty);
 
-		for (int i = 0; i < 3; i++) AccountInfo.instance.stage.treasureClearedStage[i] = ResourceManager.instance.treasureMaps[i].Datas.Length;
+		AccountInfo.instance.stage.treasureClearedStage = cleared;
 		house.OnClick_HellMode();
 		Assert.Equal(UITreasureHouse.eTreasureDifficulty.Hell, UITreasureHouse.SelectedDifficulty);
 		house.OnClick_EnterHellMode();
 		Frames(30);
 		Assert.Equal(ResourceManager.instance.treasureMapsHell.Datas[0].Name, house.WorldMap.MapItems_0[0].LbMapName.text);
 		Assert.False(house.WorldMap.MapItems_0[5].gameObject.activeSelf);   // five hell floors a page
-		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_TREASUREDUNGEON_RANK));
-		Assert.Equal("Rival", NetDataManager.TreasureHellRankList[0].strNickName);
+
+		house.WorldMap.OnClickRanking();
+		Frames(300, () => Popup_TreasureHellRank.IsInstantiate());
+		Frames(3);
+		string ranks = Screen(Popup_TreasureHellRank.instance);
+		Assert.Contains("Rival", ranks);
+		Assert.Contains("05:00", ranks);
 		Assert.Equal(-1, AccountInfo.instance.stage.treasureHellClearedStage);   // no record of the player's own
+	}
+
+	// The laboratory's resource rows after the load reply, by the item each researches.
+	static UILab_Resource LabRow(UILaboratory ui, int item)
+	{
+		Frames(200, () => Array.Exists(ui.GetComponentsInChildren<UILab_Resource>(), r => r.LbItemName.text.Length > 0));
+		return Array.Find(ui.GetComponentsInChildren<UILab_Resource>(), r => r.LbItemName.text == ResourceManager.instance.GetResItem(item).Name);
+	}
+
+	static ErrorCode Tap(UILab_Resource row, PacketCode code)
+	{
+		ErrorCode got = ErrorCode.Network_Fail;
+		row.OnClickResearch();
+		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
+		NetworkDelegate screens = packet.netCallback;
+		packet.netCallback = c => { got = c; screens(c); };
+		Frames(300, () => got != ErrorCode.Network_Fail);
+		return got;
+	}
+
+	[Fact]
+	public void Laboratory_StartsCancelsAndCollectsAResearchFromItsRow()
+	{
+		AccountInfo.instance.account.GameKey = 30;
+		UILaboratory ui = Open<UILaboratory>(eUI.UI_LABORATORY);
+		UILab_Resource gold = LabRow(ui, 1);
+		gold.OnClickInc();
+		Assert.Equal(5, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).iCostCount);
+		Assert.Equal(ErrorCode.SUCCESS, Tap(gold, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_START));
+		Assert.Equal(Lab_ResearchResCtrl.EState.Research, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).eCurState);
+		Assert.Equal(25, AccountInfo.instance.account.GameKey);   // the reply's keys
+
+		Assert.Equal(ErrorCode.SUCCESS, Tap(gold, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_CANCEL));
+		Assert.Equal(Lab_ResearchResCtrl.EState.Ready, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).eCurState);
+		Assert.Equal(30, AccountInfo.instance.account.GameKey);
+
+		UILab_Resource crystal = LabRow(ui, 2);   // its research ended before the screen opened
+		Assert.Equal(Lab_ResearchResCtrl.EState.GetItem, Lab_ResearchResCtrl.Instance.GetResourceItem(crystal.iRefIndex).eCurState);
+		Assert.Equal(ErrorCode.SUCCESS, Tap(crystal, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_REWARD));
+		Assert.Equal(Lab_ResearchResCtrl.EState.Ready, Lab_ResearchResCtrl.Instance.GetResourceItem(crystal.iRefIndex).eCurState);
+		Assert.Equal(11000, AccountInfo.instance.account.Gold);
+	}
+
+	[Fact]
+	public void Laboratory_KeysShortOfAStepStartNothing()
+	{
+		AccountInfo.instance.account.GameKey = 3;   // a gold step costs 5
+		UILaboratory ui = Open<UILaboratory>(eUI.UI_LABORATORY);
+		UILab_Resource gold = LabRow(ui, 1);
+		int before = Singleton<NetWorkObject>.instance.PacketNum;
+		gold.OnClickMax();
+		gold.OnClickResearch();
+		Assert.Equal(0, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).iCostCount);
+		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 }

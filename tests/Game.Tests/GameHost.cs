@@ -40,7 +40,7 @@ public static class GameHost
 	/// <summary>A fresh player start on a fresh install: no objects, no PlayerPrefs, the game's static state as a new process has it.</summary>
 	public static void Fresh()
 	{
-		EngineHost.PersistentDataPath = Prefs;
+		Console.WriteLine("FRESHMARK"); EngineHost.PersistentDataPath = Prefs;
 		EngineHost.Reset();
 		if (Directory.Exists(Prefs)) Directory.Delete(Prefs, true);
 		CalculateGameManager.Clear();

@@ -13,22 +13,6 @@ using Xunit;
 /// <summary>The hero screens (heroes, equipment, summon, combine) opened from the lobby against the server stand-in.</summary>
 public class HeroTests
 {
-	static string server;
-	static string StartServer()
-	{
-		if (server != null) return server;
-		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-		var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
-		int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
-		string dir = AppContext.BaseDirectory;
-		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		Thread.Sleep(500);
-		return server = "http://127.0.0.1:" + port + "/";
-	}
-
 	static void Frames(int n, Func<bool> until = null)
 	{
 		for (int i = 0; i < n && (until == null || !until()); i++)
@@ -50,8 +34,7 @@ public class HeroTests
 	// The account as the world entry leaves it (heroes 1-3, equipment 101-103, story cleared to 1003), then the lobby scene.
 	static void Lobby()
 	{
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		Assert.NotNull(GameHost.Server);
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		account.Heroes.Clear();
 		account.Items.Clear();
@@ -125,7 +108,7 @@ public class HeroTests
 		UISummon summon = Open<UISummon>(eUI.UI_HERO_SUMMON);
 
 		Assert.True(summon.gameObject.activeInHierarchy);
-		Assert.Equal(5, Singleton<AccountInfo>.instance.DicSoulStoneCounts.Values.Sum());
+		Assert.Equal(30, Singleton<AccountInfo>.instance.DicSoulStoneCounts.Values.Sum());
 	}
 
 	[Fact]
@@ -207,5 +190,75 @@ public class HeroTests
 
 		Assert.Equal(0, hero.skillPoint);
 		Assert.Equal(1, hero.GetSkillLevel(ultimate));
+	}
+
+	// The summon building, as the lobby map's tap opens it: the spell books load, then the screen.
+	static UISummon OpenSummon()
+	{
+		Lobby();
+		UnityEngine.Object.FindObjectOfType<LobbyMapController2D>().OnClickSummonUI();
+		Frames(60, () => MainLobbyController.mc.GetUI(eUI.UI_HERO_SUMMON) != null);
+		Frames(30);
+		Singleton<AccountInfo>.instance.account.MaxHeroNum = 50;   // as the log-in gives it
+		return (UISummon)MainLobbyController.mc.GetUI(eUI.UI_HERO_SUMMON);
+	}
+
+	// The summon screen's confirm popup answered yes, then the 7 second effect.
+	static void ConfirmAndWatchSummon(UISummon summon)
+	{
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(300, () => summon.EffectSummon.BtReturnSummon.activeInHierarchy);
+	}
+
+	[Fact]
+	public void BookSummon_SpendsTheBookAndShowsTheNewHero()
+	{
+		UISummon summon = OpenSummon();
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		account.account.Gold = 10000;   // the book costs 300
+		Assert.Equal(3, account.GetSpellBookCount((int)ResItem.eItemCategory.SpellsBook));
+
+		summon.OnClickSummonOnce();
+		ConfirmAndWatchSummon(summon);
+
+		Assert.Equal(PacketCode.COMM_PROTOCOL_SPELLSBOOK_USE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
+		Assert.Equal(2, account.GetSpellBookCount((int)ResItem.eItemCategory.SpellsBook));
+		Assert.Equal(9700, account.account.Gold);
+		Assert.Equal(1003, account.Heroes[6].heroIndex);
+		Assert.Equal(ResourceManager.instance.GetResCreature(1003).Name, summon.EffectSummon.LbHeroName.text);
+	}
+
+	[Fact]
+	public void BookSummon_RefusedWithoutABook()
+	{
+		UISummon summon = OpenSummon();
+		Singleton<AccountInfo>.instance.account.Gold = 10000;
+		Singleton<AccountInfo>.instance.SetSpellbookCount((int)ResItem.eItemCategory.SpellsBook, 0);
+		summon.SelectedBook.HasCount = 0;
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		summon.OnClickSummonOnce();
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(5);
+
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.False(Singleton<AccountInfo>.instance.Heroes.ContainsKey(6));
+	}
+
+	[Fact]
+	public void CombineRun_RefusedWhenAMaterialIsMissing()
+	{
+		Lobby();
+		Singleton<AccountInfo>.instance.Heroes.Remove(1);   // hero 1001, the first material
+		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
+		Assert.Equal(ResourceManager.instance.GetResCreature(1003).Name, combine.LbTargetHeroName.text);
+		Assert.Equal(Localization.Get(LocKeys.HeroCombine_NoExistHero), combine.uiMaterialHeroInfoList[0].LbState.text);
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		combine.OnClickCombineHeroRun();
+		Frames(5);
+
+		Assert.False(combine.BtHeroCombineRun.gameObject.activeSelf);
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 }

@@ -39,7 +39,7 @@ public class LobbyPopupTests
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
-		Frames(5);
+		Frames(300, () => MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh);
 		return MainLobbyController.mc;
 	}
 
@@ -240,6 +240,36 @@ public class LobbyPopupTests
 	}
 	#endregion
 
+	#region Settings (#28)
+	[Fact]
+	public void Settings_ChangesAreStoredOnClose_AndOnlyAChangedPushOptionGoesToTheServer()
+	{
+		MainLobbyController mc = Lobby();
+		mc.TopInfo.OnClickOption();
+		Frames(2);
+		const string root = "Popup_ConfigurationNew(Clone)/";
+		Assert.Equal("Music", Label(root + "Game/BGM/LB_Name"));
+		GameObject.Find(root + "Game/BGM").SendMessage("OnClickDecrease");
+		GameObject.Find(root + "Tabs/TabNotifications").SendMessage("OnClick");
+		Frames(1);
+		Assert.Equal(new[] { false, true, false, false }, Popup_ConfigurationNew.instance.TabObjects.Select(t => t.activeSelf).ToArray());
+		Assert.Equal("Boss alarm", Label(root + "Notifications/PushBoss/LB_Name"));
+		GameObject.Find(root + "Notifications/PushBoss/Off").SendMessage("OnClick");
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		Popup_ConfigurationNew.instance.OnClickClose();
+		Assert.Equal("0", PlayerPrefs.GetString("CT_Push_Boss"));
+		Assert.Equal(0.2f, float.Parse(PlayerPrefs.GetString("CT_BGMVolume")), 3);
+		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
+
+		// Opened and closed again unchanged: nothing more is sent.
+		mc.TopInfo.OnClickOption();
+		Frames(2);
+		Popup_ConfigurationNew.instance.OnClickClose();
+		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
+	}
+	#endregion
+
 	#region Tutorial (#29)
 	/// <summary>The server stand-in answers from stubs/GameServer/replies-new (a new account) until disposed.</summary>
 	sealed class NewAccountServer : IDisposable
@@ -279,7 +309,7 @@ public class LobbyPopupTests
 			Assert.Equal("That name cannot be used. Try another (4 to 14 letters).", Popup_NPCmessage.instance.LbNpcMsg.text);
 			input.value = "Commander";
 			Popup_TutorialNickname.instance.OnClick_Confirm();
-			Frames(900, () => SceneManager.GetActiveScene().name == "MainLobby" && MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh);
+			Frames(900, () => SceneManager.GetActiveScene().name == "MainLobby" && MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh && !TutorialManager.isTutorial);
 		}
 		// The forced tutorial's bit is set only by the server's answer to COMPLETE_TUTORIAL.
 		Assert.True(TutorialManager.CheckTutorialClear(TutorialManager.eTutorial.ForceTutorial));
