@@ -20,6 +20,8 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 	public bool IsMovingSpring { get; private set; }
 
 	GameObject curModel = null;
+	/// <summary>The mesh pool path curModel came from: it goes back to the pool, not destroyed, so the pool never hands out a destroyed model.</summary>
+	string curMeshPath = null;
 	GameObject dragModel = null;
 
 	public void SetBG(eBGKind kind)
@@ -62,9 +64,12 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 
 	void ClearModel()
 	{
-		if (curModel != null)
+		if (curModel != null && curMeshPath != null)
+			MeshPool.instance.ReturnMesh(curMeshPath, curModel);
+		else if (curModel != null)
 			Destroy(curModel);
 		curModel = null;
+		curMeshPath = null;
 		CurModelIndex = 0;
 	}
 
@@ -87,6 +92,7 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 		GameObject model;
 		Material mtrl;
 		Singleton<ResourceManager>.instance.Create3DModel(rc, out model, out mtrl, true);
+		curMeshPath = rc.ResMeshPath;
 		if (model != null)
 			LoadingController.ReassignShaders(model);
 		return model;
@@ -135,6 +141,7 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 		ClearModel();
 		Material mat;
 		Singleton<ResourceManager>.instance.Create3DModel(mesh, mtrl, out curModel, out mat, true);
+		curMeshPath = mesh;
 		if (curModel == null)
 			return null;
 		LoadingController.ReassignShaders(curModel);

@@ -50,4 +50,22 @@ public class StoryBattleTests
 		Assert.Equal(10400, account.account.Gold);   // the end reply's now_gold
 		Assert.Equal(400, endRequest.IncGold);
 	}
+	[Fact]
+	public void StoryStart_RefusedWithNoHeroInTheParty()
+	{
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
+		MainLobbyController.StackOpenUI.Clear();
+		MainLobbyController mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
+		Frames(5);
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		account.account.GameKey = 30;
+		mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(1001), eBattleMode.STORY);
+		Frames(60);
+		account.PartyManager.party.ClearPartySlot();
+		UIPartyMng_Normal screen = (UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY);
+		screen.OnClick_BattleStart();
+		Frames(5);
+		Assert.Equal(Localization.Get(LocKeys.Msg_EmptyPartySlot), Singleton_AssetUI<PopupMessagebox>.instance.LbDesc.text);
+		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());   // no start request: the screen stays
+	}
 }
