@@ -48,6 +48,7 @@ public class GameController_Arena : GameController
 			Unit ut = unitObject.AddComponent<Unit>();
 			SpawnDataNonEncrypt data = new SpawnDataNonEncrypt();
 			data.SpawnPointIndex = sp.Index;
+			data.AreaIndex = sp.AreaIndex;
 			ut.Create(this, info, 1, data);
 			ut.SetMana(ut.GetMaxMana() * 0.5f);
 			AddUnit(ut);

@@ -50,6 +50,7 @@ public class StoryBattleTests
 		Assert.Equal(10400, account.account.Gold);   // the end reply's now_gold
 		Assert.Equal(400, endRequest.IncGold);
 	}
+
 	[Fact]
 	public void StoryStart_RefusedWithNoHeroInTheParty()
 	{
