@@ -95,7 +95,15 @@ namespace UnityEngine
         public AnimationCullingType cullingType { get; set; }
         public WrapMode wrapMode { get => m_WrapMode; set { m_WrapMode = value; foreach (var s in m_States) s.wrapMode = value; } }
 
-        AnimationState GetState(string name) => m_States.Find(s => s.name == name);
+        // The clips the prefab puts on it: "m_Animations": [{"name": "Attack", "length": 0.5, "events": [{"time": 0.25, "functionName": "Hit"}]}].
+        [Serializable] public class ClipData { public string name; public float length; public WrapMode wrapMode; public AnimationEvent[] events; }
+        ClipData[] m_Animations;
+
+        AnimationState GetState(string name)
+        {
+            if (m_Animations != null) { var clips = m_Animations; m_Animations = null; foreach (var d in clips) AddClip(new AnimationClip { name = d.name, length = d.length, wrapMode = d.wrapMode, events = d.events }, d.name); }
+            return m_States.Find(s => s.name == name);
+        }
         public AnimationState this[string name] => GetState(name);
         public AnimationClip GetClip(string name) => GetState(name)?.clip;
         public IEnumerator GetEnumerator() => m_States.ToArray().GetEnumerator();
