@@ -50,6 +50,12 @@ internal class NetWork_WinnersCup_Round_Info : NetWork_Base
 		value = (int)datas.eLastRoundState;
 		json.GetField(ref value, packet_string.last_round);
 		datas.eLastRoundState = (ArenaCupInfo.ERoundState)value;
+		value = (int)datas.eCupStatus;
+		json.GetField(ref value, packet_string.status);
+		datas.eCupStatus = (ArenaCupDatas.ECupStatus)value;
+		value = (int)datas.eUserState;
+		json.GetField(ref value, packet_string.type);
+		datas.eUserState = (ArenaCupDatas.EUserState)value;
 
 		datas.ListUserInfo.Clear();
 		datas.ListTournamentItemInfo.Clear();
@@ -71,6 +77,11 @@ internal class NetWork_WinnersCup_Round_Info : NetWork_Base
 			int round = 0;
 			row.GetField(ref round, packet_string.last_round);
 			user.eLastRound = (ArenaCupInfo.ERoundState)round;
+			if (row.GetField(packet_string.count) != null)
+			{
+				user.DetailInfo = new ArenaCupUserInfo.SDetailInfo();
+				row.GetField(ref user.DetailInfo.canAtkCount, packet_string.count);
+			}
 			JSONObject heroes = row.GetField(packet_string.hero_list);
 			for (int h = 0; heroes != null && h < heroes.Count; ++h)
 			{

@@ -11,6 +11,7 @@ public class Popup_StorySelectMap : Singleton_AssetUI<Popup_StorySelectMap>
 	public UILabel LbContinent;
 
 	readonly List<UIMapItem> rows = new List<UIMapItem>();
+	readonly List<UIMapItem> eventRows = new List<UIMapItem>();
 	int continent;
 	int difficulty;
 
@@ -27,6 +28,24 @@ public class Popup_StorySelectMap : Singleton_AssetUI<Popup_StorySelectMap>
 		difficulty = Singleton<AccountInfo>.instance.stage.LoadLastDifficultyOfStoryContinent(continent);
 		UpdateList();
 		OpenWindow(resultDele);
+		// The event maps on offer come from the server each time the stage list opens.
+		Network_Load_Event_Map load = (Network_Load_Event_Map)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_EVENT_MAP, NetLoadEventMap);
+		load.Send();
+	}
+
+	/// <summary>One event row per map of the running event on this continent (UIMapItem hides the row once the event ends).</summary>
+	void NetLoadEventMap(ErrorCode code)
+	{
+		EventMap ev = Singleton<AccountInfo>.instance.stage.currentEventMap;
+		List<ResMap> maps = ev == null || code != ErrorCode.SUCCESS ? new List<ResMap>() : Singleton<ResourceManager>.instance.GetEventMaps(ev.eventID).FindAll(m => m.Continent == continent);
+		while (eventRows.Count < maps.Count)
+			eventRows.Add(UIMapItem.CreateEventMapGameObject(Table.transform).GetComponent<UIMapItem>());
+		for (int i = 0; i < eventRows.Count; ++i)
+		{
+			eventRows[i].gameObject.SetActive(i < maps.Count);
+			if (i < maps.Count) eventRows[i].SetMapInfo(maps[i], 0f);
+		}
+		Table.Reposition();
 	}
 
 	public void OnClickDifficulty(int InDifficulty)

@@ -693,6 +693,13 @@ public class ResourceManager : Singleton<ResourceManager>
 
     public bool IsContainEventMap(int eventID, int mapIndex) { return FindEventMap(eventID, mapIndex) != null; }
 
+    public List<ResMap> GetEventMaps(int eventID)
+    {
+        var list = new List<ResMap>();
+        foreach (ResEventMap r in Arr(mapData?.eventMapData)) if (r.eventID == eventID && dicMap.ContainsKey(r.Index)) list.Add(dicMap[r.Index]);
+        return list;
+    }
+
     public string GetEventMapBossImage(int eventID, int mapIndex)
     {
         ResEventMap r = FindEventMap(eventID, mapIndex);

@@ -14,6 +14,7 @@ public class UIArenaCupMng : MonoBehaviour, IManagerUI
 	public UIArenaCupListOfMatches ListOfMatches;
 	public UIArenaCupLeagueMover LeagueMover;
 	public UIGrid UserGrid;
+	public UIButton BtBanHero;
 
 	readonly List<UIArenaCupUserItem> rows = new List<UIArenaCupUserItem>();
 
@@ -41,7 +42,10 @@ public class UIArenaCupMng : MonoBehaviour, IManagerUI
 		List<ArenaCupUserInfo> users = datas.ListUserInfo.FindAll(u => u.iRoundOf16GroupNum == datas.iGroupNum || datas.eCurRoundState != ArenaCupInfo.ERoundState.RoundOf16);
 		GameObject prefab = ResourceManager.LoadData<GameObject>(AssetBundleNames.UIArenaCup, typeof(UIArenaCupUserItem).Name);
 		while (rows.Count < users.Count)
+		{
 			rows.Add(NGUITools.AddChild(UserGrid.gameObject, prefab).GetComponent<UIArenaCupUserItem>());
+			rows[rows.Count - 1].name = prefab.name + (rows.Count - 1);
+		}
 		for (int i = 0; i < rows.Count; ++i)
 		{
 			rows[i].gameObject.SetActive(i < users.Count);
@@ -57,6 +61,11 @@ public class UIArenaCupMng : MonoBehaviour, IManagerUI
 	public void OnClick_DefParty()
 	{
 		MainLobbyController.mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(9002), eBattleMode.ARENACUP_DEFENSEPARTY, eUI.UI_ARENA_CUP_PARTY);
+	}
+
+	public void OnClick_BanHero()
+	{
+		Popup_ArenaCupBanHero.instance.OpenPopup();
 	}
 
 	public void OnClick_BattleLog()

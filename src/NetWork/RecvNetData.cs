@@ -135,7 +135,7 @@ namespace NetWork
         /// <summary>An item the player received: heroes and equipment join the account; counts add to it.</summary>
         public static ItemInfo RecvItem(ResItem.eType type, JSONObject json)
         {
-            if (json == null)
+            if (json == null || json.IsNull)
                 return null;
             AccountInfo info = Singleton<AccountInfo>.instance;
             switch (type)

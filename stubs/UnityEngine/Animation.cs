@@ -182,7 +182,14 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        // The controller's clips the prefab gives it: "m_Controller": [{"name": "Run", "length": 1.5}].
+        Animation.ClipData[] m_Controller;
+        RuntimeAnimatorController m_Runtime;
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => m_Runtime ??= m_Controller == null ? null : new RuntimeAnimatorController { animationClips = Array.ConvertAll(m_Controller, d => new AnimationClip { name = d.name, length = d.length }) };
+            set => m_Runtime = value;
+        }
         public float speed { get; set; } = 1f;
         public string currentStateName { get; private set; }
 

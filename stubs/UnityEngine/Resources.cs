@@ -85,10 +85,21 @@ namespace UnityEngine
             if (layout != null && layout.RootElement.TryGetProperty("$tag", out var tag)) go.tag = tag.GetString();
             var c = go.AddComponent(t);
             if (c != null) Serialization.Deserialize(c, new HashSet<Type>(), 0, layout?.RootElement.Clone());
-            // "$add": class names of further components the root object carries.
+            // "$add": class names of further components the root object carries; "Name/Class" puts one on a child
+            // object of that name ("A/B/Class" deeper down; a child of that name already made is taken).
             if (layout != null && layout.RootElement.TryGetProperty("$add", out var adds))
                 foreach (var a in adds.EnumerateArray())
-                    if (FindClass(a.GetString()) is Type at && go.AddComponent(at) is Component ac) Serialization.Deserialize(ac, new HashSet<Type>(), 0);
+                {
+                    string[] p = a.GetString().Split('/');
+                    var on = go;
+                    for (int i = 0; i < p.Length - 1; i++)
+                    {
+                        var next = on.transform.Find(p[i])?.gameObject;
+                        if (next == null) { next = new GameObject(p[i]); next.transform.SetParent(on.transform, false); }
+                        on = next;
+                    }
+                    if (FindClass(p[p.Length - 1]) is Type at && on.AddComponent(at) is Component ac) Serialization.Deserialize(ac, new HashSet<Type>(), 0);
+                }
             Serialization.ResolveRefs();
             return go;
         }

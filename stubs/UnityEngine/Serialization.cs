@@ -193,7 +193,7 @@ namespace UnityEngine
             var parent = owner.transform;
             GameObject child = null;
             // "$ref": the path of the object the editor linked here (from the owner, ".." going up), e.g. a wrap
-            // content inside its scroll view or a sibling panel; made there if missing. An object already there is
+            // content inside its scroll view or a sibling panel, "." the owner's own object; made there if missing. An object already there is
             // taken, given the field's component if it lacks one.
             if (Find(spec, "$ref") is JsonElement r && r.ValueKind == JsonValueKind.String)
             {
@@ -205,7 +205,7 @@ namespace UnityEngine
                     parent = next;
                 }
                 name = parts[parts.Length - 1];
-                child = parent.Find(name)?.gameObject;
+                child = name == "." ? parent.gameObject : parent.Find(name)?.gameObject;   // ".": the object itself
                 if (child != null && ft != typeof(GameObject) && ft != typeof(Transform) && child.GetComponent(ft) is Component have && have) return have;
             }
             if (child == null) { child = new GameObject(name); child.transform.SetParent(parent, false); }

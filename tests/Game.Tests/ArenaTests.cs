@@ -132,4 +132,33 @@ public class ArenaTests
 		Assert.Equal(Localization.Get(LocKeys.NotEnterEventMapDesc), Singleton_AssetUI<PopupMessagebox>.instance.LbDesc.text);
 		Assert.Equal(0, MainLobbyController.StackOpenUI.Count);
 	}
+
+	[Fact]
+	public void ArenaCup_DefencePartyNotFull_SaveIsRefused()
+	{
+		MainLobbyController mc = Lobby();
+		mc.OpenMenu(eUI.UI_ARENA_CUP);
+		Frames(60);
+		((UIArenaCupMng)mc.GetUI(eUI.UI_ARENA_CUP)).OnClick_DefParty();
+		Frames(10);
+		Assert.Equal(eBattleMode.ARENACUP_DEFENSEPARTY, SceneController.Mode);
+		Singleton<AccountInfo>.instance.PartyManager.party.AddPartySlot(Singleton<AccountInfo>.instance.Heroes.Keys.First());
+		((UIPartyMng_ArenaCup)mc.GetUI(eUI.UI_ARENA_CUP_PARTY)).OnClickAddDefParty();
+		Frames(10);
+		Assert.Equal(Localization.Get(LocKeys.ArenaCupLowDefParty), Singleton_AssetUI<PopupMessagebox>.instance.LbDesc.text);
+		Assert.False(Singleton<AccountInfo>.instance.ArenaCup.bSetDefParty);
+	}
+
+	[Fact]
+	public void EventMap_StageListLoadsTheEventAndAddsItsRow()
+	{
+		Lobby();
+		Assert.Equal(0, Singleton<ResourceManager>.instance.GetResMap(8001).Continent);
+		Popup_StorySelectMap.instance.OpenWindow(0);
+		Frames(120, () => Singleton<AccountInfo>.instance.stage.ListEventMapInfo.Count > 0 && Active<UIMapItem>() != null && UnityEngine.Object.FindObjectsOfType<UIMapItem>().Any(m => m.resMap != null && m.resMap.Index == 8001));
+		Frames(5);
+		UIMapItem row = UnityEngine.Object.FindObjectsOfType<UIMapItem>().Single(m => m.resMap != null && m.resMap.Index == 8001);
+		Assert.True(row.gameObject.activeInHierarchy);
+		Assert.Equal(eBattleMode.EVENTMAP, row.resMap.Mode);
+	}
 }

@@ -43,7 +43,9 @@ public static class GameHost
 		Console.WriteLine("FRESHMARK"); EngineHost.PersistentDataPath = Prefs;
 		EngineHost.Reset();
 		if (Directory.Exists(Prefs)) Directory.Delete(Prefs, true);
-		CalculateGameManager.Clear();
+		// The game's plain (non-component) singletons and caches, through their own clears.
+		CalculateGameManager.Clear(); IDFManager.Clear(); MeshPool.instance.Clear(); NetDataManager.Release(); ChatData.Clear();
+		SingletonTemplate<Lab_ResearchResCtrl>.DestroyInstance();
 	}
 
 	public static void Frames(int n, Func<bool> until = null)

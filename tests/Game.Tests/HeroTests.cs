@@ -261,4 +261,20 @@ public class HeroTests
 		Assert.False(combine.BtHeroCombineRun.gameObject.activeSelf);
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 	}
+
+	[Fact]
+	public void EquipmentSell_NotOfferedForALockedPiece()
+	{
+		UIHeroMngMain main = HeroTab(2);
+		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];
+		earring.isHold = true;
+
+		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
+		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
+
+		Popup_EquipmentsInfo popup = Singleton_AssetUI<Popup_EquipmentsInfo>.instance;
+		Assert.Same(earring, popup.SelectedItem);
+		Assert.True(popup.BtEquip.isEnabled);
+		Assert.False(popup.BtSell.isEnabled);
+	}
 }

@@ -23,7 +23,7 @@ public class ScratchTestfix
 		var all = typeof(GameHost).Assembly.GetTypes().Where(t => t != typeof(ScratchTestfix)).SelectMany(t => t.GetMethods()).Where(m => m.GetCustomAttribute<FactAttribute>() != null).ToArray();
 		string[] targets = (Environment.GetEnvironmentVariable("SCRATCH_TARGETS") ?? "").Split(',');
 		foreach (var target in all.Where(m => targets.Contains(m.Name)))
-			foreach (var before in all)
+			foreach (var before in all.Where(m => (Environment.GetEnvironmentVariable("SCRATCH_BEFORE") ?? "").Split(',').Contains(m.DeclaringType.Name) || Environment.GetEnvironmentVariable("SCRATCH_BEFORE") == null))
 			{
 				if (before == target) continue;
 				Exception b = Run(before);

@@ -1,0 +1,59 @@
+using System.Linq;
+using PD.Common;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static GameHost;
+
+/// <summary>The hero screen's growth actions (evolve, stat mastery) refused by their rules, on the default account.</summary>
+public class HeroGrowthTests
+{
+	// The lobby with the default account's heroes (1-3, level 1), the hero screen on hero seq 2 (1002, grade 3), growth tab.
+	static UIHeroMngMain GrowthTab()
+	{
+		Assert.NotNull(Server);
+		Singleton<AccountInfo>.instance.Heroes.Clear();
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		MainLobbyController.StackOpenUI.Clear();
+		UIHeroMngMain.IsVisit = false;
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
+		Frames(60);   // the screen's own loads come back
+		UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
+		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == 2).SendMessage("OnClick");
+		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[3].gameObject);
+		Frames(3);
+		return main;
+	}
+
+	[Fact]
+	public void Evolve_RefusedBelowTheLevelCap()
+	{
+		UIHeroMngMain main = GrowthTab();
+		main.HeroStateWindow.GrowupInfo.OnClickEvolutionType();
+		Frames(2);
+		HeroInfo material = Singleton<AccountInfo>.instance.Heroes[1];   // grade 3, as hero 2
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		Assert.Equal(-1, main.HeroGrowupSlots.AddConsumeHero(material));
+		Frames(5);
+
+		Assert.True(main.HeroGrowupSlots.LbBlockConsume.gameObject.activeSelf);
+		Assert.False(main.HeroGrowupSlots.ButtonFixedEvolution.isEnabled);
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(3, Singleton<AccountInfo>.instance.Heroes[2].grade);
+	}
+
+	[Fact]
+	public void StatMastery_RefusedWithoutThreeAwakeningsAndTheTopLevel()
+	{
+		UIHeroMngMain main = GrowthTab();
+
+		main.HeroStateWindow.GrowupInfo.OnClickStatMasteryType();
+		Frames(2);
+
+		Assert.NotEqual(UIHeroMngState_Growup.EGrowType.StatMastery, main.HeroStateWindow.GrowupInfo.CurrentGrowType);
+		Assert.Equal(Localization.Get(LocKeys.Msg_RequiredStatMasteryCondition), Singleton_AssetUI<Popup_TooltipCenter>.instance.LbText1.text);
+	}
+}
