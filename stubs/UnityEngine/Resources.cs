@@ -21,7 +21,7 @@ namespace UnityEngine
 
     public sealed class Resources
     {
-        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        internal static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
 
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

@@ -47,7 +47,7 @@ public class DungeonTests
 		Frames(5);
 		UIAwakeDGItem awaken = ui.Table.GetComponentInChildren<UIAwakeDGItem>();
 		Console.WriteLine(Screen(ui));
-		Assert.Equal(ResourceManager.instance.GetResMap(2001).Name, awaken.LbName.text);
+		Assert.Equal(ResourceManager.instance.GetResMap(4001).Name, awaken.LbName.text);
 
 		ui.Tabs.OnClickTabs(ui.Tabs.TabSprites[1].gameObject);
 		Frames(100, () => ui.Table.GetComponentInChildren<UIHeroDGItem>() != null);
@@ -56,6 +56,23 @@ public class DungeonTests
 		hero.OnClick_Start();
 		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
 		Assert.Equal(eBattleMode.STAR_HERO_DUNGEON, SceneController.Mode);
+	}
+
+	[Fact]
+	public void StarDungeon_HeroDungeonStartNeedsAHeroDungeonTicket()
+	{
+		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
+		Frames(200, () => ui.IsEnableStarDungeon(0));
+		ui.Tabs.ForceClickTab(1);
+		Frames(100, () => ui.Table.GetComponentInChildren<UIHeroDGItem>() != null);
+		ui.Table.GetComponentInChildren<UIHeroDGItem>().BtStart.SendMessage("OnClick");   // the row's start: the party screen for map 3001
+		UIPartyMng_Normal party = (UIPartyMng_Normal)MainLobbyController.mc.GetUI(eUI.UI_PARTY);
+		Assert.Equal(3001, SceneController.MapInfo.Index);
+		AccountInfo.instance.account.HeroDungeonTicket = 0;   // the map asks one ticket
+		int before = Singleton<NetWorkObject>.instance.PacketNum;
+		party.OnClick_BattleStart();
+		Assert.Equal(Localization.Get(LocKeys.Msg_LowHeroDungeonTicket), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
+		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
 	[Fact]

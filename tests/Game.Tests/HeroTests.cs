@@ -277,4 +277,29 @@ public class HeroTests
 		Assert.True(popup.BtEquip.isEnabled);
 		Assert.False(popup.BtSell.isEnabled);
 	}
+
+	[Fact]
+	public void CombineRun_PickedMaterialsAreUsedUpForTheNewHero()
+	{
+		Lobby();
+		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		account.account.Gold = 10000;
+		account.account.MaxHeroNum = 50;   // as the log-in gives it
+
+		foreach (UIHeroCombineItem slot in combine.uiMaterialHeroInfoList.Take(2))
+		{
+			slot.BtModify.SendMessage("OnClick");   // the slot's button opens the picker on the owned hero
+			Assert.True(Popup_UniqueHeroSelect.instance.BtSelectComplete.isEnabled);
+			Popup_UniqueHeroSelect.instance.OnClickSelectComplete();
+		}
+		combine.OnClickCombineHeroRun();
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(300, () => account.Heroes.ContainsKey(7));
+
+		Assert.Equal(PacketCode.COMM_PROTOCOL_HERO_COMBINE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
+		Assert.False(account.Heroes.ContainsKey(1) || account.Heroes.ContainsKey(2));
+		Assert.Equal(1003, account.Heroes[7].heroIndex);
+		Assert.Equal(9000, account.account.Gold);
+	}
 }

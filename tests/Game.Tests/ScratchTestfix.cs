@@ -32,3 +32,19 @@ public class ScratchTestfix
 			}
 	}
 }
+public class ScratchTestfix2
+{
+	[Fact]
+	public void ScratchRepeat()
+	{
+		var m = typeof(StoryBattleTests).GetMethod("StoryStage_EnemiesFall_AndTheEndReplyReachesTheAccount");
+		for (int i = 0; i < 6; i++)
+		{
+			GameHost.Fresh();
+			float t0 = UnityEngine.Time.time; int f0 = UnityEngine.Time.frameCount;
+			string r = "ok";
+			try { m.Invoke(new StoryBattleTests(), null); } catch (TargetInvocationException e) { r = e.InnerException.Message.Split('\n')[0]; }
+			Console.WriteLine("SCRATCH2 run " + i + " frames " + (UnityEngine.Time.frameCount - f0) + " gold " + AccountInfo.instance.account.Gold + ": " + r);
+		}
+	}
+}
