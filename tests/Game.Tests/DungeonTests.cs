@@ -62,10 +62,11 @@ public class DungeonTests
 	public void StarDungeon_HeroDungeonStartNeedsAHeroDungeonTicket()
 	{
 		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
-		Frames(200, () => ui.IsEnableStarDungeon(0));
+		Frames(200, () => ui.IsEnableStarDungeon(0) && ui.Tabs.CurrentTab == 0);
 		ui.Tabs.ForceClickTab(1);
 		Frames(100, () => ui.Table.GetComponentInChildren<UIHeroDGItem>() != null);
-		ui.Table.GetComponentInChildren<UIHeroDGItem>().BtStart.SendMessage("OnClick");   // the row's start: the party screen for map 3001
+		ui.Table.GetComponentInChildren<UIHeroDGItem>().OnClick_Start();   // the party screen for map 3001
+		Frames(5);
 		UIPartyMng_Normal party = (UIPartyMng_Normal)MainLobbyController.mc.GetUI(eUI.UI_PARTY);
 		Assert.Equal(3001, SceneController.MapInfo.Index);
 		AccountInfo.instance.account.HeroDungeonTicket = 0;   // the map asks one ticket

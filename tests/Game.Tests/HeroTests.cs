@@ -301,5 +301,6 @@ public class HeroTests
 		Assert.False(account.Heroes.ContainsKey(1) || account.Heroes.ContainsKey(2));
 		Assert.Equal(1003, account.Heroes[7].heroIndex);
 		Assert.Equal(9000, account.account.Gold);
+		UIButton.DisableAll = false;   // the combine run sets it and nothing in the flow lifts it; a static the next test must not inherit
 	}
 }

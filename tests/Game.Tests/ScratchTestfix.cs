@@ -34,6 +34,24 @@ public class ScratchTestfix
 }
 public class ScratchTestfix2
 {
+	static System.Collections.Generic.List<(FieldInfo f, object v)> snap;
+	static void Restore()
+	{
+		string asms = Environment.GetEnvironmentVariable("SCRATCH_ASM") ?? "Game";
+		if (snap == null)
+		{
+			snap = new System.Collections.Generic.List<(FieldInfo, object)>();
+			foreach (var a in AppDomain.CurrentDomain.GetAssemblies().Where(a => asms.Split(',').Contains(a.GetName().Name)))
+				foreach (var t in a.GetTypes().Where(t => !t.ContainsGenericParameters))
+					foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsValueType || f.FieldType == typeof(string)) && (Environment.GetEnvironmentVariable("SCRATCH_PREFIX") is not string px || t.FullName.StartsWith(px)))
+							try { snap.Add((f, f.GetValue(null))); } catch { }
+			Console.WriteLine("SCRATCH2 snap " + snap.Count);
+			return;
+		}
+		foreach (var (f, v) in snap) if (!Equals(f.GetValue(null), v)) { if (Environment.GetEnvironmentVariable("SCRATCH_SHOW") != null) Console.WriteLine("SCRATCH2 changed " + f.DeclaringType.FullName + "." + f.Name + " = " + f.GetValue(null) + " was " + v); f.SetValue(null, v); }
+	}
+
 	[Fact]
 	public void ScratchRepeat()
 	{
@@ -41,6 +59,8 @@ public class ScratchTestfix2
 		for (int i = 0; i < 6; i++)
 		{
 			GameHost.Fresh();
+			if (Environment.GetEnvironmentVariable("SCRATCH_ASM") != null) Restore();
+			if (Environment.GetEnvironmentVariable("SCRATCH_TIME") != null) foreach (var n in new[] { "time", "unscaledTime" }) typeof(UnityEngine.Time).GetProperty(n).SetValue(null, 0f);
 			float t0 = UnityEngine.Time.time; int f0 = UnityEngine.Time.frameCount;
 			string r = "ok";
 			try { m.Invoke(new StoryBattleTests(), null); } catch (TargetInvocationException e) { r = e.InnerException.Message.Split('\n')[0]; }
