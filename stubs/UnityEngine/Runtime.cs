@@ -303,13 +303,15 @@ namespace UnityEngine
         // Sends OnApplicationQuit to every live script (the host calls it before it exits).
         public static void Quit() => Runtime.Broadcast("OnApplicationQuit");
         // A fresh player start: every object destroyed at once (DontDestroyOnLoad ones and loaded assets too; their
-        // invokes and coroutines go with them), no scene load pending, PlayerPrefs read again from PersistentDataPath.
+        // invokes and coroutines go with them), no scene load pending, PlayerPrefs read again from PersistentDataPath,
+        // the time scale and physics step at their start values (the clock runs on).
         public static void Reset()
         {
             for (int pass = 0; pass < 3; pass++)
                 foreach (var go in Runtime.AllObjects.ToArray())
                     if (go.transform.m_Parent == null) Runtime.DestroyNow(go);
             Resources.s_Cache.Clear(); SceneManagement.SceneManager.s_Pending = null; PlayerPrefs.s_Data = null;
+            Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
         }
     }
 }

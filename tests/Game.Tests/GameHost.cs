@@ -1,7 +1,9 @@
 // Use: every test starts as a fresh player start (GameHost.Fresh, run by the assembly attribute below); drive it with
 // `using static GameHost;` Frames, Request and Reply. The server stand-in runs once per process (Server, GAME_SERVER_URL).
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -17,6 +19,18 @@ public static class GameHost
 {
 	public static readonly string Server = Start();
 	static readonly string Prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + Environment.ProcessId);
+	static readonly List<(FieldInfo f, object v)> Statics = StartValues(typeof(AccountInfo).Assembly, typeof(UICamera).Assembly);
+
+	// The game's and NGUI's static fields as a new process has them: plain values, strings and empty references.
+	static List<(FieldInfo, object)> StartValues(params Assembly[] assemblies)
+	{
+		var l = new List<(FieldInfo, object)>();
+		foreach (Type t in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters))
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly)
+					try { object v = f.GetValue(null); if (v == null || f.FieldType.IsValueType || v is string) l.Add((f, v)); } catch (TypeInitializationException) { }
+		return l;
+	}
 
 	// The server stand-in on free ports, and the engine set up as the player sets it up (scenes in build order).
 	static string Start()
@@ -40,9 +54,10 @@ public static class GameHost
 	/// <summary>A fresh player start on a fresh install: no objects, no PlayerPrefs, the game's static state as a new process has it.</summary>
 	public static void Fresh()
 	{
-		Console.WriteLine("FRESHMARK"); EngineHost.PersistentDataPath = Prefs;
+		EngineHost.PersistentDataPath = Prefs;
 		EngineHost.Reset();
 		if (Directory.Exists(Prefs)) Directory.Delete(Prefs, true);
+		foreach (var (f, v) in Statics) f.SetValue(null, v);
 		// The game's plain (non-component) singletons and caches, through their own clears.
 		CalculateGameManager.Clear(); IDFManager.Clear(); MeshPool.instance.Clear(); NetDataManager.Release(); ChatData.Clear();
 		SingletonTemplate<Lab_ResearchResCtrl>.DestroyInstance();
