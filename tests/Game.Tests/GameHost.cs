@@ -58,9 +58,7 @@ public static class GameHost
 		EngineHost.Reset();
 		if (Directory.Exists(Prefs)) Directory.Delete(Prefs, true);
 		foreach (var (f, v) in Statics) f.SetValue(null, v);
-		// The game's plain (non-component) singletons and caches, through their own clears.
-		CalculateGameManager.Clear(); IDFManager.Clear(); MeshPool.instance.Clear(); NetDataManager.Release(); ChatData.Clear();
-		SingletonTemplate<Lab_ResearchResCtrl>.DestroyInstance();
+		ChatData.Clear(); SingletonTemplate<Lab_ResearchResCtrl>.DestroyInstance();   // filled start lists, generic singletons
 	}
 
 	public static void Frames(int n, Func<bool> until = null)
