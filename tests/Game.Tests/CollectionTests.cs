@@ -1,14 +1,9 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Threading;
 using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static GameHost;
 
 /// <summary>
 /// Lobby menus of the collection side (hero statistics, pictorial book, friends, account skills and
@@ -16,60 +11,12 @@ using Xunit;
 /// </summary>
 public class CollectionTests
 {
-	static string server;
-
-	static void Frames(int n, Func<bool> until = null)
+	/// <summary>The lobby after log-in (the account's loads replied), loaded afresh.</summary>
+	static MainLobbyController Lobby()
 	{
-		for (int i = 0; i < n && (until == null || !until()); i++)
-		{
-			EngineHost.RunFrame(1f / 30f);
-			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
-		}
-	}
-
-	/// <summary>The server stand-in in this process (started once).</summary>
-	static void StartServer()
-	{
-		if (server != null) return;
-		int Free() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
-		int port = Free(), tcp = Free();
-		string dir = AppContext.BaseDirectory;
-		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		Thread.Sleep(500);
-		server = "http://127.0.0.1:" + port + "/";
-	}
-
-	/// <summary>The account as a fresh log-in leaves it (whatever other tests left behind): cleared as the world entry does, then its loads replied.</summary>
-	static void LogIn()
-	{
-		StartServer();
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
-		TutorialManager.isTutorial = false;
-		UIHeroMngMain.IsVisit = false;
-		Singleton<AccountInfo>.instance.Clear();
-		Singleton<AccountInfo>.instance.DeathKnightHeroes.Clear();
 		foreach (PacketCode code in new[] { PacketCode.COMM_PROTOCOL_SELECT_WORLD, PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO,
 			PacketCode.COMM_PROTOCOL_LOAD_STORYMODE_STAGE, PacketCode.COMM_PROTOCOL_LOAD_PICTORIAL_BOOK, PacketCode.COMM_PROTOCOL_LOADSPELL, PacketCode.COMM_PROTOCOL_LOAD_FRIEND_LIST })
 			Reply(code);
-	}
-
-	/// <summary>A reply as the server stand-in sends it (its reply file), or with an error result.</summary>
-	static void Reply(PacketCode code, int result = 0)
-	{
-		string file = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", code + ".json")).Trim();
-		string json = "{\"result\":" + result + ",\"protocol\":" + (int)code + "," + file.Substring(1);
-		Singleton<NetWorkObject>.instance.GetPacket(code);
-		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket(json), false);
-	}
-
-	/// <summary>The lobby after log-in, loaded afresh.</summary>
-	static MainLobbyController Lobby()
-	{
-		LogIn();
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
 		Frames(5);
@@ -137,7 +84,6 @@ public class CollectionTests
 	{
 		UIHeroMngMain heroes = Open<UIHeroMngMain>(eUI.UI_HERO);
 		Frames(30);
-		if (Popup_HeroAnalysis.IsInstantiate()) UnityEngine.Object.DestroyImmediate(Popup_HeroAnalysis.instance.gameObject);
 		heroes.OnClickAnalysis();
 		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
 		analysis.OnSelectTab((int)Popup_HeroAnalysis.eState.Board);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using PD.Common;
@@ -63,6 +64,7 @@ public class DungeonTests
 	{
 		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
 		Frames(200, () => ui.IsEnableStarDungeon(0) && ui.Tabs.CurrentTab == 0);
+		ClickWith(ui.BtConstellation[2], ui.OnClick_Constellation);   // a day: the lists are per day
 		ui.Tabs.ForceClickTab(1);
 		Frames(100, () => ui.Table.GetComponentInChildren<UIHeroDGItem>() != null);
 		ui.Table.GetComponentInChildren<UIHeroDGItem>().OnClick_Start();   // the party screen for map 3001
@@ -294,5 +296,33 @@ public class DungeonTests
 		gold.OnClickResearch();
 		Assert.Equal(0, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).iCostCount);
 		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
+	}
+
+	// The hero dungeon's rounds move no unit: the party holds its start points, the round's enemies
+	// come in within sight, and the last round's clear sends the end request (map 3001's scene).
+	[Fact]
+	public void HeroDungeon_PartyHoldsItsStartAndTheRoundsClearSendsTheEndRequest()
+	{
+		VersionChecker vc = Singleton<VersionChecker>.instance;   // the loading scene's battle calculation
+		vc.StartCoroutine(vc.CheckVersion());
+		Frames(300, () => vc.isChecked);
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		account.PartyManager.ChangePartyType(eBattleMode.STAR_HERO_DUNGEON);
+		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
+		ResMap map = Singleton<ResourceManager>.instance.GetResMap(3001);
+		SceneController.SetMapInfo(map, eBattleMode.STAR_HERO_DUNGEON);
+		LoadingController.SetLoadSceneInfo(map);
+		UnityEngine.SceneManagement.SceneManager.LoadScene(LoadingController.LoadingScene);
+
+		NetWork_HeroDGEnd end = null;
+		Frames(30 * 120, () => (end = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_HERODUNGEON_END) as NetWork_HeroDGEnd) != null
+			&& account.account.Gold == 10400);
+
+		Assert.IsType<GameController_HeroDungeon>(GameController.gc);
+		Assert.Equal(GameController.BattleState.BattleExit, GameController.gc.battleState);
+		Unit[] units = UnityEngine.Object.FindObjectsOfType<Unit>();
+		Assert.All(units.Where(u => u.GetTeamIndex() == 1), u => Assert.True(u.isDied));
+		Assert.Contains(units, u => u.GetTeamIndex() == 0 && !u.isDied);
 	}
 }

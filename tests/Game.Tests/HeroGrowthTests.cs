@@ -11,11 +11,8 @@ public class HeroGrowthTests
 	// The lobby with the default account's heroes (1-3, level 1), the hero screen on hero seq 2 (1002, grade 3), growth tab.
 	static UIHeroMngMain GrowthTab()
 	{
-		Assert.NotNull(Server);
-		Singleton<AccountInfo>.instance.Heroes.Clear();
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
 		MainLobbyController.StackOpenUI.Clear();
-		UIHeroMngMain.IsVisit = false;
 		SceneManager.LoadScene("MainLobby");
 		Frames(5);
 		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);

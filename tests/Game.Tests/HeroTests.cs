@@ -1,50 +1,22 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Threading;
 using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static GameHost;
 
 /// <summary>The hero screens (heroes, equipment, summon, combine) opened from the lobby against the server stand-in.</summary>
 public class HeroTests
 {
-	static void Frames(int n, Func<bool> until = null)
-	{
-		for (int i = 0; i < n && (until == null || !until()); i++)
-		{
-			EngineHost.RunFrame(1f / 30f);
-			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
-		}
-	}
-
-	static ErrorCode got;
-	static void Request(PacketCode code)
-	{
-		got = ErrorCode.Network_Fail;
-		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code, c => got = c);
-		Singleton<NetWorkObject>.instance.Send(packet);
-		Frames(300, () => got != ErrorCode.Network_Fail);
-	}
-
 	// The account as the world entry leaves it (heroes 1-3, equipment 101-103, story cleared to 1003), then the lobby scene.
 	static void Lobby()
 	{
-		Assert.NotNull(GameHost.Server);
 		AccountInfo account = Singleton<AccountInfo>.instance;
-		account.Heroes.Clear();
-		account.Items.Clear();
 		account.stage.SetStoryContinentNum(14);
 		account.stage.SetEasyStage(1003);
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
 		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
-		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
 		MainLobbyController.StackOpenUI.Clear();
-		UIHeroMngMain.IsVisit = false;
 		SceneManager.LoadScene("MainLobby");
 		Frames(5);
 	}
@@ -104,7 +76,6 @@ public class HeroTests
 	public void SummonScreen_LoadsTheSoulStones()
 	{
 		Lobby();
-		Singleton<AccountInfo>.instance.DicSoulStoneCounts.Clear();
 		UISummon summon = Open<UISummon>(eUI.UI_HERO_SUMMON);
 
 		Assert.True(summon.gameObject.activeInHierarchy);
@@ -301,6 +272,5 @@ public class HeroTests
 		Assert.False(account.Heroes.ContainsKey(1) || account.Heroes.ContainsKey(2));
 		Assert.Equal(1003, account.Heroes[7].heroIndex);
 		Assert.Equal(9000, account.account.Gold);
-		UIButton.DisableAll = false;   // the combine run sets it and nothing in the flow lifts it; a static the next test must not inherit
 	}
 }

@@ -236,7 +236,6 @@ public class LobbyPopupTests
 		Assert.Equal(Utility.Game.eLanguage.Korean, Utility.Game.LanguageConfig);
 		Assert.Equal("예", yes.GetComponent<UILabel>().text);
 		Assert.False(popup.gameObject.activeSelf);
-		Utility.Game.SetLanguage(Utility.Game.eLanguage.English);
 	}
 	#endregion
 
