@@ -257,6 +257,7 @@ public class ResourceManager : Singleton<ResourceManager>
         ActionController ac = model.AddComponent<ActionController>();
         ac.ActionDatas = new ActionController.ActionData[0];
         ac.RangeAttackData = new ActionController.ProjectileInfo[0];
+        ac.MainAniNameList = new List<string>();
         Animation anim = model.AddComponent<Animation>();
         AddClip(anim, Unit.AnimationString.Idle, 1f, null);
         AddClip(anim, Unit.AnimationString.Run, 1f, null);

@@ -276,7 +276,7 @@ public class GuildTests
 		mc.lobby.OnClick_PersonalRaid();
 		Frames(30);
 		string screen = Screen();
-		Assert.Contains("UIPersonalRaidMng(Clone)/LbBossName: Monster 5001", screen);
+		Assert.Contains("UIPersonalRaidMng(Clone)/LbBossName: Raid Boss", screen);
 		Assert.Contains("UIPersonalRaidMng(Clone)/LbClearCount: (19/19)", screen);
 
 		((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).OnClick_Enter();
@@ -326,5 +326,77 @@ public class GuildTests
 		Assert.Equal(5, raid.iRankFloor);
 		Assert.Equal(1, raid.iLastFloor);
 		Assert.Equal(2, raid.clearCount);
+	}
+
+	// The guild raid boss page, then its practice or start button, a party and the start; frames until the battle has its boss.
+	static GameController_Raid RaidBattle(bool practice)
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "DawnRiders");
+		mc.PopUIStack();
+		mc.lobby.OnClick_GuildRaid();
+		Frames(60);
+		var page = ((UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID)).MainPage;
+		if (practice) page.OnClickPracticeMode(); else page.OnClickStart();
+		Frames(30);
+		Fill();
+		StartBattle(mc.GetUI(eUI.UI_PARTY));
+		Frames(900, () => GameController.gc is GameController_Raid r && r.unitBoss != null && r.battleState == GameController.BattleState.BattleBegin);
+		return (GameController_Raid)GameController.gc;
+	}
+
+	[Fact]
+	public void GuildRaidPractice_TheBossHasAHundredMillionHealth()
+	{
+		GameController_Raid gc = RaidBattle(true);
+		Assert.Equal(1e8, gc.unitBoss.stat.MaxHP);
+		Assert.Equal(1e8, gc.StartHP);
+	}
+
+	[Fact]
+	public void GuildRaid_TheBossStartsWithTheHealthTheStartReplyLeaves()
+	{
+		GameController_Raid gc = RaidBattle(false);
+		Assert.Equal(100000, gc.StartHP);
+		Assert.Equal(eBattleMode.GUILDRAID, SceneController.Mode);
+	}
+
+	[Fact]
+	public void PersonalRaid_BossBeaten_TheResultShowsTheEndReplysGold()
+	{
+		MainLobbyController mc = Lobby();
+		Singleton<AccountInfo>.instance.PersonalRaid.clearCount = 0;
+		mc.lobby.OnClick_PersonalRaid();
+		Frames(30);
+		((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).OnClick_Enter();
+		Frames(30);
+		Fill();
+		StartBattle(mc.GetUI(eUI.UI_PARTY));
+		Frames(9000, () => UnityEngine.Object.FindObjectOfType<UIResultWindow_PersonalRaid>()?.gameObject.activeInHierarchy == true);
+		Frames(150);
+		Assert.Contains("UIResultWindow_PersonalRaid(Clone)/LbTakeGold/Label: +300", Screen());
+	}
+
+	[Fact]
+	public void GuildWar_TheDefendersLeaderStandsOnTheFieldAndTheRestWait()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "DawnRiders");
+		mc.PopUIStack();
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
+		Frames(30);
+		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
+		Frames(60);
+		MonoBehaviour party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
+		party.SendMessage("OnClick_AutoParty");
+		Confirm();
+		StartBattle(party);
+		Frames(900, () => GameController.gc is GameController_GuildWar g && g.EnemyHeros.Count > 0);
+		var gc = (GameController_GuildWar)GameController.gc;
+		Assert.True(gc.EnemyHeros[0].isSpawn);
+		Assert.All(gc.EnemyHeros.Skip(1), u => Assert.False(u.isSpawn));
 	}
 }
