@@ -175,7 +175,7 @@ public class GuildTests
 		mc.lobby.OnClick_GuildRaid();
 		Frames(60);
 		string screen = Screen();
-		Assert.Contains("MainPage/LbBossname: Monster 5001", screen);
+		Assert.Contains("MainPage/LbBossname: Raid Boss", screen);
 		Assert.Contains("MainPage/uiMembers/LbMyPracticeCount: (5/5)", screen);
 
 		((UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID)).MainPage.OnClickPracticeMode();
