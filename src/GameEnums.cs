@@ -195,8 +195,8 @@ public enum eCalcType { }
 
 public enum ETypeRewards { }
 
-/// <summary>Spell grades E..S; MAX is Utility.Game.SpellMaxGrade.</summary>
-public enum SpellGrade { E = 0, MAX = 6 }
+/// <summary>Spell grades E..SS; MAX is one past Utility.Game.SpellMaxGrade (SS), the bound of the grade loops.</summary>
+public enum SpellGrade { E = 0, MAX = 7 }
 
 /// <summary>Spell option indices; the first filterable one is UISpellFilter.OptionStartCount.</summary>
 public enum SpellOptionType { AttackStartNear = 2 }

@@ -177,6 +177,11 @@ public class MainLobbyController : MonoBehaviour
 	/// <summary>Opens a menu's screen on top of the back stack.</summary>
 	public void OpenMenu(eUI ui, BoolDelegate specialFunc = null, bool bDontDestroyPreviosUI = false)
 	{
+		if (!Screens.ContainsKey(ui))
+		{
+			Debug.LogWarning("MainLobbyController: no screen for " + ui);
+			return;
+		}
 		if (StackOpenUI.Count > 0)
 		{
 			SUIState cur = StackOpenUI.Peek();

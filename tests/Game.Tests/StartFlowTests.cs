@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -63,5 +66,46 @@ public class StartFlowTests
 		Frames(10, () => false);
 
 		Assert.False(Shown<Popup_Notice>());
+	}
+
+	/// <summary>Issue 10: each menu opens its screen from the lobby (a party screen as the game opens it, for a map and mode) and goes back.</summary>
+	[Fact]
+	public void EveryMappedMenu_OpensItsScreenFromTheLobby_WithoutAnException()
+	{
+		eUI[] noScreen = { eUI.UI_DESTINY_TEMPLE, eUI.UI_KAKAOFRIEND, eUI.UI_FRIENDVIST, eUI.UI_SPELL_HOUSE };	// the first commit names no screen for these
+		TextWriter console = Console.Out;
+		foreach (eUI ui in Enum.GetValues<eUI>().Where(u => u > eUI.UI_LOBBY && !noScreen.Contains(u)))
+		{
+			Fresh();
+			foreach (PacketCode code in new[] { PacketCode.COMM_PROTOCOL_SELECT_WORLD, PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO })
+				Reply(code);
+			MainLobbyController.StackOpenUI.Clear();
+			SceneManager.LoadScene("MainLobby");
+			Frames(5);
+			MainLobbyController mc = MainLobbyController.mc;
+			var log = new StringWriter();
+			Console.SetOut(log);
+			bool shown;
+			MonoBehaviour screen;
+			try
+			{
+				if (ui == eUI.UI_PARTY) mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(9001), eBattleMode.ARENA, ui);
+				else if (ui == eUI.UI_ARENA_CUP_PARTY) mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(9002), eBattleMode.ARENACUP_DEFENSEPARTY, ui);
+				else if (ui == eUI.UI_GUILDWAR_PARTY) mc.OpenBattlePartyMng(null, eBattleMode.GUILDWAR_DEFENSEPARTY, ui);
+				else mc.OpenMenu(ui);
+				Frames(5);
+				Frames(300, () => !EngineHost.WaitingOnOutside);
+				screen = mc.GetUI(ui);
+				shown = screen != null && screen.gameObject.activeInHierarchy;
+				mc.PopUIStack();
+				Frames(5);
+			}
+			finally { Console.SetOut(console); }
+
+			Assert.True(shown, ui + " shows no screen");
+			Assert.False(screen.gameObject.activeInHierarchy, ui + " stays open");
+			Assert.True(mc.lobby.gameObject.activeInHierarchy && MainLobbyController.GetCurrentUI() == eUI.UI_LOBBY, ui + " does not go back to the lobby");
+			Assert.False(log.ToString().Contains("[Exception]"), ui + ":\n" + log);
+		}
 	}
 }
