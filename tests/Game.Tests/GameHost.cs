@@ -70,6 +70,13 @@ public static class GameHost
 		}
 	}
 
+	/// <summary>Runs frames in real time until `until` holds or the time is up: for what arrives from outside (TCP).</summary>
+	public static void WaitFor(Func<bool> until, int milliseconds = 10000)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!until() && clock.ElapsedMilliseconds < milliseconds) { EngineHost.RunFrame(1f / 30f); Thread.Sleep(10); }
+	}
+
 	/// <summary>The request sent as the game sends it (its own Send()), run until the server's reply came back.</summary>
 	public static ErrorCode Request(PacketCode code)
 	{

@@ -250,6 +250,31 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void SpellGrant_RefusedWithoutTheSpellStone()
+	{
+		UIHeroMngMain main = HeroTab(2);
+		Request(PacketCode.COMM_PROTOCOL_LOADSPELL);   // ATK D x2, ATK C x1, DEF D x1
+		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];   // main option ATK
+		Singleton<AccountInfo>.instance.account.Gold = 100000;
+		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
+		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
+		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickEnchant();
+		Popup_EquipmentsEnchant.instance.OnClickSpellUI();
+
+		UISpellItem[] spells = Popup_EquipmentsEnchant.instance.GetComponentsInChildren<UISpellItem>();
+		Assert.Equal(6, spells.Count(s => s.resSpell.Option == eITEMOPTION.ATK));
+		spells.First(s => s.resSpell.Grade == ResSpellOption.eSpellGrade.SS).OnClick();   // no SS stone owned
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		Popup_EquipmentsEnchant.instance.OnClickCofirm();
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(5);
+
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Null(earring.Spell);
+	}
+
+	[Fact]
 	public void CombineRun_PickedMaterialsAreUsedUpForTheNewHero()
 	{
 		Lobby();

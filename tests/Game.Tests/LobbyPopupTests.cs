@@ -176,7 +176,7 @@ public class LobbyPopupTests
 		PickServer();
 		NetWorkObject net = Singleton<NetWorkObject>.instance;
 		net.Connect();
-		Frames(300, () => net.TcpState == NetWorkObject.eTcpState.Enable && ChatManager.instance.GetChannel() > 0);
+		WaitFor(() => net.TcpState == NetWorkObject.eTcpState.Enable && ChatManager.instance.GetChannel() > 0);
 		Lobby().TopInfo.OnClickChat();
 		Frames(2);
 		return UnityEngine.Object.FindObjectOfType<UIChatWindow>();
@@ -190,7 +190,7 @@ public class LobbyPopupTests
 
 		chat.input_normal.value = "hello all";
 		chat.OnSumit_Normal();
-		Frames(300, () => chat.textChat.textLabel.text.Contains("hello all"));
+		WaitFor(() => chat.textChat.textLabel.text.Contains("hello all"));
 
 		Assert.Contains(UIChatWindow.ColorTable.My + "Guest : hello all", chat.textChat.textLabel.text);
 		Assert.Equal(string.Empty, chat.input_normal.value);
