@@ -47,7 +47,6 @@ public class DungeonTests
 		ClickWith(ui.BtConstellation[2], ui.OnClick_Constellation);
 		Frames(5);
 		UIAwakeDGItem awaken = ui.Table.GetComponentInChildren<UIAwakeDGItem>();
-		Console.WriteLine(Screen(ui));
 		Assert.Equal(ResourceManager.instance.GetResMap(4001).Name, awaken.LbName.text);
 
 		ui.Tabs.OnClickTabs(ui.Tabs.TabSprites[1].gameObject);
@@ -111,13 +110,18 @@ public class DungeonTests
 	}
 
 	// The account's heroes as the log-in loads them (the server stand-in's reply).
-	static void LoadHeroes()
+	static void LoadHeroes() { Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO)); }
+
+	// The tap that sends the request, run until its reply came back through the screens' own callback.
+	static ErrorCode Tap(Action tap, PacketCode code)
 	{
-		TutorialManager.isTutorial = false;
 		ErrorCode got = ErrorCode.Network_Fail;
-		((NetWork_LoadHeroInfo)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, c => got = c)).Send();
+		tap();
+		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
+		NetworkDelegate screens = packet.netCallback;
+		packet.netCallback = c => { got = c; screens(c); };
 		Frames(300, () => got != ErrorCode.Network_Fail);
-		Assert.Equal(ErrorCode.SUCCESS, got);
+		return got;
 	}
 
 	[Fact]
@@ -143,13 +147,7 @@ public class DungeonTests
 		ui.OnClickDeathKnightEnchant();
 		PopupMessagebox box = Singleton_AssetUI<PopupMessagebox>.instance;
 		Assert.Equal(Localization.Get(LocKeys.DK_EnchantConfirm), box.Desc);
-		ErrorCode got = ErrorCode.Network_Fail;
-		box.OnClick_Confirm();
-		NetWork_Base enchant = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_ENCHANT_DEATHKNIGHT);
-		NetworkDelegate screens = enchant.netCallback;
-		enchant.netCallback = c => { got = c; screens(c); };
-		Frames(300, () => got != ErrorCode.Network_Fail);
-		Assert.Equal(ErrorCode.SUCCESS, got);
+		Assert.Equal(ErrorCode.SUCCESS, Tap(box.OnClick_Confirm, PacketCode.COMM_PROTOCOL_ENCHANT_DEATHKNIGHT));
 		Assert.Equal(2, AccountInfo.instance.Heroes[1].DeathKnightLevel);   // the reply's floor
 		Assert.Equal(5000, AccountInfo.instance.account.Gold);
 	}
@@ -166,13 +164,9 @@ public class DungeonTests
 		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
-	// The treasure house after its enter reply; the screens' statics as a new process has them (a world map left open
-	// by an earlier test would reopen itself).
+	// The treasure house after its enter reply.
 	static UITreasureHouse OpenTreasureHouse()
 	{
-		UIWorldMap.iAutoOpen = 0;
-		UITreasure_WorldMap.SelectedMapDataIndex = UITreasure_WorldMap.SelectedRaceDataIndex = -1;
-		UITreasureHouse.SelectedDifficulty = UITreasureHouse.eTreasureDifficulty.Normal;
 		UITreasureHouse house = Open<UITreasureHouse>(eUI.UI_TREASURE_HOUSE);
 		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
 		Frames(3);
@@ -251,17 +245,6 @@ public class DungeonTests
 		return Array.Find(ui.GetComponentsInChildren<UILab_Resource>(), r => r.LbItemName.text == ResourceManager.instance.GetResItem(item).Name);
 	}
 
-	static ErrorCode Tap(UILab_Resource row, PacketCode code)
-	{
-		ErrorCode got = ErrorCode.Network_Fail;
-		row.OnClickResearch();
-		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
-		NetworkDelegate screens = packet.netCallback;
-		packet.netCallback = c => { got = c; screens(c); };
-		Frames(300, () => got != ErrorCode.Network_Fail);
-		return got;
-	}
-
 	[Fact]
 	public void Laboratory_StartsCancelsAndCollectsAResearchFromItsRow()
 	{
@@ -270,17 +253,17 @@ public class DungeonTests
 		UILab_Resource gold = LabRow(ui, 1);
 		gold.OnClickInc();
 		Assert.Equal(5, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).iCostCount);
-		Assert.Equal(ErrorCode.SUCCESS, Tap(gold, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_START));
+		Assert.Equal(ErrorCode.SUCCESS, Tap(gold.OnClickResearch, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_START));
 		Assert.Equal(Lab_ResearchResCtrl.EState.Research, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).eCurState);
 		Assert.Equal(25, AccountInfo.instance.account.GameKey);   // the reply's keys
 
-		Assert.Equal(ErrorCode.SUCCESS, Tap(gold, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_CANCEL));
+		Assert.Equal(ErrorCode.SUCCESS, Tap(gold.OnClickResearch, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_CANCEL));
 		Assert.Equal(Lab_ResearchResCtrl.EState.Ready, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).eCurState);
 		Assert.Equal(30, AccountInfo.instance.account.GameKey);
 
 		UILab_Resource crystal = LabRow(ui, 2);   // its research ended before the screen opened
 		Assert.Equal(Lab_ResearchResCtrl.EState.GetItem, Lab_ResearchResCtrl.Instance.GetResourceItem(crystal.iRefIndex).eCurState);
-		Assert.Equal(ErrorCode.SUCCESS, Tap(crystal, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_REWARD));
+		Assert.Equal(ErrorCode.SUCCESS, Tap(crystal.OnClickResearch, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_REWARD));
 		Assert.Equal(Lab_ResearchResCtrl.EState.Ready, Lab_ResearchResCtrl.Instance.GetResourceItem(crystal.iRefIndex).eCurState);
 		Assert.Equal(11000, AccountInfo.instance.account.Gold);
 	}
@@ -305,8 +288,8 @@ public class DungeonTests
 	{
 		VersionChecker vc = Singleton<VersionChecker>.instance;   // the loading scene's battle calculation
 		vc.StartCoroutine(vc.CheckVersion());
-		Frames(300, () => vc.isChecked);
-		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
+		WaitFor(() => vc.isChecked);
+		LoadHeroes();
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		account.PartyManager.ChangePartyType(eBattleMode.STAR_HERO_DUNGEON);
 		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);

@@ -1,51 +1,14 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PD.Common;
 using Xunit;
+using static GameHost;
 
 /// <summary>Guild, guild raid, guild war and personal raid, played from the lobby against the server stand-in.</summary>
 public class GuildTests
 {
-	static string server;
-	static string StartServer()
-	{
-		if (server != null) return server;
-		var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-		var t = new TcpListener(IPAddress.Loopback, 0); t.Start();
-		int tcp = ((IPEndPoint)t.LocalEndpoint).Port; t.Stop();
-		string dir = AppContext.BaseDirectory;
-		MethodInfo main = Assembly.LoadFrom(Path.Combine(dir, "GameServer.dll")).GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-		string[] args = { "--port", port.ToString(), "--tcp-port", tcp.ToString(), "--replies", Path.Combine(dir, "replies"), "--dll", dir };
-		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		Thread.Sleep(500);
-		return server = "http://127.0.0.1:" + port + "/";
-	}
-
-	static void Frames(int n, Func<bool> until = null)
-	{
-		for (int i = 0; i < n && (until == null || !until()); i++)
-		{
-			EngineHost.RunFrame(1f / 30f);
-			if (EngineHost.WaitingOnOutside) Thread.Sleep(5);
-		}
-	}
-
-	static void Load(PacketCode code, string file)
-	{
-		string f = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", file + ".json")).Trim().TrimStart('{').TrimEnd('}');
-		Singleton<NetWorkObject>.instance.GetPacket(code, null);
-		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + f + "}"), false);
-	}
-
 	// Texts of the active labels, one "path: text" per line.
 	static string Screen()
 	{
@@ -62,16 +25,10 @@ public class GuildTests
 	// The lobby after log-in: the select-world reply read (no guild yet), the lobby scene loaded.
 	static MainLobbyController Lobby()
 	{
-		Frames(300, () => !EngineHost.WaitingOnOutside);   // a reply still on its way from the test before
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer());
-		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
-		EngineHost.RegisterScene("Loading", typeof(LoadingController));
-		EngineHost.RegisterScene("MainLobby", typeof(MainLobbyController));
-		EngineHost.DefaultSceneRoot = _ => typeof(SceneController);
-		Singleton<VersionChecker>.instance.dllURL = server + "dll/BattleCalc.dll";
+		Singleton<VersionChecker>.instance.dllURL = Server + "dll/BattleCalc.dll";
 		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
-		Load(PacketCode.COMM_PROTOCOL_SELECT_WORLD, "COMM_PROTOCOL_SELECT_WORLD");
-		if (Singleton<AccountInfo>.instance.Heroes.Count == 0) Load(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, "COMM_PROTOCOL_LOAD_HERO_INFO");
+		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
+		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
 		Frames(5);
@@ -115,6 +72,49 @@ public class GuildTests
 		Frames(90, () => Scene() != "MainLobby");
 	}
 
+	// The heroes shared out on the open party screen, then its start.
+	static void FillAndStart() { Fill(); StartBattle(MainLobbyController.mc.GetUI(eUI.UI_PARTY)); }
+
+	// The lobby with a guild made (its screen closed again).
+	static MainLobbyController GuildLobby()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "DawnRiders");
+		mc.PopUIStack();
+		return mc;
+	}
+
+	// The guild raid's boss page opened from the lobby.
+	static UIGuildRaidMng GuildRaid()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.lobby.OnClick_GuildRaid();
+		Frames(60);
+		return (UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID);
+	}
+
+	// The guild war's first guild attacked: its party screen.
+	static MonoBehaviour GuildWarParty()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
+		Frames(30);
+		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
+		Frames(60);
+		return mc.GetUI(eUI.UI_GUILDWAR_PARTY);
+	}
+
+	// The personal raid's boss page opened from the lobby.
+	static UIPersonalRaidMng PersonalRaid(MainLobbyController mc)
+	{
+		mc.lobby.OnClick_PersonalRaid();
+		Frames(30);
+		return (UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID);
+	}
+
 	[Fact]
 	public void Guild_FindThenMake_TheInfoPageShowsTheGuildAndItsMembers()
 	{
@@ -136,11 +136,9 @@ public class GuildTests
 	[Fact]
 	public void GuildMake_ANameWithASpaceIsRefused()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc, "Dawn Riders");
+		MakeGuild(Lobby(), "Dawn Riders");
 		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
 		Assert.Equal("Guild fail info", Message());
-		Confirm();
 	}
 
 	[Fact]
@@ -151,7 +149,6 @@ public class GuildTests
 		MakeGuild(mc, "DawnRiders");
 		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
 		Assert.Equal("Guild low gold", Message());
-		Confirm();
 	}
 
 	[Fact]
@@ -169,19 +166,14 @@ public class GuildTests
 	[Fact]
 	public void GuildRaid_BossPageThenPractice_StartsThePracticeBattle()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc, "DawnRiders");
-		mc.PopUIStack();
-		mc.lobby.OnClick_GuildRaid();
-		Frames(60);
+		UIGuildRaidMng raid = GuildRaid();
 		string screen = Screen();
 		Assert.Contains("MainPage/LbBossname: Raid Boss", screen);
 		Assert.Contains("MainPage/uiMembers/LbMyPracticeCount: (5/5)", screen);
 
-		((UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID)).MainPage.OnClickPracticeMode();
+		raid.MainPage.OnClickPracticeMode();
 		Frames(30);
-		Fill();
-		StartBattle(mc.GetUI(eUI.UI_PARTY));
+		FillAndStart();
 
 		Assert.Equal(eBattleMode.GUILDRAID_PRACTICE, SceneController.Mode);
 		Assert.Equal(2001, SceneController.MapInfo.Index);
@@ -191,28 +183,21 @@ public class GuildTests
 	[Fact]
 	public void GuildRaid_NoPlaysLeft_TheStartIsRefused()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc, "DawnRiders");
-		mc.PopUIStack();
-		mc.lobby.OnClick_GuildRaid();
-		Frames(60);
+		UIGuildRaidMng raid = GuildRaid();
 		Singleton<AccountInfo>.instance.guild.members[Singleton<NetWorkObject>.instance.m_UserSeq].RaidPlayCount = 0;
-		((UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID)).MainPage.OnClickStart();
+		raid.MainPage.OnClickStart();
 		Frames(30);
 		Fill();
-		mc.GetUI(eUI.UI_PARTY).SendMessage("OnClick_BattleStart");
+		MainLobbyController.mc.GetUI(eUI.UI_PARTY).SendMessage("OnClick_BattleStart");
 		Frames(30);
 		Assert.Equal("No enough play count", Message());
 		Assert.Equal("MainLobby", Scene());
-		Confirm();
 	}
 
 	[Fact]
 	public void GuildWar_AttackAGuild_AutoPartyAndStart()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc, "DawnRiders");
-		mc.PopUIStack();
+		MainLobbyController mc = GuildLobby();
 		mc.lobby.OnClick_GuildWar();
 		Frames(60);
 		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
@@ -239,33 +224,21 @@ public class GuildTests
 	[Fact]
 	public void GuildWar_NeverInAGuild_CannotEnter()
 	{
-		MainLobbyController mc = Lobby();
-		mc.lobby.OnClick_GuildWar();
+		Lobby().lobby.OnClick_GuildWar();
 		Frames(10);
 		Assert.Equal("Guild war can not enter", Message());
 		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
-		Confirm();
 	}
 
 	[Fact]
 	public void GuildWar_NoAttacksLeft_TheStartIsRefused()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc, "DawnRiders");
-		mc.PopUIStack();
-		mc.lobby.OnClick_GuildWar();
-		Frames(60);
-		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
-		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
-		Frames(30);
-		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
-		Frames(60);
+		MonoBehaviour party = GuildWarParty();
 		Singleton<AccountInfo>.instance.account.GuildWarRemainCount = 0;
-		mc.GetUI(eUI.UI_GUILDWAR_PARTY).SendMessage("OnClick_BattleStart");
+		party.SendMessage("OnClick_BattleStart");
 		Frames(10);
 		Assert.Equal("Gw low attack count", Message());
 		Assert.Equal("MainLobby", Scene());
-		Confirm();
 	}
 
 	[Fact]
@@ -273,18 +246,16 @@ public class GuildTests
 	{
 		MainLobbyController mc = Lobby();
 		Singleton<AccountInfo>.instance.PersonalRaid.clearCount = 0;
-		mc.lobby.OnClick_PersonalRaid();
-		Frames(30);
+		UIPersonalRaidMng raid = PersonalRaid(mc);
 		string screen = Screen();
 		Assert.Contains("UIPersonalRaidMng(Clone)/LbBossName: Raid Boss", screen);
 		Assert.Contains("UIPersonalRaidMng(Clone)/LbClearCount: (19/19)", screen);
 
-		((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).OnClick_Enter();
+		raid.OnClick_Enter();
 		Frames(30);
 		Assert.Equal(eBattleMode.PERSONALRAID, SceneController.Mode);
 		Assert.Equal(2001, SceneController.MapInfo.Index);
-		Fill();
-		StartBattle(mc.GetUI(eUI.UI_PARTY));
+		FillAndStart();
 		Assert.Contains(Scene(), new[] { LoadingController.LoadingScene, SceneController.MapInfo.SceneName });
 	}
 
@@ -293,9 +264,7 @@ public class GuildTests
 	{
 		MainLobbyController mc = Lobby();
 		Singleton<AccountInfo>.instance.PersonalRaid.Status = SBigBossInfo.eStatus.None;
-		mc.lobby.OnClick_PersonalRaid();
-		Frames(30);
-		Assert.False(((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).BtEnter.isEnabled);
+		Assert.False(PersonalRaid(mc).BtEnter.isEnabled);
 		Assert.Contains("UIPersonalRaidMng(Clone)/LbRemainTime: 00:00:00", Screen());
 	}
 
@@ -306,11 +275,10 @@ public class GuildTests
 		PersonalRaidInfo raid = Singleton<AccountInfo>.instance.PersonalRaid;
 		raid.clearCount = 0;
 		raid.iRankFloor = 0;
-		Load(PacketCode.COMM_PROTOCOL_PERSONALRAID_END, "COMM_PROTOCOL_PERSONALRAID_END");
+		Reply(PacketCode.COMM_PROTOCOL_PERSONALRAID_END);
 		Assert.Equal(1, raid.iRankFloor);
 		Assert.Equal(90, raid.lRankTime);
-		mc.lobby.OnClick_PersonalRaid();
-		Frames(30);
+		PersonalRaid(mc);
 		Assert.Contains("UIPersonalRaidMng(Clone)/LbClearCount: [FF0000](18/19)", Screen());
 	}
 
@@ -331,16 +299,10 @@ public class GuildTests
 	// The guild raid boss page, then its practice or start button, a party and the start; frames until the battle has its boss.
 	static GameController_Raid RaidBattle(bool practice)
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc, "DawnRiders");
-		mc.PopUIStack();
-		mc.lobby.OnClick_GuildRaid();
-		Frames(60);
-		var page = ((UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID)).MainPage;
+		var page = GuildRaid().MainPage;
 		if (practice) page.OnClickPracticeMode(); else page.OnClickStart();
 		Frames(30);
-		Fill();
-		StartBattle(mc.GetUI(eUI.UI_PARTY));
+		FillAndStart();
 		Frames(900, () => GameController.gc is GameController_Raid r && r.unitBoss != null && r.battleState == GameController.BattleState.BattleBegin);
 		return (GameController_Raid)GameController.gc;
 	}
@@ -366,12 +328,9 @@ public class GuildTests
 	{
 		MainLobbyController mc = Lobby();
 		Singleton<AccountInfo>.instance.PersonalRaid.clearCount = 0;
-		mc.lobby.OnClick_PersonalRaid();
+		PersonalRaid(mc).OnClick_Enter();
 		Frames(30);
-		((UIPersonalRaidMng)mc.GetUI(eUI.UI_PERSONALRAID)).OnClick_Enter();
-		Frames(30);
-		Fill();
-		StartBattle(mc.GetUI(eUI.UI_PARTY));
+		FillAndStart();
 		Frames(9000, () => UnityEngine.Object.FindObjectOfType<UIResultWindow_PersonalRaid>()?.gameObject.activeInHierarchy == true);
 		Frames(150);
 		Assert.Contains("UIResultWindow_PersonalRaid(Clone)/LbTakeGold/Label: +300", Screen());
@@ -380,17 +339,7 @@ public class GuildTests
 	[Fact]
 	public void GuildWar_TheDefendersLeaderStandsOnTheFieldAndTheRestWait()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc, "DawnRiders");
-		mc.PopUIStack();
-		mc.lobby.OnClick_GuildWar();
-		Frames(60);
-		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
-		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
-		Frames(30);
-		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
-		Frames(60);
-		MonoBehaviour party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
+		MonoBehaviour party = GuildWarParty();
 		party.SendMessage("OnClick_AutoParty");
 		Confirm();
 		StartBattle(party);
