@@ -687,7 +687,7 @@ public class ResourceManager : Singleton<ResourceManager>
     {
         var list = new List<ResMap>();
         foreach (ResMap r in dicMap.Values)
-            if (r.Mode == eBattleMode.STORY && r.Continent == continent && r.Difficulty == difficulty) list.Add(r);
+            if ((r.Mode == eBattleMode.STORY || r.Mode == eBattleMode.BIGBOSS) && r.Continent == continent && r.Difficulty == difficulty) list.Add(r);
         list.Sort((a, b) => a.Stage.CompareTo(b.Stage));
         return list;
     }

@@ -153,8 +153,8 @@ public class ArenaTests
 	public void EventMap_StageListLoadsTheEventAndAddsItsRow()
 	{
 		Lobby();
-		Assert.Equal(0, Singleton<ResourceManager>.instance.GetResMap(8001).Continent);
-		Popup_StorySelectMap.instance.OpenWindow(0);
+		Assert.Equal(1, Singleton<ResourceManager>.instance.GetResMap(8001).Continent);
+		Popup_StorySelectMap.instance.OpenWindow(1);
 		Frames(120, () => Singleton<AccountInfo>.instance.stage.ListEventMapInfo.Count > 0 && Active<UIMapItem>() != null && UnityEngine.Object.FindObjectsOfType<UIMapItem>().Any(m => m.resMap != null && m.resMap.Index == 8001));
 		Frames(5);
 		UIMapItem row = UnityEngine.Object.FindObjectsOfType<UIMapItem>().Single(m => m.resMap != null && m.resMap.Index == 8001);
