@@ -154,6 +154,7 @@ public class ArenaTests
 	{
 		Lobby();
 		Assert.Equal(1, Singleton<ResourceManager>.instance.GetResMap(8001).Continent);
+		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);   // the story stars the continent's rows show
 		Popup_StorySelectMap.instance.OpenWindow(1);
 		Frames(120, () => Singleton<AccountInfo>.instance.stage.ListEventMapInfo.Count > 0 && Active<UIMapItem>() != null && UnityEngine.Object.FindObjectsOfType<UIMapItem>().Any(m => m.resMap != null && m.resMap.Index == 8001));
 		Frames(5);
