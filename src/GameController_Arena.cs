@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Arena: the party against another player's party (EnemyParty) in one area, within a time limit;
-/// the side that still stands when the other falls wins, and running out of time loses.
+/// the side that still stands when the other falls wins, and running out of time loses. The
+/// versus intro (UIArenaVS) opens the battle.
 /// </summary>
 public class GameController_Arena : GameController
 {
@@ -61,10 +62,21 @@ public class GameController_Arena : GameController
 	{
 		OpenBattleUI();
 		cameraMover.enableDrag = true;
-		yield return new WaitForSeconds(0.2f);
+		yield return new WaitForSeconds(Mathf.Max(0.2f, ShowVersus()));
 		ChangeStateAIControllers(AIController.State.Ready, -1, false);
 		fReaminBattleTime = ArenaBattleTime;
 		battleState = BattleState.BattleBegin;
+	}
+
+	/// <summary>The versus intro: both leaders' models side by side with the two names; returns its length in seconds.</summary>
+	float ShowVersus()
+	{
+		Unit mine = MyUnit.Find(u => u.heroInfo.uid == Singleton<AccountInfo>.instance.PartyManager.party.GetLeaderHeroUID()) ?? (MyUnit.Count > 0 ? MyUnit[0] : null);
+		Unit enemy = EnemyHeros.Find(u => u.heroInfo.uid == Singleton<AccountInfo>.instance.EnemyParty.lLeaderHeroSeq) ?? (EnemyHeros.Count > 0 ? EnemyHeros[0] : null);
+		if (mine == null || enemy == null || mine.model == null || enemy.model == null) return 0f;
+		UIArenaVS.instance.SetLeftModel(mine.model);
+		UIArenaVS.instance.SetRightModel(enemy.model);
+		return UIArenaVS.instance.Show();
 	}
 
 	protected override AreaClearType CheckAliveUnits()

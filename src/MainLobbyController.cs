@@ -56,6 +56,8 @@ public class MainLobbyController : MonoBehaviour
 		{ eUI.UI_LABORATORY,		new ScreenInfo(typeof(UILaboratory),			AssetBundleNames.UILaboratory) },
 		{ eUI.UI_DEATH_KNIGHT,		new ScreenInfo(typeof(UIDeathKnightMain),		AssetBundleNames.UIDeathKnight) },
 		{ eUI.UI_FRIENDS,			new ScreenInfo(typeof(UIFriendMng),				AssetBundleNames.UIFriend) },
+		// The Kakao friend page: its group chats tab (friends and invite rewards need a signed-in Kakao user).
+		{ eUI.UI_KAKAOFRIEND,		new ScreenInfo(typeof(UIKakaoFriend_Chat),		AssetBundleNames.UIFriend) },
 		{ eUI.UI_CREATOR,			new ScreenInfo(typeof(UICreator),				AssetBundleNames.UICommon) },
 		{ eUI.UI_PERSONALRAID,		new ScreenInfo(typeof(UIPersonalRaidMng),		AssetBundleNames.UIGuild) },
 		{ eUI.UI_ACCOUNT_SKILL,		new ScreenInfo(typeof(UIKabbalahTemple),		AssetBundleNames.UICommon) },

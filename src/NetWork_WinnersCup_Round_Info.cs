@@ -2,7 +2,8 @@ using System;
 
 /// <summary>
 /// Loads a winners cup league's round state: the current and last rounds, the player's group and
-/// the league's players (the users of the groups and the tournament bracket).
+/// the league's players (the users of the groups and the tournament bracket), the leagues to view
+/// and the reward tiers.
 /// </summary>
 internal class NetWork_WinnersCup_Round_Info : NetWork_Base
 {
@@ -103,6 +104,27 @@ internal class NetWork_WinnersCup_Round_Info : NetWork_Base
 			bracket.iTrophyPoint = user.iCurPoint;
 			bracket.lastRound = user.eLastRound;
 			datas.ListTournamentItemInfo.Add(bracket);
+		}
+		// The leagues the player may view and the cup's reward tiers, where the reply carries them.
+		JSONObject leagues = json.GetField(packet_string.league_list);
+		if (leagues != null) datas.ListArenaCupLeagueInfo.Clear();
+		for (int i = 0; leagues != null && i < leagues.Count; ++i)
+		{
+			ArenaCupLeagueInfo league = new ArenaCupLeagueInfo();
+			int rank = 0;
+			leagues[i].GetField(ref rank, packet_string.league_rank);
+			league.eLeagueRank = (ArenaCupInfo.ELeagueRank)rank;
+			leagues[i].GetField(ref league.iLeagueGrade, packet_string.league_grade);
+			datas.ListArenaCupLeagueInfo.Add(league);
+		}
+		JSONObject rewards = json.GetField(packet_string.reward_list);
+		if (rewards != null) datas.ListArenaCupRewardItem.Clear();
+		for (int i = 0; rewards != null && i < rewards.Count; ++i)
+		{
+			ArenaCupRewardItem reward = new ArenaCupRewardItem();
+			rewards[i].GetField(ref reward.iCrystalCount, packet_string.crystal);
+			rewards[i].GetField(ref reward.iSoulStoneCount, packet_string.soulstone);
+			datas.ListArenaCupRewardItem.Add(reward);
 		}
 		datas.isDirty = false;
 	}

@@ -24,6 +24,7 @@ public class Popup_AutoBattleResult : Singleton_AssetUI<Popup_AutoBattleResult>
 	public UILabel LbExpDrug;
 	public UIGrid ItemGrid;
 	public UIScrollView ItemScroll;
+	public UIButton BtClose;
 
 	/// <summary>Equipment won in these runs that the account still holds, by uid.</summary>
 	public Dictionary<long, EquipmentInfo> DicEquipGet = new Dictionary<long, EquipmentInfo>();
@@ -37,7 +38,7 @@ public class Popup_AutoBattleResult : Singleton_AssetUI<Popup_AutoBattleResult>
 		type = InType;
 		data = InData;
 		mapIndex = InMapIndex;
-		LbTitle.text = InType.ToString();
+		LbTitle.text = Localization.Get(InType.ToString());
 		LbCount.text = iCount.ToString();
 		LbGold.text = Utility.Game.GetMoneyFormatString(data.iGold);
 		LbKey.text = Utility.Game.GetMoneyFormatString(data.iKey);

@@ -11,6 +11,7 @@ public class Popup_AutoSkills : Singleton_AssetUI<Popup_AutoSkills>
 	public static readonly string strAutoSkillOff = "battle_auto_off";
 
 	public UIGrid Grid;
+	public UIButton BtClose;
 
 	UIBattleMain battleUI;
 	readonly List<UILabel> rows = new List<UILabel>();

@@ -19,7 +19,7 @@ public class Popup_HeroPotionEnchant : Singleton_AssetUI<Popup_HeroPotionEnchant
 	{
 		hInfo = InHero;
 		uiHeroInfo.SetData(hInfo);
-		LbHeroName.text = hInfo.name;
+		LbHeroName.text = Singleton<ResourceManager>.instance.GetResCreature(hInfo.heroIndex).Name;
 		useCount = Mathf.Min(1, Singleton<AccountInfo>.instance.account.ExpPotion);
 		UpdateCount();
 		OpenWindow(resultDele);

@@ -39,6 +39,7 @@ public class Popup_MailBox : Singleton_AssetUI<Popup_MailBox>
 		{
 			UIMailBoxItem row = NGUITools.AddChild(Grid.gameObject, prefab).GetComponent<UIMailBoxItem>();
 			row.ClickDelegate = OnClickReceive;
+			row.name = "Mail" + rows.Count;
 			rows.Add(row);
 		}
 		for (int i = 0; i < rows.Count; ++i)

@@ -10,6 +10,7 @@ public class Popup_StarReward : Singleton_AssetUI<Popup_StarReward>
 	public UIGrid Grid;
 	public UIScrollView Scroll;
 	public UILabel LbMyStar;
+	public UIButton BtClose;
 
 	readonly List<UIStarRewardItem> rows = new List<UIStarRewardItem>();
 
@@ -28,6 +29,7 @@ public class Popup_StarReward : Singleton_AssetUI<Popup_StarReward>
 		{
 			UIStarRewardItem row = NGUITools.AddChild(Grid.gameObject, prefab).GetComponent<UIStarRewardItem>();
 			row.ClickDelegate = OnClickRecv;
+			row.name = "UIStarRewardItem" + rows.Count;
 			rows.Add(row);
 		}
 		for (int i = 0; i < rows.Count; ++i)

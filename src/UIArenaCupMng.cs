@@ -4,12 +4,13 @@ using UnityEngine;
 /// <summary>
 /// Arena cup (winners cup) screen: loads the player's league round (its group's players and the
 /// bracket), lists the group with a fight button per player, and opens the defence party, battle
-/// log, reward and league select from the command menu.
+/// log, reward and league select from the command menu; a bracket item opens that round (Battle).
 /// </summary>
 public class UIArenaCupMng : MonoBehaviour, IManagerUI
 {
 	public UILabel LbLeagueName;
 	public UILabel LbRoundName;
+	public UIArenaCup_Battle Battle;
 	public UIArenaCupCommandMenu CommandMenu;
 	public UIArenaCupListOfMatches ListOfMatches;
 	public UIArenaCupLeagueMover LeagueMover;
@@ -21,6 +22,7 @@ public class UIArenaCupMng : MonoBehaviour, IManagerUI
 	public void OpenUI()
 	{
 		gameObject.SetActive(true);
+		Battle.gameObject.SetActive(false);
 		ArenaCupInfo cup = Singleton<AccountInfo>.instance.ArenaCup;
 		LeagueMover.SetData(cup.eLeagueRank, cup.iLeagueGrade, Refresh);
 		LeagueMover.OnClickLeagueMove();
@@ -39,19 +41,7 @@ public class UIArenaCupMng : MonoBehaviour, IManagerUI
 		LbRoundName.text = datas.GetLocRoundName(datas.eCurRoundState, datas.iGroupNum);
 		CommandMenu.Refresh();
 
-		List<ArenaCupUserInfo> users = datas.ListUserInfo.FindAll(u => u.iRoundOf16GroupNum == datas.iGroupNum || datas.eCurRoundState != ArenaCupInfo.ERoundState.RoundOf16);
-		GameObject prefab = ResourceManager.LoadData<GameObject>(AssetBundleNames.UIArenaCup, typeof(UIArenaCupUserItem).Name);
-		while (rows.Count < users.Count)
-		{
-			rows.Add(NGUITools.AddChild(UserGrid.gameObject, prefab).GetComponent<UIArenaCupUserItem>());
-			rows[rows.Count - 1].name = prefab.name + (rows.Count - 1);
-		}
-		for (int i = 0; i < rows.Count; ++i)
-		{
-			rows[i].gameObject.SetActive(i < users.Count);
-			if (i < users.Count) rows[i].SetData(users[i], datas.eCurRoundState);
-		}
-		UserGrid.Reposition();
+		UIArenaCup_Battle.FillRows(rows, UserGrid);
 
 		// The bracket reads the cup data when it is enabled.
 		ListOfMatches.gameObject.SetActive(false);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Arena "my league" tab: the player's league, rank and trophies and the league's ranking,
-/// loaded from the server on open.
+/// loaded from the server on open; its reward button shows the leagues' daily rewards.
 /// </summary>
 public class UIArena_MyLeague : MonoBehaviour
 {
@@ -12,6 +12,7 @@ public class UIArena_MyLeague : MonoBehaviour
 	public UILabel LbMyTrophy;
 	public UIScrollView ScrollList;
 	public UIGrid Grid;
+	public UIButton BtDayReward;
 
 	readonly List<UIArenaList_Rank> rows = new List<UIArenaList_Rank>();
 
@@ -36,6 +37,12 @@ public class UIArena_MyLeague : MonoBehaviour
 		LbMyTrophy.text = me != null ? Utility.Game.GetMoneyFormatString(me.iTrophyCount) : "0";
 		UIArena_Rank.FillRankRows(rows, Grid, arena.ListLeagueRanking, false);
 		ScrollList.ResetPosition();
+	}
+
+	/// <summary>The daily reward of each league, paid at 21:00.</summary>
+	public void OnClick_DayReward()
+	{
+		Popup_ArenaDayReward.instance.OpenWindow();
 	}
 
 	public void CloseUI()

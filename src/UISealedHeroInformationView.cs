@@ -13,7 +13,7 @@ public class UISealedHeroInformationView : MonoBehaviour
 	{
 		if (hInfo == null) { Close(); return; }
 		uiHeroInfo.SetData(hInfo);
-		LbName.text = hInfo.name;
+		LbName.text = Singleton<ResourceManager>.instance.GetResCreature(hInfo.heroIndex).Name;
 		LbLevel.text = "Lv." + hInfo.level;
 		gameObject.SetActive(true);
 	}

@@ -306,16 +306,17 @@ public static class NGUITools
 
 	public static void DestroyImmediate(Object obj) { if (obj != null) Object.DestroyImmediate(obj); }
 
-	/// Fits a BoxCollider on the object to its widget's rectangle.
+	/// Fits a BoxCollider (or BoxCollider2D) on the object to its widget's rectangle.
 	public static void UpdateWidgetCollider(GameObject go)
 	{
 		if (go == null) return;
 		var box = go.GetComponent<BoxCollider>();
+		var box2 = go.GetComponent<BoxCollider2D>();
 		var w = go.GetComponent<UIWidget>();
-		if (box == null || w == null) return;
+		if (box == null && box2 == null || w == null) return;
 		Vector3[] c = w.localCorners;
-		box.center = (c[0] + c[2]) * 0.5f;
-		box.size = new Vector3(c[2].x - c[0].x, c[2].y - c[0].y, 0f);
+		if (box != null) { box.center = (c[0] + c[2]) * 0.5f; box.size = new Vector3(c[2].x - c[0].x, c[2].y - c[0].y, 0f); }
+		if (box2 != null) { box2.offset = (c[0] + c[2]) * 0.5f; box2.size = new Vector2(c[2].x - c[0].x, c[2].y - c[0].y); }
 	}
 
 	public static string GetHierarchy(GameObject obj)

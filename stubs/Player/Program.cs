@@ -72,9 +72,23 @@ static class Program
             case "screen": Console.Write(PlayerUi.Screen()); return true;
             case "scene": SceneManager.LoadScene(rest); break;
             case "click": { var go = Find(rest); if (go != null) PlayerUi.Click(go); break; }
+            case "drag":
+                {
+                    // drag PATH DX DY [STEPS]: screen pixels, up positive, one step a frame (PATH may hold spaces).
+                    var p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList();
+                    int k = 0;
+                    while (k < 3 && k < p.Count - 1 && float.TryParse(p[p.Count - 1 - k], out _)) k++;
+                    if (k < 2) { Console.WriteLine("usage: drag PATH DX DY [STEPS]"); break; }
+                    var num = p.Skip(p.Count - k).Select(float.Parse).ToArray();
+                    var go = Find(string.Join(" ", p.Take(p.Count - k)));
+                    if (go != null) PlayerUi.Drag(go, new Vector2(num[0], num[1]), k > 2 ? (int)num[2] : 10, () => Run(1));
+                    break;
+                }
             case "input":
                 {
                     var p = rest.Split(' ', 2);
+                    // "keyboard": types on the open on-screen keyboard (TouchScreenKeyboard) and confirms it.
+                    if (p[0] == "keyboard") { if (!TouchScreenKeyboard.Type(p.Length > 1 ? p[1] : "")) Console.WriteLine("no on-screen keyboard is open"); break; }
                     var go = Find(p[0]);
                     if (go != null) PlayerUi.Input(go, p.Length > 1 ? p[1] : "");
                     break;
@@ -87,7 +101,7 @@ static class Program
                     else if (p.Length < 2) Console.WriteLine("usage: send PATH METHOD [ARG]");
                     break;
                 }
-            default: Console.WriteLine("commands: frames N, tree, screen, click PATH, send PATH METHOD [ARG], input PATH TEXT, scene NAME, quit"); return true;
+            default: Console.WriteLine("commands: frames N, tree, screen, click PATH, drag PATH DX DY [STEPS], send PATH METHOD [ARG], input PATH|keyboard TEXT, scene NAME, quit"); return true;
         }
         Run(FramesPerCommand);
         return true;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's device services: Screen, SystemInfo, Handheld, Caching, Input, KeyCode,
-// TouchScreenKeyboard. A desktop host with no screen, finger, keyboard or vibrator.
+// TouchScreenKeyboard. A desktop host with no screen, finger or vibrator; the host types on the on-screen keyboard.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -68,18 +68,34 @@ namespace UnityEngine
 
     public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
 
-    // There is no on-screen keyboard: an opened keyboard is at once closed and done, holding the
-    // text it was opened with (as if the user confirmed it unchanged).
+    // The on-screen keyboard: an opened keyboard stays up (active, not done) until the user types on it; the host
+    // types through Type, which confirms the text and closes the keyboard.
     public class TouchScreenKeyboard
     {
+        internal static TouchScreenKeyboard s_Open;
         public string text { get; set; }
         public bool active { get; set; }
         public bool done { get; private set; }
 
-        TouchScreenKeyboard(string text, TouchScreenKeyboardType type) { this.text = text ?? string.Empty; done = true; }
+        TouchScreenKeyboard(string text) { this.text = text ?? string.Empty; active = true; }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true,
             bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
-            => new TouchScreenKeyboard(text, keyboardType);
+        {
+            if (s_Open != null) s_Open.active = false;
+            return s_Open = new TouchScreenKeyboard(text);
+        }
+
+        /// <summary>Host entry: the user types text on the open keyboard and confirms it. False when no keyboard is up.</summary>
+        public static bool Type(string typed)
+        {
+            TouchScreenKeyboard k = s_Open;
+            s_Open = null;
+            if (k == null || !k.active) return false;
+            k.text = typed ?? string.Empty;
+            k.done = true;
+            k.active = false;
+            return true;
+        }
     }
 }

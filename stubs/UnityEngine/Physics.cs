@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's physics: colliders, character controller and rigidbody hold their
 // values; rays hit the boxes around the live colliders, and trigger colliders report what enters and
-// leaves their box (each frame after FixedUpdate). Nothing pushes or blocks.
+// leaves their box (each frame after FixedUpdate), 2D ones on the x-y plane. Nothing pushes or blocks.
 namespace UnityEngine
 {
     public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
@@ -78,6 +78,39 @@ namespace UnityEngine
                 if (s_Contacts.Add(p)) Tell(p, "OnTriggerEnter");
             foreach (var p in new System.Collections.Generic.List<(Collider, Collider)>(s_Contacts))
                 if (!now.Contains(p)) { s_Contacts.Remove(p); Tell(p, "OnTriggerExit"); }
+        }
+
+        // 2D trigger contacts: a trigger 2D collider and another 2D collider whose boxes overlap on the x-y plane, one of them
+        // moving with a Rigidbody2D; OnTriggerEnter2D/Exit2D go to both colliders' objects and their bodies' objects.
+        static readonly System.Collections.Generic.HashSet<(Collider2D, Collider2D)> s_Contacts2D = new System.Collections.Generic.HashSet<(Collider2D, Collider2D)>();
+        internal static void StepTriggers2D()
+        {
+            var live = new System.Collections.Generic.List<Collider2D>();
+            foreach (Object o in Runtime.FindObjects(typeof(Collider2D))) if (o is Collider2D c && c.enabled) live.Add(c);
+            var now = new System.Collections.Generic.HashSet<(Collider2D, Collider2D)>();
+            foreach (Collider2D t in live)
+            {
+                if (!t.isTrigger) continue;
+                foreach (Collider2D o in live)
+                    if (o != t && !(o.isTrigger && now.Contains((o, t))) && !s_Ignored[t.gameObject.layer, o.gameObject.layer]
+                        && (t.GetComponentInParent<Rigidbody2D>() != null || o.GetComponentInParent<Rigidbody2D>() != null) && t.Overlaps(o)) now.Add((t, o));
+            }
+            foreach (var p in now)
+                if (s_Contacts2D.Add(p)) Tell2D(p, "OnTriggerEnter2D");
+            foreach (var p in new System.Collections.Generic.List<(Collider2D, Collider2D)>(s_Contacts2D))
+                if (!now.Contains(p)) { s_Contacts2D.Remove(p); Tell2D(p, "OnTriggerExit2D"); }
+        }
+        static void Tell2D((Collider2D t, Collider2D o) p, string message)
+        {
+            void To(Collider2D self, Collider2D other)
+            {
+                if (!Object.IsAlive(self) || !self.gameObject.activeInHierarchy) return;
+                self.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+                var body = self.GetComponentInParent<Rigidbody2D>();
+                if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+            }
+            To(p.t, p.o);
+            To(p.o, p.t);
         }
         static void Tell((Collider t, Collider o) p, string message)
         {
@@ -186,11 +219,37 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
+        [SerializeField] bool m_IsTrigger;
+        [SerializeField] Vector2 m_Offset;
+        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+        public Vector2 offset { get => m_Offset; set => m_Offset = value; }
+        internal virtual Vector2 LocalSize => Vector2.zero;
+        // Whether the colliders' boxes overlap on the x-y plane in world space.
+        internal bool Overlaps(Collider2D o)
+        {
+            Box(out Vector2 a0, out Vector2 a1); o.Box(out Vector2 b0, out Vector2 b1);
+            return a0.x <= b1.x && b0.x <= a1.x && a0.y <= b1.y && b0.y <= a1.y;
+        }
+        // The world box around the collider's four corners (turned with its object).
+        void Box(out Vector2 min, out Vector2 max)
+        {
+            Vector2 h = LocalSize * 0.5f;
+            min = max = transform.TransformPoint(offset - h);
+            foreach (var c in new[] { new Vector2(h.x, -h.y), new Vector2(-h.x, h.y), h })
+            {
+                Vector2 p = transform.TransformPoint(offset + c);
+                min = Vector2.Min(min, p); max = Vector2.Max(max, p);
+            }
+        }
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        [SerializeField] Vector2 m_Size = Vector2.one;
+        public Vector2 size { get => m_Size; set => m_Size = value; }
+        internal override Vector2 LocalSize => m_Size;
     }
+
+    // The body a 2D collider moves with (on its object or a parent): the trigger messages go to its object too.
+    public class Rigidbody2D : Component { }
 }

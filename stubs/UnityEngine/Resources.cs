@@ -86,11 +86,13 @@ namespace UnityEngine
             var c = go.AddComponent(t);
             if (c != null) Serialization.Deserialize(c, new HashSet<Type>(), 0, layout?.RootElement.Clone());
             // "$add": class names of further components the root object carries; "Name/Class" puts one on a child
-            // object of that name ("A/B/Class" deeper down; a child of that name already made is taken).
+            // object of that name ("A/B/Class" deeper down; a child of that name already made is taken). An entry may be
+            // an object: {"$class": "Name/Class", its fields...} (e.g. an item's own settings).
             if (layout != null && layout.RootElement.TryGetProperty("$add", out var adds))
                 foreach (var a in adds.EnumerateArray())
                 {
-                    string[] p = a.GetString().Split('/');
+                    bool obj = a.ValueKind == JsonValueKind.Object;
+                    string[] p = (obj ? a.GetProperty("$class") : a).GetString().Split('/');
                     var on = go;
                     for (int i = 0; i < p.Length - 1; i++)
                     {
@@ -98,7 +100,7 @@ namespace UnityEngine
                         if (next == null) { next = new GameObject(p[i]); next.transform.SetParent(on.transform, false); }
                         on = next;
                     }
-                    if (FindClass(p[p.Length - 1]) is Type at && on.AddComponent(at) is Component ac) Serialization.Deserialize(ac, new HashSet<Type>(), 0);
+                    if (FindClass(p[p.Length - 1]) is Type at && on.AddComponent(at) is Component ac) Serialization.Deserialize(ac, new HashSet<Type>(), 0, obj ? a.Clone() : (JsonElement?)null);
                 }
             Serialization.ResolveRefs();
             return go;

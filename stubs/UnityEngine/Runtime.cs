@@ -189,6 +189,7 @@ namespace UnityEngine
             Phase(null, true);
             Phase("FixedUpdate", false);
             Physics.StepTriggers();
+            Physics.StepTriggers2D();
             Phase("Update", false);
             Invoker.Run();
             Coroutines.Run(false);
@@ -310,7 +311,7 @@ namespace UnityEngine
             for (int pass = 0; pass < 3; pass++)
                 foreach (var go in Runtime.AllObjects.ToArray())
                     if (go.transform.m_Parent == null) Runtime.DestroyNow(go);
-            Resources.s_Cache.Clear(); SceneManagement.SceneManager.s_Pending = null; PlayerPrefs.s_Data = null;
+            Resources.s_Cache.Clear(); SceneManagement.SceneManager.s_Pending = null; PlayerPrefs.s_Data = null; TouchScreenKeyboard.s_Open = null;
             Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
         }
     }

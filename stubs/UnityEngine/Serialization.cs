@@ -146,7 +146,7 @@ namespace UnityEngine
             // "$add" in a class's own file: components every object of that class carries (as [RequireComponent]).
             if (Find(file, "$add") is JsonElement req && req.ValueKind == JsonValueKind.Array)
                 foreach (var a in req.EnumerateArray())
-                    if (Runtime.FindType(a.GetString()) is Type at && typeof(Component).IsAssignableFrom(at) && c.GetComponent(at) == null) c.gameObject.AddComponent(at);
+                    if (a.ValueKind == JsonValueKind.String && Runtime.FindType(a.GetString()) is Type at && typeof(Component).IsAssignableFrom(at) && c.GetComponent(at) == null) c.gameObject.AddComponent(at);
             path.Add(c.GetType());
             foreach (var f in Fields(c.GetType()))
             {
@@ -170,6 +170,19 @@ namespace UnityEngine
                         arr.SetValue(WireChild(c, et, items[i].ValueKind == JsonValueKind.String ? items[i].GetString() : f.Name + i, path, depth, items[i].ValueKind == JsonValueKind.Object ? items[i] : (JsonElement?)null), i);
                     if (ft.IsArray) f.SetValue(c, arr);
                     else { var l = (IList)Activator.CreateInstance(ft); foreach (var o in arr) l.Add(o); f.SetValue(c, l); }
+                    continue;
+                }
+                // A serializable class the JSON gives as an object (e.g. a group of widgets): its null component and
+                // GameObject fields are wired as the editor does, children of an object named after the field.
+                if (!Wirable(ft) && sub?.ValueKind == JsonValueKind.Object && ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && f.GetValue(c) is object inner)
+                {
+                    Transform holder = null;
+                    foreach (var g in Fields(ft))
+                        if (Wirable(g.FieldType) && !(g.GetValue(inner) is Object had && had))
+                        {
+                            if (holder == null) { holder = c.transform.Find(f.Name) ?? new GameObject(f.Name).transform; holder.SetParent(c.transform, false); }
+                            g.SetValue(inner, WireChild(holder, g.FieldType, g.Name, path, depth, Find(sub, g.Name) is JsonElement gs && gs.ValueKind == JsonValueKind.Object ? gs : (JsonElement?)null));
+                        }
                     continue;
                 }
                 if (!Wirable(ft)) continue;
@@ -212,6 +225,8 @@ namespace UnityEngine
             // "$tag" and "$layer": the tag and layer the editor gave that object.
             if (Find(spec, "$tag") is JsonElement tag) child.tag = tag.GetString();
             if (Find(spec, "$layer") is JsonElement layer) child.layer = layer.GetInt32();
+            // "$position": where the editor placed that object in its parent ([x, y, z]).
+            if (Find(spec, "$position") is JsonElement pos && pos.GetArrayLength() == 3) child.transform.localPosition = new Vector3(pos[0].GetSingle(), pos[1].GetSingle(), pos[2].GetSingle());
             // "$active": false for an object the editor left inactive (it wakes when first activated).
             if (Find(spec, "$active") is JsonElement act) child.m_ActiveSelf = act.GetBoolean();
             // "$add": class names of further components the editor put on that object (e.g. a button's label).

@@ -1,6 +1,6 @@
 // Stand-in for the A* Pathfinding plug-in's paths: Path, ABPath, PathPool, nodes and the search
-// bookkeeping. A path's graph is its start node joined straight to its end node, so a found path
-// is the straight line [start, end]; derived paths (NewABPath) run their own search step over it.
+// bookkeeping. A path's graph is its start node joined straight to its end node and to the scene's lattice around
+// it, so a found path is the straight line [start, end]; derived paths (NewABPath) run their own search step over it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -157,7 +157,10 @@ namespace Pathfinding
 
 		protected override void Prepare()
 		{
-			startNode = new Node(startPoint);
+			// The start also joins the scene's lattice, so a search whose end is shut off (a crowded target) goes round
+			// over the lattice and, if partial, ends at the nearest node it could reach.
+			AstarPath graph = AstarPath.active;
+			startNode = new Node(startPoint) { graph = graph, x = Mathf.RoundToInt(startPoint.x / graph.nodeSize), z = Mathf.RoundToInt(startPoint.z / graph.nodeSize) };
 			endNode = new Node(endPoint);
 			startNode.connections.Add(endNode);
 			hTarget = endPoint;

@@ -1,0 +1,273 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using PD.Common;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static GameHost;
+
+/// <summary>
+/// The arena, arena cup, guild and guild raid screens and popups opened from where a player opens
+/// them, against the server stand-in (started in-process, its reply files as the server's answers).
+/// </summary>
+public class ArenaGuildScreensTests
+{
+	static string Screen()
+	{
+		var sb = new StringBuilder();
+		foreach (var l in Object.FindObjectsOfType<UILabel>())
+			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
+		return sb.ToString();
+	}
+
+	static void Click(Component c, string path) { c.transform.Find(path).gameObject.SendMessage("OnClick"); Frames(30); }
+
+	static MainLobbyController Lobby()
+	{
+		Singleton<VersionChecker>.instance.dllURL = Server + "dll/BattleCalc.dll";
+		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
+		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
+		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		return MainLobbyController.mc;
+	}
+
+	static UIArenaCupMng Cup(MainLobbyController mc)
+	{
+		mc.lobby.OnClick_ArenaCup();
+		Frames(60);
+		return (UIArenaCupMng)mc.GetUI(eUI.UI_ARENA_CUP);
+	}
+
+	static UIArenaMng Arena(MainLobbyController mc)
+	{
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD));
+		UIArenaMng.eLastTab = UIArenaMng.eArenaTab.MyLeage;
+		mc.OpenMenu(eUI.UI_ARENA);
+		Frames(60);
+		return (UIArenaMng)mc.GetUI(eUI.UI_ARENA);
+	}
+
+	// The lobby with a guild made (its screen closed again).
+	static MainLobbyController GuildLobby()
+	{
+		MainLobbyController mc = Lobby();
+		mc.MapController2D.OnClickGuildMng();
+		Frames(30);
+		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
+		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
+		Popup_GuildMake.instance.Input_GuildName.value = "DawnRiders";
+		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
+		Popup_GuildMake.instance.OnClick_Confirm();
+		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
+		mc.PopUIStack();
+		Frames(30);
+		return mc;
+	}
+
+	[Fact]
+	public void ArenaCup_ABracketItemOpensItsRoundWithItsPlayers()
+	{
+		UIArenaCupMng cup = Cup(Lobby());
+		string screen = Screen();
+		Assert.Contains("ListOfMatches/Round16_1/Slot1/LbName: Rival", screen);   // the most trophies first
+		Assert.Contains("ListOfMatches/Round16_1/Slot2/LbName: Guest", screen);
+		Assert.False(cup.Battle.gameObject.activeSelf);
+
+		Click(cup, "ListOfMatches/Round16_1/BtRound");
+		Assert.True(cup.Battle.gameObject.activeSelf);
+		UIArenaCupUserItem[] rows = cup.Battle.UserGrid.GetComponentsInChildren<UIArenaCupUserItem>();
+		Assert.Equal(new[] { "Guest", "Rival" }, rows.Select(r => r.GetComponentsInChildren<UILabel>().First(l => l.name == "LbUserName").text));
+		Assert.Equal(ArenaCupInfo.ERoundState.RoundOf16, Singleton<ArenaCupDatas>.instance.eCurRoundState);
+
+		cup.Battle.OnClickClose();
+		Assert.False(cup.Battle.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ArenaCup_BracketMarksThePlayersOutOfALaterRound()
+	{
+		UIArenaCupMng cup = Cup(Lobby());
+		ArenaCupDatas datas = Singleton<ArenaCupDatas>.instance;
+		// The quarter-finals are over: Rival fell there (his last round), Guest went on to the semi-finals.
+		datas.eLastRoundState = ArenaCupInfo.ERoundState.SemiFinals;
+		datas.ListTournamentItemInfo = new List<TournamentUserInfo> {
+			new TournamentUserInfo { uid = 2001, userName = "Rival", iRoundOf16GroupNum = 1, iQuarterFinalsMatchNum = 1, lastRound = ArenaCupInfo.ERoundState.QuarterFinals },
+			new TournamentUserInfo { uid = 1001, userName = "Guest", iRoundOf16GroupNum = 2, iQuarterFinalsMatchNum = 2, iSemiFinalsMatchNum = 1, lastRound = ArenaCupInfo.ERoundState.SemiFinals } };
+		cup.ListOfMatches.gameObject.SetActive(false);
+		cup.ListOfMatches.gameObject.SetActive(true);
+
+		Transform quarter = cup.ListOfMatches.QuarterFinalsGroup.transform.Find("QuarterFinals_1");
+		Assert.True(quarter.gameObject.activeInHierarchy);
+		// Odd match numbers fill the first pair of slots, even ones the second.
+		Assert.Equal("Rival", quarter.Find("Slot1/LbName").GetComponent<UILabel>().text);
+		Assert.Equal("winnerscup_001", quarter.Find("Slot1").GetComponent<UISprite>().spriteName);   // out
+		Assert.Equal("Guest", quarter.Find("Slot3/LbName").GetComponent<UILabel>().text);
+		Assert.Equal("winnerscup_003", quarter.Find("Slot3").GetComponent<UISprite>().spriteName);   // group 2's colour
+		Assert.False(cup.ListOfMatches.FinalGroup.activeSelf);
+	}
+
+	[Fact]
+	public void ArenaCup_RewardAndLeaguePopups_ShowTheRepliedTiersAndLoadTheChosenLeague()
+	{
+		UIArenaCupMng cup = Cup(Lobby());
+		cup.OnClick_Reward();
+		Frames(10);
+		Assert.Equal("500", Popup_ArenaCupReward.instance.LbAreanPoint[0].text);
+		Assert.Equal("5", Popup_ArenaCupReward.instance.LbSoulStone[3].text);
+
+		cup.OnClick_LeagueOfGod();
+		Frames(10);
+		Popup_ArenaCupLeagueSelect select = Popup_ArenaCupLeagueSelect.instance;
+		Assert.True(select.uiLeagueMover[2].gameObject.activeSelf);
+		select.uiLeagueMover[1].OnClickLeagueMove();
+		Frames(60, () => !select.gameObject.activeSelf);
+		Assert.False(select.gameObject.activeSelf);   // the league's round info came back: the popup closed
+	}
+
+	[Fact]
+	public void Arena_DayRewardPopup_ListsTheLeaguesRewards()
+	{
+		UIArenaMng arena = Arena(Lobby());
+		arena.MyLeagueTab.OnClick_DayReward();
+		Frames(10);
+		string screen = Screen();
+		Assert.Contains("ArenaDayRewardItem0/LeftGroup/LbLeagueName: Beginner", screen);
+		Assert.Contains("ArenaDayRewardItem0/RightGroup/LbLeagueName: Bronze 3", screen);
+		Assert.Contains("Popup_ArenaDayReward(Clone)/LbRewardTime:", screen);
+	}
+
+	[Fact]
+	public void Arena_PaidRefresh_NeedsItsCrystals()
+	{
+		UIArenaMng arena = Arena(Lobby());
+		arena.Tabs.OnClickTabs(arena.Tabs.TabSprites[(int)UIArenaMng.eArenaTab.Battle].gameObject);
+		Frames(60);
+		arena.BattleTab.OnClick_Refresh();
+		Frames(10);
+		Popup_ArenaNormalRefresh refresh = Popup_ArenaNormalRefresh.instance;
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		int crystals = account.account.Crystal_Total;
+		account.account.Crystal_Total = 0;
+		refresh.OnClick_Paid();
+		Frames(10);
+		Assert.True(refresh.gameObject.activeSelf);
+		account.account.Crystal_Total = crystals;
+		refresh.OnClick_Paid();
+		Frames(30);
+		Assert.False(refresh.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void Arena_TheBattleOpensWithTheVersusIntro()
+	{
+		MainLobbyController mc = Lobby();
+		UIArenaMng arena = Arena(mc);
+		arena.Tabs.OnClickTabs(arena.Tabs.TabSprites[(int)UIArenaMng.eArenaTab.Battle].gameObject);
+		Frames(60);
+		Object.FindObjectsOfType<UIArenaList_NormalBattle>().First(r => r.gameObject.activeInHierarchy).OnClick_Battle();
+		Frames(60);
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
+		((UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY)).OnClick_BattleStart();
+		Frames(5);
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(600, () => Object.FindObjectOfType<UIArenaVS>() is UIArenaVS v && v.gameObject.activeSelf);
+		UIArenaVS vs = Object.FindObjectOfType<UIArenaVS>();
+		Assert.Equal("Lv.1 Guest", vs.LbLeftName.text);
+		Assert.Equal("Lv.5 Rival", vs.LbRightName.text);
+		Assert.Equal(1, vs.TrRightPos.childCount);   // the opponent leader's model
+	}
+
+	[Fact]
+	public void GuildMemberConfig_DemotionIsSent_PromotingAnAbsentMemberIsRefused()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.MapController2D.OnClickGuildMng();
+		Frames(60);
+		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
+		guild.Tabs.ForceClickTab(5);
+		Frames(120, () => guild.transform.Find("GuildManage").gameObject.activeInHierarchy && Screen().Contains("GuildManage/WrapContent/member_001/LbNickname: Friend"));
+		Transform list = guild.transform.Find("GuildManage/WrapContent");
+		list.Find("member_001").gameObject.SendMessage("OnClick");   // Friend, a member last seen long ago
+		Frames(10);
+		Popup_GuildMemberConfig config = Popup_GuildMemberConfig.instance;
+		Assert.Contains("Popup_GuildMemberConfig(Clone)/LbDesc:", Screen());
+		config.OnClick_GuildElder();
+		Assert.True(config.ElderCheck.activeSelf);
+		config.OnConfirm();
+		Frames(10);
+		Assert.Equal(NetWork_Base.GetNetErrorMessage(ErrorCode.ERROR_seven_days_or_more_unconnected_state), Singleton_AssetUI<PopupMessagebox>.instance.LbDesc.text);
+		Assert.True(config.gameObject.activeSelf);
+
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		list.Find("member_000").gameObject.SendMessage("OnClick");   // Rival, an elder
+		Frames(10);
+		config.OnClick_Member();
+		config.OnConfirm();
+		Frames(30, () => !config.gameObject.activeSelf);
+		Assert.False(config.gameObject.activeSelf);   // the grade change reply came back
+	}
+
+	[Fact]
+	public void GuildRaid_BossPagePopups_KillsRewardsAndGradeTable()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.lobby.OnClick_GuildRaid();
+		Frames(60);
+		var raid = (UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID);
+		Assert.Contains("MainPage/LbBossDiedCount: x2", Screen());
+		Assert.Contains("MainPage/uiMembers/MemberScroll/WrapContent/member_0/LbName: Rival", Screen());
+
+		raid.MainPage.OnClick_ShowBossKillInfo();
+		Frames(10);
+		string screen = Screen();
+		Assert.Contains("UIBossKillMember(Clone)/LbName: Rival", screen);
+		Assert.Contains("UIBossKillMember(Clone)/LbName: Friend", screen);
+
+		raid.MainPage.OnClick_ShowReward();
+		Frames(10);
+		Assert.Equal(10, Popup_RaidRewards.instance.RewardGrid.GetComponentsInChildren<UIRaidReward>().Length);
+
+		raid.MainPage.uiMembers.OnClick_RaidGradeInfo();
+		Frames(10);
+		screen = Screen();
+		Assert.Contains("Grades/Grade1/LbRankRange: 1~3", screen);
+		Assert.Contains("Grades/Grade10/LbScoreRange: 130000~", screen);
+	}
+
+	[Fact]
+	public void GuildRaidRank_VisitingAnotherGuildShowsItsRaidPage_OwnGuildIsNotVisited()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.lobby.OnClick_GuildRaid();
+		Frames(60);
+		var raid = (UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID);
+		raid.Tabs.ForceClickTab(1);
+		Frames(30);
+		Transform rows = raid.RankPage.transform.Find("WrapContent");
+		rows.Find("guild_000").GetComponent<UIGuildList>().OnClick_Visit();   // the player's own guild
+		Frames(30);
+		Assert.Null(Object.FindObjectOfType<Popup_GuildInfo>());
+
+		rows.Find("guild_001").GetComponent<UIGuildList>().OnClick_Visit();
+		Frames(30);
+		string screen = Screen();
+		Assert.Contains("Popup_GuildInfo(Clone)/LbGuildName: Night Watch", screen);
+		Assert.Contains("Popup_GuildInfo(Clone)/MemberScroll/Wrap/member_0/LbName: Watcher", screen);
+	}
+
+	[Fact]
+	public void GuildWar_BoardButtonOpensTheGuildBoardPopup()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		((UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR)).OnClick_GuildBoard();
+		Frames(30);
+		Assert.Contains("Popup_GuildBoard(Clone)/Board/WrapContent/post_000/LbName: Lv.5 Rival", Screen());
+	}
+}

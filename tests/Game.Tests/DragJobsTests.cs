@@ -1,0 +1,136 @@
+using System.Linq;
+using PD.Common;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static GameHost;
+
+/// <summary>Jobs played by dragging: the guild war battle whose heroes are summoned by dragging them out of their slots,
+/// and the creator screen's dodge mini game whose pig is dragged; against the server stand-in.</summary>
+public class DragJobsTests
+{
+	// Texts of the active labels, one "path: text" per line.
+	static string Screen()
+	{
+		var sb = new System.Text.StringBuilder();
+		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
+		return sb.ToString();
+	}
+
+	static void Confirm() { GameObject.Find("PopupMessagebox(Clone)").SendMessage("OnClick_Confirm"); Frames(30); }
+
+	static MainLobbyController Lobby()
+	{
+		Singleton<VersionChecker>.instance.dllURL = Server + "dll/BattleCalc.dll";
+		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
+		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
+		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		return MainLobbyController.mc;
+	}
+
+	// The lobby with a guild made (only a guild member may enter the guild war).
+	static MainLobbyController GuildLobby()
+	{
+		MainLobbyController mc = Lobby();
+		mc.MapController2D.OnClickGuildMng();
+		Frames(30);
+		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
+		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
+		Popup_GuildMake.instance.Input_GuildName.value = "DawnRiders";
+		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
+		Popup_GuildMake.instance.OnClick_Confirm();
+		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null);
+		mc.PopUIStack();
+		return mc;
+	}
+
+	[Fact]
+	public void MiniGame_FromTheCreator_APigDraggedUnderAFallingNameEndsTheRound()
+	{
+		MainLobbyController mc = Lobby();
+		mc.OpenMenu(eUI.UI_CREATOR, null, true);
+		Frames(10);
+		var creator = (UICreator)mc.GetUI(eUI.UI_CREATOR);
+		creator.OnClickMiniGame();
+		Frames(2);
+		KvGameMain game = creator.GetComponentInChildren<KvGameMain>();
+		Transform start = game.transform.Find("BtStart"), pig = game.transform.Find("Pig");
+		Assert.True(start.gameObject.activeSelf);
+		start.gameObject.SendMessage("OnClick");
+		Assert.False(start.gameObject.activeSelf);
+
+		// A name falls; the pig is dragged sideways under it (its UIDragObject follows the finger).
+		KvBlock falling = null;
+		Frames(30 * 5, () => (falling = game.GetComponentsInChildren<KvBlock>().FirstOrDefault(b => b.LbName.gameObject.activeSelf)) != null);
+		Assert.True(pig.localPosition.y < -500f);   // the pig starts well below the line the names fall from
+		float dx = falling.LbName.transform.localPosition.x - pig.localPosition.x;
+		pig.gameObject.SendMessage("OnDrag", new Vector2(dx, 0f), SendMessageOptions.RequireReceiver);
+		Assert.Equal(falling.LbName.transform.localPosition.x, pig.localPosition.x, 3);
+		Frames(30 * 30, () => start.gameObject.activeSelf);
+
+		Assert.True(start.gameObject.activeSelf);   // EndGame: the start button is back, the timer stopped
+		string held = game.transform.Find("LbTimer").GetComponent<UILabel>().text;
+		Assert.NotEqual("00:00:00", held);
+		Assert.Contains(game.GetComponentsInChildren<KvBlock>(), b => b.isPause && b.LbName.gameObject.activeSelf && Mathf.Abs(b.LbName.transform.position.y - pig.position.y) < 150f);   // a name stopped on the pig
+		Frames(60);
+		Assert.Equal(held, game.transform.Find("LbTimer").GetComponent<UILabel>().text);
+	}
+
+	// A finger on the slot dragged off it onto the field at the screen point, held there a few frames, lifted: NGUI's messages.
+	static void DragOut(GameObject slot, Vector2 to)
+	{
+		var touch = UICamera.GetTouch(0, true);
+		void Send(string message, object arg) { UICamera.currentTouchID = 0; UICamera.currentTouch = touch; UICamera.Notify(slot, message, arg); UICamera.currentTouch = null; UICamera.currentTouchID = -100; }
+		touch.current = touch.pressed = touch.dragged = slot;
+		touch.pos = new Vector2(640, 360);
+		Send("OnPress", true);
+		Send("OnDragStart", null);
+		touch.pos = to;
+		touch.current = null;
+		Send("OnDragOut", slot);
+		Frames(5);
+		Send("OnDragEnd", null);
+		Send("OnPress", false);
+		UICamera.RemoveTouch(0);
+	}
+
+	[Fact]
+	public void GuildWarBattle_HeroesDraggedOntoTheField_FightUntilASideFalls_ThenTheEndReplyShows()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
+		Frames(30);
+		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
+		Frames(60);
+		MonoBehaviour party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
+		party.SendMessage("OnClick_AutoParty");
+		Confirm();
+		party.SendMessage("OnClick_BattleStart");
+		Frames(10);
+		Confirm();
+		Frames(30 * 60, () => GameController.gc is GameController_GuildWar g && g.battleState == GameController.BattleState.BattleBegin);
+		var gc = (GameController_GuildWar)GameController.gc;
+		Assert.Equal(2, gc.MySummonReady.Count);   // only the first hero starts on the field
+
+		// Each time the mana fills the first slot, its hero is dragged out onto the field in front of the enemy.
+		for (int i = 0; i < 30 * 240 && gc.battleState == GameController.BattleState.BattleBegin; i++)
+		{
+			var slot = GameObject.Find("UIBattleMain_GuildWar(Clone)/SummonGrid/UIGuildWarSummon_4")?.GetComponent<UIGuildWarSummon>();
+			if (slot != null && slot.BoxCollider.enabled) DragOut(slot.gameObject, Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 3f)));
+			Frames(1);
+		}
+
+		Assert.Empty(gc.MySummonReady);
+		Assert.True(gc.fReaminBattleTime > 0f);   // ended by a side falling, not by the timer
+		Assert.True(gc.MyUnit.All(u => u.isDied) || gc.EnemyHeros.All(u => u.isDied));
+		Frames(300, () => Screen().Contains("LbGuildPoint/Label: +20"));
+		Assert.Contains("LbGuildPoint/Label: +20", Screen());   // the end reply's guild war points
+	}
+}

@@ -1,0 +1,351 @@
+using System.Linq;
+using PD.Common;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static GameHost;
+
+/// <summary>
+/// The hero screen's popups (experience potions, stat mastery, equipment combine), the hero info popups with their
+/// skill lists, the sealed hero inventory, on the default account or heroes fed through the game's own hero load.
+/// </summary>
+public class HeroPopupTests
+{
+	// The heroes as the log-in's hero load delivers them (the reply's HeroInfo list).
+	static void FeedHeroes(string heroes)
+	{
+		AccountInfo.instance.Heroes.Clear();   // as the request's Send does
+		new NetWork_LoadHeroInfo().Recv("{\"result\":0,\"HeroInfo\":[" + heroes + "]}");
+	}
+
+	// The lobby, the hero screen on the hero of that seq, the tab of that index (growth 3, equipment 2; open once story stage 1003 is cleared).
+	static UIHeroMngMain HeroScreen(long seq, int tab)
+	{
+		AccountInfo.instance.stage.SetStoryContinentNum(14);
+		AccountInfo.instance.stage.SetEasyStage(1003);
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
+		Frames(60);
+		UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
+		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == seq).SendMessage("OnClick");
+		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[tab].gameObject);
+		Frames(3);
+		return main;
+	}
+
+	static string[] Labels(Component root, string name) =>
+		root.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.activeInHierarchy && l.name == name).Select(l => l.text).ToArray();
+
+	static int Sent => Singleton<NetWorkObject>.instance.PacketNum;
+
+	[Fact]
+	public void PotionEnchant_UsesTheChosenPotionsAndTheHeroLevelsUp()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		AccountInfo.instance.account.ExpPotion = 5;
+		UIHeroMngMain main = HeroScreen(1, 3);
+		main.HeroStateWindow.GrowupInfo.OnClickEnchantType();
+		Frames(2);
+
+		main.OnClickHeroExpUp();
+		Popup_HeroPotionEnchant popup = Popup_HeroPotionEnchant.instance;
+		popup.OnClickPlus();
+		Assert.Equal("2", popup.LbUseCount.text);
+		Assert.Equal("5", popup.LbHaveCount.text);
+		Assert.Equal(ResourceManager.instance.GetResCreature(1001).Name, popup.LbHeroName.text);
+		popup.OnClickEnchant();
+		Frames(60, () => AccountInfo.instance.Heroes[1].level == 2);
+
+		Assert.Equal(2, AccountInfo.instance.Heroes[1].level);   // the reply's level
+		Assert.False(popup.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void PotionEnchant_WithoutPotionsSendsNothing()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		UIHeroMngMain main = HeroScreen(1, 3);
+		main.HeroStateWindow.GrowupInfo.OnClickEnchantType();
+		Frames(2);
+		main.OnClickHeroExpUp();
+		int before = Sent;
+
+		Popup_HeroPotionEnchant.instance.OnClickPlus();
+		Popup_HeroPotionEnchant.instance.OnClickEnchant();
+
+		Assert.False(Popup_HeroPotionEnchant.instance.BtEnchant.isEnabled);
+		Assert.Equal(before, Sent);
+	}
+
+	// Hero seq 1: hero 1001 awakened three times (3001001) at level 60, stat mastery open.
+	static UIHeroMngState_Growup StatMastery(int arcanum)
+	{
+		FeedHeroes("{\"hero_seq\":1,\"hero_index\":3001001,\"grade\":6,\"level\":60},{\"hero_seq\":2,\"hero_index\":1002,\"grade\":3,\"level\":1}");
+		AccountInfo.instance.account.ArcanumCount = arcanum;
+		UIHeroMngState_Growup growup = HeroScreen(1, 3).HeroStateWindow.GrowupInfo;
+		growup.OnClickStatMasteryType();
+		Frames(2);
+		return growup;
+	}
+
+	[Fact]
+	public void StatMastery_ShowsTheClassStatsAndRaisesThemByTheReply()
+	{
+		UIHeroMngState_Growup growup = StatMastery(100);
+		Assert.Equal(new[] { "ATK", "DEF", "HP", "CRITICAL", "HIT_RATING" }, Labels(growup.StatMasteryTable, "LbStatName"));
+		Assert.All(Labels(growup.StatMasteryTable, "LbPoint"), p => Assert.Equal("0/10", p));
+
+		growup.OnClickStatNormalGrow();
+		Frames(60);   // the reply, then the points counted up
+
+		Assert.All(Labels(growup.StatMasteryTable, "LbPoint"), p => Assert.Equal("1/10", p));   // a point in each of the reply's slots
+		Assert.Equal(1f, AccountInfo.instance.Heroes[1].GetStatMasteryPoint(5));
+	}
+
+	[Fact]
+	public void StatMastery_RefusedWithoutArcanum()
+	{
+		UIHeroMngState_Growup growup = StatMastery(0);
+		int before = Sent;
+
+		growup.OnClickStatNormalGrow();
+
+		Assert.Equal(before, Sent);
+		Assert.Equal(Localization.Get(LocKeys.Msg_RequireArcanum), Singleton_AssetUI<Popup_TooltipCenter>.instance.LbText1.text);
+	}
+
+	[Fact]
+	public void HeroInfo_SkillListTogglesFromLevelOneToTheMax()
+	{
+		Popup_HeroInfo popup = Singleton_AssetUI<Popup_HeroInfo>.instance;
+		popup.OpenPopup(1001, 1, 0, -2);   // as the analysis popup's hero opens it
+		Assert.Equal(4, Labels(popup.uiHeroSkillList, "LbSkillName").Length);
+		Assert.All(Labels(popup.uiHeroSkillList, "LbSkillName"), n => Assert.StartsWith("Lv.1 ", n));
+
+		popup.OnClick_SkillMinMax();
+
+		Assert.DoesNotContain(Labels(popup.uiHeroSkillList, "LbSkillName"), n => n.StartsWith("Lv.1 "));
+		Assert.Equal(Localization.Get(LocKeys.Minimum), popup.LbSkillMinMax.text);
+	}
+
+	[Fact]
+	public void HeroInfo_OfAGivenGradeKeepsTheListAtLevelOne()
+	{
+		Popup_HeroInfo popup = Singleton_AssetUI<Popup_HeroInfo>.instance;
+		popup.OpenPopup(1003, 1, 0, 4);   // as the hero combine's target opens it
+
+		popup.OnClick_SkillMinMax();
+
+		Assert.All(Labels(popup.uiHeroSkillList, "LbSkillName"), n => Assert.StartsWith("Lv.1 ", n));
+		Assert.Equal(Localization.Get(LocKeys.HeroSkillNotDesc), Singleton_AssetUI<Popup_Tooltip>.instance.LbText2.text);
+	}
+
+	[Fact]
+	public void HeroInfoBuy_ShowsTheShopHerosSkillCards()
+	{
+		Popup_HeroInfo_Buy popup = Singleton_AssetUI<Popup_HeroInfo_Buy>.instance;
+		popup.OpenPopup(1003, 1, null, null);   // as the treasure shop's hero product opens it
+
+		UISimpleSkillItem[] cards = popup.GetComponentsInChildren<UISimpleSkillItem>();
+		Assert.Equal(4, cards.Length);
+		Assert.Equal(cards.Select(c => c.uiSkill.GetComponentsInChildren<UILabel>().First(l => l.name == "LbSkillName").text).OrderBy(s => s),
+			Labels(popup, "LbSkillName").OrderBy(s => s));
+		Assert.All(Labels(popup, "LbSkillName"), n => Assert.StartsWith("Lv.1 ", n));
+	}
+
+	[Fact]
+	public void SealedHeroes_ThePickedHerosDetailsLoadAndItsReleaseNeedsArenaPoints()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		new NetWork_WareHouseLoad().Recv("{\"result\":0,\"hero_list\":[{\"hero_seq\":6,\"hero_index\":1004,\"grade\":3,\"level\":12}]}");   // the warehouse as loaded before
+		UIKabbalahTemple.heroSealedNeedRefresh = false;
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		MainLobbyController.mc.OpenMenu(eUI.UI_ACCOUNT_SKILL);
+		((UIKabbalahTemple)MainLobbyController.mc.GetUI(eUI.UI_ACCOUNT_SKILL)).OnClick_SealedHero();
+		Popup_SealedHeroInventory popup = Popup_SealedHeroInventory.instance;
+
+		popup.GetComponentsInChildren<UIHeroInfo>().First(h => h.hInfo != null && h.hInfo.uid == 6).SendMessage("OnClick");
+		Frames(60, () => Labels(popup, "LbName").Length > 0);
+
+		Assert.Equal(new[] { ResourceManager.instance.GetResCreature(1004).Name }, Labels(popup, "LbName"));
+		Assert.True(popup.BtHeroSeal.isEnabled);
+		int before = Sent;
+		popup.OnClickUnSealedHero();   // no arena points
+		Assert.Equal(before, Sent);
+	}
+
+	[Fact]
+	public void CombineEQ_PicksUnequippedPiecesIntoTheSlotsUnlessVetoed()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
+		HeroScreen(3, 2).HeroStateWindow.EquipInfo.OnClickItemCombine();
+		Popup_CombineEQ popup = Popup_CombineEQ.instance;
+		int free = AccountInfo.instance.Items.Values.Count(e => !e.isEquip && !e.isHold);
+		UIEquipments[] List() => popup.ItemGrid.GetComponentsInChildren<UIEquipments>();
+		Assert.Equal(free, List().Length);
+
+		List()[0].SendMessage("OnClick");
+		List()[0].SendMessage("OnClick");
+		Assert.Equal(2, popup.SelectedItemCount);
+		Assert.Equal("2/5", popup.LbSelectedCount.text);
+		Assert.Equal(free - 2, List().Length);
+
+		popup.PreAddMaterialEventDele = () => false;   // as the combine tutorial refuses more
+		List()[0].SendMessage("OnClick");
+		Assert.Equal(2, popup.SelectedItemCount);
+	}
+
+	[Fact]
+	public void DeathKnight_AfterTheEnchantTheNextStepShowsItsPrice()
+	{
+		FeedHeroes("{\"hero_seq\":1,\"hero_index\":2001,\"grade\":5,\"level\":1,\"deathknight_floor\":1},{\"hero_seq\":2,\"hero_index\":30001002,\"grade\":3,\"level\":1}");
+		AccountInfo.instance.account.Gold = 10000;
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		MainLobbyController.mc.OpenMenu(eUI.UI_DEATH_KNIGHT);
+		UIDeathKnightMain ui = (UIDeathKnightMain)MainLobbyController.mc.GetUI(eUI.UI_DEATH_KNIGHT);
+		Frames(3);
+		ui.OnClickDeathKnightControl();
+		Transform enchant = ui.transform.Find("uiDeathKnightControl/uiEnchant");
+		Assert.Equal(new[] { "(10000/5000)" }, Labels(enchant.Find("uiLevelInfo/Price2"), "LbCount"));
+
+		ui.OnClickDeathKnightEnchant();
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(30, () => AccountInfo.instance.Heroes[1].DeathKnightLevel == 2);
+		Frames(70);   // the 2 s effect, then the next step
+
+		Assert.Equal(new[] { "+2" }, Labels(enchant, "LbCurDeathKnightLevel"));
+		Assert.Equal(new[] { "(5000/5000)" }, Labels(enchant.Find("uiLevelInfo/Price2"), "LbCount"));   // step 3's gold against the reply's
+	}
+
+	[Fact]
+	public void HoldEquipment_ConfirmedHoldLocksThePiece()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
+		HeroScreen(3, 2);
+		EquipmentInfo earring = AccountInfo.instance.Items[101];
+		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OpenPopup(Popup_EquipmentsInfo.eOpenType.EquipmentManage, earring);   // as the list's piece opens it
+
+		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickHold();
+		Popup_HoldEquipment hold = Singleton_AssetUI<Popup_HoldEquipment>.instance;
+		Assert.True(hold.gameObject.activeSelf);
+		hold.OnClickConfirm();
+		Frames(60, () => earring.isHold);
+
+		Assert.Equal(PacketCode.COMM_PROTOCOL_HERO_ITEM_HOLD, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
+		Assert.True(earring.isHold);
+	}
+
+	[Fact]
+	public void HeroCombineMaterialList_ShowsTheRecipesMaterialHeroes()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		MainLobbyController.mc.OpenMenu(eUI.UI_HERO_COMBINE);
+		Frames(30);
+
+		((UIHeroCombine)MainLobbyController.mc.GetUI(eUI.UI_HERO_COMBINE)).OnClickMaterialHeroListView();
+
+		Popup_HeroCombineMaterialList popup = Popup_HeroCombineMaterialList.instance;
+		string[] heroes = { ResourceManager.instance.GetResCreature(1001).Name, ResourceManager.instance.GetResCreature(1002).Name };
+		Assert.Equal(heroes, popup.uiHeroDetailInfo_MaterialList.Where(r => r.gameObject.activeSelf).Select(r => r.LbHeroName.text));
+		Assert.Equal(heroes, popup.uiHeroDetailInfo_AcquireList.Where(r => r.gameObject.activeSelf).Select(r => r.LbHeroName.text));
+	}
+
+	// The summon screen's point summon popup on its one entry (hero 1001 for 100 points).
+	static SummonPointItem PointSummon(int points)
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		Object.FindObjectOfType<LobbyMapController2D>().OnClickSummonUI();
+		Frames(60, () => MainLobbyController.mc.GetUI(eUI.UI_HERO_SUMMON) != null);
+		Frames(30);
+		AccountInfo.instance.account.MaxHeroNum = 50;   // as the log-in gives it
+		AccountInfo.instance.account.SummonPoint = points;
+		((UISummon)MainLobbyController.mc.GetUI(eUI.UI_HERO_SUMMON)).OnClick_DoPointSummon();
+		return Popup_SummonPoint.instance.GetComponentInChildren<SummonPointItem>();
+	}
+
+	[Fact]
+	public void SummonPoint_ConfirmedSummonBringsTheReplysHero()
+	{
+		PointSummon(100).OnClick_Summon();
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(60, () => AccountInfo.instance.Heroes.ContainsKey(4));
+
+		Assert.Equal(PacketCode.COMM_PROTOCOL_SUMMON_POINT, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
+		Assert.Equal(1002, AccountInfo.instance.Heroes[4].heroIndex);
+	}
+
+	[Fact]
+	public void SummonPoint_RefusedBelowTheEntrysPoints()
+	{
+		SummonPointItem entry = PointSummon(99);
+		int before = Sent;
+
+		entry.OnClick_Summon();
+
+		Assert.Equal(Localization.Get("LowSummonPoint"), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
+		Assert.Equal(before, Sent);
+	}
+
+	[Fact]
+	public void SetItemApplying_ListsTheWornSetWithItsPieces()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
+		UIHeroMngMain main = HeroScreen(2, 2);
+		foreach (int item in new[] { 101, 102 })   // the earring and the necklace of set 1, as two equip replies put them on
+		{
+			Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_HERO_ITEM_EQUIP);
+			Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_HERO_ITEM_EQUIP +
+				",\"hero_seq\":2,\"item_slot_group\":1,\"seal\":0,\"unequip_item_seq\":0,\"item_seq\":" + item + "}"), false);
+		}
+
+		main.HeroStateWindow.EquipSlots.ShowSetValue();
+
+		UISetItemApplyingItem[] rows = Popup_SetItemApplying.instance.GetComponentsInChildren<UISetItemApplyingItem>();
+		Assert.Single(rows);
+		Assert.Contains(ResourceManager.instance.GetItemSet(1).SetName, rows[0].LbDesc.text);
+		Assert.Equal(new[] { 101L, 102L }, rows[0].GetComponentsInChildren<UIEquipments>().Select(e => e.eInfo.uid).OrderBy(u => u));
+	}
+
+	[Fact]
+	public void EquipmentsGet_AGiftBoxPieceShowsItsPopup()
+	{
+		MainLobbyController.StackOpenUI.Clear();
+		SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_GUILD_GIFTBOX);   // the gift box's reply with a belt (item 11014)
+		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_GUILD_GIFTBOX +
+			",\"gift\":{\"item_type\":2,\"item_info\":{\"item_seq\":104,\"item_index\":11014,\"item_enchant\":0,\"option_type_main\":2,\"option_value_main\":20}}}"), false);
+
+		Popup_EquipmentsGet popup = Singleton_AssetUI<Popup_EquipmentsGet>.instance;
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal(ResourceManager.instance.GetResItem(11014).Name, popup.LbItemName.text);
+		Assert.True(AccountInfo.instance.Items[104].isNew);
+	}
+
+	[Fact]
+	public void SoulStoneInfo_ListsTheLoadedSoulStones()
+	{
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_SOULSTONE));   // as the result window's hero stone box syncs them first
+
+		Popup_SoulStoneInfo.instance.OpenWindow(null);
+
+		UISoulStoneHero row = Popup_SoulStoneInfo.instance.GetComponentsInChildren<UISoulStoneHero>().Single();
+		Assert.Equal(new[] { "(30/30)" }, Labels(row, "LbCount"));
+		Assert.Equal(ResourceManager.instance.GetResCreature(1001).IconName, row.GetComponentsInChildren<UISprite>().First(sp => sp.name == "SpUnitIcon").spriteName);
+	}
+}
