@@ -6,8 +6,9 @@ using Xunit;
 using static GameHost;
 
 /// <summary>
-/// The hero screen's popups (experience potions, stat mastery, equipment combine), the hero info popups with their
-/// skill lists, the sealed hero inventory, on the default account or heroes fed through the game's own hero load.
+/// Hero and equipment popups: experience potions, stat mastery, equipment combine, hold and set bonus, the hero info
+/// popups' skill lists, sealed heroes, the death knight's next step, the combine material list, point summon, the
+/// equipment get and soul stone popups; on the default account or on replies fed through the game's own parsers.
 /// </summary>
 public class HeroPopupTests
 {
