@@ -36,10 +36,10 @@ public class BattleTests
 		sm.SetSpawnData(3);
 		List<SpawnData> area0 = sm.GetAreaSpawnData(0);
 		Assert.Equal(3, area0.Count);
-		Assert.Equal(new[] { 5001, 5001, 2001 }, area0.ConvertAll(s => s.UnitIndex).ToArray());
+		Assert.Equal(new[] { 5001, 5001, 233001001 }, area0.ConvertAll(s => s.UnitIndex).ToArray());
 		Assert.Equal(3, area0[2].UnitLevel);
 		Assert.Empty(sm.GetAreaSpawnData(1));
-		Assert.Equal(2001, sm.GetSpawnGroupDatas(1)[1].CharIndex);
+		Assert.Equal(233001001, sm.GetSpawnGroupDatas(1)[1].CharIndex);
 	}
 
 	[Fact]

@@ -114,8 +114,8 @@ public class CollectionTests
 		Frames(5);
 		Assert.True(Active(book, "GmBirthGradeSelect"));
 
-		// The table's hero indices carry no birth grade digit (HeroInfo.GetHeroBirthGrade gives 0): all fall in the last filter.
-		book.OnClickHeroBirthGrade(book.transform.Find("BtGrade2").gameObject);
+		// Birth grade 3 (the ten-millions digit of the hero index, HeroInfo.GetHeroBirthGrade): heroes 130001001 and 130001002.
+		book.OnClickHeroBirthGrade(book.transform.Find("BtGrade3").gameObject);
 		Frames(60, () => Active(book, "GmPictoralBookList"));
 
 		Assert.False(Active(book, "GmBirthGradeSelect"));
@@ -147,24 +147,23 @@ public class CollectionTests
 	{
 		Open<UIPictorialBook>(eUI.UI_PICTORIAL_BOOK);
 		Frames(5);
-		// Hero 1001 is gained (as a summon or a battle reward records it). Had it been in the log-in load, the grade page's
-		// red dots would have thrown: group 1001 has no birth grade digit (see the report).
+		// Hero 130001001 is gained (as a summon or a battle reward records it).
 		PictorialBookInfo book = Singleton<AccountInfo>.instance.Pictorial;
-		book.SetAwaken(1001, 0);
-		Assert.True(book.CanTakeReward(1001, 0));
+		book.SetAwaken(130001001, 0);
+		Assert.True(book.CanTakeReward(130001001, 0));
 
-		// The row's reward button opens this popup with the group's heroes (see the report: no hero row shows with the table's indices).
-		Popup_PictorialBookReward.instance.OpenPopup(new List<int> { 1001 });
+		// The row's reward button opens this popup with the group's heroes.
+		Popup_PictorialBookReward.instance.OpenPopup(new List<int> { 130001001 });
 		Component row = Popup_PictorialBookReward.instance.transform.Find("Reward0");
 		Assert.True(Active(row, "SpBoxOpen"));
 		Assert.False(Active(Popup_PictorialBookReward.instance, "Reward1"));
 
 		row.GetComponent<UIPictorialBookRewardInfo>().OnSelectedBox();
-		Frames(300, () => !book.CanTakeReward(1001, 0));
+		Frames(300, () => !book.CanTakeReward(130001001, 0));
 		Frames(30);
 
-		Assert.False(book.CanTakeReward(1001, 0));
-		Assert.True(book.HasHero(1001, 0));
+		Assert.False(book.CanTakeReward(130001001, 0));
+		Assert.True(book.HasHero(130001001, 0));
 		Assert.False(Popup_PictorialBookReward.instance.gameObject.activeSelf);
 	}
 
@@ -213,7 +212,7 @@ public class CollectionTests
 		Frames(5);
 		Assert.Equal("Friend (00/30)", Text(screen, "FriendGame/LbFriendCount"));
 
-		Popup_VisitUser.instance.OpenPopup(2001, 1, "Rival", 5, 1001, 3, 3, 0);
+		Popup_VisitUser.instance.OpenPopup(2001, 1, "Rival", 5, 130001001, 3, 3, 0);
 		Assert.Equal("Lv.5 Rival", Text(Popup_VisitUser.instance, "LbAccoutInfo"));
 		Popup_VisitUser.instance.OnClick_VisitUser();
 		Frames(300, () => UIHeroMngMain.IsVisit);

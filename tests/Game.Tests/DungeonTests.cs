@@ -52,7 +52,7 @@ public class DungeonTests
 		ui.Tabs.OnClickTabs(ui.Tabs.TabSprites[1].gameObject);
 		Frames(100, () => ui.Table.GetComponentInChildren<UIHeroDGItem>() != null);
 		UIHeroDGItem hero = ui.Table.GetComponentInChildren<UIHeroDGItem>();
-		Assert.Equal(ResourceManager.instance.GetResCreature(1001).Name, hero.LbName.text);
+		Assert.Equal(ResourceManager.instance.GetResCreature(130001001).Name, hero.LbName.text);
 		hero.OnClick_Start();
 		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
 		Assert.Equal(eBattleMode.STAR_HERO_DUNGEON, SceneController.Mode);
@@ -129,21 +129,21 @@ public class DungeonTests
 	{
 		LoadHeroes();
 		// Plus a grade-3 hero of the birth-grade-3 group that the growth price consumes (index 3xxxxxxx).
-		JSONObject reply = JSONObject.Create("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":9,\"hero_index\":30001002,\"grade\":3,\"level\":1}]}");
+		JSONObject reply = JSONObject.Create("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":9,\"hero_index\":130011002,\"grade\":3,\"level\":1}]}");
 		foreach (HeroInfo h in AccountInfo.instance.Heroes.Values) reply.GetField("HeroInfo").Add(JSONObject.Create("{\"hero_seq\":" + h.uid + ",\"hero_index\":" + h.heroIndex + ",\"grade\":" + h.grade + ",\"level\":1}"));
 		AccountInfo.instance.Heroes.Clear();   // as the request's Send does
 		new NetWork_LoadHeroInfo().Recv(reply.ToString());
 		AccountInfo.instance.account.Gold = 10000;
 		UIDeathKnightMain ui = Open<UIDeathKnightMain>(eUI.UI_DEATH_KNIGHT);
 		Frames(3);
-		// The knight's line: its death knight (2001) listed, the owned knight the target.
+		// The knight's line: its death knight (233001001) listed, the owned knight the target.
 		UIHeroInfo row = ui.transform.Find("uiOwnHeroList/WrapContent/UIHeroInfo_000").GetComponent<UIHeroInfo>();
-		Assert.Equal(ResourceManager.instance.GetResCreature(2001).IconName, row.transform.Find("SpUnitIcon").GetComponent<UISprite>().spriteName);
+		Assert.Equal(ResourceManager.instance.GetResCreature(233001001).IconName, row.transform.Find("SpUnitIcon").GetComponent<UISprite>().spriteName);
 
 		ui.OnClickDeathKnightControl();
 		string prices = Screen(ui.transform.Find("uiDeathKnightControl/uiEnchant"));
 		Assert.Contains("5,000", prices);
-		Assert.Contains(ResourceManager.instance.GetResCreature(30001002).Name, prices);
+		Assert.Contains(ResourceManager.instance.GetResCreature(130011002).Name, prices);
 		ui.OnClickDeathKnightEnchant();
 		PopupMessagebox box = Singleton_AssetUI<PopupMessagebox>.instance;
 		Assert.Equal(Localization.Get(LocKeys.DK_EnchantConfirm), box.Desc);

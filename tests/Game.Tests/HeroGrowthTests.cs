@@ -8,7 +8,7 @@ using static GameHost;
 /// <summary>The hero screen's growth actions (evolve, stat mastery) refused by their rules, on the default account.</summary>
 public class HeroGrowthTests
 {
-	// The lobby with the default account's heroes (1-3, level 1), the hero screen on hero seq 2 (1002, grade 3), growth tab.
+	// The lobby with the default account's heroes (1-3, level 1), the hero screen on hero seq 2 (130001002, grade 3), growth tab.
 	static UIHeroMngMain GrowthTab()
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);

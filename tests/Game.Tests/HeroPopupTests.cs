@@ -55,7 +55,7 @@ public class HeroPopupTests
 		popup.OnClickPlus();
 		Assert.Equal("2", popup.LbUseCount.text);
 		Assert.Equal("5", popup.LbHaveCount.text);
-		Assert.Equal(ResourceManager.instance.GetResCreature(1001).Name, popup.LbHeroName.text);
+		Assert.Equal(ResourceManager.instance.GetResCreature(130001001).Name, popup.LbHeroName.text);
 		popup.OnClickEnchant();
 		Frames(60, () => AccountInfo.instance.Heroes[1].level == 2);
 
@@ -80,10 +80,10 @@ public class HeroPopupTests
 		Assert.Equal(before, Sent);
 	}
 
-	// Hero seq 1: hero 1001 awakened three times (3001001) at level 60, stat mastery open.
+	// Hero seq 1: hero 130001001 awakened three times (133001001) at level 60, stat mastery open.
 	static UIHeroMngState_Growup StatMastery(int arcanum)
 	{
-		FeedHeroes("{\"hero_seq\":1,\"hero_index\":3001001,\"grade\":6,\"level\":60},{\"hero_seq\":2,\"hero_index\":1002,\"grade\":3,\"level\":1}");
+		FeedHeroes("{\"hero_seq\":1,\"hero_index\":133001001,\"grade\":6,\"level\":60},{\"hero_seq\":2,\"hero_index\":130001002,\"grade\":3,\"level\":1}");
 		AccountInfo.instance.account.ArcanumCount = arcanum;
 		UIHeroMngState_Growup growup = HeroScreen(1, 3).HeroStateWindow.GrowupInfo;
 		growup.OnClickStatMasteryType();
@@ -121,7 +121,7 @@ public class HeroPopupTests
 	public void HeroInfo_SkillListTogglesFromLevelOneToTheMax()
 	{
 		Popup_HeroInfo popup = Singleton_AssetUI<Popup_HeroInfo>.instance;
-		popup.OpenPopup(1001, 1, 0, -2);   // as the analysis popup's hero opens it
+		popup.OpenPopup(130001001, 1, 0, -2);   // as the analysis popup's hero opens it
 		Assert.Equal(4, Labels(popup.uiHeroSkillList, "LbSkillName").Length);
 		Assert.All(Labels(popup.uiHeroSkillList, "LbSkillName"), n => Assert.StartsWith("Lv.1 ", n));
 
@@ -135,7 +135,7 @@ public class HeroPopupTests
 	public void HeroInfo_OfAGivenGradeKeepsTheListAtLevelOne()
 	{
 		Popup_HeroInfo popup = Singleton_AssetUI<Popup_HeroInfo>.instance;
-		popup.OpenPopup(1003, 1, 0, 4);   // as the hero combine's target opens it
+		popup.OpenPopup(140001003, 1, 0, 4);   // as the hero combine's target opens it
 
 		popup.OnClick_SkillMinMax();
 
@@ -147,7 +147,7 @@ public class HeroPopupTests
 	public void HeroInfoBuy_ShowsTheShopHerosSkillCards()
 	{
 		Popup_HeroInfo_Buy popup = Singleton_AssetUI<Popup_HeroInfo_Buy>.instance;
-		popup.OpenPopup(1003, 1, null, null);   // as the treasure shop's hero product opens it
+		popup.OpenPopup(140001003, 1, null, null);   // as the treasure shop's hero product opens it
 
 		UISimpleSkillItem[] cards = popup.GetComponentsInChildren<UISimpleSkillItem>();
 		Assert.Equal(4, cards.Length);
@@ -160,7 +160,7 @@ public class HeroPopupTests
 	public void SealedHeroes_ThePickedHerosDetailsLoadAndItsReleaseNeedsArenaPoints()
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		new NetWork_WareHouseLoad().Recv("{\"result\":0,\"hero_list\":[{\"hero_seq\":6,\"hero_index\":1004,\"grade\":3,\"level\":12}]}");   // the warehouse as loaded before
+		new NetWork_WareHouseLoad().Recv("{\"result\":0,\"hero_list\":[{\"hero_seq\":6,\"hero_index\":130001004,\"grade\":3,\"level\":12}]}");   // the warehouse as loaded before
 		UIKabbalahTemple.heroSealedNeedRefresh = false;
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
@@ -172,7 +172,7 @@ public class HeroPopupTests
 		popup.GetComponentsInChildren<UIHeroInfo>().First(h => h.hInfo != null && h.hInfo.uid == 6).SendMessage("OnClick");
 		Frames(60, () => Labels(popup, "LbName").Length > 0);
 
-		Assert.Equal(new[] { ResourceManager.instance.GetResCreature(1004).Name }, Labels(popup, "LbName"));
+		Assert.Equal(new[] { ResourceManager.instance.GetResCreature(130001004).Name }, Labels(popup, "LbName"));
 		Assert.True(popup.BtHeroSeal.isEnabled);
 		int before = Sent;
 		popup.OnClickUnSealedHero();   // no arena points
@@ -204,7 +204,7 @@ public class HeroPopupTests
 	[Fact]
 	public void DeathKnight_AfterTheEnchantTheNextStepShowsItsPrice()
 	{
-		FeedHeroes("{\"hero_seq\":1,\"hero_index\":2001,\"grade\":5,\"level\":1,\"deathknight_floor\":1},{\"hero_seq\":2,\"hero_index\":30001002,\"grade\":3,\"level\":1}");
+		FeedHeroes("{\"hero_seq\":1,\"hero_index\":233001001,\"grade\":5,\"level\":1,\"deathknight_floor\":1},{\"hero_seq\":2,\"hero_index\":130011002,\"grade\":3,\"level\":1}");
 		AccountInfo.instance.account.Gold = 10000;
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
@@ -257,12 +257,12 @@ public class HeroPopupTests
 		((UIHeroCombine)MainLobbyController.mc.GetUI(eUI.UI_HERO_COMBINE)).OnClickMaterialHeroListView();
 
 		Popup_HeroCombineMaterialList popup = Popup_HeroCombineMaterialList.instance;
-		string[] heroes = { ResourceManager.instance.GetResCreature(1001).Name, ResourceManager.instance.GetResCreature(1002).Name };
+		string[] heroes = { ResourceManager.instance.GetResCreature(130001001).Name, ResourceManager.instance.GetResCreature(130001002).Name };
 		Assert.Equal(heroes, popup.uiHeroDetailInfo_MaterialList.Where(r => r.gameObject.activeSelf).Select(r => r.LbHeroName.text));
 		Assert.Equal(heroes, popup.uiHeroDetailInfo_AcquireList.Where(r => r.gameObject.activeSelf).Select(r => r.LbHeroName.text));
 	}
 
-	// The summon screen's point summon popup on its one entry (hero 1001 for 100 points).
+	// The summon screen's point summon popup on its one entry (hero 130001001 for 100 points).
 	static SummonPointItem PointSummon(int points)
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
@@ -286,7 +286,7 @@ public class HeroPopupTests
 		Frames(60, () => AccountInfo.instance.Heroes.ContainsKey(4));
 
 		Assert.Equal(PacketCode.COMM_PROTOCOL_SUMMON_POINT, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
-		Assert.Equal(1002, AccountInfo.instance.Heroes[4].heroIndex);
+		Assert.Equal(130001002, AccountInfo.instance.Heroes[4].heroIndex);
 	}
 
 	[Fact]
@@ -347,6 +347,6 @@ public class HeroPopupTests
 
 		UISoulStoneHero row = Popup_SoulStoneInfo.instance.GetComponentsInChildren<UISoulStoneHero>().Single();
 		Assert.Equal(new[] { "(30/30)" }, Labels(row, "LbCount"));
-		Assert.Equal(ResourceManager.instance.GetResCreature(1001).IconName, row.GetComponentsInChildren<UISprite>().First(sp => sp.name == "SpUnitIcon").spriteName);
+		Assert.Equal(ResourceManager.instance.GetResCreature(130001001).IconName, row.GetComponentsInChildren<UISprite>().First(sp => sp.name == "SpUnitIcon").spriteName);
 	}
 }

@@ -36,10 +36,10 @@ public class HeroTests
 
 		UIHeroInfo[] shown = main.HeroListBottom.uiHeroItems.Where(i => i.gameObject.activeSelf && i.hInfo != null).ToArray();
 		Assert.Equal(3, shown.Length);
-		HeroInfo picked = shown.First(i => i.hInfo.heroIndex == 1002).hInfo;
+		HeroInfo picked = shown.First(i => i.hInfo.heroIndex == 130001002).hInfo;
 		shown.First(i => i.hInfo == picked).SendMessage("OnClick");
 		Assert.Same(picked, main.SelectedHeroInfo);
-		Assert.Equal(ResourceManager.instance.GetResCreature(1002).Name, main.LbHeroName.text);
+		Assert.Equal(ResourceManager.instance.GetResCreature(130001002).Name, main.LbHeroName.text);
 	}
 
 	[Fact]
@@ -92,7 +92,7 @@ public class HeroTests
 		Assert.Equal(PacketCode.COMM_PROTOCOL_LOAD_HERO_COMBINE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
 	}
 
-	// The hero screen on hero seq 2 (1002) with the given tab open.
+	// The hero screen on hero seq 2 (130001002) with the given tab open.
 	static UIHeroMngMain HeroTab(int tab)
 	{
 		Lobby();
@@ -195,8 +195,8 @@ public class HeroTests
 		Assert.Equal(PacketCode.COMM_PROTOCOL_SPELLSBOOK_USE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
 		Assert.Equal(2, account.GetSpellBookCount((int)ResItem.eItemCategory.SpellsBook));
 		Assert.Equal(9700, account.account.Gold);
-		Assert.Equal(1003, account.Heroes[6].heroIndex);
-		Assert.Equal(ResourceManager.instance.GetResCreature(1003).Name, summon.EffectSummon.LbHeroName.text);
+		Assert.Equal(140001003, account.Heroes[6].heroIndex);
+		Assert.Equal(ResourceManager.instance.GetResCreature(140001003).Name, summon.EffectSummon.LbHeroName.text);
 	}
 
 	[Fact]
@@ -220,9 +220,9 @@ public class HeroTests
 	public void CombineRun_RefusedWhenAMaterialIsMissing()
 	{
 		Lobby();
-		Singleton<AccountInfo>.instance.Heroes.Remove(1);   // hero 1001, the first material
+		Singleton<AccountInfo>.instance.Heroes.Remove(1);   // hero 130001001, the first material
 		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
-		Assert.Equal(ResourceManager.instance.GetResCreature(1003).Name, combine.LbTargetHeroName.text);
+		Assert.Equal(ResourceManager.instance.GetResCreature(140001003).Name, combine.LbTargetHeroName.text);
 		Assert.Equal(Localization.Get(LocKeys.HeroCombine_NoExistHero), combine.uiMaterialHeroInfoList[0].LbState.text);
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
 
@@ -295,7 +295,7 @@ public class HeroTests
 
 		Assert.Equal(PacketCode.COMM_PROTOCOL_HERO_COMBINE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
 		Assert.False(account.Heroes.ContainsKey(1) || account.Heroes.ContainsKey(2));
-		Assert.Equal(1003, account.Heroes[7].heroIndex);
+		Assert.Equal(140001003, account.Heroes[7].heroIndex);
 		Assert.Equal(9000, account.account.Gold);
 	}
 }
