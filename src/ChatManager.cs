@@ -119,10 +119,11 @@ public class ChatManager : Singleton<ChatManager>
 		if (type == eChatType.CHAT_SHOUT)
 		{
 			shoutQueue.Enqueue(p.text);
-			if (chatTopShout != null) chatTopShout.PushMessage(p.text);
+			// The bubbles over the chat button (UIChatTop_Position) are made when the first line comes while it is shown.
+			if (UIChatTop.IsEnableChatTop) GetChatTop_Shout(true).PushMessage(p.text);
 		}
-		else if (chatTop != null)
-			chatTop.PushMessage(p.text, color);
+		else if (UIChatTop.IsEnableChatTop)
+			GetChatTop(true).PushMessage(p.text, color);
 		if (chatWindow != null)
 		{
 			chatWindow.textChat.Rebuild();
@@ -170,14 +171,20 @@ public class ChatManager : Singleton<ChatManager>
 	public UIChatTop GetChatTop(bool bCreate)
 	{
 		if (chatTop == null && bCreate)
+		{
 			chatTop = Make<UIChatTop>(UIChatTop.GetPrefab_UIChatTop());
+			chatTop.SendMessage("AttachCamera");
+		}
 		return chatTop;
 	}
 
 	public UIChatTop_Shout GetChatTop_Shout(bool bCreate)
 	{
 		if (chatTopShout == null && bCreate)
+		{
 			chatTopShout = Make<UIChatTop_Shout>(UIChatTop_Shout.GetPrefab_UIChatTopShout());
+			chatTopShout.SendMessage("AttachCamera");
+		}
 		return chatTopShout;
 	}
 

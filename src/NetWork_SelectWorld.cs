@@ -117,6 +117,11 @@ class NetWork_SelectWorld : NetWork_Base
         jInfo.GetField(ref Singleton<AccountInfo>.instance.account.LowEssenceCount, packet_string.low_essence);
         jInfo.GetField(ref Singleton<AccountInfo>.instance.account.MiddleEssenceCount, packet_string.middle_essence);
         jInfo.GetField(ref Singleton<AccountInfo>.instance.account.HighEssenceCount, packet_string.high_essence);
+        // Essence conversion: how many of a grade make one of the next, and the gold each conversion costs.
+        jsonRecv.GetField(ref NetDataManager.iL2MEssenceCount, packet_string.l2m_essence_count);
+        jsonRecv.GetField(ref NetDataManager.iL2MEssenceCost, packet_string.l2m_essence_cost);
+        jsonRecv.GetField(ref NetDataManager.iM2HEssenceCount, packet_string.m2h_essence_count);
+        jsonRecv.GetField(ref NetDataManager.iM2HEssenceCost, packet_string.m2h_essence_cost);
 
         RecvNetData.ReadBattleStoneInfo(jInfo);
 

@@ -160,8 +160,9 @@ public class ResourceManager : Singleton<ResourceManager>
 
         foreach (ResGlobalBuff r in Arr(LoadStorage<GlobalBuffDataStorage>()?.GlobalBuffData)) dicGlobalBuff[r.iIndex] = r;
         foreach (ResHelpData r in Arr(LoadStorage<HelpDataStorage>()?.HelpData)) dicHelp[r.iIndex] = r;
+        // The rows outlive a reload of the tables (the loaded prefab is kept), so a child is listed under its parent once.
         foreach (ResHelpData r in dicHelp.Values)
-            if (r.iParentIndex > 0 && dicHelp.ContainsKey(r.iParentIndex)) dicHelp[r.iParentIndex].AddHelpItem(r.iIndex);
+            if (r.iParentIndex > 0 && dicHelp.ContainsKey(r.iParentIndex) && !(dicHelp[r.iParentIndex].GetItemList()?.Contains(r.iIndex) ?? false)) dicHelp[r.iParentIndex].AddHelpItem(r.iIndex);
         foreach (ResQuest r in Arr(LoadStorage<QuestDataStorage>()?.Quests)) dicQuest[r.Index] = r;
         foreach (ResProjectile r in Arr(LoadStorage<ProjectileDataStorage>()?.data)) dicProj[r.Index] = r;
         messageData = LoadStorage<MessageDataStorage>();
@@ -247,16 +248,16 @@ public class ResourceManager : Singleton<ResourceManager>
 
     /// <summary>
     /// Art is blank: a character model that comes as a bare placeholder gets what every character model
-    /// carries, its collider, action controller (melee, no effects) and the clips the unit plays. An
+    /// carries, its collider, action controller (melee unless the model's layout names its shots, no effects) and the clips the unit plays. An
     /// attack clip's event lands the hit (ActionController.AttackEvent), a skill clip's starts the skill
     /// (SkillEvent), each at 40% of the clip.
     /// </summary>
     static void AddCharacterParts(GameObject model, ResCreature res)
     {
         model.AddComponent<CharacterController>();
-        ActionController ac = model.AddComponent<ActionController>();
-        ac.ActionDatas = new ActionController.ActionData[0];
-        ac.RangeAttackData = new ActionController.ProjectileInfo[0];
+        ActionController ac = model.GetComponent<ActionController>() ?? model.AddComponent<ActionController>();
+        ac.ActionDatas = ac.ActionDatas ?? new ActionController.ActionData[0];
+        ac.RangeAttackData = ac.RangeAttackData ?? new ActionController.ProjectileInfo[0];
         ac.MainAniNameList = new List<string>();
         Animation anim = model.AddComponent<Animation>();
         AddClip(anim, Unit.AnimationString.Idle, 1f, null);

@@ -29,7 +29,8 @@ public class Skill_AbsorbFightBack : Skill
 	public override bool PostTakeDamage(Unit Attacker, Unit Victim, float fDamage, bool IsCritical, bool bEvasion, bool bPiercing, Skill sk, float fOrigDamage)
 	{
 		if (Victim != Owner || bEvasion || fDamage <= 0f || (sk != null && sk.IsSkillAttack())) return true;
-		if (fAbsorbRate > 0f) GC.Heal(Owner, Owner, fDamage * fAbsorbRate, this);
+		// A lethal hit is not healed back: the owner falls.
+		if (fAbsorbRate > 0f && Owner.GetHP() > 0.0) GC.Heal(Owner, Owner, fDamage * fAbsorbRate, this);
 		if (fFightBackRate > 0f && Attacker != null && !Attacker.isDied && sk != this)
 		{
 			float back = fDamage * fFightBackRate, fo = back;

@@ -39,7 +39,7 @@ public class UIArenaList_Rank : MonoBehaviour
     public void OnClick_Battle()
     {
         NetWork_ArenaLobby packet = (NetWork_ArenaLobby)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_ARENA_LOBBY, NetAck_EnemyParty);
-        packet.Send(RankInfo.UserSeq, (int)RankInfo.DbIndex);
+        packet.Send(RankInfo.UserSeq, (int)RankInfo.DbIndex, true);
     }
 
     /// <summary>

@@ -45,6 +45,12 @@ public class UIArena_MyLeague : MonoBehaviour
 		Popup_ArenaDayReward.instance.OpenWindow();
 	}
 
+	/// <summary>The defence party: the party screen in defence mode, saved with its add-defence button.</summary>
+	public void OnClick_DefenceParty()
+	{
+		MainLobbyController.mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(9001), eBattleMode.ARENA_DEFENSEPARTY, eUI.UI_PARTY);
+	}
+
 	public void CloseUI()
 	{
 		cachedGameObject.SetActive(false);
