@@ -53,7 +53,7 @@ public class Skill_AbsoluteSword : Skill
 		if (!IsCritical)
 		{
 			IsCritical = true;
-			fDamage = fDamage * (1f + Mathf.Max(0f, Attacker.GetCriticalStrike()));
+			fDamage = fDamage * (1f + Mathf.Max(0f, Attacker.GetCriticalStrike()) / 100f);
 		}
 		Effect e = Singleton<EffectPool>.instance.GetEffect(iEffectDamage, Victim.thisGameObject, true, false);
 		if (e != null) e.PlayEffect(Victim.GetCenterPosition());

@@ -32,7 +32,7 @@ public class Skill_Criticalcritical : Skill
 		if (!IsCritical)
 		{
 			IsCritical = true;
-			fDamage = fDamage * (1f + Mathf.Max(0f, Owner.GetCriticalStrike()));
+			fDamage = fDamage * (1f + Mathf.Max(0f, Owner.GetCriticalStrike()) / 100f);
 		}
 		fSkillActive = 0;
 		return true;

@@ -91,8 +91,13 @@ namespace NetWork
             if (json.GetField(ref iTemp, packet_string.skill_point)) hero.skillPoint = iTemp;
             if (json.GetField(ref iTemp, packet_string.deathknight_floor)) hero.DeathKnightLevel = iTemp;
             if (json.GetField(ref iTemp, packet_string.hold)) hero.IsHoldHero = iTemp > 0;
-            for (int i = 1; json.GetField(ref iTemp, string.Format(packet_string.array_skill_level_, i)); i++)
-                hero.AddSkillLevel(i, iTemp);
+            // array_skill_level_1..4 are the levels of the creature's four normal skills, as the evolution reply gives them.
+            int[] levels = new int[4];
+            for (int i = 0; i < levels.Length; i++)
+                json.GetField(ref levels[i], string.Format(packet_string.array_skill_level_, i + 1));
+            int ultimate = 0;
+            json.GetField(ref ultimate, packet_string.after_ultimateskill_level);
+            hero.ApplySkillLevel(levels, ultimate);
             return hero;
         }
 

@@ -57,6 +57,10 @@ public class ArenaRequestsTests
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
 		((UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY)).OnClick_BattleStart();
+		// No leader chosen while a leader skill is usable: the day's warning, confirmed to fight as the party stands.
+		var warning = Singleton_AssetUI<PopupMessagebox_Daily>.instance;
+		Assert.Equal(Localization.Get(LocKeys.Msg_LeaderWarning), warning.Desc);
+		warning.OnClick_Confirm();
 		Frames(120, () => LoadingController.LoadMapInfo != null);
 	}
 

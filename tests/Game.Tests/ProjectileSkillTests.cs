@@ -130,7 +130,7 @@ public class ProjectileSkillTests
 		goblin.SetHP(goblin.GetMaxHP());
 		taken.Clear();
 
-		hero.stat.CriticalStrikeRating = 10f;   // a critical hit: Param1 20% of it returns
+		hero.stat.CriticalStrikeRating = 100f;   // a sure critical hit (the rating is in percent): Param1 20% of it returns
 		gc.Attack(hero, goblin, null);
 		Assert.Equal(taken[goblin] * 0.2f, back[hero], 1);
 	}

@@ -42,7 +42,7 @@ public class StoryBattleTests
 			&& account.account.Gold != 10000);
 
 		Assert.NotNull(CalculateGameManager.instance.GetCalculateGame());
-		Unit[] units = UnityEngine.Object.FindObjectsOfType<Unit>();
+		Unit[] units = Enumerable.Range(0, GameController.gc.GetUnitNum()).Select(GameController.gc.GetUnit).ToArray();   // the battle's units: the fallen hide a while after
 		Assert.Equal(2, units.Count(u => u.GetTeamIndex() == 1));
 		Assert.All(units.Where(u => u.GetTeamIndex() == 1), u => Assert.True(u.isDied));
 		Assert.Contains(units, u => u.GetTeamIndex() == 0 && !u.isDied);

@@ -115,14 +115,14 @@ namespace BattleCalc
 			return ut.stat.ManaRegen * (1f + rate) * (ut.GC != null ? ut.GC.GetManaRegenRate() : 1f);
 		}
 
-		/// <summary>Extra damage share of a critical hit.</summary>
+		/// <summary>Extra damage of a critical hit, in percent (150: half as much again and once more).</summary>
 		public float GetCriticalStrike(Unit ut)
 		{
 			float v = ut.stat.CriticalStrike * (1f + ut.BuffStatRate.fAdd_CriticalStrikeRating) + ut.BuffStatRate.fAdd_CriticalStrikeValue;
 			return v + (ut.GlobalBuffStatRate != null ? ut.GlobalBuffStatRate.fAdd_CriticalStrikeValue : 0f) + (Con(ut) != null ? Con(ut).fAdd_CriticalStrikeValue : 0f);
 		}
 
-		/// <summary>Chance of a critical hit.</summary>
+		/// <summary>Chance of a critical hit, in percent.</summary>
 		public float GetCriticalStrikeRating(Unit ut)
 		{
 			float r = ut.stat.CriticalStrikeRating;
@@ -174,8 +174,8 @@ namespace BattleCalc
 			{
 				bEvasion = Random.value < Mathf.Clamp(GetEvasionRating(Victim) - Attacker.GetHitRating(), 0f, 0.9f);
 			}
-			if (!bCrit && Random.value < GetCriticalStrikeRating(Attacker) - Victim.GetResistCriticalStrikeRating()) bCrit = true;
-			if (bCrit) fDamage *= 1f + Mathf.Max(0f, GetCriticalStrike(Attacker) - Victim.GetResistCriticalStrike());
+			if (!bCrit && Random.value * 100f < GetCriticalStrikeRating(Attacker) - Victim.GetResistCriticalStrikeRating()) bCrit = true;
+			if (bCrit) fDamage *= 1f + Mathf.Max(0f, GetCriticalStrike(Attacker) - Victim.GetResistCriticalStrike()) / 100f;
 			bPiercing = Random.value < Attacker.GetPiercing() - Victim.GetResistPiercing();
 			if (!bPiercing) fDamage = Defend(Attacker, Victim, sk, fDamage);
 			Attacker.PreAttack(Victim, ref fDamage, ref bCrit, ref bEvasion, ref bPiercing, ref sk, ref fOrig, ref iStep);
@@ -246,7 +246,7 @@ namespace BattleCalc
 			if (sk != null && Healer != null)
 			{
 				dAmount *= 1.0 + GetSkillHealEnhanceRating(Healer);
-				if (Random.value < GetCriticalStrikeRating(Healer)) { bCrit = true; dAmount *= 1.0 + GetCriticalStrike(Healer); }
+				if (Random.value * 100f < GetCriticalStrikeRating(Healer)) { bCrit = true; dAmount *= 1.0 + GetCriticalStrike(Healer) / 100.0; }
 			}
 			me.PreHeal(Healer, ref dAmount, bCrit, sk, BloodSuckTarget);
 			dAmount = System.Math.Max(0.0, dAmount);
