@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -16,7 +17,7 @@ using ClientNet;
 /// Usage: GameServer [--port 5080] [--tcp-port 50001] [--replies DIR] [--dll DIR]
 /// A --replies folder holds only what differs: each reply takes the default folder's fields, then its own.
 /// In reply files "{server}" stands for this server's HTTP address and "{host}" for its host; "{tcp_port}" (quoted) for its TCP port; "{now}" for the current time;
-/// keys starting with "//" are comments.
+/// keys starting with "//" are comments. A request whose field holds a value also takes the fields of &lt;PacketCode&gt;.&lt;field&gt;-&lt;value&gt;.json.
 /// </summary>
 static class Program
 {
@@ -64,7 +65,12 @@ static class Program
         JsonObject reply = echo ? (JsonObject)request.DeepClone() : new JsonObject();
         reply["result"] = 0;
         reply["protocol"] = (int)code;
-        foreach (string file in new[] { ReadFile(code + ".json", defaults), replies == defaults ? null : ReadFile(code + ".json", replies) })
+        // A request whose field holds a value (e.g. a paid refresh) also takes the fields of <PacketCode>.<field>-<value>.json.
+        List<string> names = new List<string> { code + ".json" };
+        foreach (KeyValuePair<string, JsonNode> field in request)
+            if (field.Value is JsonValue && field.Key != "protocol")
+                names.Add(code + "." + field.Key + "-" + field.Value.ToString() + ".json");
+        foreach (string file in names.SelectMany(name => new[] { ReadFile(name, defaults), replies == defaults ? null : ReadFile(name, replies) }))
             if (file != null)
             foreach (KeyValuePair<string, JsonNode> field in JsonNode.Parse(file).AsObject())
                 if (!field.Key.StartsWith("//"))

@@ -137,7 +137,7 @@ public class CollectionTests
 		NetWork_Base heart = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_SEND_HEART_FRIEND);
 		NetworkDelegate screens = heart.netCallback;
 		heart.netCallback = c => { got = c; screens(c); };
-		Frames(300, () => got != ErrorCode.Network_Fail);
+		WaitFor(() => got != ErrorCode.Network_Fail);
 
 		Assert.Equal(ErrorCode.SUCCESS, got);
 	}

@@ -120,7 +120,7 @@ public class DungeonTests
 		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
 		NetworkDelegate screens = packet.netCallback;
 		packet.netCallback = c => { got = c; screens(c); };
-		Frames(300, () => got != ErrorCode.Network_Fail);
+		WaitFor(() => got != ErrorCode.Network_Fail);
 		return got;
 	}
 

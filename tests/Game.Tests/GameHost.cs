@@ -83,7 +83,7 @@ public static class GameHost
 		ErrorCode got = ErrorCode.Network_Fail;
 		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code, c => got = c);
 		packet.GetType().GetMethod("Send", Type.EmptyTypes).Invoke(packet, null);
-		Frames(300, () => got != ErrorCode.Network_Fail);
+		WaitFor(() => got != ErrorCode.Network_Fail);
 		return got;
 	}
 

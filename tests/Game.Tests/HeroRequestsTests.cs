@@ -25,7 +25,7 @@ public class HeroRequestsTests
 		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
 		NetworkDelegate screens = packet.netCallback;
 		packet.netCallback = c => { got = c; if (screens != null) screens(c); };
-		Frames(300, () => got != ErrorCode.Network_Fail);
+		WaitFor(() => got != ErrorCode.Network_Fail);
 		return got;
 	}
 
