@@ -13,27 +13,7 @@ using static GameHost;
 /// </summary>
 public class ArenaGuildScreensTests
 {
-	static string Screen()
-	{
-		var sb = new StringBuilder();
-		foreach (var l in Object.FindObjectsOfType<UILabel>())
-			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
-		return sb.ToString();
-	}
-
 	static void Click(Component c, string path) { c.transform.Find(path).gameObject.SendMessage("OnClick"); Frames(30); }
-
-	static MainLobbyController Lobby()
-	{
-		Singleton<VersionChecker>.instance.dllURL = Server + "dll/BattleCalc.dll";
-		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
-		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
-		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
-	}
 
 	static UIArenaCupMng Cup(MainLobbyController mc)
 	{
@@ -55,14 +35,7 @@ public class ArenaGuildScreensTests
 	static MainLobbyController GuildLobby()
 	{
 		MainLobbyController mc = Lobby();
-		mc.MapController2D.OnClickGuildMng();
-		Frames(30);
-		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
-		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
-		Popup_GuildMake.instance.Input_GuildName.value = "DawnRiders";
-		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
-		Popup_GuildMake.instance.OnClick_Confirm();
-		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
+		MakeGuild(mc);
 		mc.PopUIStack();
 		Frames(30);
 		return mc;

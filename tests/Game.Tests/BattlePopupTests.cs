@@ -35,18 +35,6 @@ public class BattlePopupTests
 		return (T)MainLobbyController.mc.GetUI(ui);
 	}
 
-	// The tap, run until the request's reply came back through the screens' own callback.
-	static ErrorCode Tap(Action tap, PacketCode code)
-	{
-		ErrorCode got = ErrorCode.Network_Fail;
-		tap();
-		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
-		NetworkDelegate screens = packet.netCallback;
-		packet.netCallback = c => { got = c; if (screens != null) screens(c); };
-		WaitFor(() => got != ErrorCode.Network_Fail);
-		return got;
-	}
-
 	#region World map
 	[Fact]
 	public void StarReward_RowsFollowTheStarsAndAReachedRowsClaimSendsItsRequest()

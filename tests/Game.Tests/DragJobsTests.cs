@@ -9,41 +9,11 @@ using static GameHost;
 /// and the creator screen's dodge mini game whose pig is dragged; against the server stand-in.</summary>
 public class DragJobsTests
 {
-	// Texts of the active labels, one "path: text" per line.
-	static string Screen()
-	{
-		var sb = new System.Text.StringBuilder();
-		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
-		return sb.ToString();
-	}
-
-	static void Confirm() { GameObject.Find("PopupMessagebox(Clone)").SendMessage("OnClick_Confirm"); Frames(30); }
-
-	static MainLobbyController Lobby()
-	{
-		Singleton<VersionChecker>.instance.dllURL = Server + "dll/BattleCalc.dll";
-		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
-		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
-		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
-	}
-
 	// The lobby with a guild made (only a guild member may enter the guild war).
 	static MainLobbyController GuildLobby()
 	{
 		MainLobbyController mc = Lobby();
-		mc.MapController2D.OnClickGuildMng();
-		Frames(30);
-		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
-		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
-		Popup_GuildMake.instance.Input_GuildName.value = "DawnRiders";
-		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
-		Popup_GuildMake.instance.OnClick_Confirm();
-		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null);
+		MakeGuild(mc);
 		mc.PopUIStack();
 		return mc;
 	}

@@ -112,18 +112,6 @@ public class DungeonTests
 	// The account's heroes as the log-in loads them (the server stand-in's reply).
 	static void LoadHeroes() { Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO)); }
 
-	// The tap that sends the request, run until its reply came back through the screens' own callback.
-	static ErrorCode Tap(Action tap, PacketCode code)
-	{
-		ErrorCode got = ErrorCode.Network_Fail;
-		tap();
-		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
-		NetworkDelegate screens = packet.netCallback;
-		packet.netCallback = c => { got = c; screens(c); };
-		WaitFor(() => got != ErrorCode.Network_Fail);
-		return got;
-	}
-
 	[Fact]
 	public void DeathKnight_ShowsTheLinesDeathKnightAndEnchantsTheOwnedHero()
 	{

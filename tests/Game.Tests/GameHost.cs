@@ -94,4 +94,55 @@ public static class GameHost
 		Singleton<NetWorkObject>.instance.GetPacket(code);
 		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":" + result + ",\"protocol\":" + (int)code + "," + file.Substring(1)), false);
 	}
+
+	/// <summary>The lobby after log-in: the battle calculation's address as the version reply gives it, the select-world and hero replies read, the lobby scene loaded.</summary>
+	public static MainLobbyController Lobby()
+	{
+		Singleton<VersionChecker>.instance.dllURL = Server + "dll/BattleCalc.dll";
+		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
+		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
+		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		MainLobbyController.StackOpenUI.Clear();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
+		Frames(5);
+		return MainLobbyController.mc;
+	}
+
+	/// <summary>The texts of the active labels, a line each with its object path.</summary>
+	public static string Screen()
+	{
+		var sb = new System.Text.StringBuilder();
+		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
+		return sb.ToString();
+	}
+
+	public static string Message() { return GameObject.Find("PopupMessagebox(Clone)/LbDesc")?.GetComponent<UILabel>().text; }
+	public static void Confirm(string box = "PopupMessagebox(Clone)") { GameObject.Find(box).SendMessage("OnClick_Confirm"); Frames(30); }
+
+	// The guild building, its create tab and the make popup, as the player fills it.
+	public static UIGuildMng MakeGuild(MainLobbyController mc, string name = "DawnRiders")
+	{
+		mc.MapController2D.OnClickGuildMng();
+		Frames(30);
+		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
+		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
+		Popup_GuildMake.instance.Input_GuildName.value = name;
+		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
+		Popup_GuildMake.instance.OnClick_Confirm();
+		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
+		return guild;
+	}
+
+	// The tap, run until the request's reply came back through the screens' own callback.
+	public static ErrorCode Tap(Action tap, PacketCode code)
+	{
+		ErrorCode got = ErrorCode.Network_Fail;
+		tap();
+		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
+		NetworkDelegate screens = packet.netCallback;
+		packet.netCallback = c => { got = c; if (screens != null) screens(c); };
+		WaitFor(() => got != ErrorCode.Network_Fail);
+		return got;
+	}
 }

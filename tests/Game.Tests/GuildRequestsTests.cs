@@ -15,16 +15,6 @@ public class GuildRequestsTests
 {
 	const long Me = 1001;
 
-	static string Screen()
-	{
-		var sb = new StringBuilder();
-		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
-		return sb.ToString();
-	}
-
-	static string Message() { return GameObject.Find("PopupMessagebox(Clone)/LbDesc")?.GetComponent<UILabel>().text; }
-	static void Confirm(string box = "PopupMessagebox(Clone)") { GameObject.Find(box).SendMessage("OnClick_Confirm"); Frames(30); }
 	static GuildInfo Guild => Singleton<AccountInfo>.instance.guild;
 
 	// A reply of the server's form for the code, read by the request's own packet.
@@ -36,29 +26,10 @@ public class GuildRequestsTests
 		return got;
 	}
 
-	static MainLobbyController Lobby()
-	{
-		Singleton<VersionChecker>.instance.dllURL = Server + "dll/BattleCalc.dll";
-		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
-		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
-		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
-	}
-
 	// A guild made from the guild building's create tab; the player is its master, its screen stays open on tab `tab`.
 	static UIGuildMng Guild_(MainLobbyController mc, int tab)
 	{
-		mc.MapController2D.OnClickGuildMng();
-		Frames(30);
-		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
-		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
-		Popup_GuildMake.instance.Input_GuildName.value = "DawnRiders";
-		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
-		Popup_GuildMake.instance.OnClick_Confirm();
-		Frames(120, () => Guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
+		UIGuildMng guild = MakeGuild(mc);
 		guild.Tabs.ForceClickTab(tab);
 		Frames(30);
 		return guild;

@@ -9,45 +9,7 @@ using static GameHost;
 /// <summary>Guild, guild raid, guild war and personal raid, played from the lobby against the server stand-in.</summary>
 public class GuildTests
 {
-	// Texts of the active labels, one "path: text" per line.
-	static string Screen()
-	{
-		var sb = new StringBuilder();
-		foreach (var l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
-		return sb.ToString();
-	}
-
-	static string Message() { return GameObject.Find("PopupMessagebox(Clone)/LbDesc")?.GetComponent<UILabel>().text; }
-	static void Confirm() { GameObject.Find("PopupMessagebox(Clone)").SendMessage("OnClick_Confirm"); Frames(30); }
 	static string Scene() { return SceneManager.GetActiveScene().name; }
-
-	// The lobby after log-in: the select-world reply read (no guild yet), the lobby scene loaded.
-	static MainLobbyController Lobby()
-	{
-		Singleton<VersionChecker>.instance.dllURL = Server + "dll/BattleCalc.dll";
-		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
-		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
-		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
-	}
-
-	// The guild building, its create tab and the make popup, as the player fills it.
-	static UIGuildMng MakeGuild(MainLobbyController mc, string name)
-	{
-		mc.MapController2D.OnClickGuildMng();
-		Frames(30);
-		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
-		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
-		Popup_GuildMake.instance.Input_GuildName.value = name;
-		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
-		Popup_GuildMake.instance.OnClick_Confirm();
-		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
-		return guild;
-	}
 
 	// The player's heroes shared out over the party's teams.
 	static void Fill()

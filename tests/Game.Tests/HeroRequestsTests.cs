@@ -17,18 +17,6 @@ public class HeroRequestsTests
 	static PopupMessagebox Box => Singleton_AssetUI<PopupMessagebox>.instance;
 	static string Tooltip => Singleton_AssetUI<Popup_TooltipCenter>.instance.LbText1.text;
 
-	// The tap, then frames until the request's reply has been read (its screen callback kept).
-	static ErrorCode Tap(Action tap, PacketCode code)
-	{
-		ErrorCode got = ErrorCode.Network_Fail;
-		tap();
-		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
-		NetworkDelegate screens = packet.netCallback;
-		packet.netCallback = c => { got = c; if (screens != null) screens(c); };
-		WaitFor(() => got != ErrorCode.Network_Fail);
-		return got;
-	}
-
 	// The lobby after the log-in's account, hero and item loads.
 	static MainLobbyController Lobby(params PacketCode[] more)
 	{
