@@ -222,14 +222,49 @@ public class ChatManager : Singleton<ChatManager>
 		return rc != null ? rc.Name : heroIndex.ToString();
 	}
 
-	public void SendSystem_Summon(int heroIndex) { SendSystem(eChatType.CHAT_SUMMON, string.Format(Localization.Get("Chat_System_Summon"), Me, HeroName(heroIndex))); }
-	public void SendSystem_Evolution(HeroInfo hInfo) { SendSystem(eChatType.CHAT_EVOLUTION, string.Format(Localization.Get("Chat_System_Evolution"), Me, HeroName(hInfo.heroIndex))); }
-	public void SendSystem_Awaken(HeroInfo hInfo) { SendSystem(eChatType.CHAT_AWAKEN, string.Format(Localization.Get("Chat_System_Awaken"), Me, HeroName(hInfo.heroIndex))); }
-	public void SendSystem_DeathKnightEchantMax(HeroInfo hInfo) { SendSystem(eChatType.CHAT_EVOLUTION, string.Format(Localization.Get("Chat_System_DeathKnight"), Me, HeroName(hInfo.heroIndex))); }
-	public void SendSystem_ItemEnchant(EquipmentInfo eInfo) { SendSystem(eChatType.CHAT_ITEM, string.Format(Localization.Get("Chat_System_ItemEnchant"), Me, eInfo.uid)); }
-	public void SendSystem_SpellGrant(EquipmentInfo eInfo) { SendSystem(eChatType.CHAT_ITEM, string.Format(Localization.Get("Chat_System_SpellGrant"), Me, eInfo.uid)); }
-	public void SendSystem_TakeItem(eGetItemLoc location, eBattleMode mode, ItemInfo info) { SendSystem(eChatType.CHAT_ITEM, string.Format(Localization.Get("Chat_System_TakeItem"), Me, mode, location)); }
-	public void SendSystem_BigBossFind(int continent) { SendSystem(eChatType.CHAT_BOSS, string.Format(Localization.Get("Chat_System_BigBossFind"), Me, continent)); }
-	public void SendSystem_BossKill(int killCount) { SendSystem(eChatType.CHAT_BOSS, string.Format(Localization.Get("Chat_System_BossKill"), Me, killCount)); }
+	public void SendSystem_Summon(int heroIndex)
+	{
+		SendSystem(eChatType.CHAT_SUMMON, string.Format(Localization.Get(LocKeys.Chat_System_Summon), Me, HeroName(heroIndex)));
+	}
+
+	public void SendSystem_Evolution(HeroInfo hInfo)
+	{
+		SendSystem(eChatType.CHAT_EVOLUTION, string.Format(Localization.Get(LocKeys.Chat_System_Evolution), Me, HeroName(hInfo.heroIndex)));
+	}
+
+	public void SendSystem_Awaken(HeroInfo hInfo)
+	{
+		SendSystem(eChatType.CHAT_AWAKEN, string.Format(Localization.Get(LocKeys.Chat_System_Awaken), Me, HeroName(hInfo.heroIndex)));
+	}
+
+	public void SendSystem_DeathKnightEchantMax(HeroInfo hInfo)
+	{
+		SendSystem(eChatType.CHAT_EVOLUTION, string.Format(Localization.Get(LocKeys.Chat_System_DeathKnight), Me, HeroName(hInfo.heroIndex)));
+	}
+
+	public void SendSystem_ItemEnchant(EquipmentInfo eInfo)
+	{
+		SendSystem(eChatType.CHAT_ITEM, string.Format(Localization.Get(LocKeys.Chat_System_ItemEnchant), Me, eInfo.uid));
+	}
+
+	public void SendSystem_SpellGrant(EquipmentInfo eInfo)
+	{
+		SendSystem(eChatType.CHAT_ITEM, string.Format(Localization.Get(LocKeys.Chat_System_SpellGrant), Me, eInfo.uid));
+	}
+
+	public void SendSystem_TakeItem(eGetItemLoc location, eBattleMode mode, ItemInfo info)
+	{
+		SendSystem(eChatType.CHAT_ITEM, string.Format(Localization.Get(LocKeys.Chat_System_TakeItem), Me, mode, location));
+	}
+
+	public void SendSystem_BigBossFind(int continent)
+	{
+		SendSystem(eChatType.CHAT_BOSS, string.Format(Localization.Get(LocKeys.Chat_System_BigBossFind), Me, continent));
+	}
+
+	public void SendSystem_BossKill(int killCount)
+	{
+		SendSystem(eChatType.CHAT_BOSS, string.Format(Localization.Get(LocKeys.Chat_System_BossKill), Me, killCount));
+	}
 	#endregion
 }

@@ -36,6 +36,15 @@ public static class LocKeys
 	public const string Buff_ResultGold = "Buff_ResultGold";
 	public const string Buff_ResultTakeSpell = "Buff_ResultTakeSpell";
 	public const string CHAT_SHOUT = "CHAT_SHOUT";
+	public const string Chat_System_Awaken = "Chat_System_Awaken";
+	public const string Chat_System_BigBossFind = "Chat_System_BigBossFind";
+	public const string Chat_System_BossKill = "Chat_System_BossKill";
+	public const string Chat_System_DeathKnight = "Chat_System_DeathKnight";
+	public const string Chat_System_Evolution = "Chat_System_Evolution";
+	public const string Chat_System_ItemEnchant = "Chat_System_ItemEnchant";
+	public const string Chat_System_SpellGrant = "Chat_System_SpellGrant";
+	public const string Chat_System_Summon = "Chat_System_Summon";
+	public const string Chat_System_TakeItem = "Chat_System_TakeItem";
 	public const string CLIENT_Error = "CLIENT_Error";
 	public const string CantEnchantHeroMaxLevel = "CantEnchantHeroMaxLevel";
 	public const string CantEnchantHeroMaxTransLevel = "CantEnchantHeroMaxTransLevel";
@@ -253,6 +262,7 @@ public static class LocKeys
 	public const string KakaoGameFriendName = "KakaoGameFriendName";
 	public const string KakaoGameFriendName2 = "KakaoGameFriendName2";
 	public const string KeyDesc = "KeyDesc";
+	public const string LabResearchHeroGrade = "LabResearchHeroGrade";
 	public const string LOC_AwakeGrade = "LOC_AwakeGrade";
 	public const string LOC_BirthGrade = "LOC_BirthGrade";
 	public const string LOC_Confirm = "LOC_Confirm";
@@ -567,6 +577,7 @@ public static class LocKeys
 	public const string Statistics_RefreshTime = "Statistics_RefreshTime";
 	public const string StayFriends = "StayFriends";
 	public const string Stone = "Stone";
+	public const string Summon_OnceMore = "Summon_OnceMore";
 	public const string SummonCount = "SummonCount";
 	public const string SummonHasCount = "SummonHasCount";
 	public const string SummonHeros = "SummonHeros";
@@ -576,6 +587,12 @@ public static class LocKeys
 	public const string TextTooLong = "TextTooLong";
 	public const string Till = "Till";
 	public const string Title_DiskFull = "Title_DiskFull";
+	public const string Title_Login = "Title_Login";
+	public const string Title_PatchCheck = "Title_PatchCheck";
+	public const string Title_ServerSelect = "Title_ServerSelect";
+	public const string Title_TouchToStart = "Title_TouchToStart";
+	public const string Title_VersionCheck = "Title_VersionCheck";
+	public const string Title_VersionCheckFailed = "Title_VersionCheckFailed";
 	public const string Title_WillDownloadFiles = "Title_WillDownloadFiles";
 	public const string TotalColon = "TotalColon";
 	public const string TranscendLevel = "TranscendLevel";

@@ -26,6 +26,6 @@ public class PopupMessagebox_Summon : PopupMessageboxBase<PopupMessagebox_Summon
 		string title = item != null ? item.Name : string.Empty;
 		costType = book.ConsumeType;
 		iCost = bSoulStone ? iSecond : iFirst;
-		Show(MessageBoxType.MBT_Both, dele, title, Localization.Get("Summon_OnceMore"), null, null, true);
+		Show(MessageBoxType.MBT_Both, dele, title, Localization.Get(LocKeys.Summon_OnceMore), null, null, true);
 	}
 }

@@ -16,7 +16,7 @@ public class Popup_ResultResearchHero : Singleton_AssetUI<Popup_ResultResearchHe
 		Lab_ResearchHeroCtrl ctrl = SingletonTemplate<Lab_ResearchHeroCtrl>.Instance;
 		// The grade the targets had and the grade the first one has now (a random research may rise more than one).
 		int newGrade = ctrl.mTargetHeroList.Count > 0 && ctrl.mTargetHeroList[0].hInfo != null ? ctrl.mTargetHeroList[0].hInfo.grade : targetGrade;
-		LbGrade.text = string.Format(Localization.Get("LabResearchHeroGrade"), targetGrade, newGrade);
+		LbGrade.text = string.Format(Localization.Get(LocKeys.LabResearchHeroGrade), targetGrade, newGrade);
 		LbCostGold.text = Utility.Game.GetMoneyFormatString(ctrl.iCostGold);
 		LbCostExpDrug.text = Utility.Game.GetMoneyFormatString(ctrl.iCostHeroExpDrug);
 

@@ -58,7 +58,7 @@ public class TitleController : MonoBehaviour
 	{
 		// Version check: the server's addresses and switches.
 		step = eStep.VersionCheck;
-		SetProcessText(Localization.Get("Title_VersionCheck"));
+		SetProcessText(Localization.Get(LocKeys.Title_VersionCheck));
 		VersionChecker version = Singleton<VersionChecker>.instance;
 		yield return StartCoroutine(version.CheckVersion());
 		if (!version.isChecked)
@@ -76,7 +76,7 @@ public class TitleController : MonoBehaviour
 
 		// The patch: the patcher runs by itself and reports progress here.
 		step = eStep.Patch;
-		SetProcessText(Localization.Get("Title_PatchCheck"));
+		SetProcessText(Localization.Get(LocKeys.Title_PatchCheck));
 		patcher = gameObject.AddComponent<AssetBundlePatcher>();
 		patcher.SetTitleController(this);
 		while (patcher.step != AssetBundlePatcher.eStep.Completed)
@@ -102,7 +102,7 @@ public class TitleController : MonoBehaviour
 		}
 
 		step = eStep.WaitTouch;
-		SetProcessText(Localization.Get("Title_TouchToStart"));
+		SetProcessText(Localization.Get(LocKeys.Title_TouchToStart));
 		BtStart.cachedGameObject.SetActive(true);
 	}
 
@@ -110,7 +110,7 @@ public class TitleController : MonoBehaviour
 	{
 		step = eStep.Error;
 		Singleton_AssetUI<PopupMessagebox>.instance.OpenPopup(MessageBoxType.MBT_Confirm, Utility.Game.GameExit,
-			Localization.Get(LocKeys.Error), Utility.Game.AppendString(Localization.Get("Title_VersionCheckFailed"), " " + error), Localization.Get(LocKeys.LOC_Confirm), null, false);
+			Localization.Get(LocKeys.Error), Utility.Game.AppendString(Localization.Get(LocKeys.Title_VersionCheckFailed), " " + error), Localization.Get(LocKeys.LOC_Confirm), null, false);
 	}
 
 	public void OnClick_Start()
@@ -119,7 +119,7 @@ public class TitleController : MonoBehaviour
 			return;
 		step = eStep.Login;
 		BtStart.cachedGameObject.SetActive(false);
-		SetProcessText(Localization.Get("Title_Login"));
+		SetProcessText(Localization.Get(LocKeys.Title_Login));
 		// A platform sign-in first; without a signed-in user the account logs in as a guest.
 		SocialHandler.instance.Authenticated(Callback_Authenticated);
 	}
@@ -140,7 +140,7 @@ public class TitleController : MonoBehaviour
 			return;
 		}
 		step = eStep.ServerSelect;
-		SetProcessText(Localization.Get("Title_ServerSelect"));
+		SetProcessText(Localization.Get(LocKeys.Title_ServerSelect));
 		NetWork_AuthCheck packet = (NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode, null);
 		Popup_ServerSelect.instance.OpenWindow(packet.servers, Callback_ServerSelect);
 	}

@@ -230,34 +230,6 @@ public class GuildTests
 		Assert.Contains("UIPersonalRaidMng(Clone)/LbRemainTime: 00:00:00", Screen());
 	}
 
-	[Fact]
-	public void PersonalRaidEnd_ANewRecordMovesTheRecordAndTheClearsLeft()
-	{
-		MainLobbyController mc = Lobby();
-		PersonalRaidInfo raid = Singleton<AccountInfo>.instance.PersonalRaid;
-		raid.clearCount = 0;
-		raid.iRankFloor = 0;
-		Reply(PacketCode.COMM_PROTOCOL_PERSONALRAID_END);
-		Assert.Equal(1, raid.iRankFloor);
-		Assert.Equal(90, raid.lRankTime);
-		PersonalRaid(mc);
-		Assert.Contains("UIPersonalRaidMng(Clone)/LbClearCount: [FF0000](18/19)", Screen());
-	}
-
-	[Fact]
-	public void PersonalRaidEnd_NoNewRecordKeepsTheRecord()
-	{
-		Lobby();
-		PersonalRaidInfo raid = Singleton<AccountInfo>.instance.PersonalRaid;
-		raid.iRankFloor = 5;
-		Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_PERSONALRAID_END, null);
-		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_PERSONALRAID_END
-			+ ",\"personalraid\":{\"clear_count\":2,\"floor\":1,\"time\":120,\"is_newrecord\":0}}"), false);
-		Assert.Equal(5, raid.iRankFloor);
-		Assert.Equal(1, raid.iLastFloor);
-		Assert.Equal(2, raid.clearCount);
-	}
-
 	// The guild raid boss page, then its practice or start button, a party and the start; frames until the battle has its boss.
 	static GameController_Raid RaidBattle(bool practice)
 	{

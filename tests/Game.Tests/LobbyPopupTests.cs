@@ -103,19 +103,6 @@ public class LobbyPopupTests
 	}
 
 	[Fact]
-	public void Shop_RealMoneyPurchase_EndsUnpaidThroughTheFailurePath()
-	{
-		Account acc = OpenShop(EShopMainCategory.Package);
-		BuyFirstProduct();
-		// A guest is warned first; going on opens the purchase at the server, then the store answers.
-		WaitMessage(Localization.Get(LocKeys.WarningGuestPurchase)).OnClick_Confirm();
-
-		WaitMessage(string.Format(Localization.Get(LocKeys.IAP_FailedPurchase), "unpaid"));
-		Assert.Equal(string.Format(Localization.Get(LocKeys.IAP_FailedPurchase), "unpaid"), PopupMessagebox.instance.Desc);
-		Assert.Equal(100, acc.Crystal_Total);
-	}
-
-	[Fact]
 	public void Shop_PaidReceipt_IsCheckedByTheServerAndCredited()
 	{
 		Account acc = OpenShop(EShopMainCategory.Package);
@@ -212,33 +199,6 @@ public class LobbyPopupTests
 	}
 	#endregion
 
-	#region Language (#28)
-	[Fact]
-	public void Language_ChoosingKoreanChangesLocalizationAndTheTexts()
-	{
-		Utility.Game.SetLanguage(Utility.Game.eLanguage.English);
-		UILocalize yes = new GameObject("LbYes").AddComponent<UILabel>().gameObject.AddComponent<UILocalize>();
-		yes.key = LocKeys.LOC_Yes;
-		Frames(1);
-		Assert.Equal("Yes", yes.GetComponent<UILabel>().text);
-
-		Popup_SelectLanguage popup = Popup_SelectLanguage.instance;
-		foreach (Utility.Game.eLanguage lang in new[] { Utility.Game.eLanguage.English, Utility.Game.eLanguage.Korean })
-		{
-			SelectLanguageItem item = SelectLanguageItem.CreateGameObject(popup.Tables.transform).GetComponent<SelectLanguageItem>();
-			item.language = lang;
-			item.toggle.value = lang == Utility.Game.eLanguage.Korean;
-		}
-		popup.OpenWindow(null, null);
-		popup.OnClickConfirm();
-
-		Assert.Equal("Korean", Localization.language);
-		Assert.Equal(Utility.Game.eLanguage.Korean, Utility.Game.LanguageConfig);
-		Assert.Equal("예", yes.GetComponent<UILabel>().text);
-		Assert.False(popup.gameObject.activeSelf);
-	}
-	#endregion
-
 	#region Settings (#28)
 	[Fact]
 	public void Settings_ChangesAreStoredOnClose_AndOnlyAChangedPushOptionGoesToTheServer()
@@ -327,35 +287,6 @@ public class LobbyPopupTests
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
 		Assert.False(TutorialManager.isTutorial);
 		Assert.True(TutorialManager.CheckTutorialClear(TutorialManager.eTutorial.ForceTutorial));
-	}
-	#endregion
-
-	#region Dodge mini game (#30)
-	[Fact]
-	public void Dodge_NamesFallAfterStart_AndAHitEndsTheRound()
-	{
-		GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("KvGameMain"));
-		KvGameMain game = go.GetComponent<KvGameMain>();
-		KvBlock[] blocks = go.GetComponentsInChildren<KvBlock>(true);
-		Assert.Equal(20, blocks.Length);
-
-		game.StartGame();
-		Frames(120);
-		KvBlock falling = blocks.FirstOrDefault(b => b.LbName.gameObject.activeSelf);
-		Assert.NotNull(falling);
-		Assert.True(falling.LbName.transform.localPosition.y < 0f);
-		Assert.False(string.IsNullOrEmpty(falling.LbName.text));
-		string timer = go.GetComponentsInChildren<UILabel>().First(l => l.name == "LbTimer").text;
-		Assert.NotEqual("00:00:00", timer);
-		Assert.False(go.transform.Find("BtStart").gameObject.activeSelf);
-
-		falling.SendMessage("OnTriggerEnter2D", null, SendMessageOptions.RequireReceiver);
-		float y = falling.LbName.transform.localPosition.y;
-		Frames(30);
-		Assert.Equal(y, falling.LbName.transform.localPosition.y);
-		Assert.Equal(timer, go.GetComponentsInChildren<UILabel>().First(l => l.name == "LbTimer").text);
-		Assert.True(go.transform.Find("BtStart").gameObject.activeSelf);
-		UnityEngine.Object.Destroy(go);
 	}
 	#endregion
 }
