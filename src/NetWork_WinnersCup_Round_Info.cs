@@ -95,6 +95,14 @@ internal class NetWork_WinnersCup_Round_Info : NetWork_Base
 				user.ListHeroInfo.Add(new ArenaCupUserInfo.SHeroInfo(index, slot, grade, level, dk));
 			}
 			datas.ListUserInfo.Add(user);
+			// The league the player's own row is listed in is the player's league, and the row's last round the player's round.
+			if (user.uid == Singleton<NetWorkObject>.instance.m_UserSeq)
+			{
+				ArenaCupInfo cup = Singleton<AccountInfo>.instance.ArenaCup;
+				cup.eLeagueRank = datas.eLeagueRank;
+				cup.iLeagueGrade = datas.iLeagueGrade;
+				cup.eLastRound = user.eLastRound;
+			}
 
 			bracket.uid = user.uid;
 			bracket.userName = user.userName;
@@ -125,6 +133,17 @@ internal class NetWork_WinnersCup_Round_Info : NetWork_Base
 			rewards[i].GetField(ref reward.iCrystalCount, packet_string.crystal);
 			rewards[i].GetField(ref reward.iSoulStoneCount, packet_string.soulstone);
 			datas.ListArenaCupRewardItem.Add(reward);
+		}
+		// This week's and next week's banned heroes (upgrade ids), where the reply carries them.
+		JSONObject thisWeek = json.GetField(packet_string.ban_pick);
+		if (thisWeek != null && thisWeek.Count == 2)
+		{
+			Singleton<AccountInfo>.instance.ArenaCup.SetThisWeekBanPick((int)thisWeek[0].i, (int)thisWeek[1].i);
+		}
+		JSONObject nextWeek = json.GetField(packet_string.next_ban_pick);
+		if (nextWeek != null && nextWeek.Count == 2)
+		{
+			Singleton<AccountInfo>.instance.ArenaCup.SetNextWeekBanPick((int)nextWeek[0].i, (int)nextWeek[1].i);
 		}
 		datas.isDirty = false;
 	}

@@ -37,6 +37,9 @@ public class UIArenaCupMng : MonoBehaviour, IManagerUI
 	public void Refresh()
 	{
 		ArenaCupDatas datas = Singleton<ArenaCupDatas>.instance;
+		ArenaCupInfo cup = Singleton<AccountInfo>.instance.ArenaCup;
+		// The player's own league is known once a reply has listed the player.
+		LeagueMover.SetData(cup.eLeagueRank, cup.iLeagueGrade, Refresh);
 		LbLeagueName.text = datas.GetLocLeagueName(datas.eLeagueRank, datas.iLeagueGrade, false);
 		LbRoundName.text = datas.GetLocRoundName(datas.eCurRoundState, datas.iGroupNum);
 		CommandMenu.Refresh();
@@ -58,9 +61,20 @@ public class UIArenaCupMng : MonoBehaviour, IManagerUI
 		Popup_ArenaCupBanHero.instance.OpenPopup();
 	}
 
+	/// <summary>Loads the battles of the shown round and group; the log popup opens on the reply and reads its round and group.</summary>
 	public void OnClick_BattleLog()
 	{
-		Popup_ArenaCupBattleLog.instance.OpenUI();
+		ArenaCupDatas datas = Singleton<ArenaCupDatas>.instance;
+		NetWork_WinnersCup_Battle_Log packet = (NetWork_WinnersCup_Battle_Log)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_WINNERSCUP_BATTLE_LOG, NetAck_BattleLog);
+		packet.Send((int)datas.eLeagueRank, datas.iLeagueGrade, datas.iGroupNum, (int)datas.eCurRoundState);
+	}
+
+	void NetAck_BattleLog(ErrorCode Code)
+	{
+		if (Code == ErrorCode.SUCCESS)
+		{
+			Popup_ArenaCupBattleLog.instance.OpenUI();
+		}
 	}
 
 	public void OnClick_Reward()

@@ -77,7 +77,7 @@ public class DragJobsTests
 		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
 		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
 		Frames(30);
-		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
+		war.transform.Find("UIGuildWarMap/GuardGrid/UIGW_GuildGuard1").gameObject.SendMessage("OnClick");
 		Frames(60);
 		MonoBehaviour party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
 		party.SendMessage("OnClick_AutoParty");
@@ -90,17 +90,21 @@ public class DragJobsTests
 		Assert.Equal(2, gc.MySummonReady.Count);   // only the first hero starts on the field
 
 		// Each time the mana fills the first slot, its hero is dragged out onto the field in front of the enemy.
-		for (int i = 0; i < 30 * 240 && gc.battleState == GameController.BattleState.BattleBegin; i++)
+		string log = Logged(() =>
 		{
-			var slot = GameObject.Find("UIBattleMain_GuildWar(Clone)/SummonGrid/UIGuildWarSummon_4")?.GetComponent<UIGuildWarSummon>();
-			if (slot != null && slot.BoxCollider.enabled) DragOut(slot.gameObject, Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 3f)));
-			Frames(1);
-		}
+			for (int i = 0; i < 30 * 240 && gc.battleState == GameController.BattleState.BattleBegin; i++)
+			{
+				var slot = GameObject.Find("UIBattleMain_GuildWar(Clone)/SummonGrid/UIGuildWarSummon_4")?.GetComponent<UIGuildWarSummon>();
+				if (slot != null && slot.BoxCollider.enabled) DragOut(slot.gameObject, Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 3f)));
+				Frames(1);
+			}
+			Frames(300, () => Screen().Contains("LbGuildPoint/Label: +20"));
+		});
 
 		Assert.Empty(gc.MySummonReady);
 		Assert.True(gc.fReaminBattleTime > 0f);   // ended by a side falling, not by the timer
 		Assert.True(gc.MyUnit.All(u => u.isDied) || gc.EnemyHeros.All(u => u.isDied));
-		Frames(300, () => Screen().Contains("LbGuildPoint/Label: +20"));
 		Assert.Contains("LbGuildPoint/Label: +20", Screen());   // the end reply's guild war points
+		Assert.Equal(2004, (long)Sent(log, PacketCode.COMM_PROTOCOL_GUILDWAR_END)["target_seq"]);   // the second guard of the map
 	}
 }

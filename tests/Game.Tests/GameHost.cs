@@ -145,4 +145,22 @@ public static class GameHost
 		WaitFor(() => got != ErrorCode.Network_Fail);
 		return got;
 	}
+
+	/// <summary>What the server stand-in logged while the action ran (a line "http CODE {request}" per request).</summary>
+	public static string Logged(Action action)
+	{
+		TextWriter console = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(TextWriter.Synchronized(log));
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
+	}
+
+	/// <summary>The last request of the code in such a log.</summary>
+	public static System.Text.Json.Nodes.JsonObject Sent(string log, PacketCode code)
+	{
+		string line = log.Split('\n').Last(l => l.StartsWith("http " + code + " "));
+		return System.Text.Json.Nodes.JsonNode.Parse(line.Substring(("http " + code + " ").Length)).AsObject();
+	}
 }

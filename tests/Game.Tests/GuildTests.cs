@@ -64,7 +64,7 @@ public class GuildTests
 		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
 		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
 		Frames(30);
-		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
+		war.transform.Find("UIGuildWarMap/GuardGrid/UIGW_GuildGuard1").gameObject.SendMessage("OnClick");
 		Frames(60);
 		return mc.GetUI(eUI.UI_GUILDWAR_PARTY);
 	}
@@ -157,7 +157,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void GuildWar_AttackAGuild_AutoPartyAndStart()
+	public void GuildWar_TheMapListsTheGuards_TheSecondIsAttacked_AutoPartyAndStart()
 	{
 		MainLobbyController mc = GuildLobby();
 		mc.lobby.OnClick_GuildWar();
@@ -167,17 +167,28 @@ public class GuildTests
 
 		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
 		Frames(30);
-		Assert.Contains("UIGuildWarMap/LbGuildName: Night Watch", Screen());
-		war.GetComponentInChildren<UIGuildWarMap>().OnClick_Attack();
-		Frames(60);
-		Assert.Equal(eUI.UI_GUILDWAR_PARTY, MainLobbyController.GetCurrentUI());
-		Assert.Contains("EnemySlots/LbDeckPower: 1,500", Screen());
+		string screen = Screen();
+		Assert.Contains("UIGuildWarMap/LbGuildName: Night Watch", screen);
+		Assert.Contains("UIGuildWarMap/GuildItem/LbName: Night Watch", screen);
+		Assert.Contains("GuardGrid/UIGW_GuildGuard0/LbName: Ironhide", screen);
+		Assert.Contains("GuardGrid/UIGW_GuildGuard1/LbName: Nightshade", screen);
+		MonoBehaviour party = null;
+		string log = Logged(() =>
+		{
+			war.transform.Find("UIGuildWarMap/GuardGrid/UIGW_GuildGuard1").gameObject.SendMessage("OnClick");
+			Frames(60);
+			Assert.Equal(eUI.UI_GUILDWAR_PARTY, MainLobbyController.GetCurrentUI());
+			Assert.Contains("EnemySlots/LbDeckPower: 1,500", Screen());
 
-		MonoBehaviour party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
-		party.SendMessage("OnClick_AutoParty");
-		Confirm();
-		Assert.True(Singleton<AccountInfo>.instance.PartyManager.party.GetExistSlotCount() > 0);
-		StartBattle(party);
+			party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
+			party.SendMessage("OnClick_AutoParty");
+			Confirm();
+			Assert.True(Singleton<AccountInfo>.instance.PartyManager.party.GetExistSlotCount() > 0);
+			StartBattle(party);
+		});
+		Assert.Equal(2004, (long)Sent(log, PacketCode.COMM_PROTOCOL_GUILDWAR_LOADATTACK_PARTY)["target_seq"]);
+		Assert.Equal(2004, (long)Sent(log, PacketCode.COMM_PROTOCOL_GUILDWAR_START)["target_seq"]);
+		Assert.Equal("Nightshade", Singleton<AccountInfo>.instance.EnemyParty.strUserName);
 
 		Assert.Equal(eBattleMode.GUILDWAR, SceneController.Mode);
 		Assert.Contains(Scene(), new[] { LoadingController.LoadingScene, SceneController.MapInfo.SceneName });
