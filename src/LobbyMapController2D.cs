@@ -164,6 +164,7 @@ public class LobbyMapController2D : MonoBehaviour
 
     public void OnClickSpellHouse()
     {
+        PlayerPrefs.SetInt(Utility.PrefKeys.EnchantPopupState, 1);
         MainLobbyController.mc.OpenMenu(eUI.UI_SPELL_HOUSE);
 
         Singleton<SoundManager>.instance.Active(null, SoundKeys.sound_lobby_touch_building, eSoundType.SoundsUI);

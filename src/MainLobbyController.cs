@@ -61,6 +61,9 @@ public class MainLobbyController : MonoBehaviour
 		{ eUI.UI_CREATOR,			new ScreenInfo(typeof(UICreator),				AssetBundleNames.UICommon) },
 		{ eUI.UI_PERSONALRAID,		new ScreenInfo(typeof(UIPersonalRaidMng),		AssetBundleNames.UIGuild) },
 		{ eUI.UI_ACCOUNT_SKILL,		new ScreenInfo(typeof(UIKabbalahTemple),		AssetBundleNames.UICommon) },
+		{ eUI.UI_DESTINY_TEMPLE,	new ScreenInfo(typeof(UIDestinyTemple),			AssetBundleNames.UICommon) },
+		// The spell house is the enchant popup's spell state: the hero screen, whose equipment opens it.
+		{ eUI.UI_SPELL_HOUSE,		new ScreenInfo(typeof(UIHeroMngMain),			AssetBundleNames.UIHeroMng) },
 	};
 
 	readonly Dictionary<eUI, MonoBehaviour> OpenedScreens = new Dictionary<eUI, MonoBehaviour>();

@@ -227,6 +227,8 @@ class NetWork_SelectWorld : NetWork_Base
 		if( jKavala != null )
 		{
 			jKavala.GetField(ref Singleton<AccountInfo>.instance.Kabbalah.maxSlotCount, packet_string.kavala_slot);
+			jKavala.GetField(ref NetDataManager.kabbalahEnableSlotMax, packet_string.kavala_enable_slot);
+			jKavala.GetField(ref ResKabbalah.ResetCrystal, packet_string.kavala_reset_crystal);
 			// Skill slots and UsedArenaPoint are sized from kavala_slot, so every slot index sent
 			// below must be less than that count.
 			Singleton<AccountInfo>.instance.Kabbalah.InitDicSkillInfo(Singleton<AccountInfo>.instance.Kabbalah.maxSlotCount);

@@ -56,6 +56,7 @@ public class ResourceManager : Singleton<ResourceManager>
     StatisticsKeyDataStorage statisticsKeyData;
     GuildWarDataStorage guildWarData;
     PersonalRaidDataStorage personalRaidData;
+    public DestinyTempleDataStorage destinyTempleData;
 
     readonly Dictionary<int, ResCreature> dicCreature = new Dictionary<int, ResCreature>();
     readonly Dictionary<int, ResSkill> dicSkill = new Dictionary<int, ResSkill>();
@@ -185,6 +186,7 @@ public class ResourceManager : Singleton<ResourceManager>
         foreach (ResContentsNameKey r in Arr(statisticsKeyData?.ContentsLocalizeKey)) dicContentsNameKey[r.contents] = r.LocalizeKey;
         guildWarData = LoadStorage<GuildWarDataStorage>();
         personalRaidData = LoadStorage<PersonalRaidDataStorage>();
+        destinyTempleData = LoadStorage<DestinyTempleDataStorage>();
         pentagonData = LoadStorage<PentagonDataStorage>();
         TreasureDataStorage treasure = LoadStorage<TreasureDataStorage>();
         treasureMaps = Arr(treasure?.TreasureMapsNormal);

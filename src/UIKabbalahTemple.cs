@@ -49,7 +49,22 @@ public class UIKabbalahTemple : MonoBehaviour, IManagerUI
 
 	public void OnClick_SkillReset()
 	{
-		Singleton_AssetUI<Popup_KabbalahSkillReset>.instance.OpenPopup(delegate { Refresh(); });
+		Singleton_AssetUI<Popup_KabbalahSkillReset>.instance.OpenPopup(SendSkillReset);
+	}
+
+	void SendSkillReset(int slotMask)
+	{
+		NetWork_Reset_Kavala_Skill packet = (NetWork_Reset_Kavala_Skill)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_RESET_KAVALA_SKILL, NetAck_SkillReset);
+		packet.Send(slotMask);
+	}
+
+	void NetAck_SkillReset(ErrorCode Code)
+	{
+		if (Code != ErrorCode.SUCCESS)
+		{
+			return;
+		}
+		Refresh();
 	}
 
 	public void OnClick_SealedHero()
