@@ -227,4 +227,5 @@ public class packet_string
     public const string league_list = "league_list", reward_list = "reward_list";
     public const string next_ban_pick = "next_ban_pick";
     public const string l2m_essence_count = "l2m_essence_count", l2m_essence_cost = "l2m_essence_cost", m2h_essence_count = "m2h_essence_count", m2h_essence_cost = "m2h_essence_cost";
+    public const string kavala_enable_slot = "kavala_enable_slot", kavala_reset_crystal = "kavala_reset_crystal";
 }
