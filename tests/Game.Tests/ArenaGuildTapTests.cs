@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using PD.Common;
+using UnityEngine;
+using Xunit;
+using static GameHost;
+
+/// <summary>
+/// The arena's, guild's and guild war's controls tapped where their layouts put them: each tap reaches the handler
+/// the control is wired to (tabs, row buttons, popup confirm buttons).
+/// </summary>
+public class ArenaGuildTapTests
+{
+	/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
+	sealed class Account : IDisposable
+	{
+		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
+		readonly object old = replies.GetValue(null);
+		public Account(string name)
+		{
+			replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-" + name));
+		}
+		public void Dispose()
+		{
+			replies.SetValue(null, old);
+		}
+	}
+
+	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends.
+	static void Tap(Component c, string path, int frames = 30)
+	{
+		GameObject go = c.transform.Find(path).gameObject;
+		Assert.True(go.activeInHierarchy, path);
+		go.SendMessage("OnClick");
+		Frames(frames);
+	}
+
+	[Fact]
+	public void Arena_TheBattleTabThenAnOpponentsBattleButton_OpenThePartyAgainstHim()
+	{
+		MainLobbyController mc = Lobby();
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD));
+		UIArenaMng.eLastTab = UIArenaMng.eArenaTab.MyLeage;
+		mc.OpenMenu(eUI.UI_ARENA);
+		Frames(60);
+		UIArenaMng arena = (UIArenaMng)mc.GetUI(eUI.UI_ARENA);
+
+		Tap(arena, "Tabs/TabBattle", 60);
+		Assert.Equal((int)UIArenaMng.eArenaTab.Battle, arena.Tabs.CurrentTab);
+		Tap(arena, "BattleTab/WrapList/UIArenaList_NormalBattle0/GoBattle", 60);
+		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
+		Assert.Equal(eBattleMode.ARENA, SceneController.Mode);
+		Assert.Equal(2001, Singleton<AccountInfo>.instance.EnemyParty.UserSeq);
+	}
+
+	[Fact]
+	public void Guild_TheCreateTabAndTheMakePopupsConfirmButton_MakeTheGuild()
+	{
+		MainLobbyController mc = Lobby();
+		mc.MapController2D.OnClickGuildMng();
+		Frames(30);
+		UIGuildMng guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
+
+		Tap(guild, "Tabs/TabManage", 10);
+		Popup_GuildMake make = Popup_GuildMake.instance;
+		Assert.True(make.gameObject.activeSelf);
+		make.Input_GuildName.value = "DawnRiders";
+		make.Input_GuildNotice.value = "Everyone welcome";
+		Tap(make, "ConfirmCreate", 120);
+		Assert.True(Singleton<AccountInfo>.instance.guild.uid > 0);
+		Assert.True(guild.GuildInfo.gameObject.activeSelf);
+		Assert.Equal((int)UIGuildMng.eGuildTab.GUILD_INFO, guild.Tabs.CurrentTab);
+	}
+
+	[Fact]
+	public void GuildWar_TheRegisterButtonARowsSelectButtonAndTheApplyButton_ReachTheRequestPopup()
+	{
+		// The guild requests' account: the war lobby in its registration time, a guild of twenty.
+		using (new Account("guildrequests"))
+		{
+			MainLobbyController mc = Lobby();
+			MakeGuild(mc);
+			mc.PopUIStack();
+			Frames(30);
+			mc.lobby.OnClick_GuildWar();
+			Frames(60);
+			UIGuildWar war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+			war.is_Applied = false;
+
+			Tap(war, "BtRegisterWar");
+			Popup_GuildWarRequest popup = Popup_GuildWarRequest.instance;
+			Assert.True(popup.gameObject.activeSelf);
+			Tap(popup, "MemberScroll/Wrap/member_0/BtSelect", 5);
+			Assert.Equal("De select", popup.transform.Find("MemberScroll/Wrap/member_0/LbSelect").GetComponent<UILabel>().text);
+			Tap(popup, "BtRequest", 10);
+			Assert.Equal("Gw low guard", Message());   // one guard of the twenty picked
+		}
+	}
+}
