@@ -8,8 +8,8 @@ using Xunit;
 using static GameHost;
 
 /// <summary>
-/// The arena's, guild's and guild war's controls tapped where their layouts put them: each tap reaches the handler
-/// the control is wired to (tabs, row buttons, popup confirm buttons).
+/// The arena's, arena cup's, guild's, guild war's and hero wiki's controls tapped where their layouts put them: each tap
+/// reaches the handler the control is wired to (tabs, row buttons, popup confirm and close buttons).
 /// </summary>
 public class ArenaGuildTapTests
 {
@@ -97,5 +97,45 @@ public class ArenaGuildTapTests
 			Tap(popup, "BtRequest", 10);
 			Assert.Equal("Gw low guard", Message());   // one guard of the twenty picked
 		}
+	}
+
+	[Fact]
+	public void ArenaCup_TheBanPopupsCloseButtonClosesIt()
+	{
+		MainLobbyController mc = Lobby();
+		mc.lobby.OnClick_ArenaCup();
+		Frames(60);
+		UIArenaCupMng cup = (UIArenaCupMng)mc.GetUI(eUI.UI_ARENA_CUP);
+
+		Tap(cup, "BtBanHero", 10);
+		Popup_ArenaCupBanHero ban = Popup_ArenaCupBanHero.instance;
+		Assert.True(ban.gameObject.activeSelf);
+		Tap(ban, "BtClose", 10);
+		Assert.False(ban.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void HeroWiki_TheAnalysisButtonTheBoardTabAndAPostsReportButton_ReportThePost()
+	{
+		MainLobbyController mc = Lobby();
+		mc.OpenMenu(eUI.UI_HERO);
+		Frames(30);
+
+		UIHeroMngMain heroes = (UIHeroMngMain)mc.GetUI(eUI.UI_HERO);
+		Tap(heroes, "BtAnalysis");
+		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
+		Assert.True(analysis.gameObject.activeSelf);
+		Tap(analysis, "tabs/TabBoard");
+		Frames(300, () => analysis.UIWikiList.GetComponentInChildren<UIWikiItem>() != null);
+		UIWikiItem post = analysis.UIWikiList.GetComponentInChildren<UIWikiItem>();
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+		Tap(post, "BtReport", 5);
+		Popup_WikiReport report = Popup_WikiReport.instance;
+		Assert.True(report.gameObject.activeSelf);
+		report.ToogleList[1].SendMessage("OnClick");
+		Tap(report, "BtConfirm", 0);
+		Frames(60, () => PopupMessagebox.IsInstantiate() && PopupMessagebox.instance.gameObject.activeSelf);
+		Assert.Equal(Localization.Get(LocKeys.Wiki_ReportComplete), Message());
+		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 }
