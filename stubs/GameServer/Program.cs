@@ -36,6 +36,12 @@ static class Program
             else if (args[i] == "--replies") replies = Path.GetFullPath(args[i + 1]);
             else if (args[i] == "--dll") dlls = Path.GetFullPath(args[i + 1]);
         }
+        if (!Directory.Exists(replies))
+        {
+            Console.Error.WriteLine("GameServer: no replies folder " + replies + " (give its path, e.g. stubs/GameServer/replies-new)");
+            Environment.ExitCode = 1;
+            return;
+        }
         TcpListener tcp = new TcpListener(IPAddress.Loopback, tcpPort);
         tcp.Start();
         Task.Run(() => { while (true) { TcpClient c = tcp.AcceptTcpClient(); Task.Run(() => ServeTcp(c)); } });
