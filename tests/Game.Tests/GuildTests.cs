@@ -110,7 +110,7 @@ public class GuildTests
 		Singleton<AccountInfo>.instance.account.Gold = 100;
 		MakeGuild(mc, "DawnRiders");
 		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
-		Assert.Equal("Guild low gold", Message());
+		Assert.Equal("Making a guild costs 500 gold.", Message());
 	}
 
 	[Fact]
