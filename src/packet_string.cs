@@ -226,4 +226,5 @@ public class packet_string
     public const string item_expand_count = "item_expand_count", array_kakao_id_ = "array_kakao_id_{0}", kakao_id = "kakao_id", chat_id = "chat_id", chat_list = "chat_list", category2 = "category2", max_key = "max_key", research_list = "research_list", winnerscup = "winnerscup", league_rank = "league_rank", group_num = "group_num", battle_log = "battle_log", target_killcount = "target_killcount", target_count = "target_count", array_target_hero_seq_ = "array_target_hero_seq_{0}", last_round = "last_round", user_list = "user_list", match_num = "match_num", quarter_match_num = "quarter_match_num", semi_match_num = "semi_match_num";
     public const string league_list = "league_list", reward_list = "reward_list";
     public const string l2m_essence_count = "l2m_essence_count", l2m_essence_cost = "l2m_essence_cost", m2h_essence_count = "m2h_essence_count", m2h_essence_cost = "m2h_essence_cost";
+    public const string max_count = "max_count";
 }

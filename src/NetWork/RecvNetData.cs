@@ -203,6 +203,7 @@ namespace NetWork
             int iTemp = 0;
             json.GetField(ref info.iProductID, packet_string.index);
             json.GetField(ref info.iBuyCount, packet_string.count);
+            json.GetField(ref info.iMaxCount, packet_string.max_count);
             json.GetField(ref info.fPrice, packet_string.price);
             info.fDiscountPrice = info.fPrice;
             if (json.GetField(ref iTemp, packet_string.is_free)) info.bFree = iTemp > 0;
