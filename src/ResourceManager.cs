@@ -973,6 +973,11 @@ public class ResourceManager : Singleton<ResourceManager>
         ResStatisticsCategoryKey[] rows = type == ResStatisticsCategoryKey.CategoryType.Primary ? statisticsKeyData?.Category_1 : statisticsKeyData?.Category_2;
         foreach (ResStatisticsCategoryKey r in Arr(rows))
             if (r.contents == state) list.Add(r.categoryKey);
+        // No category of this type for the tab: null, as the statistics screen tests for.
+        if (list.Count == 0)
+        {
+            return null;
+        }
         return list;
     }
     #endregion
