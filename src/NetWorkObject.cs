@@ -159,6 +159,16 @@ public class NetWorkObject : Singleton<NetWorkObject>
             request.Recv(json);
         else if (OnTcpRecv != null)
             OnTcpRecv(code, json);
+        // A reply or error may carry a notice ({index, text}); the lobby shows it once a day.
+        JSONObject notice = jso.GetField(packet_string.notice);
+        if (notice != null && notice.type == JSONObject.Type.OBJECT)
+        {
+            int index = 0;
+            string text = string.Empty;
+            notice.GetField(ref index, packet_string.index);
+            notice.GetField(ref text, packet_string.text);
+            Singleton<AccountInfo>.instance.SetNoticeData(index, text);
+        }
     }
 
     /// <summary>Makes the TCP side (CNetworkManager) that Connect uses.</summary>
