@@ -34,6 +34,7 @@ public class TitleController : MonoBehaviour
 		EventDelegate.Add(BtStart.onClick, OnClick_Start);
 		BtStart.cachedGameObject.SetActive(false);
 		SocialHandler.instance.Initialize();
+		AlarmManager.instance.WakeUp();
 		StartCoroutine(Process());
 	}
 
