@@ -77,7 +77,46 @@ public class UIPersonalRaidMng : MonoBehaviour, IManagerUI
 		return Singleton<ResourceManager>.instance.GetResMap(res.ListMapIndex[0]);
 	}
 
+	/// <summary>The ranking of best floor and time (the rank request's list), then the list shown.</summary>
 	void UpdateRank()
+	{
+		NetWork_TreasureDungeonRank packet = (NetWork_TreasureDungeonRank)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_TREASUREDUNGEON_RANK, NetCallback_Rank);
+		packet.Send();
+	}
+
+	void NetCallback_Rank(ErrorCode code)
+	{
+		if (code != ErrorCode.SUCCESS)
+		{
+			return;
+		}
+		PersonalRaidInfo raid = Singleton<AccountInfo>.instance.PersonalRaid;
+		raid.ListRankInfo.Clear();
+		if (NetDataManager.TreasureHellRankList != null)
+		{
+			foreach (TreasureHellRankInfo info in NetDataManager.TreasureHellRankList)
+			{
+				PersonalRaidRankInfo rank = new PersonalRaidRankInfo();
+				rank.iRank = info.iRank;
+				rank.UserSeq = info.UserSeq;
+				rank.DbIndex = info.DbIndex;
+				rank.iHeroIndex = info.iHeroIndex;
+				rank.iHeroGrade = info.iHeroGrade;
+				rank.iHeroLevel = info.iHeroLevel;
+				rank.iHeroDeathKnightLevel = info.iHeroDeathKnightLevel;
+				rank.iLevel = info.iLevel;
+				rank.strNickName = info.strNickName;
+				rank.strGuildName = info.strGuildName;
+				rank.iFloor = info.iFloor;
+				rank.lTime = info.lTime;
+				raid.ListRankInfo.Add(rank);
+			}
+		}
+		raid.ListRankInfo.Sort(PersonalRaidRankInfo.SortRank);
+		ShowRank();
+	}
+
+	void ShowRank()
 	{
 		StringBuilder sb = new StringBuilder();
 		foreach (PersonalRaidRankInfo rank in Singleton<AccountInfo>.instance.PersonalRaid.ListRankInfo)
