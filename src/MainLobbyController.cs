@@ -112,6 +112,11 @@ public class MainLobbyController : MonoBehaviour
 	{
 		if (!Input.GetKeyDown(KeyCode.Escape) || ScreenChanger.isChanging)
 			return;
+		// The top popup closes first, as the battle's back key does.
+		if (Singleton_PrefabUI_Count.PressBackKeyLastPrefabUI())
+		{
+			return;
+		}
 		if (EscapeFunc != null)
 			EscapeFunc();
 		else

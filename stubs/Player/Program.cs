@@ -71,6 +71,11 @@ static class Program
             case "tree": Console.Write(Tree()); return true;
             case "screen": Console.Write(PlayerUi.Screen()); return true;
             case "scene": SceneManager.LoadScene(rest); break;
+            // key NAME: the key (a KeyCode, e.g. Escape, the back key) is down for one frame.
+            case "key":
+                if (Enum.TryParse<KeyCode>(rest, out var key)) Input.PressKey(key);
+                else Console.WriteLine("no key " + rest);
+                break;
             case "click": { var go = Find(rest); if (go != null) PlayerUi.Click(go); break; }
             case "drag":
                 {
@@ -101,7 +106,7 @@ static class Program
                     else if (p.Length < 2) Console.WriteLine("usage: send PATH METHOD [ARG]");
                     break;
                 }
-            default: Console.WriteLine("commands: frames N, tree, screen, click PATH, drag PATH DX DY [STEPS], send PATH METHOD [ARG], input PATH|keyboard TEXT, scene NAME, quit"); return true;
+            default: Console.WriteLine("commands: frames N, tree, screen, click PATH, drag PATH DX DY [STEPS], send PATH METHOD [ARG], input PATH|keyboard TEXT, key NAME, scene NAME, quit"); return true;
         }
         Run(FramesPerCommand);
         return true;

@@ -51,9 +51,20 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
 
-    // No mouse, finger, keys or tilt: nothing is pressed, no touches, the pointer rests at the origin.
+    // No mouse, finger or tilt: nothing is pressed, no touches, the pointer rests at the origin. A key is down only
+    // for the one frame after the host presses it (PressKey).
     public static class Input
     {
+        static KeyCode s_Pressed = KeyCode.None;
+        static int s_PressedFrame = -1;
+
+        /// <summary>Host entry: the key goes down in the next frame and up after it.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            s_Pressed = key;
+            s_PressedFrame = Time.frameCount + 1;
+        }
+
         public static Vector3 mousePosition => Vector3.zero;
         public static int touchCount => 0;
         public static Vector3 acceleration => Vector3.zero;
@@ -61,7 +72,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
         public static bool GetKey(KeyCode key) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => key != KeyCode.None && key == s_Pressed && Time.frameCount == s_PressedFrame;
         public static bool GetButtonDown(string buttonName) => false;
         public static bool GetButtonUp(string buttonName) => false;
     }
