@@ -148,6 +148,23 @@ public class BattlePopupTests
 		Assert.NotEqual(0f, Time.timeScale);
 		Assert.False(Popup_PauseWindow.instance.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void Battle_BackKeyClosesTheTopPopupFirst_ThenOpensThePauseWindow()
+	{
+		GameController_HeroDungeon gc = StartHeroDungeon();
+		gc.BattleUI.OnClickAutoSkill();
+
+		Input.PressKey(KeyCode.Escape);
+		Frames(2);
+		Assert.False(Popup_AutoSkills.instance.gameObject.activeSelf);
+		Assert.False(Popup_PauseWindow.IsInstantiate() && Popup_PauseWindow.instance.gameObject.activeSelf);
+
+		Input.PressKey(KeyCode.Escape);
+		Frames(2);
+		Assert.True(Popup_PauseWindow.instance.gameObject.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+	}
 	#endregion
 
 	#region Laboratory and treasure shop

@@ -275,6 +275,29 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void SpellBox_ListsTheOwnedATKStonesUntilTheFilterTurnsATKOff()
+	{
+		UIHeroMngMain main = HeroTab(2);
+		Request(PacketCode.COMM_PROTOCOL_LOADSPELL);   // ATK D x2, ATK C x1, DEF D x1
+		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];
+		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
+		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
+		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickEnchant();
+		Popup_EquipmentsEnchant.instance.OnClickSpellUI();
+		Popup_EquipmentsEnchant.instance.GetComponentInChildren<UIEquipments_Spell>().OnClickSpellBox();
+		GameObject.Find("Popup_SpellBox(Clone)/ToggleHasSpell").SendMessage("OnClick");   // owned stones only
+		System.Func<eITEMOPTION[]> listed = () => Popup_SpellBox.instance.GetComponentsInChildren<UISpellItem>().Where(i => i.gameObject.activeInHierarchy).Select(i => i.resSpell.Option).ToArray();
+		Assert.Equal(new[] { eITEMOPTION.ATK, eITEMOPTION.ATK, eITEMOPTION.DEF }, listed().OrderBy(o => o));
+
+		Popup_SpellBox.instance.OnClick_SpellFilter();
+		UISpellFilter filter = UnityEngine.Object.FindObjectOfType<UISpellFilter>();
+		filter.GetComponentsInChildren<SimpleCheckToggle>().First(t => t.GetComponentInChildren<UILabel>().text == Localization.Get("ATK") + "+").SendMessage("OnClick");
+		filter.OnClickConfirm();
+
+		Assert.Equal(new[] { eITEMOPTION.DEF }, listed());
+	}
+
+	[Fact]
 	public void CombineRun_PickedMaterialsAreUsedUpForTheNewHero()
 	{
 		Lobby();

@@ -88,6 +88,41 @@ public class LobbyPopupTests
 	}
 
 	[Fact]
+	public void Shop_ProductBoughtUpToItsLimit_IsRefusedWithoutARequest()
+	{
+		Account acc = OpenShop(EShopMainCategory.Key);
+		Assert.Equal(1, Popup_Shop.instance.GetProductInfo(2).iMaxCount);   // the load reply's limit
+		BuyFirstProduct();
+		Frames(200, () => acc.Gold != 10000);
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		BuyFirstProduct();
+
+		Assert.Equal(Localization.Get(LocKeys.Shop_CantBuyMaxCount), WaitMessage(Localization.Get(LocKeys.Shop_CantBuyMaxCount)).Desc);
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(11000, acc.Gold);
+	}
+
+	[Fact]
+	public void BackKey_InTheLobby_ClosesTheTopPopupFirst_ThenPopsTheScreen()
+	{
+		MainLobbyController mc = Lobby();
+		mc.OpenMenu(eUI.UI_PERSONALRAID);
+		Frames(5);
+		Popup_Shop.instance.OpenUI(ResItem.eType.None, EShopMainCategory.Key);
+		Frames(200, () => Popup_Shop.instance.gameObject.activeSelf);
+
+		Input.PressKey(KeyCode.Escape);
+		Frames(2);
+		Assert.False(Popup_Shop.instance.gameObject.activeSelf);
+		Assert.Equal(eUI.UI_PERSONALRAID, MainLobbyController.GetCurrentUI());
+
+		Input.PressKey(KeyCode.Escape);
+		Frames(30);
+		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+	}
+
+	[Fact]
 	public void Shop_NotEnoughCrystals_SendsNoPurchase()
 	{
 		Account acc = OpenShop(EShopMainCategory.Key);

@@ -48,24 +48,32 @@ public class StartFlowTests
 		Assert.Contains("10", goods);		// battle stones
 	}
 
-	[Fact]
-	public void LobbyNotice_TickedNotToday_IsNotShownAgainThatDay()
+	/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
+	sealed class Replies : IDisposable
 	{
-		MainLobbyController mc = MainLobbyController.mc != null && MainLobbyController.mc.lobby != null ? MainLobbyController.mc : EnterLobby();
-		EncryptedPlayerPrefs.DeleteKey(Utility.PrefKeys.NoticeVersionKey);
-		Singleton<AccountInfo>.instance.SetNoticeData(7, "Maintenance at noon");
-		mc.lobby.DoNotice();
-		Frames(10, Shown<Popup_Notice>);
-		Assert.True(Shown<Popup_Notice>());
-		Assert.Equal("Maintenance at noon", Popup_Notice.instance.LbNoticeText.text);
+		static readonly System.Reflection.FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+		readonly object old = replies.GetValue(null);
+		public Replies(string name) { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-" + name)); }
+		public void Dispose() { replies.SetValue(null, old); }
+	}
 
-		Popup_Notice.instance.ChkNotSeeToday();
-		Popup_Notice.instance.CloseWindow();
-		Singleton<AccountInfo>.instance.SetNoticeData(7, "Maintenance at noon");
-		mc.lobby.DoNotice();
-		Frames(10, () => false);
+	[Fact]
+	public void LobbyNotice_FromTheLogInReply_TickedNotToday_IsNotShownAgainThatDay()
+	{
+		using (new Replies("notice"))
+		{
+			EnterLobby();
+			Frames(30, Shown<Popup_Notice>);
+			Assert.True(Shown<Popup_Notice>());
+			Assert.Equal("Maintenance tomorrow from 04:00 to 06:00.", Popup_Notice.instance.LbNoticeText.text);
 
-		Assert.False(Shown<Popup_Notice>());
+			Popup_Notice.instance.ChkNotSeeToday();
+			Popup_Notice.instance.CloseWindow();
+			EnterLobby();
+			Frames(30, Shown<Popup_Notice>);
+
+			Assert.False(Shown<Popup_Notice>());
+		}
 	}
 
 	/// <summary>Issue 10: each menu opens its screen from the lobby (a party screen as the game opens it, for a map and mode) and goes back.</summary>
