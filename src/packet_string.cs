@@ -228,4 +228,5 @@ public class packet_string
     public const string next_ban_pick = "next_ban_pick";
     public const string l2m_essence_count = "l2m_essence_count", l2m_essence_cost = "l2m_essence_cost", m2h_essence_count = "m2h_essence_count", m2h_essence_cost = "m2h_essence_cost";
     public const string kavala_enable_slot = "kavala_enable_slot", kavala_reset_crystal = "kavala_reset_crystal";
+    public const string max_count = "max_count";
 }
