@@ -317,6 +317,10 @@ namespace UnityEngine
                 var t = owner.transform.root.Find(path);
                 Type want = k < 0 ? f.FieldType : Runtime.FindType(r.Substring(k + 1));
                 Object v = t == null || want == null ? null : want == typeof(GameObject) ? t.gameObject : want == typeof(Transform) ? t : t.gameObject.GetComponent(want);
+                // ":Class" in a class's own file names the object that file describes: where that object sits inside
+                // another layout (not at its root), the nearest one up from the control.
+                if (v == null && path.Length == 0 && want != null && typeof(Component).IsAssignableFrom(want))
+                    for (var up = owner.transform; up != null && v == null; up = up.parent) v = up.gameObject.GetComponent(want);
                 if (v != null && f.FieldType.IsInstanceOfType(v)) f.SetValue(obj, v);
                 else Debug.LogWarning("Reference '" + r + "' in " + owner.name + "/" + owner.GetType().Name + " found nothing.");
             }
