@@ -474,6 +474,7 @@ public class UIHeroCombine : MonoBehaviour, IManagerUI
 		}
         yield return new WaitForSeconds(fTime);
 
+        UIButton.DisableAll = false;
         Anim_HeroCombineRun.enabled = false;
         FX_HeroCombine.OpenUI(mHeroCombineChecker, OnCallbackHeroCombineComplete);
 	}
