@@ -188,8 +188,9 @@ public class LobbyPopupTests
 		UIChatWindow chat = OpenChatConnected();
 		Assert.Equal("1 " + Localization.Get(LocKeys.Channel), chat.LbChannel.text);
 
+		// Typed into the window's input and submitted there (the input's submit is the window's send).
 		chat.input_normal.value = "hello all";
-		chat.OnSumit_Normal();
+		chat.input_normal.Submit();
 		WaitFor(() => chat.textChat.textLabel.text.Contains("hello all"));
 
 		Assert.Contains(UIChatWindow.ColorTable.My + "Guest : hello all", chat.textChat.textLabel.text);

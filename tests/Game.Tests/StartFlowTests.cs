@@ -108,4 +108,24 @@ public class StartFlowTests
 			Assert.False(log.ToString().Contains("[Exception]"), ui + ":\n" + log);
 		}
 	}
+
+	// #2 lobby map: a building tapped on the lobby scene opens its screen; the top bar's back button returns to the map
+	[Fact]
+	public void LobbyBuilding_TappedOpensItsScreen_TopBarBackReturnsToTheMap()
+	{
+		MainLobbyController mc = Lobby();
+
+		GameObject.Find("MainLobby/MapController2D/BulidingParent/Laboratory").SendMessage("OnClick");
+		Frames(30);
+
+		Assert.Equal(eUI.UI_LABORATORY, MainLobbyController.GetCurrentUI());
+		Assert.True(mc.GetUI(eUI.UI_LABORATORY).gameObject.activeInHierarchy);
+		Assert.False(mc.MapController2D.gameObject.activeSelf);
+
+		GameObject.Find("MainLobby/TopInfo/ReturnButton").SendMessage("OnClick");
+		Frames(30);
+
+		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+		Assert.True(mc.MapController2D.gameObject.activeSelf);
+	}
 }
