@@ -122,7 +122,7 @@ public class ArenaGuildTapTests
 		Frames(30);
 
 		UIHeroMngMain heroes = (UIHeroMngMain)mc.GetUI(eUI.UI_HERO);
-		Tap(heroes, "BtAnalysis");
+		Tap(heroes, "RightButtons/BtAnalysis");
 		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
 		Assert.True(analysis.gameObject.activeSelf);
 		Tap(analysis, "tabs/TabBoard");
