@@ -1,11 +1,14 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
-/// <summary>The hero screen's growth actions (evolve, stat mastery) refused by their rules, on the default account.</summary>
+/// <summary>The hero screen's growth actions (evolve, stat mastery) refused by their rules, on the default account; an evolution on the growth account.</summary>
 public class HeroGrowthTests
 {
 	// The lobby with the default account's heroes (1-3, level 1), the hero screen on hero seq 2 (130001002, grade 3), growth tab.
@@ -22,6 +25,49 @@ public class HeroGrowthTests
 		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[3].gameObject);
 		Frames(3);
 		return main;
+	}
+
+	/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
+	sealed class Account : IDisposable
+	{
+		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
+		readonly object old = replies.GetValue(null);
+		public Account(string name) { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-" + name)); }
+		public void Dispose() { replies.SetValue(null, old); }
+	}
+
+	// The growth account: hero seq 1 (130001001) at grade 1's level cap, hero seq 2 its material. The presentation
+	// of the evolution stays up (the hero screen hidden) until its confirm button is tapped.
+	[Fact]
+	public void Evolve_ThePresentationsConfirmButtonReturnsToTheHeroScreen()
+	{
+		using (new Account("growth"))
+		{
+			Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+			MainLobbyController.StackOpenUI.Clear();
+			SceneManager.LoadScene("MainLobby");
+			Frames(5);
+			MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
+			Frames(60);
+			UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
+			main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == 1).SendMessage("OnClick");
+			main.HeroStateWindow.Tabs.TabSprites[3].SendMessage("OnClick");
+			main.HeroStateWindow.GrowupInfo.transform.Find("GrowupTypes/BtEvolution").SendMessage("OnClick");
+			Frames(2);
+			main.HeroStateWindow.GrowupInfo.GetComponentsInChildren<UIHeroInfo>().First(i => i.hInfo != null && i.hInfo.uid == 2).SendMessage("OnClick");
+			main.HeroGrowupSlots.ButtonFixedEvolution.SendMessage("OnClick");
+			UIHeroGrowupProduction production = main.HeroGrowupProd;
+			Frames(400, () => production.BtConfirm.gameObject.activeInHierarchy);
+			Assert.False(main.HeroManage.activeSelf);
+
+			production.BtConfirm.SendMessage("OnClick");
+			Frames(30);
+
+			Assert.False(production.gameObject.activeSelf);
+			Assert.True(main.HeroManage.activeSelf);
+			Assert.Equal(2, Singleton<AccountInfo>.instance.Heroes[1].grade);
+			Assert.DoesNotContain(main.HeroListBottom.uiHeroItems, i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == 2);
+		}
 	}
 
 	[Fact]
