@@ -51,6 +51,22 @@ public class CollectionTests
 		Assert.Equal("Master league", Text(screen, "Category1/Bt5/Label"));
 	}
 
+	// The league slider: open it, tap the master league; that league's page is asked for.
+	[Fact]
+	public void HeroStatistics_ALeagueButtonAsksForThatLeaguesPage()
+	{
+		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
+		Frames(300, () => Active(screen, "GoGraphArea"));
+		screen.transform.Find("Category1/MainButton").SendMessage("OnClick");
+		Frames(30);
+
+		ErrorCode got = Tap(() => screen.transform.Find("Category1/Bt5").SendMessage("OnClick"), PacketCode.COMM_PROTOCOL_LOAD_STATISTICS_CONTENTS);
+
+		Assert.Equal(ErrorCode.CLEAR, got);
+		Assert.Equal("Master league", Text(screen, "Category1/LbMainButton"));
+		Assert.Equal("bt_on", screen.Category1.Buttons[5].normalSprite);
+	}
+
 	[Fact]
 	public void HeroStatistics_NextPageStopsAtTheServersLastPage()
 	{
