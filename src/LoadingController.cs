@@ -101,6 +101,25 @@ public class LoadingController : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The party's heroes as they enter the battle, after the start reply gave the areas' experience: the
+	/// level-ups in the battle and the result window's experience bars start from them.
+	/// </summary>
+	static void BackupPartyHeroes()
+	{
+		PartyInfo party = Singleton<AccountInfo>.instance.PartyManager.party;
+		HeroInfo[] heroes = new HeroInfo[party.GetSlotCount()];
+		for (int i = 0; i < heroes.Length; ++i)
+		{
+			long uid = party.GetPartySlotUID(i, true);
+			if (uid > 0)
+			{
+				heroes[i] = Singleton<AccountInfo>.instance.Heroes[uid];
+			}
+		}
+		Singleton<AccountInfo>.instance.BattleGain.SetBattleHeroInfo(heroes);
+	}
+
 	IEnumerator Load()
 	{
 		Time.timeScale = 1.0f;
@@ -127,6 +146,7 @@ public class LoadingController : MonoBehaviour
 		if (LoadMapInfo != null)
 		{
 			SceneController.MapInfo = LoadMapInfo;
+			BackupPartyHeroes();
 			yield return StartCoroutine(DownloadCalculateGame());
 		}
 		if (ProcessBar != null)

@@ -1,0 +1,62 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using PD.Common;
+using Xunit;
+using static GameHost;
+
+/// <summary>Battles tapped from the party screen's start to the result window's buttons, as a player taps them.</summary>
+public class ResultWindowTests
+{
+	static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
+
+	// Every hero into the open party screen's slots, its start tapped (a not-full party is confirmed), frames until the result window shows its buttons.
+	static T Fight<T>(string buttons) where T : MonoBehaviour
+	{
+		foreach (long uid in Singleton<AccountInfo>.instance.Heroes.Keys.ToArray()) Singleton<AccountInfo>.instance.PartyManager.party.AddPartySlot(uid);
+		Click("MainLobby/ScreenRoot/UIPartyMng_Normal(Clone)/BtStart");
+		Frames(10);
+		if (GameObject.Find("PopupMessagebox(Clone)") != null) Confirm();
+		for (int i = 0; i < 400 && !(Object.FindObjectOfType<T>() is T w && w.transform.Find(buttons) is Transform b && b.gameObject.activeInHierarchy); i++)
+		{
+			// The reward box's popup waits for its confirm before the buttons show.
+			if (GameObject.Find("Popup_BattleGet(Clone)/BtConfirm") != null) Click("Popup_BattleGet(Clone)/BtConfirm");
+			Frames(30);
+		}
+		return Object.FindObjectOfType<T>();
+	}
+
+	[Fact]
+	public void GuildRaid_TownTapped_SendsTheRaidEndAndLeaves()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc);
+		mc.PopUIStack();
+		mc.lobby.OnClick_GuildRaid();
+		Frames(60);
+		Click("MainLobby/ScreenRoot/UIGuildRaidMng(Clone)/MainPage/BtBattleStart");
+		Frames(30);
+		Fight<UIResultWindow_Raid>("ButtonGrid/BtTown");
+
+		string battle = SceneManager.GetActiveScene().name;
+		Assert.Equal(ErrorCode.SUCCESS, Tap(() => Click("UIBattleMain(Clone)/AnchorCenter/UIResultWindow_Raid(Clone)/ButtonGrid/BtTown"), PacketCode.COMM_PROTOCOL_GUILDRAID_END));
+		Frames(60, () => SceneManager.GetActiveScene().name != battle);
+		Assert.Contains(SceneManager.GetActiveScene().name, new[] { LoadingController.LoadingScene, LoadingController.MainLobbyScene });
+	}
+
+	[Fact]
+	public void StoryResult_ShowsEachHerosExperience_RetryStartsTheStageAgain()
+	{
+		MainLobbyController mc = Lobby();
+		Singleton<AccountInfo>.instance.account.GameKey = 30;
+		mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(1001), eBattleMode.STORY);
+		Frames(60);
+		Fight<UIResultWindow>("BottomButtons/BtStage_Retry");
+
+		string screen = Screen();
+		Assert.Contains("UIResultWindow(Clone)/ResultUnits/heroGrid/Hero0/Exp/Label: 50%", screen);
+		Assert.Contains("UIResultWindow(Clone)/ResultUnits/heroGrid/Hero0/LbLevel: Lv1", screen);
+		Assert.Equal(ErrorCode.SUCCESS, Tap(() => Click("UIBattleMain(Clone)/AnchorCenter/UIResultWindow(Clone)/BottomButtons/BtStage_Retry"), PacketCode.COMM_PROTOCOL_STORYMODE_START));
+		Assert.Equal(1001, SceneController.MapInfo.Index);
+	}
+}
