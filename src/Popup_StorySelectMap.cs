@@ -9,6 +9,7 @@ public class Popup_StorySelectMap : Singleton_AssetUI<Popup_StorySelectMap>
 	public UIScrollView Scroll;
 	public UITable Table;
 	public UILabel LbContinent;
+	public SimpleTabs DifficultyTabs;
 
 	readonly List<UIMapItem> rows = new List<UIMapItem>();
 	readonly List<UIMapItem> eventRows = new List<UIMapItem>();
@@ -20,12 +21,15 @@ public class Popup_StorySelectMap : Singleton_AssetUI<Popup_StorySelectMap>
 		base.Init();
 		// UIMapItem finds its table as its parent and the scroll view as the table's parent.
 		Table.transform.parent = Scroll.transform;
+		DifficultyTabs.Init(false);
+		DifficultyTabs.SelectedCallback = OnSelectDifficultyTab;
 	}
 
 	public void OpenWindow(int InContinent, ResultDelegate resultDele = null)
 	{
 		continent = InContinent;
 		difficulty = Singleton<AccountInfo>.instance.stage.LoadLastDifficultyOfStoryContinent(continent);
+		DifficultyTabs.ChangeTabImage(difficulty - 1);
 		UpdateList();
 		OpenWindow(resultDele);
 		// The event maps on offer come from the server each time the stage list opens.
@@ -46,6 +50,12 @@ public class Popup_StorySelectMap : Singleton_AssetUI<Popup_StorySelectMap>
 			if (i < maps.Count) eventRows[i].SetMapInfo(maps[i], 0f);
 		}
 		Table.Reposition();
+	}
+
+	/// <summary>The difficulty tabs run from easy (tab 0, difficulty 1) to hell.</summary>
+	void OnSelectDifficultyTab(int index)
+	{
+		OnClickDifficulty(index + 1);
 	}
 
 	public void OnClickDifficulty(int InDifficulty)

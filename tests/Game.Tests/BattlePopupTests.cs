@@ -133,7 +133,7 @@ public class BattlePopupTests
 	{
 		GameController_HeroDungeon gc = StartHeroDungeon();
 		UIBattleMain ui = gc.BattleUI;
-		ui.OnClickAutoSkill();
+		ui.BtAutoSkill.SendMessage("OnClick");
 		UILabel[] rows = Popup_AutoSkills.instance.Grid.GetComponentsInChildren<UILabel>();
 		Assert.Equal(3, rows.Length);   // one per party hero's skill
 		bool before = PlayerController.pc.IsAutoSkill(0);
@@ -142,7 +142,7 @@ public class BattlePopupTests
 		Assert.EndsWith(before ? "OFF" : "ON", rows[0].text);
 		Popup_AutoSkills.instance.OnClickClose();
 
-		ui.OnClickPause();
+		ui.transform.Find("BtPause").SendMessage("OnClick");
 		Assert.Equal(0f, Time.timeScale);
 		Popup_PauseWindow.instance.OnClick_Continue();
 		Assert.NotEqual(0f, Time.timeScale);

@@ -5,8 +5,8 @@ using PD.Common;
 using Xunit;
 using static GameHost;
 
-/// <summary>Battles tapped from the party screen's start to the result window's buttons, as a player taps them.</summary>
-public class ResultWindowTests
+/// <summary>Battles tapped as a player taps them: the stage list's difficulty, the party screen's start, the result window's buttons.</summary>
+public class BattleTapsTests
 {
 	static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
 
@@ -24,6 +24,23 @@ public class ResultWindowTests
 			Frames(30);
 		}
 		return Object.FindObjectOfType<T>();
+	}
+
+	[Fact]
+	public void StageList_HardTabTapped_ListsTheContinentsHardStages()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc);
+		mc.PopUIStack();
+		mc.OpenMenu(eUI.UI_WORLD_MAP);
+		WaitFor(() => GameObject.Find("MainLobby/ScreenRoot/UIWorldMap(Clone)/ScrollView/UIWorldMapItem1/BtSelect") != null);
+		Click("MainLobby/ScreenRoot/UIWorldMap(Clone)/ScrollView/UIWorldMapItem1/BtSelect");
+		WaitFor(() => Screen().Contains("UIMapItem(Clone)/MapName: Map 1001"));
+
+		Click("UI Root/Camera/Popup_StorySelectMap(Clone)/DifficultyTabs/TabHard");
+		WaitFor(() => Screen().Contains("UIMapItem(Clone)/MapName: Big boss"));
+		Assert.Contains("Popup_StorySelectMap(Clone)/Scroll/Table/UIMapItem(Clone)/MapName: Big boss", Screen());
+		Assert.DoesNotContain("MapName: Map 1001", Screen());
 	}
 
 	[Fact]
