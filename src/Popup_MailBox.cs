@@ -16,6 +16,7 @@ public class Popup_MailBox : Singleton_AssetUI<Popup_MailBox>
 
 	readonly List<SMailBoxItem> mails = new List<SMailBoxItem>();
 	readonly List<UIMailBoxItem> rows = new List<UIMailBoxItem>();
+	long claimMailIndex;
 
 	public void OpenMailBox()
 	{
@@ -55,13 +56,23 @@ public class Popup_MailBox : Singleton_AssetUI<Popup_MailBox>
 	}
 
 	/// <summary>
-	/// Claims a mail (itemIndex: the option chosen for a select-option or hero mail). The server
-	/// protocol of this game has no mail claim request (PacketCode has none), so only the mail is
-	/// reported; nothing is sent.
+	/// Claims a mail (itemIndex: the option chosen for a select-option or hero mail); once the reply
+	/// is applied the mail leaves the list.
 	/// </summary>
 	public void OnClickReceive(long mailIndex, int itemIndex = 0)
 	{
-		Debug.LogWarning("Popup_MailBox: no mail claim request in the protocol (mail " + mailIndex + ", item " + itemIndex + ")");
+		claimMailIndex = mailIndex;
+		NetWork_RecvMessage packet = (NetWork_RecvMessage)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_RECV_MESSAGE, NetAck_RecvMessage);
+		packet.Send(mailIndex, itemIndex);
+	}
+
+	void NetAck_RecvMessage(ErrorCode Code)
+	{
+		if (Code != ErrorCode.SUCCESS)
+		{
+			return;
+		}
+		RemoveMailItem(claimMailIndex);
 	}
 
 	public void RemoveMailItem(long mailIndex)

@@ -136,10 +136,49 @@ public class LobbyPopupTests
 		Lobby().TopInfo.OnClickMail();
 		Frames(200, () => Popup_MailBox.IsInstantiate() && Popup_MailBox.instance.LbCount.text.Length > 0);
 
-		Assert.Equal("2", Label("Popup_MailBox(Clone)/LbCount"));
+		Assert.Equal("4", Label("Popup_MailBox(Clone)/LbCount"));
 		string[] messages = Popup_MailBox.instance.GetComponentsInChildren<UIMailBoxItem>().Select(m => m.LbMessage.text).ToArray();
-		Assert.Equal(new[] { "Welcome gift: 500 gold", "Login gift: 10 crystals" }, messages);
+		Assert.Equal(new[] { "Welcome gift: 500 gold", "Login gift: 10 crystals", "Event gift: a lottery box", "Event gift: a select box" }, messages);
 		Popup_MailBox.instance.OnClickClose();
+	}
+
+	static void TapReceive(string row) { Popup_MailBox.instance.transform.Find("Grid/" + row + "/BtReceive").SendMessage("OnClick"); }
+
+	[Fact]
+	public void MailBox_ClaimingTheGoldMailRaisesTheGoldAndRemovesIt()
+	{
+		Lobby().TopInfo.OnClickMail();
+		Frames(200, () => Popup_MailBox.IsInstantiate() && Popup_MailBox.instance.LbCount.text.Length > 0);
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		Assert.Equal(ErrorCode.SUCCESS, Tap(() => TapReceive("Mail0"), PacketCode.COMM_PROTOCOL_RECV_MESSAGE));
+
+		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(10500, Singleton<AccountInfo>.instance.account.Gold);
+		Assert.Equal("3", Label("Popup_MailBox(Clone)/LbCount"));
+		Assert.Equal("Login gift: 10 crystals", Label("Popup_MailBox(Clone)/Grid/Mail0/LbMessage"));
+		Assert.Equal(3, Singleton<AccountInfo>.instance.iMailMaxCount[0]);
+		Assert.Equal("500 " + Localization.Get("Item_Gold"), Label("Popup_MessageImage(Clone)/LbPopupTitle"));
+	}
+
+	[Fact]
+	public void MailBox_SelectBoxMailClaimsTheChosenOption()
+	{
+		Lobby().TopInfo.OnClickMail();
+		Frames(200, () => Popup_MailBox.IsInstantiate() && Popup_MailBox.instance.LbCount.text.Length > 0);
+		TapReceive("Mail3");
+		Popup_SelectOption select = Popup_SelectOption.instance;
+		Assert.Equal("Item select box", select.LbTitle.text);
+		SUIItemInfos.Slot[] options = select.WrapList.GetComponentsInChildren<SUIItemInfos.Slot>();
+		Assert.Equal(new[] { 1, 2 }, options.Select(o => o.itemIndex));
+
+		options[0].SendMessage("OnClick");
+		Assert.Equal(ErrorCode.SUCCESS, Tap(() => PopupMessagebox_Image.instance.OnClick_Confirm(), PacketCode.COMM_PROTOCOL_RECV_MESSAGE));
+
+		Assert.Equal(11500, Singleton<AccountInfo>.instance.account.Gold);   // the reply for option 1: 1000 gold
+		Assert.Equal("3", Label("Popup_MailBox(Clone)/LbCount"));
+		Assert.DoesNotContain("Event gift: a select box", Popup_MailBox.instance.GetComponentsInChildren<UIMailBoxItem>().Select(m => m.LbMessage.text));
+		Assert.False(select.gameObject.activeSelf);
 	}
 
 	[Fact]

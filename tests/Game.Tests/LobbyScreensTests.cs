@@ -102,26 +102,31 @@ public class LobbyScreensTests
 		Assert.True(box.BtGamble.isEnabled);   // a shop box may be drawn again
 	}
 
-	// #26 mail: a lottery box mail opens the draw; drawing hands the mail to the mail box's claim
+	// #26 mail: a lottery box mail opens the draw; drawing claims the mail and the draw stops on the reply's item
 	[Fact]
-	public void MailBox_LotteryMailOpensTheDrawAndItsDrawClaimsTheMail()
+	public void MailBox_LotteryMailsDrawClaimsItAndEndsOnTheRepliedItem()
 	{
 		Lobby().TopInfo.OnClickMail();
 		Frames(200, () => Popup_MailBox.IsInstantiate() && Popup_MailBox.instance.LbCount.text.Length > 0);
-		UIMailBoxItem row = Find<UIMailBoxItem>(Popup_MailBox.instance.Grid, "Mail0");
-		row.SetMailData(new SMailBoxItem { iIndex = 3, iCategory = 1, iItemIndex = 30, iSub_value = 1, DTExpireTime = new DateTime(2030, 1, 1) });
+		UIMailBoxItem row = Find<UIMailBoxItem>(Popup_MailBox.instance.Grid, "Mail2");
 		Assert.Equal("Icon_Box", row.SpItemIcon.spriteName);
-		long claimed = 0;
-		row.ClickDelegate = (mail, item) => claimed = mail;
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
 
-		row.OnClickReceive();
+		Find<UIButton>(row, "BtReceive").SendMessage("OnClick");
 
 		Popup_DestinyRandomBox box = Popup_DestinyRandomBox.instance;
 		Assert.True(box.gameObject.activeSelf);
-		Assert.Equal(2, box.Grid.GetComponentsInChildren<UIEquipments>().Length);
-		Assert.Equal(0, claimed);
+		UIEquipments[] candidates = box.Grid.GetComponentsInChildren<UIEquipments>();
+		Assert.Equal(2, candidates.Length);
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 		box.OnClickGamble();
-		Assert.Equal(3, claimed);
+		WaitFor(() => !Popup_DestinyRandomBox.isGambling);
+
+		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(candidates[1].transform.position, box.SpSelect.transform.position);   // the crystals, the reply's item
+		Assert.Equal(150, Singleton<AccountInfo>.instance.account.Crystal_Total);
+		Assert.Equal("Icon_Crystal", Popup_MessageImage.instance.SpImage.spriteName);
+		Assert.Equal("3", Popup_MailBox.instance.LbCount.text);
 	}
 
 	// #27 chat options: a notice kind turned off is stored and its row unticked
