@@ -3,7 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Equipment combine popup: the player picks unequipped, unheld items from the inventory list into
-/// the material slots. A tutorial may veto adding a material through PreAddMaterialEventDele.
+/// the material slots and combines them into a new piece (a combine row of the item table for that
+/// many materials gives its chance). A tutorial may veto adding a material through
+/// PreAddMaterialEventDele.
 /// </summary>
 public class Popup_CombineEQ : Singleton_AssetUI<Popup_CombineEQ>
 {
@@ -13,6 +15,7 @@ public class Popup_CombineEQ : Singleton_AssetUI<Popup_CombineEQ>
 	public UIGrid ItemGrid;
 	public UIScrollView ItemScroll;
 	public UILabel LbSelectedCount;
+	public UILabel LbProbability;
 
 	/// <summary>Asked before a material is added; false refuses it.</summary>
 	public System.Func<bool> PreAddMaterialEventDele;
@@ -82,6 +85,39 @@ public class Popup_CombineEQ : Singleton_AssetUI<Popup_CombineEQ>
 		for (int i = 0; i < slots.Count; ++i)
 			slots[i].SetData(i < selected.Count ? selected[i] : null);
 		LbSelectedCount.text = string.Format("{0}/{1}", selected.Count, slots.Count);
+		ResItemCombine combine = Singleton<ResourceManager>.instance.GetResItemCombine(selected.Count);
+		if (combine != null)
+		{
+			LbProbability.text = string.Format("{0}%", combine.probability);
+		}
+		else
+		{
+			LbProbability.text = string.Empty;
+		}
+	}
+
+	/// <summary>Sends the picked materials when the item table has a combine row for that many.</summary>
+	public void OnClickCombine()
+	{
+		if (Singleton<ResourceManager>.instance.GetResItemCombine(selected.Count) == null)
+		{
+			return;
+		}
+		NetWork_HeroItemCombine packet = (NetWork_HeroItemCombine)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_HERO_ITEM_COMBINE, NetAck_Combine);
+		packet.Send(selected);
+	}
+
+	void NetAck_Combine(ErrorCode Code)
+	{
+		if (Code != ErrorCode.SUCCESS)
+		{
+			return;
+		}
+		NetWork_HeroItemCombine packet = (NetWork_HeroItemCombine)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_HERO_ITEM_COMBINE);
+		selected.Clear();
+		UpdateSlots();
+		UpdateItemList();
+		Popup_CombineResultEQ.instance.OpenPopup(packet.CombinedItem, packet.isExcellent);
 	}
 
 	public void OnClickClose()

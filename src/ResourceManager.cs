@@ -597,6 +597,19 @@ public class ResourceManager : Singleton<ResourceManager>
         return list;
     }
 
+    /// <summary>The equipment combine row for that many materials, null when so many can't be combined.</summary>
+    public ResItemCombine GetResItemCombine(int itemCount)
+    {
+        foreach (ResItemCombine r in Arr(itemData != null ? itemData.itemCombineData : null))
+        {
+            if (r.itemCount == itemCount)
+            {
+                return r;
+            }
+        }
+        return null;
+    }
+
     public List<int> GetResSelectOptionItem(int optionID)
     {
         List<int> list = null;

@@ -202,6 +202,36 @@ public class HeroPopupTests
 	}
 
 	[Fact]
+	public void CombineEQ_TwoPiecesCombineIntoTheRepliedPiece()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
+		UIHeroMngMain main = HeroScreen(3, 2);
+		main.HeroStateWindow.EquipInfo.BtItemCombine.SendMessage("OnClick");
+		Popup_CombineEQ popup = Popup_CombineEQ.instance;
+		UIEquipments[] List() => popup.ItemGrid.GetComponentsInChildren<UIEquipments>();
+		long[] picked = List().Take(2).Select(e => e.eInfo.uid).ToArray();
+		List()[0].SendMessage("OnClick");
+		int before = Sent;
+		popup.transform.Find("BtCombine").SendMessage("OnClick");   // one piece: no combine row for it
+		Assert.Equal(before, Sent);
+		List()[0].SendMessage("OnClick");
+		Assert.Equal("5%", popup.LbProbability.text);
+
+		Assert.Equal(ErrorCode.SUCCESS, Tap(() => popup.transform.Find("BtCombine").SendMessage("OnClick"), PacketCode.COMM_PROTOCOL_HERO_ITEM_COMBINE));
+
+		Assert.Equal(before + 1, Sent);
+		Assert.DoesNotContain(picked[0], AccountInfo.instance.Items.Keys);
+		Assert.DoesNotContain(picked[1], AccountInfo.instance.Items.Keys);
+		Assert.Equal(11012, AccountInfo.instance.Items[201].index);
+		Assert.Equal(0, popup.SelectedItemCount);
+		Popup_CombineResultEQ result = Popup_CombineResultEQ.instance;
+		Assert.True(result.gameObject.activeSelf);
+		Assert.Same(AccountInfo.instance.Items[201], result.SelectedItem);
+		Assert.Equal(new[] { AccountInfo.instance.Items[201].name }, Labels(result, "LbItemName"));
+	}
+
+	[Fact]
 	public void DeathKnight_AfterTheEnchantTheNextStepShowsItsPrice()
 	{
 		FeedHeroes("{\"hero_seq\":1,\"hero_index\":233001001,\"grade\":5,\"level\":1,\"deathknight_floor\":1},{\"hero_seq\":2,\"hero_index\":130011002,\"grade\":3,\"level\":1}");

@@ -92,7 +92,7 @@ public class HeroRequestsTests
 		Assert.Equal(1, AccountInfo.instance.account.ItemExpandCount);
 		Assert.Equal(max + 10, AccountInfo.instance.account.MaxItemNum);
 		Assert.Equal(9000, AccountInfo.instance.account.Gold);
-		Assert.Equal(string.Format(Localization.Get(LocKeys.EquipCount), 3, max + 10), equip.LbItemCount.text);
+		Assert.Equal(string.Format(Localization.Get(LocKeys.EquipCount), 4, max + 10), equip.LbItemCount.text);
 	}
 
 	[Fact]

@@ -68,7 +68,7 @@ public class HeroTests
 		Frames(3);
 
 		Assert.True(main.HeroStateWindow.EquipInfo.gameObject.activeInHierarchy);
-		Assert.Equal(3, Singleton<AccountInfo>.instance.Items.Count);
+		Assert.Equal(4, Singleton<AccountInfo>.instance.Items.Count);
 		Assert.Equal(UIHeroMngMain.ESlotType.Equipments, main.HeroStateWindow.GetSlotType());
 	}
 
