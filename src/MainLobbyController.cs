@@ -160,20 +160,31 @@ public class MainLobbyController : MonoBehaviour
 				MapController2D.CloseUI();
 		}
 
+		// The bar is set first: a screen's OpenUI may set its own title (a visit, a guild).
+		if (TopInfo != null)
+			TopInfo.ChangedUI(state.state);
 		IManagerUI screen = GetOrCreateUI(state.state) as IManagerUI;
 		if (screen != null)
 			screen.OpenUI();
-		if (TopInfo != null)
-			TopInfo.ChangedUI(state.state);
 		if (state.specialFunc != null)
 			state.specialFunc(true);
 	}
 
+	/// <summary>
+	/// Closes a menu's screen; unless bDontDestroy keeps it, the screen is destroyed and made afresh
+	/// on its next open. The lobby under every screen is always kept.
+	/// </summary>
 	void HideUI(eUI ui, bool bDontDestroy)
 	{
-		IManagerUI screen = GetUI(ui) as IManagerUI;
+		MonoBehaviour behaviour = GetUI(ui);
+		IManagerUI screen = behaviour as IManagerUI;
 		if (screen != null)
 			screen.CloseUI(bDontDestroy);
+		if (behaviour != null && !bDontDestroy && ui != eUI.UI_LOBBY)
+		{
+			OpenedScreens.Remove(ui);
+			Destroy(behaviour.gameObject);
+		}
 	}
 
 	/// <summary>Opens a menu's screen on top of the back stack.</summary>

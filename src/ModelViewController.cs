@@ -45,7 +45,8 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 		CloseDragModel();
 		CloseBackground();
 		DetachCamera();
-		CloseWindow();
+		// Kept (bLive): its camera stands beside it and the next screen shows its models at once.
+		CloseWindow(false, false, true);
 	}
 
 	public override void OpenWindow(ResultDelegate resultDele = null)

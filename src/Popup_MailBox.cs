@@ -27,9 +27,10 @@ public class Popup_MailBox : Singleton_AssetUI<Popup_MailBox>
 	void NetAck_LoadMessage(ErrorCode Code)
 	{
 		if (Code != ErrorCode.SUCCESS) return;
-		UpdateList();
+		// Opened first: the rows start their expiry countdowns only when active.
 		if (!cachedGameObject.activeSelf)
 			OpenWindow();
+		UpdateList();
 	}
 
 	void UpdateList()

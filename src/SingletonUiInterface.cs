@@ -62,13 +62,18 @@ public class SingletonUiInterface : MonoBehaviour
 	public void OpenWindow(object resultDele) { OpenWindow(resultDele as ResultDelegate); }
 
 	/// <summary>
-	/// Hides the window (bLive: kept for the next open, as every window here is) and reports bConfirm to the delegate given to OpenWindow.
+	/// Hides the window and reports bConfirm to the delegate given to OpenWindow. bLive keeps the
+	/// window for the next open; else it is destroyed (its OnDestroy lets the instance go) and made afresh.
 	/// </summary>
 	public virtual void CloseWindow(bool bConfirm = false, bool bMuteCloseSound = false, bool bLive = false)
 	{
 		if (!bMuteCloseSound)
 			Singleton<SoundManager>.instance.Active(null, SoundKeys.sound_lobby_touch_close, eSoundType.SoundsUI);
 		cachedGameObject.SetActive(false);
+		if (!bLive)
+		{
+			Destroy(cachedGameObject);
+		}
 		ResultDelegate dele = resultDelegate;
 		resultDelegate = null;
 		if (dele != null)
@@ -146,6 +151,16 @@ public class Singleton_AssetUI<T> : SingletonUiInterface where T : SingletonUiIn
 	public static bool IsInstantiate()
 	{
 		return s_Instance != null;
+	}
+
+	/// <summary>A window let go (not bLive) is no longer the instance at once: an open in the same frame makes a fresh one.</summary>
+	public override void CloseWindow(bool bConfirm = false, bool bMuteCloseSound = false, bool bLive = false)
+	{
+		if (!bLive && s_Instance == this)
+		{
+			s_Instance = null;
+		}
+		base.CloseWindow(bConfirm, bMuteCloseSound, bLive);
 	}
 
 	protected virtual void Awake()

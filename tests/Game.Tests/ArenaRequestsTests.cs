@@ -197,10 +197,11 @@ public class ArenaRequestsTests
 		cup.OnClick_LeagueOfGod();
 		Frames(10);
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-		Popup_ArenaCupLeagueSelect.instance.uiLeagueMover[1].OnClickLeagueMove();
-		Frames(60, () => !Popup_ArenaCupLeagueSelect.instance.gameObject.activeSelf);
+		Popup_ArenaCupLeagueSelect popup = Popup_ArenaCupLeagueSelect.instance;
+		popup.uiLeagueMover[1].OnClickLeagueMove();
+		Frames(60, () => popup == null);
 		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
-		Assert.False(Popup_ArenaCupLeagueSelect.instance.gameObject.activeSelf);
+		Assert.True(popup == null);   // closed and let go
 		Assert.Equal("Rival", cup.ListOfMatches.FinalGroup.transform.Find("Final/Slot1/LbName").GetComponent<UILabel>().text);
 	}
 
