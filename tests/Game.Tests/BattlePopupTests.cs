@@ -157,7 +157,7 @@ public class BattlePopupTests
 
 		Input.PressKey(KeyCode.Escape);
 		Frames(2);
-		Assert.False(Popup_AutoSkills.instance.gameObject.activeSelf);
+		Assert.False(Popup_AutoSkills.IsInstantiate() && Popup_AutoSkills.instance.gameObject.activeSelf);
 		Assert.False(Popup_PauseWindow.IsInstantiate() && Popup_PauseWindow.instance.gameObject.activeSelf);
 
 		Input.PressKey(KeyCode.Escape);
