@@ -34,20 +34,19 @@ public class NetWork_Reset_Kavala_Skill : NetWork_Base
 
 		RecvNetData.ReadCrystalInfo(jsonRecv);
 
-		AccountInfo info = Singleton<AccountInfo>.instance;
-		for (int slot = 0; slot < info.Kabbalah.maxSlotCount; slot++)
+		for (int slot = 0; slot < Singleton<AccountInfo>.instance.Kabbalah.maxSlotCount; slot++)
 		{
 			if ((resetSlot & (1 << (slot & 0x1f))) == 0)
 				continue;
 
-			Dictionary<int, int> skills = info.Kabbalah.SelectKabbalahDictionary(slot);
+			Dictionary<int, int> skills = Singleton<AccountInfo>.instance.Kabbalah.SelectKabbalahDictionary(slot);
 			if (skills != null)
 				skills.Clear();
 
-			if (info.account.UsedArenaPoint != null && slot < info.account.UsedArenaPoint.Length)
-				info.account.UsedArenaPoint[slot] = 0;
+			if (Singleton<AccountInfo>.instance.account.UsedArenaPoint != null && slot < Singleton<AccountInfo>.instance.account.UsedArenaPoint.Length)
+				Singleton<AccountInfo>.instance.account.UsedArenaPoint[slot] = 0;
 		}
-		info.Kabbalah.KabbalahStat = null;
+		Singleton<AccountInfo>.instance.Kabbalah.KabbalahStat = null;
 
 		if (netCallback != null)
 			netCallback((ErrorCode)result);

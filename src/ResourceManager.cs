@@ -602,7 +602,11 @@ public class ResourceManager : Singleton<ResourceManager>
     /// <summary>The equipment combine row for that many materials, null when so many can't be combined.</summary>
     public ResItemCombine GetResItemCombine(int itemCount)
     {
-        foreach (ResItemCombine r in Arr(itemData != null ? itemData.itemCombineData : null))
+        if (itemData == null)
+        {
+            return null;
+        }
+        foreach (ResItemCombine r in Arr(itemData.itemCombineData))
         {
             if (r.itemCount == itemCount)
             {
