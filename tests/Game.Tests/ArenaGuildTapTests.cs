@@ -100,6 +100,74 @@ public class ArenaGuildTapTests
 	}
 
 	[Fact]
+	public void GuildWar_TheStatusTableButtonTheSecondGuildsTabAndClose_ShowItsRecords()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc);
+		mc.PopUIStack();
+		Frames(30);
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		UIGuildWar war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+
+		Tap(war, "BtStatusTable", 10);
+		Popup_GuildWarStatusTable table = Popup_GuildWarStatusTable.instance;
+		Assert.True(table.gameObject.activeSelf);
+		Assert.Contains("Popup_GuildWarStatusTable(Clone)/Row0/uiCrest/LbName: Night Watch", Screen());
+		Tap(table, "simpleTabs/Tab1", 5);
+		Assert.Equal(1, table.simpleTabs.CurrentTab);
+		Assert.Contains("Popup_GuildWarStatusTable(Clone)/Row0/uiCrest/LbName: Local Guild", Screen());
+		Assert.Contains("Popup_GuildWarStatusTable(Clone)/uiTotal/LbDefenceStar: 1", Screen());
+		Tap(table, "BtClose", 5);
+		Assert.False(table.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void GuildWar_TheRewardButtonThenTheLastWeekTab_ShowBothRankings()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc);
+		mc.PopUIStack();
+		Frames(30);
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		UIGuildWar war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+
+		Tap(war, "BtReward");
+		Popup_GuildWarRank rank = Popup_GuildWarRank.instance;
+		Assert.True(rank.gameObject.activeSelf);
+		Assert.Contains("Popup_GuildWarRank(Clone)/LbRankScore: Score 120", Screen());
+		Tap(rank, "Tabs/TabTotal");
+		string screen = Screen();
+		Assert.Contains("Popup_GuildWarRank(Clone)/LbRankScore: Score 300", screen);
+		Assert.Contains("RankWrap/Item0/LbGuildName: Night Watch", screen);
+	}
+
+	[Fact]
+	public void GuildRaid_TheMemberRankListsChoice_LoadsTheAllTimeScores()
+	{
+		using (new Account("guildrequests"))
+		{
+			MainLobbyController mc = Lobby();
+			MakeGuild(mc);
+			mc.PopUIStack();
+			Frames(30);
+			mc.lobby.OnClick_GuildRaid();
+			Frames(60);
+			UIGuildRaidMng raid = (UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID);
+			Tap(raid, "Tabs/TabUserRank");
+
+			string log = Logged(() =>
+			{
+				Tap(raid, "UserRankPage/multyButton/MainButton", 10);
+				Tap(raid, "UserRankPage/multyButton/Buttons0");
+			});
+			Assert.Contains("http " + PacketCode.COMM_PROTOCOL_LOADGUILDRAID_CUMULATIVE + " ", log);
+			Assert.Contains("UserRankPage/WrapContent/user_000/LbRaidScore: Stack guild raid score: 800", Screen());
+		}
+	}
+
+	[Fact]
 	public void ArenaCup_TheBanPopupsCloseButtonClosesIt()
 	{
 		MainLobbyController mc = Lobby();
@@ -137,5 +205,28 @@ public class ArenaGuildTapTests
 		Frames(60, () => PopupMessagebox.IsInstantiate() && PopupMessagebox.instance.gameObject.activeSelf);
 		Assert.Equal(Localization.Get(LocKeys.Wiki_ReportComplete), Message());
 		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
+	}
+
+	[Fact]
+	public void HeroWiki_TheBoardsNextPageButton_LoadsThePlayersOwnPost()
+	{
+		// The wiki pages' account: eleven posts, the player's own alone on page 2.
+		using (new Account("wikipages"))
+		{
+			MainLobbyController mc = Lobby();
+			mc.OpenMenu(eUI.UI_HERO);
+			Frames(30);
+			UIHeroMngMain heroes = (UIHeroMngMain)mc.GetUI(eUI.UI_HERO);
+			Tap(heroes, "CommunityGroup/BtAnalysis");
+			Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
+			Tap(analysis, "tabs/TabBoard");
+			Frames(300, () => analysis.UIWikiList.GetComponentInChildren<UIWikiItem>() != null);
+
+			Tap(analysis, "UIWikiList/NextButton");
+			Frames(300, () => !analysis.transform.Find("UIWikiList/WikiItemParents/UIWikiItem1").gameObject.activeSelf);
+			Assert.Equal(2, Singleton<WikiInfo>.instance.currentPage);
+			Assert.Contains("UIWikiList/WikiItemParents/UIWikiItem0/LbContents: Keep him in the middle.", Screen());
+			Assert.False(analysis.transform.Find("UIWikiList/NextButton").gameObject.activeSelf);
+		}
 	}
 }
