@@ -462,6 +462,8 @@ class NetWork_SelectWorld : NetWork_Base
         JSONObject jArenaCupTimeList = jsonRecv.GetField(packet_string.winnerscup_time);
         if (jArenaCupTimeList != null)
         {
+            // The cup's round times come while the cup is on: the lobby shows its button.
+            Singleton<AccountInfo>.instance.isShowArenaCup = jArenaCupTimeList.Count > 0;
             for (int i = 0; i < jArenaCupTimeList.Count; ++i)
             {
                 int round = 0;

@@ -100,6 +100,15 @@ public class ArenaGuildTapTests
 	}
 
 	[Fact]
+	public void ArenaCup_TheLobbysCupButtonShowsWhileTheLogInReplyCarriesTheCupsRounds_AndOpensTheCup()
+	{
+		MainLobbyController mc = Lobby();   // the log-in reply carries the cup's round times
+		Tap(mc.lobby, "BtArenaCup", 60);
+		Assert.Equal(eUI.UI_ARENA_CUP, MainLobbyController.GetCurrentUI());
+		Assert.Equal(ArenaCupInfo.ERoundState.RoundOf16, Singleton<ArenaCupDatas>.instance.eCurRoundState);
+	}
+
+	[Fact]
 	public void ArenaCup_TheBanPopupsCloseButtonClosesIt()
 	{
 		MainLobbyController mc = Lobby();
