@@ -1,31 +1,19 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using PD.Common;
 using UnityEngine;
 using Xunit;
 using static GameHost;
 
 /// <summary>
-/// The arena cup's round and banned heroes as the round reply gives them (the cup account of
-/// stubs/GameServer/replies-cup); the requests checked as the server stand-in logs them.
+/// The arena cup (job 12) from the lobby's button: the fight against a group's player, its round and banned heroes as the
+/// round reply gives them (the cup account of stubs/GameServer/replies-cup); the requests checked as the server stand-in logs them.
 /// </summary>
 public class ArenaCupRoundTests
 {
-	/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
-	sealed class Account : IDisposable
-	{
-		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
-		readonly object old = replies.GetValue(null);
-		public Account(string name) { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-" + name)); }
-		public void Dispose() { replies.SetValue(null, old); }
-	}
-
 	[Fact]
-	public void ArenaCup_TheFightCarriesTheRoundOfTheReply_AndThisWeeksBannedHeroIsRefused()
+	public void ArenaCup_TheFightCarriesTheRoundOfTheReplyAndOpensTheCupPartyAgainstTheTarget_AndThisWeeksBannedHeroIsRefused()
 	{
-		using (new Account("cup"))
+		using (new Replies("cup"))
 		{
 			MainLobbyController mc = Lobby();
 			Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));   // the cup account: hero 8 is banned this week
@@ -39,6 +27,11 @@ public class ArenaCupRoundTests
 			});
 			Assert.Equal(16, (int)Sent(log, PacketCode.COMM_PROTOCOL_WINNERSCUP_SELECT_TARGET)["round"]);
 			Assert.Equal(eUI.UI_ARENA_CUP_PARTY, MainLobbyController.GetCurrentUI());
+			Assert.Equal(eBattleMode.ARENACUP, SceneController.Mode);
+			EnemyPartyInfo enemy = Singleton<AccountInfo>.instance.EnemyParty;
+			Assert.Equal(2001, enemy.UserSeq);
+			Assert.Equal(201, enemy.HeroSeq[0]);
+			Assert.True(enemy.HeroIsBot[6]);
 
 			UIHeroInfo banned = UnityEngine.Object.FindObjectsOfType<UIHeroInfo>().First(h => h.gameObject.activeInHierarchy && h.hInfo != null && h.hInfo.uid == 8);
 			banned.gameObject.SendMessage("OnClick");

@@ -84,9 +84,15 @@ public class ArenaGuildScreensTests
 	}
 
 	[Fact]
-	public void ArenaCup_RewardAndLeaguePopups_ShowTheRepliedTiersAndLoadTheChosenLeague()
+	public void ArenaCup_TheBanPopupsCloseButtonClosesIt_RewardAndLeaguePopupsShowTheRepliedTiersAndLoadTheChosenLeague()
 	{
 		UIArenaCupMng cup = Cup(Lobby());
+		Click(cup, "BtBanHero");
+		Popup_ArenaCupBanHero ban = Popup_ArenaCupBanHero.instance;
+		Assert.True(ban.gameObject.activeSelf);
+		Click(ban, "BtClose");
+		Assert.False(ban.gameObject.activeSelf);
+
 		cup.OnClick_Reward();
 		Frames(10);
 		Assert.Equal("500", Popup_ArenaCupReward.instance.LbAreanPoint[0].text);
@@ -132,27 +138,6 @@ public class ArenaGuildScreensTests
 		refresh.OnClick_Paid();
 		Frames(30);
 		Assert.False(refresh.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void Arena_TheBattleOpensWithTheVersusIntro()
-	{
-		MainLobbyController mc = Lobby();
-		UIArenaMng arena = Arena(mc);
-		arena.Tabs.OnClickTabs(arena.Tabs.TabSprites[(int)UIArenaMng.eArenaTab.Battle].gameObject);
-		Frames(60);
-		Object.FindObjectsOfType<UIArenaList_NormalBattle>().First(r => r.gameObject.activeInHierarchy).OnClick_Battle();
-		Frames(60);
-		AccountInfo account = Singleton<AccountInfo>.instance;
-		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
-		((UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY)).OnClick_BattleStart();
-		Frames(5);
-		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
-		Frames(600, () => Object.FindObjectOfType<UIArenaVS>() is UIArenaVS v && v.gameObject.activeSelf);
-		UIArenaVS vs = Object.FindObjectOfType<UIArenaVS>();
-		Assert.Equal("Lv.1 Guest", vs.LbLeftName.text);
-		Assert.Equal("Lv.5 Rival", vs.LbRightName.text);
-		Assert.Equal(1, vs.TrRightPos.childCount);   // the opponent leader's model
 	}
 
 	[Fact]

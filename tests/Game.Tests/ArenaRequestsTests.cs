@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,15 +12,6 @@ using static GameHost;
 /// </summary>
 public class ArenaRequestsTests
 {
-	/// <summary>The server stand-in answers from stubs/GameServer/replies-arenarequests until disposed.</summary>
-	sealed class Account : IDisposable
-	{
-		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
-		readonly object old = replies.GetValue(null);
-		public Account() { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-arenarequests")); }
-		public void Dispose() { replies.SetValue(null, old); }
-	}
-
 	// The lobby after log-in: the account's heroes and defence party loaded, the lobby scene loaded.
 	static MainLobbyController Lobby()
 	{
@@ -67,7 +55,7 @@ public class ArenaRequestsTests
 	[Fact]
 	public void RankTab_TopRowsOfferVisits_FriendRowsAFriendlyBattleStartedAsSuch()
 	{
-		using var server = new Account();
+		using var server = new Replies("arenarequests");
 		MainLobbyController mc = Lobby();
 		UIArenaMng arena = Arena(mc, UIArenaMng.eArenaTab.Rank);
 		UIArenaList_Rank top = Shown<UIArenaList_Rank>();
@@ -110,7 +98,7 @@ public class ArenaRequestsTests
 	[Fact]
 	public void Instructor_TheRowBuildsTheNpcPartyAndTheStartNamesItsLevel()
 	{
-		using var server = new Account();
+		using var server = new Replies("arenarequests");
 		MainLobbyController mc = Lobby();
 		UIArenaMng arena = Arena(mc, UIArenaMng.eArenaTab.Battle);
 		arena.BattleTab.Tabs.ForceClickTab((int)UIArena_Battle.eArenaBattleTab.Instructor);
@@ -143,7 +131,7 @@ public class ArenaRequestsTests
 	[Fact]
 	public void DefenceParty_ANotFullPartyIsRefused_AFullOneIsSavedAndItsHeroesHeld()
 	{
-		using var server = new Account();
+		using var server = new Replies("arenarequests");
 		MainLobbyController mc = Lobby();
 		UIArenaMng arena = Arena(mc, UIArenaMng.eArenaTab.MyLeage);
 		arena.MyLeagueTab.OnClick_DefenceParty();
@@ -188,7 +176,7 @@ public class ArenaRequestsTests
 	[Fact]
 	public void ArenaCup_OnceTheCupIsWonALeagueShowsItsTotalResult()
 	{
-		using var server = new Account();
+		using var server = new Replies("arenarequests");
 		MainLobbyController mc = Lobby();
 		mc.lobby.OnClick_ArenaCup();
 		Frames(60);
@@ -236,21 +224,37 @@ public class ArenaRequestsTests
 		Assert.False(analysis.UIStatistics.GoNoData.activeSelf);
 	}
 
-	[Fact]
-	public void WikiReport_WithoutAReasonNothingIsSent_WithOneThePostIsReported()
+	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends.
+	static void Click(Component c, string path)
 	{
-		UIWikiItem post = Posts(Analysis())[0];
+		GameObject go = c.transform.Find(path).gameObject;
+		Assert.True(go.activeInHierarchy, path);
+		go.SendMessage("OnClick");
+	}
+
+	[Fact]
+	public void WikiReport_TheAnalysisButtonTheBoardTabAndAPostsReportButton_WithoutAReasonNothingIsSent_WithOneThePostIsReported()
+	{
+		MainLobbyController mc = Lobby();
+		mc.OpenMenu(eUI.UI_HERO);
+		Frames(30);
+		Click(mc.GetUI(eUI.UI_HERO), "CommunityGroup/BtAnalysis");
+		Frames(30);
+		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
+		Click(analysis, "tabs/TabBoard");
+		Frames(300, () => Shown<UIWikiItem>() != null);
+		UIWikiItem post = analysis.UIWikiList.GetComponentInChildren<UIWikiItem>();
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-		post.OnClickReport();
+		Click(post, "BtReport");
 		Popup_WikiReport report = Popup_WikiReport.instance;
 		Assert.True(report.gameObject.activeSelf);
-		report.OnClick_Confirm();
+		Click(report, "BtConfirm");
 		Assert.False(report.gameObject.activeSelf);
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 
-		post.OnClickReport();
+		Click(post, "BtReport");
 		report.ToogleList[1].SendMessage("OnClick");
-		report.OnClick_Confirm();
+		Click(report, "BtConfirm");
 		Frames(60, () => PopupMessagebox.IsInstantiate() && PopupMessagebox.instance.gameObject.activeSelf);
 		Assert.Equal(Localization.Get(LocKeys.Wiki_ReportComplete), Message());
 		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
@@ -259,7 +263,7 @@ public class ArenaRequestsTests
 	[Fact]
 	public void WikiDelete_OnlyTheOwnPostIsDeleted_TheReplyIsThePageLeft()
 	{
-		using var server = new Account();
+		using var server = new Replies("arenarequests");
 		UIWikiItem[] posts = Posts(Analysis());
 		Assert.True(posts[0].BtDelete.gameObject.activeSelf);    // the player's own post
 		Assert.False(posts[1].BtDelete.gameObject.activeSelf);
@@ -276,7 +280,7 @@ public class ArenaRequestsTests
 	[Fact]
 	public void WikiAnswerDelete_EmptyingTheLastPageStepsBackAPage()
 	{
-		using var server = new Account();
+		using var server = new Replies("arenarequests");
 		UIWikiItem post = Posts(Analysis())[1];
 		post.OnClickComment();
 		Frames(300, () => Shown<UICommentItem>() != null);

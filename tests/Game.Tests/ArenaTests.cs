@@ -33,9 +33,9 @@ public class ArenaTests
 	}
 
 	[Fact]
-	public void Arena_LeagueOpponentsPartyAndStart()
+	public void Arena_LeagueOpponentsTappedPartyAndStart_TheBattleOpensWithTheVersusIntro()
 	{
-		MainLobbyController mc = Lobby();
+		MainLobbyController mc = GameHost.Lobby();
 		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD));
 		UIArenaMng.eLastTab = UIArenaMng.eArenaTab.MyLeage;
 		mc.OpenMenu(eUI.UI_ARENA);
@@ -45,12 +45,14 @@ public class ArenaTests
 		Assert.Equal("3", arena.MyLeagueTab.LbMyRank.text);
 		Assert.Equal(3, Singleton<AccountInfo>.instance.Arena.ListLeagueRanking.Count);
 
-		ClickTab(arena.Tabs, (int)UIArenaMng.eArenaTab.Battle);
-		ClickTab(arena.BattleTab.Tabs, (int)UIArena_Battle.eArenaBattleTab.Normal);
+		// The battle tab and the opponent's battle button, tapped where the layout puts them.
+		arena.transform.Find("Tabs/TabBattle").gameObject.SendMessage("OnClick");
+		Frames(60);
+		Assert.Equal((int)UIArenaMng.eArenaTab.Battle, arena.Tabs.CurrentTab);
 		UIArenaList_NormalBattle row = Active<UIArenaList_NormalBattle>();
 		Assert.Equal("Lv.5 Rival", row.LbName.text);
 
-		row.OnClick_Battle();
+		row.transform.Find("GoBattle").gameObject.SendMessage("OnClick");
 		Frames(60);
 		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
 		Assert.Equal(eBattleMode.ARENA, SceneController.Mode);
@@ -65,6 +67,12 @@ public class ArenaTests
 		Frames(60, () => LoadingController.LoadMapInfo != null && LoadingController.LoadMapInfo.Index == 9001);
 		Assert.Equal(9, account.account.BattleStone);
 		Assert.Equal(9001, LoadingController.LoadMapInfo.Index);
+
+		Frames(600, () => UnityEngine.Object.FindObjectOfType<UIArenaVS>() is UIArenaVS v && v.gameObject.activeSelf);
+		UIArenaVS vs = UnityEngine.Object.FindObjectOfType<UIArenaVS>();
+		Assert.Equal("Lv.1 Guest", vs.LbLeftName.text);
+		Assert.Equal("Lv.5 Rival", vs.LbRightName.text);
+		Assert.Equal(1, vs.TrRightPos.childCount);   // the opponent leader's model
 	}
 
 	[Fact]
@@ -81,28 +89,6 @@ public class ArenaTests
 		Assert.Equal(UIArenaMng.eArenaTab.MyLeage, UIArenaMng.eLastTab);
 		Assert.True(arena.MyLeagueTab.gameObject.activeSelf);
 		Assert.False(arena.BattleTab.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void ArenaCup_GroupListed_FightOpensTheCupPartyAgainstTheTarget()
-	{
-		MainLobbyController mc = Lobby();
-		mc.OpenMenu(eUI.UI_ARENA_CUP);
-		Frames(60);
-		ArenaCupDatas cup = Singleton<ArenaCupDatas>.instance;
-		Assert.Equal(ArenaCupInfo.ERoundState.RoundOf16, cup.eCurRoundState);
-		UIArenaCupUserItem[] rows = UnityEngine.Object.FindObjectsOfType<UIArenaCupUserItem>().Where(r => r.gameObject.activeInHierarchy).ToArray();
-		Assert.Equal(2, rows.Length);
-
-		UIArenaCupUserItem rival = rows.First(r => r.GetComponentsInChildren<UILabel>().Any(l => l.text == "Rival"));
-		rival.OnClick_Fight();
-		Frames(60);
-		Assert.Equal(eUI.UI_ARENA_CUP_PARTY, MainLobbyController.GetCurrentUI());
-		Assert.Equal(eBattleMode.ARENACUP, SceneController.Mode);
-		EnemyPartyInfo enemy = Singleton<AccountInfo>.instance.EnemyParty;
-		Assert.Equal(2001, enemy.UserSeq);
-		Assert.Equal(201, enemy.HeroSeq[0]);
-		Assert.True(enemy.HeroIsBot[6]);
 	}
 
 	static void LoadEventMaps(string start, string end)

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using PD.Common;
 using Xunit;
@@ -10,19 +8,10 @@ using static GameHost;
 /// <summary>
 /// Popups of the world map (star reward, instant clear and its summed result), the star dungeons (drop info,
 /// the hero dungeon's rounds), the battle (pause, auto skills), the laboratory's hero research result and the
-/// treasure shop's slot expansion, each opened as its caller opens it against the server stand-in (in-process).
+/// treasure shop's slot expansion and paid refresh, each opened as its caller opens it against the server stand-in (in-process).
 /// </summary>
 public class BattlePopupTests
 {
-	/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
-	sealed class Account : IDisposable
-	{
-		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
-		readonly object old = replies.GetValue(null);
-		public Account(string name) { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-" + name)); }
-		public void Dispose() { replies.SetValue(null, old); }
-	}
-
 	// The lobby after the default account's log-in (its select-world data), then the menu as its button opens it.
 	static T Open<T>(eUI ui) where T : MonoBehaviour
 	{
@@ -171,7 +160,7 @@ public class BattlePopupTests
 	[Fact]
 	public void LabHeroResearch_ResultPopupShowsTheTargetAtItsNewGrade()
 	{
-		using (new Account("lab"))
+		using (new Replies("lab"))
 		{
 			UILaboratory lab = Open<UILaboratory>(eUI.UI_LABORATORY);
 			Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));   // hero 1 (grade 1, level cap), hero 2 (grade 1)
@@ -235,6 +224,23 @@ public class BattlePopupTests
 		shop.GetComponentsInChildren<TreasureShopItem>().First(i => i.SpLock.gameObject.activeSelf).SendMessage("OnClick");
 		Assert.False(Sends(Popup_TreasureShopSlot_Buy.instance.OnClick_Buy));
 		Assert.Equal(Localization.Get(LocKeys.Msg_LowGold), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
+	}
+
+	[Fact]
+	public void TreasureShopRefresh_ConsumeBoxRefusesWhenCrystalsAreShort()
+	{
+		UITreasureShop shop = Open<UITreasureShop>(eUI.UI_TREASURE_SHOP);
+		Frames(60);
+		AccountInfo.instance.account.Crystal_Total = 19;   // the refresh costs 20
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+
+		shop.OnClick_Refresh();
+		Assert.Equal("20", PopupMessagebox_Consume.instance.LbCost.text);
+		PopupMessagebox_Consume.instance.OnClick_Confirm();
+		Frames(2);
+
+		Assert.Equal(Localization.Get(LocKeys.Msg_LowCrystal), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 	#endregion
 }

@@ -5,7 +5,9 @@ using PD.Common;
 using Xunit;
 using static GameHost;
 
-/// <summary>Battles tapped as a player taps them: the stage list's difficulty, the party screen's start, the result window's buttons.</summary>
+/// <summary>Battles tapped as a player taps them: the stage list's difficulty, the party screen's start (refused without a
+/// hero), the battle (the loading scene fetches the server's battle calculation, both sides fight until one falls), the
+/// result window's buttons.</summary>
 public class BattleTapsTests
 {
 	static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
@@ -44,7 +46,7 @@ public class BattleTapsTests
 	}
 
 	[Fact]
-	public void GuildRaid_TownTapped_SendsTheRaidEndAndLeaves()
+	public void GuildRaid_TheBossStartsWithTheHealthTheStartReplyLeaves_TownTappedSendsTheRaidEndAndLeaves()
 	{
 		MainLobbyController mc = Lobby();
 		MakeGuild(mc);
@@ -54,6 +56,8 @@ public class BattleTapsTests
 		Click("MainLobby/ScreenRoot/UIGuildRaidMng(Clone)/MainPage/BtBattleStart");
 		Frames(30);
 		Fight<UIResultWindow_Raid>("ButtonGrid/BtTown");
+		Assert.Equal(eBattleMode.GUILDRAID, SceneController.Mode);
+		Assert.Equal(100000, ((GameController_Raid)GameController.gc).StartHP);
 
 		string battle = SceneManager.GetActiveScene().name;
 		Assert.Equal(ErrorCode.SUCCESS, Tap(() => Click("UIBattleMain(Clone)/AnchorCenter/UIResultWindow_Raid(Clone)/ButtonGrid/BtTown"), PacketCode.COMM_PROTOCOL_GUILDRAID_END));
@@ -62,7 +66,7 @@ public class BattleTapsTests
 	}
 
 	[Fact]
-	public void StoryResult_ShowsEachHerosExperience_RetryStartsTheStageAgain()
+	public void StoryStage_EnemiesFall_TheEndReplyReachesTheAccount_TheResultShowsEachHerosExperience_RetryStartsTheStageAgain()
 	{
 		MainLobbyController mc = Lobby();
 		Singleton<AccountInfo>.instance.account.GameKey = 30;
@@ -70,10 +74,36 @@ public class BattleTapsTests
 		Frames(60);
 		Fight<UIResultWindow>("BottomButtons/BtStage_Retry");
 
+		// The loading scene fetched the server's battle calculation; both sides spawned and fought until the enemies fell.
+		Assert.NotNull(CalculateGameManager.instance.GetCalculateGame());
+		Unit[] units = Enumerable.Range(0, GameController.gc.GetUnitNum()).Select(GameController.gc.GetUnit).ToArray();   // the fallen hide a while after
+		Assert.Equal(2, units.Count(u => u.GetTeamIndex() == 1));
+		Assert.All(units.Where(u => u.GetTeamIndex() == 1), u => Assert.True(u.isDied));
+		Assert.Contains(units, u => u.GetTeamIndex() == 0 && !u.isDied);
+		Assert.Equal(10400, Singleton<AccountInfo>.instance.account.Gold);   // the end reply's now_gold
 		string screen = Screen();
 		Assert.Contains("UIResultWindow(Clone)/ResultUnits/heroGrid/Hero0/Exp/Label: 50%", screen);
 		Assert.Contains("UIResultWindow(Clone)/ResultUnits/heroGrid/Hero0/LbLevel: Lv1", screen);
 		Assert.Equal(ErrorCode.SUCCESS, Tap(() => Click("UIBattleMain(Clone)/AnchorCenter/UIResultWindow(Clone)/BottomButtons/BtStage_Retry"), PacketCode.COMM_PROTOCOL_STORYMODE_START));
 		Assert.Equal(1001, SceneController.MapInfo.Index);
+	}
+
+	[Fact]
+	public void StoryStart_RefusedWithNoHeroInTheParty()
+	{
+		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
+		MainLobbyController.StackOpenUI.Clear();
+		MainLobbyController mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
+		Frames(5);
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		account.account.GameKey = 30;
+		mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(1001), eBattleMode.STORY);
+		Frames(60);
+		account.PartyManager.party.ClearPartySlot();
+		UIPartyMng_Normal screen = (UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY);
+		screen.OnClick_BattleStart();
+		Frames(5);
+		Assert.Equal(Localization.Get(LocKeys.Msg_EmptyPartySlot), Singleton_AssetUI<PopupMessagebox>.instance.LbDesc.text);
+		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());   // no start request: the screen stays
 	}
 }

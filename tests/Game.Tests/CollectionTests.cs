@@ -122,24 +122,6 @@ public class CollectionTests
 		analysis.ClosePopup();
 	}
 
-	// #10 pictorial book
-	[Fact]
-	public void PictorialBook_BirthGradeOpensTheListOfItsHeroes()
-	{
-		UIPictorialBook book = Open<UIPictorialBook>(eUI.UI_PICTORIAL_BOOK);
-		Frames(5);
-		Assert.True(Active(book, "GmBirthGradeSelect"));
-
-		// Birth grade 3 (the ten-millions digit of the hero index, HeroInfo.GetHeroBirthGrade): heroes 130001001 and 130001002.
-		book.OnClickHeroBirthGrade(book.transform.Find("BtGrade3").gameObject);
-		Frames(60, () => Active(book, "GmPictoralBookList"));
-
-		Assert.False(Active(book, "GmBirthGradeSelect"));
-		// The first row heads the heroes of the first race (Alliance) of the first constellation.
-		Assert.True(Active(book, "UIPictorialBookList/WrapContent/Row0"));
-		Assert.Equal(Localization.Get(ButtonRace.GetRaceNameKey(ResCreature.eRace.Alliance)), Text(book, "UIPictorialBookList/WrapContent/Row0/RaceType"));
-	}
-
 	// #22 friends
 	[Fact]
 	public void Friends_ListShowsTheFriendsAndSendsHeartsToAll()
@@ -148,14 +130,27 @@ public class CollectionTests
 		Frames(5);
 		Assert.Equal("Friend (01/30)", Text(screen, "FriendGame/LbFriendCount"));
 
-		ErrorCode got = ErrorCode.Network_Fail;
-		screen.FriendGame.OnClick_SendHeartAll();
-		NetWork_Base heart = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_SEND_HEART_FRIEND);
-		NetworkDelegate screens = heart.netCallback;
-		heart.netCallback = c => { got = c; screens(c); };
-		WaitFor(() => got != ErrorCode.Network_Fail);
+		Assert.Equal(ErrorCode.SUCCESS, Tap(screen.FriendGame.OnClick_SendHeartAll, PacketCode.COMM_PROTOCOL_SEND_HEART_FRIEND));
+	}
 
-		Assert.Equal(ErrorCode.SUCCESS, got);
+	// #10 pictorial book: its hero rows, filed by the birth grade digit of the hero index
+	[Fact]
+	public void PictorialBook_BirthGradePageListsItsHeroRowsUnderTheChosenConstellation()
+	{
+		UIPictorialBook book = Open<UIPictorialBook>(eUI.UI_PICTORIAL_BOOK);
+		Frames(5);
+
+		// Hero 140001003: birth grade 4 (ten-millions digit), the third constellation (Snake).
+		book.OnClickHeroBirthGrade(book.transform.Find("BtGrade4").gameObject);
+		Frames(60, () => Active(book, "GmPictoralBookList"));
+		book.ConstellationTabs.ForceClickTab(2);
+		Frames(5);
+
+		Transform row = book.transform.Find("UIPictorialBookList/WrapContent/Row1");
+		Assert.True(row.gameObject.activeSelf);
+		Assert.Equal(ResourceManager.instance.GetResCreature(140001003).IconName, row.Find("Hero0/SpUnitIcon").GetComponent<UISprite>().spriteName);
+		Assert.False(row.Find("Hero1").gameObject.activeSelf);
+		Assert.Equal(ResourceManager.instance.GetResCreature(140001003).Name, book.LbHeroName.text);   // the list selects its first hero
 	}
 
 	[Fact]

@@ -69,7 +69,7 @@ public class DragJobsTests
 	}
 
 	[Fact]
-	public void GuildWarBattle_HeroesDraggedOntoTheField_FightUntilASideFalls_ThenTheEndReplyShows()
+	public void GuildWarBattle_TheDefendersLeaderStandsOnTheField_HeroesDraggedOntoIt_FightUntilASideFalls_ThenTheEndReplyShows()
 	{
 		MainLobbyController mc = GuildLobby();
 		mc.lobby.OnClick_GuildWar();
@@ -88,6 +88,8 @@ public class DragJobsTests
 		Frames(30 * 60, () => GameController.gc is GameController_GuildWar g && g.battleState == GameController.BattleState.BattleBegin);
 		var gc = (GameController_GuildWar)GameController.gc;
 		Assert.Equal(2, gc.MySummonReady.Count);   // only the first hero starts on the field
+		Assert.True(gc.EnemyHeros[0].isSpawn);   // the defenders' leader stands on the field, the rest wait
+		Assert.All(gc.EnemyHeros.Skip(1), u => Assert.False(u.isSpawn));
 
 		// Each time the mana fills the first slot, its hero is dragged out onto the field in front of the enemy.
 		string log = Logged(() =>

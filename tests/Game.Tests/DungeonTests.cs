@@ -38,7 +38,7 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void StarDungeon_ListsTheChosenDaysDungeonsAndStartsItsParty()
+	public void StarDungeon_ListsTheChosenDaysDungeonsAndStartsItsParty_WhoseStartNeedsAHeroDungeonTicket()
 	{
 		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
 		Frames(200, () => ui.IsEnableStarDungeon(0) && ui.Tabs.CurrentTab == 0);
@@ -56,17 +56,7 @@ public class DungeonTests
 		hero.OnClick_Start();
 		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
 		Assert.Equal(eBattleMode.STAR_HERO_DUNGEON, SceneController.Mode);
-	}
 
-	[Fact]
-	public void StarDungeon_HeroDungeonStartNeedsAHeroDungeonTicket()
-	{
-		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
-		Frames(200, () => ui.IsEnableStarDungeon(0) && ui.Tabs.CurrentTab == 0);
-		ClickWith(ui.BtConstellation[2], ui.OnClick_Constellation);   // a day: the lists are per day
-		ui.Tabs.ForceClickTab(1);
-		Frames(100, () => ui.Table.GetComponentInChildren<UIHeroDGItem>() != null);
-		ui.Table.GetComponentInChildren<UIHeroDGItem>().OnClick_Start();   // the party screen for map 3001
 		Frames(5);
 		UIPartyMng_Normal party = (UIPartyMng_Normal)MainLobbyController.mc.GetUI(eUI.UI_PARTY);
 		Assert.Equal(3001, SceneController.MapInfo.Index);
@@ -89,31 +79,11 @@ public class DungeonTests
 		Assert.Equal(99, ui.Tabs.CurrentTab);   // no list shown
 	}
 
-	[Fact]
-	public void TreasureHouse_ShowsAGatePerTrackWithTheRepliedFloors()
-	{
-		UITreasureHouse ui = OpenTreasureHouse();
-		UITreasureGate[] gates = ui.GateGrid.GetComponentsInChildren<UITreasureGate>();
-		Assert.Equal(ResourceManager.instance.treasureMaps.Length, gates.Length);
-		Assert.Equal(new[] { 1, 1, 1, 1 }, AccountInfo.instance.stage.treasureStage);
-		Assert.All(gates, g => Assert.False(string.IsNullOrEmpty(g.LbTimer.text)));   // each track's next reset
-	}
-
-	[Fact]
-	public void Laboratory_ListsTheResourcesToResearch()
-	{
-		UILaboratory ui = Open<UILaboratory>(eUI.UI_LABORATORY);
-		Frames(200, () => ui.GetComponentsInChildren<UILab_Resource>().Length > 0 && ui.GetComponentInChildren<UILab_Resource>().LbItemName.text.Length > 0);
-		string screen = Screen(ui);
-		Assert.Contains(ResourceManager.instance.GetResItem(1).Name, screen);
-		Assert.Contains(ResourceManager.instance.GetResItem(2).Name, screen);
-	}
-
 	// The account's heroes as the log-in loads them (the server stand-in's reply).
 	static void LoadHeroes() { Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO)); }
 
 	[Fact]
-	public void DeathKnight_ShowsTheLinesDeathKnightAndEnchantsTheOwnedHero()
+	public void DeathKnight_ShowsTheLinesDeathKnightAndEnchantsTheOwnedHero_ThenTheNextStepShowsItsPrice()
 	{
 		LoadHeroes();
 		// Plus a grade-3 hero of the birth-grade-3 group that the growth price consumes (index 3xxxxxxx).
@@ -138,6 +108,10 @@ public class DungeonTests
 		Assert.Equal(ErrorCode.SUCCESS, Tap(box.OnClick_Confirm, PacketCode.COMM_PROTOCOL_ENCHANT_DEATHKNIGHT));
 		Assert.Equal(2, AccountInfo.instance.Heroes[1].DeathKnightLevel);   // the reply's floor
 		Assert.Equal(5000, AccountInfo.instance.account.Gold);
+
+		Frames(70);   // the 2 s effect, then the next step
+		Assert.Contains("LbCurDeathKnightLevel: +2", Screen(ui.transform.Find("uiDeathKnightControl/uiEnchant")));
+		Assert.Contains("LbCount: (5000/5000)", Screen(ui.transform.Find("uiDeathKnightControl/uiEnchant/uiLevelInfo/Price2")));   // step 3's gold against the reply's
 	}
 
 	[Fact]
@@ -171,9 +145,17 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void Treasure_WorldMapShowsTheTracksMapsAndEntersTheCurrentOneThroughTheParty()
+	public void TreasureHouse_ShowsAGatePerTrackWithTheRepliedFloors_ItsWorldMapShowsTheTracksMapsAndEntersTheCurrentOneThroughTheParty()
 	{
-		UITreasure_WorldMap map = OpenTreasureTrack(1);
+		UITreasureHouse house = OpenTreasureHouse();
+		UITreasureGate[] gates = house.GateGrid.GetComponentsInChildren<UITreasureGate>();
+		Assert.Equal(ResourceManager.instance.treasureMaps.Length, gates.Length);
+		Assert.Equal(new[] { 1, 1, 1, 1 }, AccountInfo.instance.stage.treasureStage);
+		Assert.All(gates, g => Assert.False(string.IsNullOrEmpty(g.LbTimer.text)));   // each track's next reset
+
+		gates[1].OnClick_Enter();
+		Frames(30);
+		UITreasure_WorldMap map = house.WorldMap;
 		Assert.True(map.gameObject.activeInHierarchy);
 		Assert.Equal(Localization.Get("Race_Nature"), map.LbTitle.text);
 		Assert.Equal(ResourceManager.instance.treasureMaps[1].Datas[0].Name, map.MapItems_0[0].LbMapName.text);
@@ -267,33 +249,5 @@ public class DungeonTests
 		gold.OnClickResearch();
 		Assert.Equal(0, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).iCostCount);
 		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
-	}
-
-	// The hero dungeon's rounds move no unit: the party holds its start points, the round's enemies
-	// come in within sight, and the last round's clear sends the end request (map 3001's scene).
-	[Fact]
-	public void HeroDungeon_PartyHoldsItsStartAndTheRoundsClearSendsTheEndRequest()
-	{
-		VersionChecker vc = Singleton<VersionChecker>.instance;   // the loading scene's battle calculation
-		vc.StartCoroutine(vc.CheckVersion());
-		WaitFor(() => vc.isChecked);
-		LoadHeroes();
-		AccountInfo account = Singleton<AccountInfo>.instance;
-		account.PartyManager.ChangePartyType(eBattleMode.STAR_HERO_DUNGEON);
-		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
-		ResMap map = Singleton<ResourceManager>.instance.GetResMap(3001);
-		SceneController.SetMapInfo(map, eBattleMode.STAR_HERO_DUNGEON);
-		LoadingController.SetLoadSceneInfo(map);
-		UnityEngine.SceneManagement.SceneManager.LoadScene(LoadingController.LoadingScene);
-
-		NetWork_HeroDGEnd end = null;
-		Frames(30 * 120, () => (end = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_HERODUNGEON_END) as NetWork_HeroDGEnd) != null
-			&& account.account.Gold == 10400);
-
-		Assert.IsType<GameController_HeroDungeon>(GameController.gc);
-		Assert.Equal(GameController.BattleState.BattleExit, GameController.gc.battleState);
-		Unit[] units = UnityEngine.Object.FindObjectsOfType<Unit>();
-		Assert.All(units.Where(u => u.GetTeamIndex() == 1), u => Assert.True(u.isDied));
-		Assert.Contains(units, u => u.GetTeamIndex() == 0 && !u.isDied);
 	}
 }

@@ -120,16 +120,16 @@ public static class GameHost
 	public static string Message() { return GameObject.Find("PopupMessagebox(Clone)/LbDesc")?.GetComponent<UILabel>().text; }
 	public static void Confirm(string box = "PopupMessagebox(Clone)") { GameObject.Find(box).SendMessage("OnClick_Confirm"); Frames(30); }
 
-	// The guild building, its create tab and the make popup, as the player fills it.
+	// The guild building, its create tab and the make popup, as the player fills and taps them.
 	public static UIGuildMng MakeGuild(MainLobbyController mc, string name = "DawnRiders")
 	{
 		mc.MapController2D.OnClickGuildMng();
 		Frames(30);
 		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
-		guild.Tabs.OnClickTabs(guild.Tabs.TabSprites[5].gameObject);
+		guild.transform.Find("Tabs/TabManage").gameObject.SendMessage("OnClick");
 		Popup_GuildMake.instance.Input_GuildName.value = name;
 		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
-		Popup_GuildMake.instance.OnClick_Confirm();
+		Popup_GuildMake.instance.transform.Find("ConfirmCreate").gameObject.SendMessage("OnClick");
 		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
 		return guild;
 	}
@@ -163,4 +163,24 @@ public static class GameHost
 		string line = log.Split('\n').Last(l => l.StartsWith("http " + code + " "));
 		return System.Text.Json.Nodes.JsonNode.Parse(line.Substring(("http " + code + " ").Length)).AsObject();
 	}
+
+	/// <summary>Logs in at the server and picks its first world in the server list, as the title does.</summary>
+	public static void PickServer()
+	{
+		NetWork_AuthCheck auth = null;
+		((NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode, c => auth = (NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode)))
+			.Send(AuthLinkInfo.EType.GUEST, string.Empty, string.Empty, string.Empty);
+		Frames(300, () => auth != null);
+		Popup_ServerSelect.instance.OpenWindow(auth.servers, null);
+		UnityEngine.Object.FindObjectOfType<UIServerItem>().SendMessage("OnClick");
+	}
+}
+
+/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
+public sealed class Replies : IDisposable
+{
+	static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
+	readonly object old = replies.GetValue(null);
+	public Replies(string name) { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-" + name)); }
+	public void Dispose() { replies.SetValue(null, old); }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Text;
 using Utility;
 using Xunit;
 
@@ -23,28 +21,5 @@ public class GroundworkTests
 		float[] x = { 2f, 3f, 40f, 1f, 250f };
 		double expected = (300 * 2 * System.Math.Pow(0.95, 2)) * System.Math.Pow(1.008, (5 * 9 - 18) + 40) * System.Math.Pow(1.05, 1) * (1 + 0.2 * (250.0 / 500));
 		Assert.Equal(expected, MathEvaluator.EvaluatePower(HeroPower, x), 3);
-	}
-
-	[Fact]
-	public void TableRowField_RoundTripUnderTheRowKey()
-	{
-		// As ResMap keeps a row: the index under the table key, other fields under the row's own
-		// key (encrypted index + table key), read back with int.Parse(Decrypt(...)).
-		const string tableKey = "#1Il63";
-		string encryptedIndex = PacketCryptoServiceProvider.Encrypt("1203", Encoding.UTF8.GetBytes(tableKey));
-		byte[] rowKey = Encoding.UTF8.GetBytes(encryptedIndex + tableKey);
-		string encryptedStage = PacketCryptoServiceProvider.Encrypt("7", rowKey);
-
-		Assert.Equal(1203, int.Parse(PacketCryptoServiceProvider.Decrypt(encryptedIndex, Encoding.UTF8.GetBytes(tableKey))));
-		Assert.Equal(7, int.Parse(PacketCryptoServiceProvider.Decrypt(encryptedStage, rowKey)));
-		Assert.NotEqual(encryptedStage, PacketCryptoServiceProvider.Encrypt("7", Encoding.UTF8.GetBytes(tableKey)));
-	}
-
-	[Fact]
-	public void Packet_RoundTrip()
-	{
-		byte[] data = Encoding.UTF8.GetBytes("{\"result\":0}xx");
-		string wire = PacketCryptoServiceProvider.Encrypt(data, data.Length - 2);
-		Assert.Equal("{\"result\":0}", Encoding.UTF8.GetString(PacketCryptoServiceProvider.DecryptBytes(wire)));
 	}
 }

@@ -256,24 +256,34 @@ public class GuildRequestsTests
 		Assert.Equal("Gw cancel success", Message());
 	}
 
-	[Fact]
-	public void GuildWarApply_NeedsTwentyMembersAndTwentyGuards_ThenRegisters()
+	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends.
+	static void Click(Component c, string path, int frames)
 	{
+		GameObject go = c.transform.Find(path).gameObject;
+		Assert.True(go.activeInHierarchy, path);
+		go.SendMessage("OnClick");
+		Frames(frames);
+	}
+
+	[Fact]
+	public void GuildWarApply_TheRegisterButtonNeedsTwentyMembers_ARowsSelectButtonAndTheApplyButtonTwentyGuards_ThenRegisters()
+	{
+		// The guild requests' account: the war lobby in its registration time, the guild's twenty members to pick guards from.
+		using var server = new Replies("guildrequests");
 		UIGuildWar war = War();
 		war.is_Applied = false;
-		war.OnClick_RegisterWar();
-		Frames(10);
+		Guild.memberCount = 19;
+		Click(war, "BtRegisterWar", 10);
 		Assert.Equal("Gw low member", Message());
 		Confirm();
 
 		Guild.memberCount = 20;
-		war.OnClick_RegisterWar();
-		Frames(30);
+		Click(war, "BtRegisterWar", 30);
 		var popup = Popup_GuildWarRequest.instance;
-		popup.transform.Find("MemberScroll/Wrap/member_0").GetComponent<UIGWRequest_Member>().OnClick_Select();   // Watcher, the one member loaded
-		popup.OnClick_ReqeustGuildWar();
-		Frames(10);
-		Assert.Equal("Gw low guard", Message());
+		Click(popup, "MemberScroll/Wrap/member_0/BtSelect", 5);   // Guest, the strongest
+		Assert.Equal("De select", popup.transform.Find("MemberScroll/Wrap/member_0/LbSelect").GetComponent<UILabel>().text);
+		Click(popup, "BtRequest", 10);
+		Assert.Equal("Gw low guard", Message());   // one guard of the twenty picked
 		Confirm();
 
 		for (int i = 1; i < 20; i++) popup.AddGuardMember(new GuildWarRequestMember { uid = 3000 + i, name = "Guard" + i, hero_index = 130001001 });

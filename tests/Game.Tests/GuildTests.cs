@@ -126,7 +126,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void GuildRaid_BossPageThenPractice_StartsThePracticeBattle()
+	public void GuildRaid_BossPageThenPractice_StartsThePracticeBattle_WhoseBossHasAHundredMillionHealth()
 	{
 		UIGuildRaidMng raid = GuildRaid();
 		string screen = Screen();
@@ -140,6 +140,11 @@ public class GuildTests
 		Assert.Equal(eBattleMode.GUILDRAID_PRACTICE, SceneController.Mode);
 		Assert.Equal(2001, SceneController.MapInfo.Index);
 		Assert.Contains(Scene(), new[] { LoadingController.LoadingScene, SceneController.MapInfo.SceneName });
+
+		Frames(900, () => GameController.gc is GameController_Raid r && r.unitBoss != null && r.battleState == GameController.BattleState.BattleBegin);
+		var gc = (GameController_Raid)GameController.gc;
+		Assert.Equal(1e8, gc.unitBoss.stat.MaxHP);
+		Assert.Equal(1e8, gc.StartHP);
 	}
 
 	[Fact]
@@ -215,7 +220,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void PersonalRaid_BossPageThenEnter_StartsTheRaidOnTheBossMap()
+	public void PersonalRaid_BossPageThenEnter_StartsTheRaidOnTheBossMap_TheBeatenBossesResultShowsTheEndReplysGold()
 	{
 		MainLobbyController mc = Lobby();
 		Singleton<AccountInfo>.instance.PersonalRaid.clearCount = 0;
@@ -230,6 +235,10 @@ public class GuildTests
 		Assert.Equal(2001, SceneController.MapInfo.Index);
 		FillAndStart();
 		Assert.Contains(Scene(), new[] { LoadingController.LoadingScene, SceneController.MapInfo.SceneName });
+
+		Frames(9000, () => UnityEngine.Object.FindObjectOfType<UIResultWindow_PersonalRaid>()?.gameObject.activeInHierarchy == true);
+		Frames(150);
+		Assert.Contains("UIResultWindow_PersonalRaid(Clone)/LbTakeGold/Label: +300", Screen());
 	}
 
 	[Fact]
@@ -239,58 +248,5 @@ public class GuildTests
 		Singleton<AccountInfo>.instance.PersonalRaid.Status = SBigBossInfo.eStatus.None;
 		Assert.False(PersonalRaid(mc).BtEnter.isEnabled);
 		Assert.Contains("UIPersonalRaidMng(Clone)/LbRemainTime: 00:00:00", Screen());
-	}
-
-	// The guild raid boss page, then its practice or start button, a party and the start; frames until the battle has its boss.
-	static GameController_Raid RaidBattle(bool practice)
-	{
-		var page = GuildRaid().MainPage;
-		if (practice) page.OnClickPracticeMode(); else page.OnClickStart();
-		Frames(30);
-		FillAndStart();
-		Frames(900, () => GameController.gc is GameController_Raid r && r.unitBoss != null && r.battleState == GameController.BattleState.BattleBegin);
-		return (GameController_Raid)GameController.gc;
-	}
-
-	[Fact]
-	public void GuildRaidPractice_TheBossHasAHundredMillionHealth()
-	{
-		GameController_Raid gc = RaidBattle(true);
-		Assert.Equal(1e8, gc.unitBoss.stat.MaxHP);
-		Assert.Equal(1e8, gc.StartHP);
-	}
-
-	[Fact]
-	public void GuildRaid_TheBossStartsWithTheHealthTheStartReplyLeaves()
-	{
-		GameController_Raid gc = RaidBattle(false);
-		Assert.Equal(100000, gc.StartHP);
-		Assert.Equal(eBattleMode.GUILDRAID, SceneController.Mode);
-	}
-
-	[Fact]
-	public void PersonalRaid_BossBeaten_TheResultShowsTheEndReplysGold()
-	{
-		MainLobbyController mc = Lobby();
-		Singleton<AccountInfo>.instance.PersonalRaid.clearCount = 0;
-		PersonalRaid(mc).OnClick_Enter();
-		Frames(30);
-		FillAndStart();
-		Frames(9000, () => UnityEngine.Object.FindObjectOfType<UIResultWindow_PersonalRaid>()?.gameObject.activeInHierarchy == true);
-		Frames(150);
-		Assert.Contains("UIResultWindow_PersonalRaid(Clone)/LbTakeGold/Label: +300", Screen());
-	}
-
-	[Fact]
-	public void GuildWar_TheDefendersLeaderStandsOnTheFieldAndTheRestWait()
-	{
-		MonoBehaviour party = GuildWarParty();
-		party.SendMessage("OnClick_AutoParty");
-		Confirm();
-		StartBattle(party);
-		Frames(900, () => GameController.gc is GameController_GuildWar g && g.EnemyHeros.Count > 0);
-		var gc = (GameController_GuildWar)GameController.gc;
-		Assert.True(gc.EnemyHeros[0].isSpawn);
-		Assert.All(gc.EnemyHeros.Skip(1), u => Assert.False(u.isSpawn));
 	}
 }

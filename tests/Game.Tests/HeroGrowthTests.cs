@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using PD.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -27,21 +24,12 @@ public class HeroGrowthTests
 		return main;
 	}
 
-	/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
-	sealed class Account : IDisposable
-	{
-		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
-		readonly object old = replies.GetValue(null);
-		public Account(string name) { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-" + name)); }
-		public void Dispose() { replies.SetValue(null, old); }
-	}
-
 	// The growth account: hero seq 1 (130001001) at grade 1's level cap, hero seq 2 its material. The presentation
 	// of the evolution stays up (the hero screen hidden) until its confirm button is tapped.
 	[Fact]
 	public void Evolve_ThePresentationsConfirmButtonReturnsToTheHeroScreen()
 	{
-		using (new Account("growth"))
+		using (new Replies("growth"))
 		{
 			Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
 			MainLobbyController.StackOpenUI.Clear();

@@ -7,7 +7,7 @@ using static GameHost;
 
 /// <summary>
 /// Hero and equipment popups: experience potions, stat mastery, equipment combine, hold and set bonus, the hero info
-/// popups' skill lists, sealed heroes, the death knight's next step, the combine material list, point summon, the
+/// popups' skill lists, sealed heroes, the combine material list, point summon refused, the
 /// equipment get and soul stone popups; on the default account or on replies fed through the game's own parsers.
 /// </summary>
 public class HeroPopupTests
@@ -180,43 +180,30 @@ public class HeroPopupTests
 	}
 
 	[Fact]
-	public void CombineEQ_PicksUnequippedPiecesIntoTheSlotsUnlessVetoed()
-	{
-		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
-		HeroScreen(3, 2).HeroStateWindow.EquipInfo.OnClickItemCombine();
-		Popup_CombineEQ popup = Popup_CombineEQ.instance;
-		int free = AccountInfo.instance.Items.Values.Count(e => !e.isEquip && !e.isHold);
-		UIEquipments[] List() => popup.ItemGrid.GetComponentsInChildren<UIEquipments>();
-		Assert.Equal(free, List().Length);
-
-		List()[0].SendMessage("OnClick");
-		List()[0].SendMessage("OnClick");
-		Assert.Equal(2, popup.SelectedItemCount);
-		Assert.Equal("2/5", popup.LbSelectedCount.text);
-		Assert.Equal(free - 2, List().Length);
-
-		popup.PreAddMaterialEventDele = () => false;   // as the combine tutorial refuses more
-		List()[0].SendMessage("OnClick");
-		Assert.Equal(2, popup.SelectedItemCount);
-	}
-
-	[Fact]
-	public void CombineEQ_TwoPiecesCombineIntoTheRepliedPiece()
+	public void CombineEQ_PicksUnequippedPiecesIntoTheSlotsUnlessVetoed_TwoPiecesCombineIntoTheRepliedPiece()
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
 		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
 		UIHeroMngMain main = HeroScreen(3, 2);
 		main.HeroStateWindow.EquipInfo.BtItemCombine.SendMessage("OnClick");
 		Popup_CombineEQ popup = Popup_CombineEQ.instance;
+		int free = AccountInfo.instance.Items.Values.Count(e => !e.isEquip && !e.isHold);
 		UIEquipments[] List() => popup.ItemGrid.GetComponentsInChildren<UIEquipments>();
+		Assert.Equal(free, List().Length);
 		long[] picked = List().Take(2).Select(e => e.eInfo.uid).ToArray();
 		List()[0].SendMessage("OnClick");
 		int before = Sent;
 		popup.transform.Find("BtCombine").SendMessage("OnClick");   // one piece: no combine row for it
 		Assert.Equal(before, Sent);
 		List()[0].SendMessage("OnClick");
+		Assert.Equal(2, popup.SelectedItemCount);
+		Assert.Equal("2/5", popup.LbSelectedCount.text);
+		Assert.Equal(free - 2, List().Length);
 		Assert.Equal("5%", popup.LbProbability.text);
+		popup.PreAddMaterialEventDele = () => false;   // as the combine tutorial refuses more
+		List()[0].SendMessage("OnClick");
+		Assert.Equal(2, popup.SelectedItemCount);
+		popup.PreAddMaterialEventDele = null;   // as the tutorial lets go of it
 
 		Assert.Equal(ErrorCode.SUCCESS, Tap(() => popup.transform.Find("BtCombine").SendMessage("OnClick"), PacketCode.COMM_PROTOCOL_HERO_ITEM_COMBINE));
 
@@ -229,30 +216,6 @@ public class HeroPopupTests
 		Assert.True(result.gameObject.activeSelf);
 		Assert.Same(AccountInfo.instance.Items[201], result.SelectedItem);
 		Assert.Equal(new[] { AccountInfo.instance.Items[201].name }, Labels(result, "LbItemName"));
-	}
-
-	[Fact]
-	public void DeathKnight_AfterTheEnchantTheNextStepShowsItsPrice()
-	{
-		FeedHeroes("{\"hero_seq\":1,\"hero_index\":233001001,\"grade\":5,\"level\":1,\"deathknight_floor\":1},{\"hero_seq\":2,\"hero_index\":130011002,\"grade\":3,\"level\":1}");
-		AccountInfo.instance.account.Gold = 10000;
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		MainLobbyController.mc.OpenMenu(eUI.UI_DEATH_KNIGHT);
-		UIDeathKnightMain ui = (UIDeathKnightMain)MainLobbyController.mc.GetUI(eUI.UI_DEATH_KNIGHT);
-		Frames(3);
-		ui.OnClickDeathKnightControl();
-		Transform enchant = ui.transform.Find("uiDeathKnightControl/uiEnchant");
-		Assert.Equal(new[] { "(10000/5000)" }, Labels(enchant.Find("uiLevelInfo/Price2"), "LbCount"));
-
-		ui.OnClickDeathKnightEnchant();
-		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
-		Frames(30, () => AccountInfo.instance.Heroes[1].DeathKnightLevel == 2);
-		Frames(70);   // the 2 s effect, then the next step
-
-		Assert.Equal(new[] { "+2" }, Labels(enchant, "LbCurDeathKnightLevel"));
-		Assert.Equal(new[] { "(5000/5000)" }, Labels(enchant.Find("uiLevelInfo/Price2"), "LbCount"));   // step 3's gold against the reply's
 	}
 
 	[Fact]
@@ -306,17 +269,6 @@ public class HeroPopupTests
 		AccountInfo.instance.account.SummonPoint = points;
 		((UISummon)MainLobbyController.mc.GetUI(eUI.UI_HERO_SUMMON)).OnClick_DoPointSummon();
 		return Popup_SummonPoint.instance.GetComponentInChildren<SummonPointItem>();
-	}
-
-	[Fact]
-	public void SummonPoint_ConfirmedSummonBringsTheReplysHero()
-	{
-		PointSummon(100).OnClick_Summon();
-		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
-		Frames(60, () => AccountInfo.instance.Heroes.ContainsKey(4));
-
-		Assert.Equal(PacketCode.COMM_PROTOCOL_SUMMON_POINT, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
-		Assert.Equal(130001002, AccountInfo.instance.Heroes[4].heroIndex);
 	}
 
 	[Fact]

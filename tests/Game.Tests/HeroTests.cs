@@ -57,41 +57,6 @@ public class HeroTests
 		Assert.False(main.SelectedHeroInfo.IsHoldHero);
 	}
 
-	[Fact]
-	public void EquipmentTab_ListsTheAccountsEquipment()
-	{
-		Lobby();
-		UIHeroMngMain main = Open<UIHeroMngMain>(eUI.UI_HERO);
-		SimpleTabs tabs = main.HeroStateWindow.Tabs;
-
-		tabs.OnClickTabs(tabs.TabSprites[2].gameObject);
-		Frames(3);
-
-		Assert.True(main.HeroStateWindow.EquipInfo.gameObject.activeInHierarchy);
-		Assert.Equal(4, Singleton<AccountInfo>.instance.Items.Count);
-		Assert.Equal(UIHeroMngMain.ESlotType.Equipments, main.HeroStateWindow.GetSlotType());
-	}
-
-	[Fact]
-	public void SummonScreen_LoadsTheSoulStones()
-	{
-		Lobby();
-		UISummon summon = Open<UISummon>(eUI.UI_HERO_SUMMON);
-
-		Assert.True(summon.gameObject.activeInHierarchy);
-		Assert.Equal(30, Singleton<AccountInfo>.instance.DicSoulStoneCounts.Values.Sum());
-	}
-
-	[Fact]
-	public void CombineScreen_OpensAfterItsLoad()
-	{
-		Lobby();
-		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
-
-		Assert.True(combine.gameObject.activeInHierarchy);
-		Assert.Equal(PacketCode.COMM_PROTOCOL_LOAD_HERO_COMBINE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
-	}
-
 	// The hero screen on hero seq 2 (130001002) with the given tab open.
 	static UIHeroMngMain HeroTab(int tab)
 	{
@@ -182,10 +147,11 @@ public class HeroTests
 	}
 
 	[Fact]
-	public void BookSummon_SpendsTheBookAndShowsTheNewHero()
+	public void SummonScreen_LoadsTheSoulStones_BookSummonSpendsTheBookAndShowsTheNewHero()
 	{
 		UISummon summon = OpenSummon();
 		AccountInfo account = Singleton<AccountInfo>.instance;
+		Assert.Equal(30, account.DicSoulStoneCounts.Values.Sum());
 		account.account.Gold = 10000;   // the book costs 300
 		Assert.Equal(3, account.GetSpellBookCount((int)ResItem.eItemCategory.SpellsBook));
 

@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PD.Common;
@@ -9,31 +6,11 @@ using Xunit;
 using static GameHost;
 
 /// <summary>
-/// The lobby's popups against the game server stand-in (GameHost): shop and purchase, mail box,
-/// quests, missions, memorandum, chat, language, the first-play tutorial, the dodge game.
+/// The lobby's popups against the game server stand-in (GameHost): shop and purchase, the back key, mail box,
+/// memorandum, chat, settings, the first-play tutorial.
 /// </summary>
 public class LobbyPopupTests
 {
-	/// <summary>The select-world reply (the account), with its text changed by edit.</summary>
-	static void SelectWorld(Func<string, string> edit)
-	{
-		string f = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", "COMM_PROTOCOL_SELECT_WORLD.json")).Trim().TrimStart('{').TrimEnd('}');
-		PacketCode code = PacketCode.COMM_PROTOCOL_SELECT_WORLD;
-		Singleton<NetWorkObject>.instance.GetPacket(code, null);
-		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + edit(f) + "}"), false);
-	}
-
-	/// <summary>Logs in at the server and picks its first world in the server list, as the title does.</summary>
-	static void PickServer()
-	{
-		NetWork_AuthCheck auth = null;
-		((NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode, c => auth = (NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode)))
-			.Send(AuthLinkInfo.EType.GUEST, string.Empty, string.Empty, string.Empty);
-		Frames(300, () => auth != null);
-		Popup_ServerSelect.instance.OpenWindow(auth.servers, null);
-		UnityEngine.Object.FindObjectOfType<UIServerItem>().SendMessage("OnClick");
-	}
-
 	static MainLobbyController Lobby()
 	{
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
@@ -74,10 +51,11 @@ public class LobbyPopupTests
 	}
 
 	[Fact]
-	public void Shop_InGameCurrencyPurchase_TakesTheServerReply()
+	public void Shop_InGameCurrencyPurchase_TakesTheServerReply_BoughtUpToItsLimitIsRefusedWithoutARequest()
 	{
 		Account acc = OpenShop(EShopMainCategory.Key);
 		Assert.Equal("Shop 2", Label("Popup_Shop(Clone)/Wr_Product/UIShop_ProductInfo0/Lb_Name"));
+		Assert.Equal(1, Popup_Shop.instance.GetProductInfo(2).iMaxCount);   // the load reply's limit
 
 		BuyFirstProduct();
 		Frames(200, () => acc.Gold != 10000);
@@ -85,15 +63,6 @@ public class LobbyPopupTests
 		Assert.Equal(11000, acc.Gold);
 		Assert.Equal(90, acc.Crystal_Total);
 		Assert.Equal(1, Popup_Shop.instance.GetProductInfo(2).iBuyCount);
-	}
-
-	[Fact]
-	public void Shop_ProductBoughtUpToItsLimit_IsRefusedWithoutARequest()
-	{
-		Account acc = OpenShop(EShopMainCategory.Key);
-		Assert.Equal(1, Popup_Shop.instance.GetProductInfo(2).iMaxCount);   // the load reply's limit
-		BuyFirstProduct();
-		Frames(200, () => acc.Gold != 10000);
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
 
 		BuyFirstProduct();
@@ -151,26 +120,17 @@ public class LobbyPopupTests
 	}
 	#endregion
 
-	#region Mail box, quests, missions, memorandum (#26)
-	[Fact]
-	public void MailBox_ListsTheRepliedMail()
-	{
-		Lobby().TopInfo.OnClickMail();
-		Frames(200, () => Popup_MailBox.IsInstantiate() && Popup_MailBox.instance.LbCount.text.Length > 0);
-
-		Assert.Equal("4", Label("Popup_MailBox(Clone)/LbCount"));
-		string[] messages = Popup_MailBox.instance.GetComponentsInChildren<UIMailBoxItem>().Select(m => m.LbMessage.text).ToArray();
-		Assert.Equal(new[] { "Welcome gift: 500 gold", "Login gift: 10 crystals", "Event gift: a lottery box", "Event gift: a select box" }, messages);
-		Popup_MailBox.instance.OnClickClose();
-	}
-
+	#region Mail box, memorandum (#26)
 	static void TapReceive(string row) { Popup_MailBox.instance.transform.Find("Grid/" + row + "/BtReceive").SendMessage("OnClick"); }
 
 	[Fact]
-	public void MailBox_ClaimingTheGoldMailRaisesTheGoldAndRemovesIt()
+	public void MailBox_ListsTheRepliedMail_ClaimingTheGoldMailRaisesTheGoldAndRemovesIt()
 	{
 		Lobby().TopInfo.OnClickMail();
 		Frames(200, () => Popup_MailBox.IsInstantiate() && Popup_MailBox.instance.LbCount.text.Length > 0);
+		Assert.Equal("4", Label("Popup_MailBox(Clone)/LbCount"));
+		string[] messages = Popup_MailBox.instance.GetComponentsInChildren<UIMailBoxItem>().Select(m => m.LbMessage.text).ToArray();
+		Assert.Equal(new[] { "Welcome gift: 500 gold", "Login gift: 10 crystals", "Event gift: a lottery box", "Event gift: a select box" }, messages);
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
 
 		Assert.Equal(ErrorCode.SUCCESS, Tap(() => TapReceive("Mail0"), PacketCode.COMM_PROTOCOL_RECV_MESSAGE));
@@ -201,23 +161,6 @@ public class LobbyPopupTests
 		Assert.Equal("3", Label("Popup_MailBox(Clone)/LbCount"));
 		Assert.DoesNotContain("Event gift: a select box", Popup_MailBox.instance.GetComponentsInChildren<UIMailBoxItem>().Select(m => m.LbMessage.text));
 		Assert.False(select.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void QuestsAndMissions_ShowTheirProgressFromTheReply()
-	{
-		MainLobbyController mc = Lobby();
-		mc.lobby.OnClickQuest();
-		Frames(200, () => !string.IsNullOrEmpty(Label("Popup_Quest(Clone)/WrapContent/quest_000/LbTitle")));
-		Assert.Equal("Quest 1", Label("Popup_Quest(Clone)/WrapContent/quest_000/LbTitle"));
-		Assert.Equal("(0/1)", Label("Popup_Quest(Clone)/WrapContent/quest_000/LbQulify"));
-		Popup_Quest.instance.CloseWindow();
-
-		mc.lobby.OnClickMission();
-		Frames(200, () => !string.IsNullOrEmpty(Label("Popup_Mission(Clone)/missionView/wrapContent/UIMission0000/LbTitle")));
-		Assert.Equal("Mission 11", Label("Popup_Mission(Clone)/missionView/wrapContent/UIMission0000/LbTitle"));
-		Assert.Equal("(1/3)", Label("Popup_Mission(Clone)/missionView/wrapContent/UIMission0000/LbQualify"));
-		Popup_Mission.instance.CloseWindow();
 	}
 
 	[Fact]
@@ -305,19 +248,10 @@ public class LobbyPopupTests
 	#endregion
 
 	#region Tutorial (#29)
-	/// <summary>The server stand-in answers from stubs/GameServer/replies-new (a new account) until disposed.</summary>
-	sealed class NewAccountServer : IDisposable
-	{
-		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
-		readonly object old = replies.GetValue(null);
-		public NewAccountServer() { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-new")); }
-		public void Dispose() { replies.SetValue(null, old); }
-	}
-
 	[Fact]
 	public void NewAccount_PlaysTheTutorialBattle_NamesItself_AndReachesTheLobby()
 	{
-		using (new NewAccountServer())
+		using (new Replies("new"))   // a new account
 		{
 			// The title as a player taps it: the agreement, touch to start, the first world (no character there yet).
 			SceneManager.LoadScene("Title");
@@ -349,19 +283,6 @@ public class LobbyPopupTests
 		Assert.True(TutorialManager.CheckTutorialClear(TutorialManager.eTutorial.ForceTutorial));
 		Assert.False(TutorialManager.isTutorial);
 		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
-	}
-
-	[Fact]
-	public void NewAccount_EntersTheForcedTutorial_AFinishedOneDoesNot()
-	{
-		SelectWorld(f => f.Replace("\"tutorial\": 262143", "\"tutorial\": 0"));
-		Assert.True(TutorialManager.isTutorial);
-		Assert.Equal(TutorialManager.eTutorial.ForceTutorial, TutorialManager.instance.CurrentStep);
-		TutorialManager.instance.CloseTutorial();
-
-		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
-		Assert.False(TutorialManager.isTutorial);
-		Assert.True(TutorialManager.CheckTutorialClear(TutorialManager.eTutorial.ForceTutorial));
 	}
 	#endregion
 }

@@ -14,24 +14,10 @@ using static GameHost;
 /// </summary>
 public class LobbyRequestsTests
 {
-	/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
-	sealed class Account : IDisposable
-	{
-		static readonly FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", BindingFlags.Static | BindingFlags.NonPublic);
-		readonly object old = replies.GetValue(null);
-		public Account(string name) { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, name)); }
-		public void Dispose() { replies.SetValue(null, old); }
-	}
-
 	/// <summary>Logs in, picks the first world as the title does (the account's data), links the chat, loads the lobby.</summary>
 	static MainLobbyController EnterLobby()
 	{
-		NetWork_AuthCheck auth = null;
-		((NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode, c => auth = (NetWork_AuthCheck)Singleton<NetWorkObject>.instance.GetPacket(NetWork_AuthCheck.packetCode)))
-			.Send(AuthLinkInfo.EType.GUEST, string.Empty, string.Empty, string.Empty);
-		Frames(300, () => auth != null);
-		Popup_ServerSelect.instance.OpenWindow(auth.servers, null);
-		UnityEngine.Object.FindObjectOfType<UIServerItem>().SendMessage("OnClick");
+		PickServer();
 		// The world's account data as the server stand-in answers it (the default reply's fields, then this folder's),
 		// fed through the game's own packet reader.
 		JsonObject reply = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", "COMM_PROTOCOL_SELECT_WORLD.json"))).AsObject();
@@ -58,9 +44,9 @@ public class LobbyRequestsTests
 	}
 
 	[Fact]
-	public void MissionReward_AddsItsCrystals_AndAnnouncesTheQuestItCompleted()
+	public void MissionReward_AddsItsCrystals_AndAnnouncesTheQuestItCompleted_TheGroupsRewardTakesTheGroupOffTheList()
 	{
-		using var server = new Account("replies-lobbyrequests");
+		using var server = new Replies("lobbyrequests");
 		EnterLobby().lobby.OnClickMission();
 		const string row = "Popup_Mission(Clone)/missionView/wrapContent/UIMission0000";
 		Frames(200, () => Label(row + "/LbQualify") == "(3/3)");
@@ -74,16 +60,6 @@ public class LobbyRequestsTests
 		Assert.Contains(GameObject.FindObjectsOfType<ButtonGoods>().Select(g => g.GetComponentInChildren<UILabel>().text), t => t == "110");
 		Assert.Equal("Quest 1", Label("Popup_RewardableNotifier(Clone)/LbTitle"));
 		Assert.True(Singleton<AccountInfo>.instance.missionInfo.GetMissionGroups()[0].CanRequestReward());
-	}
-
-	[Fact]
-	public void GroupMissionReward_TakesTheGroupOffTheList()
-	{
-		using var server = new Account("replies-lobbyrequests");
-		EnterLobby().lobby.OnClickMission();
-		Frames(200, () => Label("Popup_Mission(Clone)/missionView/wrapContent/UIMission0000/LbQualify") == "(3/3)");
-		GameObject.Find("Popup_Mission(Clone)/missionView/wrapContent/UIMission0000").SendMessage("OnClickTake");
-		Frames(60);
 
 		// The whole group's reward (mission 0): the group leaves, so the popup shows it has no missions left.
 		GameObject.Find("Popup_Mission(Clone)/missionView/groupMission").SendMessage("OnClickTake");
@@ -96,7 +72,7 @@ public class LobbyRequestsTests
 	[Fact]
 	public void QuestReward_AddsItsGold_AndShowsTheQuestTaken()
 	{
-		using var server = new Account("replies-lobbyrequests");
+		using var server = new Replies("lobbyrequests");
 		EnterLobby().lobby.OnClickQuest();
 		const string row = "Popup_Quest(Clone)/WrapContent/quest_000";
 		Frames(200, () => Label(row + "/LbQulify") == "(1/1)");
@@ -116,13 +92,13 @@ public class LobbyRequestsTests
 	public void Coupon_RefusedShowsTheServersError_TakenShowsTheCouponMessage()
 	{
 		MainLobbyController mc;
-		using (new Account("replies-lobbyrequests")) mc = EnterLobby();
+		using (new Replies("lobbyrequests")) mc = EnterLobby();
 		mc.TopInfo.OnClickOption();
 		Frames(30, () => Popup_ConfigurationNew.IsInstantiate() && Popup_ConfigurationNew.instance.gameObject.activeSelf);
 		Popup_ConfigurationNew config = Popup_ConfigurationNew.instance;
 
 		// The server refuses the typed code (replies-lobbyrequests-refused): its error shows, not the coupon message.
-		using (new Account("replies-lobbyrequests-refused"))
+		using (new Replies("lobbyrequests-refused"))
 		{
 			config.OnClick_CouponAndCafe();
 			Frames(2);
@@ -143,7 +119,7 @@ public class LobbyRequestsTests
 	[Fact]
 	public void Shout_PaidByTheMegaphoneRequest_ReachesTheWorldChatAndItsBubble()
 	{
-		using var server = new Account("replies-lobbyrequests");
+		using var server = new Replies("lobbyrequests");
 		EnterLobby();
 		GameObject.Find("MainLobby/TopInfo/Options_Chat").SendMessage("OnClick");
 		Frames(2);
@@ -166,7 +142,7 @@ public class LobbyRequestsTests
 	[Fact]
 	public void AccountLeave_Guest_SendsTheLeave_AndGoesBackToTheTitle()
 	{
-		using var server = new Account("replies-lobbyrequests");
+		using var server = new Replies("lobbyrequests");
 		EnterLobby().TopInfo.OnClickOption();
 		Frames(30, () => Popup_ConfigurationNew.IsInstantiate() && Popup_ConfigurationNew.instance.gameObject.activeSelf);
 		Popup_ConfigurationNew.instance.OnClick_GameExit();
@@ -183,7 +159,7 @@ public class LobbyRequestsTests
 	[Fact]
 	public void Help_OpensOnTheLobbyTopic_AndACategorysTopicShowsItsText()
 	{
-		using var server = new Account("replies-lobbyrequests");
+		using var server = new Replies("lobbyrequests");
 		EnterLobby().lobby.OnClick_Help();
 		Frames(2);
 		Assert.Equal("The lobby", Label("Popup_Help(Clone)/LbHelpTitle"));
@@ -202,7 +178,7 @@ public class LobbyRequestsTests
 	[Fact]
 	public void PowerSaving_Confirmed_SilencesTheSoundSliders_AndIsStored()
 	{
-		using var server = new Account("replies-lobbyrequests");
+		using var server = new Replies("lobbyrequests");
 		EnterLobby().TopInfo.OnClickOption();
 		Frames(30, () => Popup_ConfigurationNew.IsInstantiate() && Popup_ConfigurationNew.instance.gameObject.activeSelf);
 		UIConfig_ScrollBarItem music = GameObject.Find("Popup_ConfigurationNew(Clone)/Game/BGM").GetComponent<UIConfig_ScrollBarItem>();
@@ -220,7 +196,7 @@ public class LobbyRequestsTests
 	[Fact]
 	public void CombineExtraReward_ListsTheRecipesExtraItems()
 	{
-		using var server = new Account("replies-lobbyrequests");
+		using var server = new Replies("lobbyrequests");
 		EnterLobby();
 		GameObject.Find("MainLobby/MapController2D").SendMessage("OnClickHeroCombine");
 		Frames(60);

@@ -1,4 +1,3 @@
-using System;
 using PD.Common;
 using Xunit;
 
@@ -13,20 +12,6 @@ public class NetworkTests
         return NetWorkObject.EncodePacket("{\"result\":" + result + ",\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_DAY_CHECK
             + ",\"time\":\"2020-05-06 07:08:09\",\"connectpackage_reward_index\":{},"
             + "\"attendance\":{\"is_success\":1,\"attendance_count\":3},\"kakao_info\":{\"friend_invite_count\":2}}");
-    }
-
-    [Fact]
-    public void DayCheckReplyRunsRecvAndCallback()
-    {
-        ErrorCode got = ErrorCode.Network_Fail;
-        NetWork_Base request = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_DAY_CHECK, c => got = c);
-        Assert.IsType<NetWork_DayCheck>(request);
-
-        Singleton<NetWorkObject>.instance.RecvParser(DayCheckReply(0), false);
-
-        Assert.Equal(ErrorCode.SUCCESS, got);
-        Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 9), AccountInfo.instance.account.lastDayCheckDate);
-        Assert.Equal(3, AccountInfo.instance.attendance.attendanceToday);
     }
 
     [Fact]

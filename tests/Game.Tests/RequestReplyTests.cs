@@ -34,7 +34,7 @@ public class RequestReplyTests
 	}
 
 	[Fact]
-	public void ArenaEnd_HigherLeagueInReplyIsAPromotion()
+	public void ArenaEnd_HigherLeagueInReplyIsAPromotion_GainsAreTheRepliedGoodsAndTheArenaPointRise()
 	{
 		AccountInfo account = AccountInfo.instance;
 		account.account.ArenaRank = ResArenaLeague.eLeague.Bronze3;
@@ -49,6 +49,10 @@ public class RequestReplyTests
 		Assert.Equal(ResArenaLeague.eLeague.Bronze2, account.account.ArenaRank);
 		Assert.Equal(NetWork_League_Load.eLeagueStatus.LEAGUE_UP, account.Arena.eLeagueChange);
 		Assert.Equal(1020, account.Arena.CurMyInfo.iTrophyCount);
+		Assert.Equal(300, end.iAddGold);
+		Assert.Equal(5300, account.account.Gold);
+		Assert.Equal(30, end.iAddArenaPoint);
+		Assert.Equal(130, account.account.Arenapoint);
 	}
 
 	[Fact]
@@ -61,21 +65,6 @@ public class RequestReplyTests
 
 		Assert.True(end.eNewLeague < end.eOldLeague);
 		Assert.Equal(NetWork_League_Load.eLeagueStatus.LEAGUE_DOWN, AccountInfo.instance.Arena.eLeagueChange);
-	}
-
-	[Fact]
-	public void ArenaEnd_GainsAreTheRepliedGoodsAndTheArenaPointRise()
-	{
-		AccountInfo account = AccountInfo.instance;
-		account.account.Arenapoint = 100;
-		NetWork_ArenaEnd end = Request<NetWork_ArenaEnd>(PacketCode.COMM_PROTOCOL_ARENA_END);
-
-		end.Recv(Reply("arena", Arena((int)account.account.ArenaRank, 130)).ToString());
-
-		Assert.Equal(300, end.iAddGold);
-		Assert.Equal(5300, account.account.Gold);
-		Assert.Equal(30, end.iAddArenaPoint);
-		Assert.Equal(130, account.account.Arenapoint);
 	}
 
 	[Fact]

@@ -50,14 +50,4 @@ public class ResourceManagerTests
 		Assert.Equal(1f, rm.GetExpPercent(5500, 1, 10));
 		Assert.Equal(4500 - 650, rm.CalcHeroExpDrug(650, 1, 4));   // level 10 is reached at 4500
 	}
-
-	[Fact]
-	public void SetItems_FromTheSetTable()
-	{
-		ResourceManager rm = Tables();
-		Assert.Equal(2, rm.GetItemSetListCount());
-		Assert.Equal(2, rm.GetItemSet(1).SetCount);
-		Assert.Equal(4, rm.GetItemSet(2).SetCount);
-		Assert.Null(rm.GetItemSet(9));
-	}
 }

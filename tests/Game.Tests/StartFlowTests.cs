@@ -48,15 +48,6 @@ public class StartFlowTests
 		Assert.Contains("10", goods);		// battle stones
 	}
 
-	/// <summary>The server stand-in answers from stubs/GameServer/replies-&lt;name&gt; until disposed.</summary>
-	sealed class Replies : IDisposable
-	{
-		static readonly System.Reflection.FieldInfo replies = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "GameServer").GetType("Program").GetField("replies", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-		readonly object old = replies.GetValue(null);
-		public Replies(string name) { replies.SetValue(null, Path.Combine(AppContext.BaseDirectory, "replies-" + name)); }
-		public void Dispose() { replies.SetValue(null, old); }
-	}
-
 	[Fact]
 	public void LobbyNotice_FromTheLogInReply_TickedNotToday_IsNotShownAgainThatDay()
 	{
