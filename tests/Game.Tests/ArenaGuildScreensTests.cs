@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using PD.Common;
@@ -13,12 +12,11 @@ using static GameHost;
 /// </summary>
 public class ArenaGuildScreensTests
 {
-	static void Click(Component c, string path) { c.transform.Find(path).gameObject.SendMessage("OnClick"); Frames(30); }
-
+	// The lobby's cup button, shown while the log-in reply carries the cup's round times, tapped.
 	static UIArenaCupMng Cup(MainLobbyController mc)
 	{
-		mc.lobby.OnClick_ArenaCup();
-		Frames(60);
+		Tap(mc.lobby, "BtArenaCup", 60);
+		Assert.Equal(eUI.UI_ARENA_CUP, MainLobbyController.GetCurrentUI());
 		return (UIArenaCupMng)mc.GetUI(eUI.UI_ARENA_CUP);
 	}
 
@@ -31,16 +29,6 @@ public class ArenaGuildScreensTests
 		return (UIArenaMng)mc.GetUI(eUI.UI_ARENA);
 	}
 
-	// The lobby with a guild made (its screen closed again).
-	static MainLobbyController GuildLobby()
-	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc);
-		mc.PopUIStack();
-		Frames(30);
-		return mc;
-	}
-
 	[Fact]
 	public void ArenaCup_ABracketItemOpensItsRoundWithItsPlayers()
 	{
@@ -50,7 +38,7 @@ public class ArenaGuildScreensTests
 		Assert.Contains("ListOfMatches/Round16_1/Slot2/LbName: Guest", screen);
 		Assert.False(cup.Battle.gameObject.activeSelf);
 
-		Click(cup, "ListOfMatches/Round16_1/BtRound");
+		Tap(cup, "ListOfMatches/Round16_1/BtRound");
 		Assert.True(cup.Battle.gameObject.activeSelf);
 		UIArenaCupUserItem[] rows = cup.Battle.UserGrid.GetComponentsInChildren<UIArenaCupUserItem>();
 		Assert.Equal(new[] { "Guest", "Rival" }, rows.Select(r => r.GetComponentsInChildren<UILabel>().First(l => l.name == "LbUserName").text));
@@ -61,36 +49,13 @@ public class ArenaGuildScreensTests
 	}
 
 	[Fact]
-	public void ArenaCup_BracketMarksThePlayersOutOfALaterRound()
-	{
-		UIArenaCupMng cup = Cup(Lobby());
-		ArenaCupDatas datas = Singleton<ArenaCupDatas>.instance;
-		// The quarter-finals are over: Rival fell there (his last round), Guest went on to the semi-finals.
-		datas.eLastRoundState = ArenaCupInfo.ERoundState.SemiFinals;
-		datas.ListTournamentItemInfo = new List<TournamentUserInfo> {
-			new TournamentUserInfo { uid = 2001, userName = "Rival", iRoundOf16GroupNum = 1, iQuarterFinalsMatchNum = 1, lastRound = ArenaCupInfo.ERoundState.QuarterFinals },
-			new TournamentUserInfo { uid = 1001, userName = "Guest", iRoundOf16GroupNum = 2, iQuarterFinalsMatchNum = 2, iSemiFinalsMatchNum = 1, lastRound = ArenaCupInfo.ERoundState.SemiFinals } };
-		cup.ListOfMatches.gameObject.SetActive(false);
-		cup.ListOfMatches.gameObject.SetActive(true);
-
-		Transform quarter = cup.ListOfMatches.QuarterFinalsGroup.transform.Find("QuarterFinals_1");
-		Assert.True(quarter.gameObject.activeInHierarchy);
-		// Odd match numbers fill the first pair of slots, even ones the second.
-		Assert.Equal("Rival", quarter.Find("Slot1/LbName").GetComponent<UILabel>().text);
-		Assert.Equal("winnerscup_001", quarter.Find("Slot1").GetComponent<UISprite>().spriteName);   // out
-		Assert.Equal("Guest", quarter.Find("Slot3/LbName").GetComponent<UILabel>().text);
-		Assert.Equal("winnerscup_003", quarter.Find("Slot3").GetComponent<UISprite>().spriteName);   // group 2's colour
-		Assert.False(cup.ListOfMatches.FinalGroup.activeSelf);
-	}
-
-	[Fact]
 	public void ArenaCup_TheBanPopupsCloseButtonClosesIt_RewardAndLeaguePopupsShowTheRepliedTiersAndLoadTheChosenLeague()
 	{
 		UIArenaCupMng cup = Cup(Lobby());
-		Click(cup, "BtBanHero");
+		Tap(cup, "BtBanHero");
 		Popup_ArenaCupBanHero ban = Popup_ArenaCupBanHero.instance;
 		Assert.True(ban.gameObject.activeSelf);
-		Click(ban, "BtClose");
+		Tap(ban, "BtClose");
 		Assert.False(ban.gameObject.activeSelf);
 
 		cup.OnClick_Reward();

@@ -5,27 +5,15 @@ using Xunit;
 using static GameHost;
 
 /// <summary>
-/// The arena's, arena cup's, guild's, guild war's and hero wiki's controls tapped where their layouts put them: each tap
+/// The guild's, guild war's and hero wiki's controls tapped where their layouts put them: each tap
 /// reaches the handler the control is wired to (tabs, row buttons, popup confirm and close buttons).
 /// </summary>
 public class ArenaGuildTapTests
 {
-	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends.
-	static void Tap(Component c, string path, int frames = 30)
-	{
-		GameObject go = c.transform.Find(path).gameObject;
-		Assert.True(go.activeInHierarchy, path);
-		go.SendMessage("OnClick");
-		Frames(frames);
-	}
-
 	[Fact]
 	public void GuildWar_TheStatusTableButtonTheSecondGuildsTabAndClose_ShowItsRecords()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc);
-		mc.PopUIStack();
-		Frames(30);
+		MainLobbyController mc = GuildLobby();
 		mc.lobby.OnClick_GuildWar();
 		Frames(60);
 		UIGuildWar war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
@@ -45,10 +33,7 @@ public class ArenaGuildTapTests
 	[Fact]
 	public void GuildWar_TheRewardButtonThenTheLastWeekTab_ShowBothRankings()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc);
-		mc.PopUIStack();
-		Frames(30);
+		MainLobbyController mc = GuildLobby();
 		mc.lobby.OnClick_GuildWar();
 		Frames(60);
 		UIGuildWar war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
@@ -68,10 +53,7 @@ public class ArenaGuildTapTests
 	{
 		using (new Replies("guildrequests"))
 		{
-			MainLobbyController mc = Lobby();
-			MakeGuild(mc);
-			mc.PopUIStack();
-			Frames(30);
+			MainLobbyController mc = GuildLobby();
 			mc.lobby.OnClick_GuildRaid();
 			Frames(60);
 			UIGuildRaidMng raid = (UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID);
@@ -85,15 +67,6 @@ public class ArenaGuildTapTests
 			Assert.Contains("http " + PacketCode.COMM_PROTOCOL_LOADGUILDRAID_CUMULATIVE + " ", log);
 			Assert.Contains("UserRankPage/WrapContent/user_000/LbRaidScore: Stack guild raid score: 800", Screen());
 		}
-	}
-
-	[Fact]
-	public void ArenaCup_TheLobbysCupButtonShowsWhileTheLogInReplyCarriesTheCupsRounds_AndOpensTheCup()
-	{
-		MainLobbyController mc = Lobby();   // the log-in reply carries the cup's round times
-		Tap(mc.lobby, "BtArenaCup", 60);
-		Assert.Equal(eUI.UI_ARENA_CUP, MainLobbyController.GetCurrentUI());
-		Assert.Equal(ArenaCupInfo.ERoundState.RoundOf16, Singleton<ArenaCupDatas>.instance.eCurRoundState);
 	}
 
 	[Fact]

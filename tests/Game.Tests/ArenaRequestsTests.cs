@@ -224,37 +224,28 @@ public class ArenaRequestsTests
 		Assert.False(analysis.UIStatistics.GoNoData.activeSelf);
 	}
 
-	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends.
-	static void Click(Component c, string path)
-	{
-		GameObject go = c.transform.Find(path).gameObject;
-		Assert.True(go.activeInHierarchy, path);
-		go.SendMessage("OnClick");
-	}
-
 	[Fact]
 	public void WikiReport_TheAnalysisButtonTheBoardTabAndAPostsReportButton_WithoutAReasonNothingIsSent_WithOneThePostIsReported()
 	{
 		MainLobbyController mc = Lobby();
 		mc.OpenMenu(eUI.UI_HERO);
 		Frames(30);
-		Click(mc.GetUI(eUI.UI_HERO), "CommunityGroup/BtAnalysis");
-		Frames(30);
+		Tap(mc.GetUI(eUI.UI_HERO), "CommunityGroup/BtAnalysis");
 		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
-		Click(analysis, "tabs/TabBoard");
+		Tap(analysis, "tabs/TabBoard", 0);
 		Frames(300, () => Shown<UIWikiItem>() != null);
 		UIWikiItem post = analysis.UIWikiList.GetComponentInChildren<UIWikiItem>();
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-		Click(post, "BtReport");
+		Tap(post, "BtReport", 0);
 		Popup_WikiReport report = Popup_WikiReport.instance;
 		Assert.True(report.gameObject.activeSelf);
-		Click(report, "BtConfirm");
+		Tap(report, "BtConfirm", 0);
 		Assert.False(report.gameObject.activeSelf);
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 
-		Click(post, "BtReport");
+		Tap(post, "BtReport", 0);
 		report.ToogleList[1].SendMessage("OnClick");
-		Click(report, "BtConfirm");
+		Tap(report, "BtConfirm", 0);
 		Frames(60, () => PopupMessagebox.IsInstantiate() && PopupMessagebox.instance.gameObject.activeSelf);
 		Assert.Equal(Localization.Get(LocKeys.Wiki_ReportComplete), Message());
 		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);

@@ -47,10 +47,15 @@ public class BattlePopupTests
 	static bool Sends(Action tap) { int sent = Singleton<NetWorkObject>.instance.PacketNum; tap(); Frames(5); return Singleton<NetWorkObject>.instance.PacketNum != sent; }
 
 	[Fact]
-	public void InstantClear_OneClearOpensTheSummedResult()
+	public void InstantClear_WithoutAClearTicketSends_OneClearOpensTheSummedResult()
 	{
 		Open<UIWorldMap>(eUI.UI_WORLD_MAP);
 		AccountInfo.instance.PartyManager.ChangePartyType(eBattleMode.STORY);   // the story party goes with the clear
+		AccountInfo.instance.account.Clearticket = 0;
+		Popup_InstantComplete.instance.OpenPopup(eBattleMode_Server.MODE_STORY, 1001);
+		Assert.False(Sends(Popup_InstantComplete.instance.OnClick_Multi));
+		Assert.False(Popup_AutoBattleResult.IsInstantiate());
+
 		AccountInfo.instance.account.Clearticket = 5;
 		Popup_InstantComplete.instance.OpenPopup(eBattleMode_Server.MODE_STORY, 1001);
 		Assert.Equal(ErrorCode.SUCCESS, Tap(Popup_InstantComplete.instance.OnClick_One, PacketCode.COMM_PROTOCOL_PRECEDE_INSTANTCOMPLETE));
@@ -61,15 +66,6 @@ public class BattlePopupTests
 		Assert.Equal(4, AccountInfo.instance.account.Clearticket);   // the reply's count
 	}
 
-	[Fact]
-	public void InstantClear_WithoutAClearTicketSends()
-	{
-		Open<UIWorldMap>(eUI.UI_WORLD_MAP);
-		AccountInfo.instance.account.Clearticket = 0;
-		Popup_InstantComplete.instance.OpenPopup(eBattleMode_Server.MODE_STORY, 1001);
-		Assert.False(Sends(Popup_InstantComplete.instance.OnClick_Multi));
-		Assert.False(Popup_AutoBattleResult.IsInstantiate());
-	}
 	#endregion
 
 	#region Star dungeons and battle
@@ -201,7 +197,7 @@ public class BattlePopupTests
 	}
 
 	[Fact]
-	public void TreasureShop_LockedRowOpensTheSlotPopupAndBuyExpandsTheShop()
+	public void TreasureShop_LockedRowOpensTheSlotPopup_BuyWithoutTheGoldSends_ElseExpandsTheShop()
 	{
 		UITreasureShop shop = Open<UITreasureShop>(eUI.UI_TREASURE_SHOP);
 		Frames(60);
@@ -210,20 +206,14 @@ public class BattlePopupTests
 		Popup_TreasureShopSlot_Buy popup = Popup_TreasureShopSlot_Buy.instance;
 		Assert.Equal(string.Format(Localization.Get(LocKeys.NumSlot), 3), popup.LbSlotName_Gold.text);
 		Assert.Equal("3,000", popup.LbPrice_Gold.text);
+		AccountInfo.instance.account.Gold = 2999;
+		Assert.False(Sends(popup.OnClick_Buy));
+		Assert.Equal(Localization.Get(LocKeys.Msg_LowGold), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
+
+		AccountInfo.instance.account.Gold = 10000;
 		Assert.Equal(ErrorCode.SUCCESS, Tap(popup.OnClick_Buy, PacketCode.COMM_PROTOCOL_TREASURE_SHOP_SLOT_EXPAND));
 		Assert.Equal(3, AccountInfo.instance.TreasureShop.GetCanExpandSlotNum());
 		Assert.Equal(7000, AccountInfo.instance.account.Gold);
-	}
-
-	[Fact]
-	public void TreasureShop_SlotBuyWithoutTheGoldSends()
-	{
-		UITreasureShop shop = Open<UITreasureShop>(eUI.UI_TREASURE_SHOP);
-		Frames(60);
-		AccountInfo.instance.account.Gold = 2999;
-		shop.GetComponentsInChildren<TreasureShopItem>().First(i => i.SpLock.gameObject.activeSelf).SendMessage("OnClick");
-		Assert.False(Sends(Popup_TreasureShopSlot_Buy.instance.OnClick_Buy));
-		Assert.Equal(Localization.Get(LocKeys.Msg_LowGold), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
 	}
 
 	[Fact]

@@ -10,8 +10,6 @@ using static GameHost;
 /// result window's buttons.</summary>
 public class BattleTapsTests
 {
-	static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
-
 	// Every hero into the open party screen's slots, its start tapped (a not-full party is confirmed), frames until the result window shows its buttons.
 	static T Fight<T>(string buttons) where T : MonoBehaviour
 	{
@@ -31,9 +29,7 @@ public class BattleTapsTests
 	[Fact]
 	public void StageList_HardTabTapped_ListsTheContinentsHardStages()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc);
-		mc.PopUIStack();
+		MainLobbyController mc = GuildLobby();
 		mc.OpenMenu(eUI.UI_WORLD_MAP);
 		WaitFor(() => GameObject.Find("MainLobby/ScreenRoot/UIWorldMap(Clone)/ScrollView/UIWorldMapItem1/BtSelect") != null);
 		Click("MainLobby/ScreenRoot/UIWorldMap(Clone)/ScrollView/UIWorldMapItem1/BtSelect");
@@ -48,9 +44,7 @@ public class BattleTapsTests
 	[Fact]
 	public void GuildRaid_TheBossStartsWithTheHealthTheStartReplyLeaves_TownTappedSendsTheRaidEndAndLeaves()
 	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc);
-		mc.PopUIStack();
+		MainLobbyController mc = GuildLobby();
 		mc.lobby.OnClick_GuildRaid();
 		Frames(60);
 		Click("MainLobby/ScreenRoot/UIGuildRaidMng(Clone)/MainPage/BtBattleStart");

@@ -37,7 +37,7 @@ public class CollectionTests
 
 	// #9 hero statistics
 	[Fact]
-	public void HeroStatistics_ShowsTheRankedHeroesOfTheServersPage()
+	public void HeroStatistics_ShowsTheRankedHeroesOfTheServersPage_NextPageStopsAtTheServersLastPage()
 	{
 		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
 		Frames(300, () => Active(screen, "GoGraphArea"));
@@ -49,6 +49,12 @@ public class CollectionTests
 		Assert.Equal("Rank 1~Rank 3", Text(screen, "LbRankRange"));
 		Assert.Equal("Bronze league", Text(screen, "Category1/LbMainButton"));
 		Assert.Equal("Master league", Text(screen, "Category1/Bt5/Label"));
+
+		// The server's last page: the page buttons ask for nothing.
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+		screen.OnClickNextPage();
+		screen.OnClickPrevPage();
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
 	// The league slider: open it, tap the master league; that league's page is asked for.
@@ -65,19 +71,6 @@ public class CollectionTests
 		Assert.Equal(ErrorCode.CLEAR, got);
 		Assert.Equal("Master league", Text(screen, "Category1/LbMainButton"));
 		Assert.Equal("bt_on", screen.Category1.Buttons[5].normalSprite);
-	}
-
-	[Fact]
-	public void HeroStatistics_NextPageStopsAtTheServersLastPage()
-	{
-		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
-		Frames(300, () => Active(screen, "GoGraphArea"));
-		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-
-		screen.OnClickNextPage();
-		screen.OnClickPrevPage();
-
-		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
 	[Fact]

@@ -9,15 +9,6 @@ using static GameHost;
 /// and the creator screen's dodge mini game whose pig is dragged; against the server stand-in.</summary>
 public class DragJobsTests
 {
-	// The lobby with a guild made (only a guild member may enter the guild war).
-	static MainLobbyController GuildLobby()
-	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc);
-		mc.PopUIStack();
-		return mc;
-	}
-
 	[Fact]
 	public void MiniGame_FromTheCreator_APigDraggedUnderAFallingNameEndsTheRound()
 	{

@@ -135,17 +135,8 @@ public class DungeonTests
 		return house;
 	}
 
-	// The track's world map opened from its gate (the gate's tap and the fade).
-	static UITreasure_WorldMap OpenTreasureTrack(int track)
-	{
-		UITreasureHouse house = OpenTreasureHouse();
-		house.GateGrid.GetComponentsInChildren<UITreasureGate>()[track].OnClick_Enter();
-		Frames(30);
-		return house.WorldMap;
-	}
-
 	[Fact]
-	public void TreasureHouse_ShowsAGatePerTrackWithTheRepliedFloors_ItsWorldMapShowsTheTracksMapsAndEntersTheCurrentOneThroughTheParty()
+	public void TreasureHouse_ShowsAGatePerTrackWithTheRepliedFloors_ItsWorldMapShowsTheTracksMapsRefusesAMapPastTheCurrentFloorAndEntersTheCurrentOneThroughTheParty()
 	{
 		UITreasureHouse house = OpenTreasureHouse();
 		UITreasureGate[] gates = house.GateGrid.GetComponentsInChildren<UITreasureGate>();
@@ -161,8 +152,13 @@ public class DungeonTests
 		Assert.Equal(ResourceManager.instance.treasureMaps[1].Datas[0].Name, map.MapItems_0[0].LbMapName.text);
 		Assert.All(map.MapItems_0, i => Assert.True(i.gameObject.activeSelf));   // ten maps, one page
 
-		map.MapItems_0[1].SendMessage("OnClick");   // the current floor (the reply's level 1)
+		map.MapItems_0[5].SendMessage("OnClick");   // past the current floor: cannot be entered
 		Popup_TreasureMap popup = Popup_TreasureMap.instance;
+		Assert.False(popup.EnterButton.isEnabled);
+		Assert.Equal(Localization.Get(LocKeys.NotEnter), popup.LbButton.text);
+
+		map.MapItems_0[1].SendMessage("OnClick");   // the current floor (the reply's level 1)
+		Assert.True(popup.EnterButton.isEnabled);
 		Assert.Equal(ResourceManager.instance.GetResMap(7012).Name, popup.LbMapName.text);
 		Assert.Equal(Localization.Get(LocKeys.Enter), popup.LbButton.text);
 		popup.OnClick_EnterMap();
@@ -170,16 +166,6 @@ public class DungeonTests
 		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
 		Assert.Equal(eBattleMode.TREASURE, SceneController.Mode);
 		Assert.Equal(7012, SceneController.MapInfo.Index);
-	}
-
-	[Fact]
-	public void Treasure_MapPastTheCurrentFloorCannotBeEntered()
-	{
-		UITreasure_WorldMap map = OpenTreasureTrack(0);
-		map.MapItems_0[5].SendMessage("OnClick");
-		Popup_TreasureMap popup = Popup_TreasureMap.instance;
-		Assert.False(popup.EnterButton.isEnabled);
-		Assert.Equal(Localization.Get(LocKeys.NotEnter), popup.LbButton.text);
 	}
 
 	[Fact]
@@ -216,11 +202,18 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void Laboratory_StartsCancelsAndCollectsAResearchFromItsRow()
+	public void Laboratory_KeysShortOfAStepStartNothing_ThenStartsCancelsAndCollectsAResearchFromItsRow()
 	{
-		AccountInfo.instance.account.GameKey = 30;
+		AccountInfo.instance.account.GameKey = 3;   // a gold step costs 5
 		UILaboratory ui = Open<UILaboratory>(eUI.UI_LABORATORY);
 		UILab_Resource gold = LabRow(ui, 1);
+		int before = Singleton<NetWorkObject>.instance.PacketNum;
+		gold.OnClickMax();
+		gold.OnClickResearch();
+		Assert.Equal(0, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).iCostCount);
+		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
+
+		AccountInfo.instance.account.GameKey = 30;
 		gold.OnClickInc();
 		Assert.Equal(5, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).iCostCount);
 		Assert.Equal(ErrorCode.SUCCESS, Tap(gold.OnClickResearch, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_START));
@@ -236,18 +229,5 @@ public class DungeonTests
 		Assert.Equal(ErrorCode.SUCCESS, Tap(crystal.OnClickResearch, PacketCode.COMM_PROTOCOL_RESOURCE_RESEARCH_REWARD));
 		Assert.Equal(Lab_ResearchResCtrl.EState.Ready, Lab_ResearchResCtrl.Instance.GetResourceItem(crystal.iRefIndex).eCurState);
 		Assert.Equal(11000, AccountInfo.instance.account.Gold);
-	}
-
-	[Fact]
-	public void Laboratory_KeysShortOfAStepStartNothing()
-	{
-		AccountInfo.instance.account.GameKey = 3;   // a gold step costs 5
-		UILaboratory ui = Open<UILaboratory>(eUI.UI_LABORATORY);
-		UILab_Resource gold = LabRow(ui, 1);
-		int before = Singleton<NetWorkObject>.instance.PacketNum;
-		gold.OnClickMax();
-		gold.OnClickResearch();
-		Assert.Equal(0, Lab_ResearchResCtrl.Instance.GetResourceItem(gold.iRefIndex).iCostCount);
-		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 }

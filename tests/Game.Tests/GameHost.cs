@@ -134,6 +134,28 @@ public static class GameHost
 		return guild;
 	}
 
+	// The lobby with a guild made, its screen closed again (only a guild member enters the guild war and raid).
+	public static MainLobbyController GuildLobby()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc);
+		mc.PopUIStack();
+		Frames(30);
+		return mc;
+	}
+
+	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends, then the frames.
+	public static void Tap(Component c, string path, int frames = 30)
+	{
+		GameObject go = c.transform.Find(path).gameObject;
+		Xunit.Assert.True(go.activeInHierarchy, path);
+		go.SendMessage("OnClick");
+		Frames(frames);
+	}
+
+	// A tap on the control at the scene path, as the command files' `click` taps it.
+	public static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
+
 	// The tap, run until the request's reply came back through the screens' own callback.
 	public static ErrorCode Tap(Action tap, PacketCode code)
 	{

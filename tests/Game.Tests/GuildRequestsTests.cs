@@ -256,15 +256,6 @@ public class GuildRequestsTests
 		Assert.Equal("Gw cancel success", Message());
 	}
 
-	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends.
-	static void Click(Component c, string path, int frames)
-	{
-		GameObject go = c.transform.Find(path).gameObject;
-		Assert.True(go.activeInHierarchy, path);
-		go.SendMessage("OnClick");
-		Frames(frames);
-	}
-
 	[Fact]
 	public void GuildWarApply_TheRegisterButtonNeedsTwentyMembers_ARowsSelectButtonAndTheApplyButtonTwentyGuards_ThenRegisters()
 	{
@@ -273,16 +264,16 @@ public class GuildRequestsTests
 		UIGuildWar war = War();
 		war.is_Applied = false;
 		Guild.memberCount = 19;
-		Click(war, "BtRegisterWar", 10);
+		Tap(war, "BtRegisterWar", 10);
 		Assert.Equal("Gw low member", Message());
 		Confirm();
 
 		Guild.memberCount = 20;
-		Click(war, "BtRegisterWar", 30);
+		Tap(war, "BtRegisterWar");
 		var popup = Popup_GuildWarRequest.instance;
-		Click(popup, "MemberScroll/Wrap/member_0/BtSelect", 5);   // Guest, the strongest
+		Tap(popup, "MemberScroll/Wrap/member_0/BtSelect", 5);   // Guest, the strongest
 		Assert.Equal("De select", popup.transform.Find("MemberScroll/Wrap/member_0/LbSelect").GetComponent<UILabel>().text);
-		Click(popup, "BtRequest", 10);
+		Tap(popup, "BtRequest", 10);
 		Assert.Equal("Gw low guard", Message());   // one guard of the twenty picked
 		Confirm();
 

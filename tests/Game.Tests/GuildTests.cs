@@ -37,15 +37,6 @@ public class GuildTests
 	// The heroes shared out on the open party screen, then its start.
 	static void FillAndStart() { Fill(); StartBattle(MainLobbyController.mc.GetUI(eUI.UI_PARTY)); }
 
-	// The lobby with a guild made (its screen closed again).
-	static MainLobbyController GuildLobby()
-	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc, "DawnRiders");
-		mc.PopUIStack();
-		return mc;
-	}
-
 	// The guild raid's boss page opened from the lobby.
 	static UIGuildRaidMng GuildRaid()
 	{
@@ -96,19 +87,18 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void GuildMake_ANameWithASpaceIsRefused()
-	{
-		MakeGuild(Lobby(), "Dawn Riders");
-		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
-		Assert.Equal("Guild fail info", Message());
-	}
-
-	[Fact]
-	public void GuildMake_GoldShortOfTheCostIsRefused()
+	public void GuildMake_ANameWithASpaceIsRefused_GoldShortOfTheCostIsRefused()
 	{
 		MainLobbyController mc = Lobby();
+		MakeGuild(mc, "Dawn Riders");
+		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
+		Assert.Equal("Guild fail info", Message());
+		Confirm();
+
 		Singleton<AccountInfo>.instance.account.Gold = 100;
-		MakeGuild(mc, "DawnRiders");
+		Popup_GuildMake.instance.Input_GuildName.value = "DawnRiders";
+		Popup_GuildMake.instance.transform.Find("ConfirmCreate").gameObject.SendMessage("OnClick");
+		Frames(30);
 		Assert.Equal(0, Singleton<AccountInfo>.instance.guild.uid);
 		Assert.Equal("Making a guild costs 500 gold.", Message());
 	}

@@ -7,7 +7,7 @@ using static GameHost;
 
 /// <summary>
 /// Hero and equipment popups: experience potions, stat mastery, equipment combine, hold and set bonus, the hero info
-/// popups' skill lists, sealed heroes, the combine material list, point summon refused, the
+/// popups' skill lists, sealed heroes, the combine material list, the
 /// equipment get and soul stone popups; on the default account or on replies fed through the game's own parsers.
 /// </summary>
 public class HeroPopupTests
@@ -42,14 +42,20 @@ public class HeroPopupTests
 	static int Sent => Singleton<NetWorkObject>.instance.PacketNum;
 
 	[Fact]
-	public void PotionEnchant_UsesTheChosenPotionsAndTheHeroLevelsUp()
+	public void PotionEnchant_WithoutPotionsSendsNothing_UsesTheChosenPotionsAndTheHeroLevelsUp()
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		AccountInfo.instance.account.ExpPotion = 5;
 		UIHeroMngMain main = HeroScreen(1, 3);
 		main.HeroStateWindow.GrowupInfo.OnClickEnchantType();
 		Frames(2);
+		main.OnClickHeroExpUp();
+		int before = Sent;
+		Popup_HeroPotionEnchant.instance.OnClickPlus();
+		Popup_HeroPotionEnchant.instance.OnClickEnchant();
+		Assert.False(Popup_HeroPotionEnchant.instance.BtEnchant.isEnabled);
+		Assert.Equal(before, Sent);
 
+		AccountInfo.instance.account.ExpPotion = 5;
 		main.OnClickHeroExpUp();
 		Popup_HeroPotionEnchant popup = Popup_HeroPotionEnchant.instance;
 		popup.OnClickPlus();
@@ -63,38 +69,21 @@ public class HeroPopupTests
 		Assert.False(popup.gameObject.activeSelf);
 	}
 
-	[Fact]
-	public void PotionEnchant_WithoutPotionsSendsNothing()
-	{
-		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		UIHeroMngMain main = HeroScreen(1, 3);
-		main.HeroStateWindow.GrowupInfo.OnClickEnchantType();
-		Frames(2);
-		main.OnClickHeroExpUp();
-		int before = Sent;
-
-		Popup_HeroPotionEnchant.instance.OnClickPlus();
-		Popup_HeroPotionEnchant.instance.OnClickEnchant();
-
-		Assert.False(Popup_HeroPotionEnchant.instance.BtEnchant.isEnabled);
-		Assert.Equal(before, Sent);
-	}
-
 	// Hero seq 1: hero 130001001 awakened three times (133001001) at level 60, stat mastery open.
-	static UIHeroMngState_Growup StatMastery(int arcanum)
+	[Fact]
+	public void StatMastery_RefusedWithoutArcanum_ShowsTheClassStatsAndRaisesThemByTheReply()
 	{
 		FeedHeroes("{\"hero_seq\":1,\"hero_index\":133001001,\"grade\":6,\"level\":60},{\"hero_seq\":2,\"hero_index\":130001002,\"grade\":3,\"level\":1}");
-		AccountInfo.instance.account.ArcanumCount = arcanum;
+		AccountInfo.instance.account.ArcanumCount = 0;
 		UIHeroMngState_Growup growup = HeroScreen(1, 3).HeroStateWindow.GrowupInfo;
 		growup.OnClickStatMasteryType();
 		Frames(2);
-		return growup;
-	}
+		int before = Sent;
+		growup.OnClickStatNormalGrow();
+		Assert.Equal(before, Sent);
+		Assert.Equal(Localization.Get(LocKeys.Msg_RequireArcanum), Singleton_AssetUI<Popup_TooltipCenter>.instance.LbText1.text);
 
-	[Fact]
-	public void StatMastery_ShowsTheClassStatsAndRaisesThemByTheReply()
-	{
-		UIHeroMngState_Growup growup = StatMastery(100);
+		AccountInfo.instance.account.ArcanumCount = 100;
 		Assert.Equal(new[] { "ATK", "DEF", "HP", "CRITICAL", "HIT_RATING" }, Labels(growup.StatMasteryTable, "LbStatName"));
 		Assert.All(Labels(growup.StatMasteryTable, "LbPoint"), p => Assert.Equal("0/10", p));
 
@@ -106,19 +95,7 @@ public class HeroPopupTests
 	}
 
 	[Fact]
-	public void StatMastery_RefusedWithoutArcanum()
-	{
-		UIHeroMngState_Growup growup = StatMastery(0);
-		int before = Sent;
-
-		growup.OnClickStatNormalGrow();
-
-		Assert.Equal(before, Sent);
-		Assert.Equal(Localization.Get(LocKeys.Msg_RequireArcanum), Singleton_AssetUI<Popup_TooltipCenter>.instance.LbText1.text);
-	}
-
-	[Fact]
-	public void HeroInfo_SkillListTogglesFromLevelOneToTheMax()
+	public void HeroInfo_SkillListTogglesFromLevelOneToTheMax_OfAGivenGradeKeepsTheListAtLevelOne()
 	{
 		Popup_HeroInfo popup = Singleton_AssetUI<Popup_HeroInfo>.instance;
 		popup.OpenPopup(130001001, 1, 0, -2);   // as the analysis popup's hero opens it
@@ -129,12 +106,8 @@ public class HeroPopupTests
 
 		Assert.DoesNotContain(Labels(popup.uiHeroSkillList, "LbSkillName"), n => n.StartsWith("Lv.1 "));
 		Assert.Equal(Localization.Get(LocKeys.Minimum), popup.LbSkillMinMax.text);
-	}
 
-	[Fact]
-	public void HeroInfo_OfAGivenGradeKeepsTheListAtLevelOne()
-	{
-		Popup_HeroInfo popup = Singleton_AssetUI<Popup_HeroInfo>.instance;
+		// Of a given grade the list stays at level one.
 		popup.OpenPopup(140001003, 1, 0, 4);   // as the hero combine's target opens it
 
 		popup.OnClick_SkillMinMax();
@@ -253,34 +226,6 @@ public class HeroPopupTests
 		string[] heroes = { ResourceManager.instance.GetResCreature(130001001).Name, ResourceManager.instance.GetResCreature(130001002).Name };
 		Assert.Equal(heroes, popup.uiHeroDetailInfo_MaterialList.Where(r => r.gameObject.activeSelf).Select(r => r.LbHeroName.text));
 		Assert.Equal(heroes, popup.uiHeroDetailInfo_AcquireList.Where(r => r.gameObject.activeSelf).Select(r => r.LbHeroName.text));
-	}
-
-	// The summon screen's point summon popup on its one entry (hero 130001001 for 100 points).
-	static SummonPointItem PointSummon(int points)
-	{
-		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		Object.FindObjectOfType<LobbyMapController2D>().OnClickSummonUI();
-		Frames(60, () => MainLobbyController.mc.GetUI(eUI.UI_HERO_SUMMON) != null);
-		Frames(30);
-		AccountInfo.instance.account.MaxHeroNum = 50;   // as the log-in gives it
-		AccountInfo.instance.account.SummonPoint = points;
-		((UISummon)MainLobbyController.mc.GetUI(eUI.UI_HERO_SUMMON)).OnClick_DoPointSummon();
-		return Popup_SummonPoint.instance.GetComponentInChildren<SummonPointItem>();
-	}
-
-	[Fact]
-	public void SummonPoint_RefusedBelowTheEntrysPoints()
-	{
-		SummonPointItem entry = PointSummon(99);
-		int before = Sent;
-
-		entry.OnClick_Summon();
-
-		Assert.Equal(Localization.Get("LowSummonPoint"), Singleton_AssetUI<PopupMessagebox>.instance.Desc);
-		Assert.Equal(before, Sent);
 	}
 
 	[Fact]

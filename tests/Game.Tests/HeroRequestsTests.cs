@@ -48,11 +48,18 @@ public class HeroRequestsTests
 		root.GetComponentsInChildren<UILabel>().First(l => l.gameObject.activeInHierarchy && l.name == name).text;
 
 	[Fact]
-	public void HeroInventory_ExpandPaysTheChosenCrystalsAndAddsFiveSlots()
+	public void HeroInventory_ExpandRefusedWithoutTheGold_ExpandPaysTheChosenCrystalsAndAddsFiveSlots()
 	{
 		Lobby();
 		UIHeroListMng_Base list = HeroScreen(1).HeroListBottom;
 		int max = AccountInfo.instance.account.MaxHeroNum;
+		list.OnClick_ExpandSlot();
+		AccountInfo.instance.account.Gold = 999;   // the first step costs 1000 gold, the popup's default
+		int before = Sent;
+		Popup_HeroInvenExpand.instance.OnClick_Buy();
+		Assert.Equal(before, Sent);
+		Assert.Equal(0, AccountInfo.instance.account.HeroExpandCount);
+
 		list.OnClick_ExpandSlot();
 		Popup_HeroInvenExpand.instance.OnClick_Crystal();
 		Assert.Equal("10", Label(Popup_HeroInvenExpand.instance, "LbPrice_Crystal"));   // the first step's crystal price
@@ -66,25 +73,18 @@ public class HeroRequestsTests
 	}
 
 	[Fact]
-	public void HeroInventory_ExpandRefusedWithoutTheGold()
-	{
-		Lobby();
-		HeroScreen(1).HeroListBottom.OnClick_ExpandSlot();
-		AccountInfo.instance.account.Gold = 999;   // the first step costs 1000 gold, the popup's default
-		int before = Sent;
-
-		Popup_HeroInvenExpand.instance.OnClick_Buy();
-
-		Assert.Equal(before, Sent);
-		Assert.Equal(0, AccountInfo.instance.account.HeroExpandCount);
-	}
-
-	[Fact]
-	public void ItemInventory_ExpandPaysGoldAndAddsTheStepsSlots()
+	public void ItemInventory_AtTheLastStepOffersNoExpansion_ElseExpandPaysGoldAndAddsTheStepsSlots()
 	{
 		Lobby();
 		UIHeroMngState_Equip equip = HeroScreen(2, 2).HeroStateWindow.EquipInfo;
 		int max = AccountInfo.instance.account.MaxItemNum;
+		AccountInfo.instance.account.ItemExpandCount = 3;
+		int before = Sent;
+		equip.OnClick_ExpandItemSlot();
+		Assert.Equal(Localization.Get(LocKeys.Msg_MaxItemInventory), Box.Desc);
+		Assert.Equal(before, Sent);
+
+		AccountInfo.instance.account.ItemExpandCount = 0;
 		equip.OnClick_ExpandItemSlot();
 
 		Assert.Equal(ErrorCode.SUCCESS, Tap(Popup_HeroInvenExpand.instance.OnClick_Buy, PacketCode.COMM_PROTOCOL_ITEM_INVENTORY_EXPAND));
@@ -93,20 +93,6 @@ public class HeroRequestsTests
 		Assert.Equal(max + 10, AccountInfo.instance.account.MaxItemNum);
 		Assert.Equal(9000, AccountInfo.instance.account.Gold);
 		Assert.Equal(string.Format(Localization.Get(LocKeys.EquipCount), 4, max + 10), equip.LbItemCount.text);
-	}
-
-	[Fact]
-	public void ItemInventory_AtTheLastStepOffersNoExpansion()
-	{
-		Lobby();
-		UIHeroMngState_Equip equip = HeroScreen(2, 2).HeroStateWindow.EquipInfo;
-		AccountInfo.instance.account.ItemExpandCount = 3;
-		int before = Sent;
-
-		equip.OnClick_ExpandItemSlot();
-
-		Assert.Equal(Localization.Get(LocKeys.Msg_MaxItemInventory), Box.Desc);
-		Assert.Equal(before, Sent);
 	}
 
 	[Fact]
@@ -124,12 +110,18 @@ public class HeroRequestsTests
 	}
 
 	[Fact]
-	public void EquipSet_ASecondSetForFiveHundredCrystals()
+	public void EquipSet_RefusedBelowFiveHundredCrystals_ASecondSetForFiveHundredCrystals()
 	{
 		Lobby();
-		AccountInfo.instance.account.Crystal_Total = 1000;
+		AccountInfo.instance.account.Crystal_Total = 499;
 		UIHeroMngMain main = HeroScreen(2, 2);
 		Assert.False(main.BtEquipSlotNum2.gameObject.activeSelf);
+		int before = Sent;
+		main.OnClickEquipSlotPlus();
+		Assert.Equal(Localization.Get(LocKeys.Msg_LowCrystal), Box.Desc);
+		Assert.Equal(before, Sent);
+
+		AccountInfo.instance.account.Crystal_Total = 1000;
 		main.OnClickEquipSlotPlus();
 
 		Assert.Equal(ErrorCode.SUCCESS, Tap(Singleton_AssetUI<PopupMessagebox_Buy>.instance.OnClick_Confirm, PacketCode.COMM_PROTOCOL_HERO_ITEM_SLOT_EXPAND));
@@ -140,24 +132,16 @@ public class HeroRequestsTests
 	}
 
 	[Fact]
-	public void EquipSet_RefusedBelowFiveHundredCrystals()
+	public void EquipSet_ApplyingTheSetInUseSendsNothing_ApplyingTheSecondSetSwitchesTheHerosSet()
 	{
 		Lobby();
-		AccountInfo.instance.account.Crystal_Total = 499;
 		UIHeroMngMain main = HeroScreen(2, 2);
 		int before = Sent;
-
-		main.OnClickEquipSlotPlus();
-
-		Assert.Equal(Localization.Get(LocKeys.Msg_LowCrystal), Box.Desc);
+		main.OnClickEquipSlotApply();
+		Assert.Equal(string.Format(Localization.Get(LocKeys.Msg_HeroEquipSlotSame), 1), Tooltip);
 		Assert.Equal(before, Sent);
-	}
+		Frames(300, () => !Popup_TooltipCenter.bActiveTooltip);
 
-	[Fact]
-	public void EquipSet_ApplyingTheSecondSetSwitchesTheHerosSet()
-	{
-		Lobby();
-		UIHeroMngMain main = HeroScreen(2, 2);
 		AccountInfo.instance.Heroes[2].MaxSlotCount = 2;   // as the set expansion's reply leaves it
 		main.OnClickEquipSlotNum2();
 		main.OnClickEquipSlotApply();
@@ -169,20 +153,7 @@ public class HeroRequestsTests
 	}
 
 	[Fact]
-	public void EquipSet_ApplyingTheSetInUseSendsNothing()
-	{
-		Lobby();
-		UIHeroMngMain main = HeroScreen(2, 2);
-		int before = Sent;
-
-		main.OnClickEquipSlotApply();
-
-		Assert.Equal(string.Format(Localization.Get(LocKeys.Msg_HeroEquipSlotSame), 1), Tooltip);
-		Assert.Equal(before, Sent);
-	}
-
-	[Fact]
-	public void UnEquipAll_TakesTheSetsPiecesOff()
+	public void UnEquipAll_TakesTheSetsPiecesOff_WithNothingWornSendsNothing()
 	{
 		Lobby(PacketCode.COMM_PROTOCOL_HERO_ITEM_EQUIP);   // hero 2 wears the earring (item 101) in set 1
 		UIHeroMngMain main = HeroScreen(2, 2);
@@ -194,28 +165,27 @@ public class HeroRequestsTests
 
 		Assert.Null(AccountInfo.instance.Heroes[2].GetEquipmentInfo(eITEMSLOT.EARRING, 1));
 		Assert.False(AccountInfo.instance.Items[101].isEquip);
-	}
 
-	[Fact]
-	public void UnEquipAll_WithNothingWornSendsNothing()
-	{
-		Lobby();
-		UIHeroMngMain main = HeroScreen(2, 2);
+		// With nothing worn now, the next one sends nothing.
 		int before = Sent;
-
 		main.HeroStateWindow.EquipSlots.UnEquipAll();
-
 		Assert.Equal(NetWork_Base.GetNetErrorMessage(ErrorCode.ERROR_Not_Exist_UnEquip_Item), Box.Desc);
 		Assert.Equal(before, Sent);
 	}
 
 	[Fact]
-	public void SkillReset_ATicketGivesTheSpentPointBack()
+	public void SkillReset_WithoutATicketOffersTheShop_ATicketGivesTheSpentPointBack()
 	{
 		Lobby(PacketCode.COMM_PROTOCOL_HERO_SKILL_ENCHANT);   // hero 2 has spent its point
-		AccountInfo.instance.account.SkillResetTicket = 1;
 		UIHeroMngState_Skill skill = HeroScreen(2, 1).HeroStateWindow.SkillInfo;
 		Assert.Equal(0, AccountInfo.instance.Heroes[2].skillPoint);
+		skill.OnClickSkillReset();
+		int before = Sent;
+		Box.OnClick_Confirm();
+		Assert.Equal(Localization.Get(LocKeys.LOC_Msg_SkillLowTicket), Box.Desc);
+		Assert.Equal(before, Sent);
+
+		AccountInfo.instance.account.SkillResetTicket = 1;
 		skill.OnClickSkillReset();
 
 		Assert.Equal(ErrorCode.SUCCESS, Tap(Box.OnClick_Confirm, PacketCode.COMM_PROTOCOL_HERO_SKILL_INIT));
@@ -226,20 +196,7 @@ public class HeroRequestsTests
 	}
 
 	[Fact]
-	public void SkillReset_WithoutATicketOffersTheShop()
-	{
-		Lobby(PacketCode.COMM_PROTOCOL_HERO_SKILL_ENCHANT);
-		HeroScreen(2, 1).HeroStateWindow.SkillInfo.OnClickSkillReset();
-		int before = Sent;
-
-		Box.OnClick_Confirm();
-
-		Assert.Equal(Localization.Get(LocKeys.LOC_Msg_SkillLowTicket), Box.Desc);
-		Assert.Equal(before, Sent);
-	}
-
-	[Fact]
-	public void SealHero_TheHeroGoesToTheWarehouseAndLeavesTheList()
+	public void SealHero_TheHeroGoesToTheWarehouseAndLeavesTheList_RefusedForTheSharedHero()
 	{
 		Lobby();
 		UIHeroMngMain main = HeroScreen(3);
@@ -251,40 +208,33 @@ public class HeroRequestsTests
 		Assert.Equal(Localization.Get(LocKeys.SealedComplete), Box.Desc);
 		Assert.Equal(1, main.SelectedHeroInfo.uid);   // the shared hero is picked instead
 		Assert.True(UIKabbalahTemple.heroSealedNeedRefresh);
-	}
 
-	[Fact]
-	public void SealHero_RefusedForTheSharedHero()
-	{
-		Lobby();
-		UIHeroMngMain main = HeroScreen(1);   // hero 1 leads
+		// Hero 1 leads: its seal is refused.
 		int before = Sent;
-
 		main.OnClickSealedHero();
-
 		Assert.Equal(Localization.Get(LocKeys.NotSealedDesc2), Singleton_AssetUI<Popup_Tooltip>.instance.LbText2.text);
 		Assert.Equal(before, Sent);
 	}
 
 	// The death knight screen for hero seq 5 (130001001 awakened three times, grade 6, level 60) with hero seq 6
 	// (130011002, the contract's price), its contract panel open.
-	static UIDeathKnightMain Contract(int gold)
+	[Fact]
+	public void DeathKnightContract_RefusedWithoutItsGold_TheHeroBecomesTheLinesDeathKnight()
 	{
 		Lobby();
 		new NetWork_LoadHeroInfo().Recv("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":5,\"hero_index\":133001001,\"grade\":6,\"level\":60}," +
 			"{\"hero_seq\":6,\"hero_index\":130011002,\"grade\":3,\"level\":1}]}");
-		AccountInfo.instance.account.Gold = gold;
+		AccountInfo.instance.account.Gold = 4999;
 		MainLobbyController.mc.OpenMenu(eUI.UI_DEATH_KNIGHT);
 		Frames(3);
 		UIDeathKnightMain ui = (UIDeathKnightMain)MainLobbyController.mc.GetUI(eUI.UI_DEATH_KNIGHT);
 		ui.OnClickDeathKnightControl();
-		return ui;
-	}
+		int before = Sent;
+		ui.OnClickDeathKnightEvolution();
+		Assert.Equal(Localization.Get(LocKeys.DK_EvolutionErr4), Box.Desc);
+		Assert.Equal(before, Sent);
 
-	[Fact]
-	public void DeathKnightContract_TheHeroBecomesTheLinesDeathKnight()
-	{
-		UIDeathKnightMain ui = Contract(10000);
+		AccountInfo.instance.account.Gold = 10000;
 		ui.OnClickDeathKnightEvolution();   // the one target and the one price hero are picked without asking
 		Assert.Equal(Localization.Get(LocKeys.DK_EvolutionConfirm), Box.Desc);
 
@@ -297,33 +247,24 @@ public class HeroRequestsTests
 		Assert.Equal(5000, AccountInfo.instance.account.Gold);
 	}
 
+	// The essence conversion popup from the death knight screen (10 low essence make one middle).
 	[Fact]
-	public void DeathKnightContract_RefusedWithoutItsGold()
-	{
-		UIDeathKnightMain ui = Contract(4999);
-		int before = Sent;
-
-		ui.OnClickDeathKnightEvolution();
-
-		Assert.Equal(Localization.Get(LocKeys.DK_EvolutionErr4), Box.Desc);
-		Assert.Equal(before, Sent);
-	}
-
-	// The essence conversion popup from the death knight screen, with that much low essence (10 make one middle).
-	static Popup_EssenceConversion Essence(int low)
+	public void EssenceConversion_NineLowMakeNothing_TenLowMakeOneMiddle()
 	{
 		Lobby();
-		AccountInfo.instance.account.LowEssenceCount = low;
+		AccountInfo.instance.account.LowEssenceCount = 9;
 		MainLobbyController.mc.OpenMenu(eUI.UI_DEATH_KNIGHT);
 		Frames(3);
-		((UIDeathKnightMain)MainLobbyController.mc.GetUI(eUI.UI_DEATH_KNIGHT)).OnClickConversion();
-		return Popup_EssenceConversion.instance;
-	}
+		UIDeathKnightMain knight = (UIDeathKnightMain)MainLobbyController.mc.GetUI(eUI.UI_DEATH_KNIGHT);
+		knight.OnClickConversion();
+		Popup_EssenceConversion popup = Popup_EssenceConversion.instance;
+		popup.OnClickInc();
+		Assert.Equal("0", Label(popup, "LbSourceCount"));
+		Assert.False(popup.GetComponentsInChildren<UIButton>().First(b => b.name == "BtConversion").isEnabled);
 
-	[Fact]
-	public void EssenceConversion_TenLowMakeOneMiddle()
-	{
-		Popup_EssenceConversion popup = Essence(10);
+		AccountInfo.instance.account.LowEssenceCount = 10;
+		knight.OnClickConversion();
+		popup = Popup_EssenceConversion.instance;
 		popup.OnClickInc();
 		Assert.Equal("10", Label(popup, "LbSourceCount"));
 		Assert.Equal("1", Label(popup, "LbDestCount"));
@@ -335,17 +276,6 @@ public class HeroRequestsTests
 		Assert.Equal(1, AccountInfo.instance.account.MiddleEssenceCount);
 		Assert.Equal(9000, AccountInfo.instance.account.Gold);
 		Assert.Equal(Utility.Game.GetMultiPlyValueFormat(1), Label(popup, "LbMiddleCount"));
-	}
-
-	[Fact]
-	public void EssenceConversion_NineLowMakeNothing()
-	{
-		Popup_EssenceConversion popup = Essence(9);
-
-		popup.OnClickInc();
-
-		Assert.Equal("0", Label(popup, "LbSourceCount"));
-		Assert.False(popup.GetComponentsInChildren<UIButton>().First(b => b.name == "BtConversion").isEnabled);
 	}
 
 	[Fact]

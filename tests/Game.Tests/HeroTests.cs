@@ -68,34 +68,9 @@ public class HeroTests
 		return main;
 	}
 
-	// Level up with hero seq 1 as the material: the growth tab's enchant list, the material row, start.
-	static UIHeroMngMain LevelUpWithGold(int gold)
-	{
-		UIHeroMngMain main = HeroTab(3);
-		Singleton<AccountInfo>.instance.account.Gold = gold;
-		main.HeroStateWindow.GrowupInfo.OnClickEnchantType();
-		Frames(2);
-		main.HeroStateWindow.GrowupInfo.GetComponentsInChildren<UIHeroInfo>().First(i => i.hInfo != null && i.hInfo.uid == 1).SendMessage("OnClick");
-		main.HeroGrowupSlots.OnClickStart();
-		Frames(150, () => Singleton<AccountInfo>.instance.Heroes[2].level == 2);
-		Frames(90);   // the enchant effects end (buttons enabled again)
-		return main;
-	}
-
+	// Level up with hero seq 1 as the material: the growth tab's enchant list, the material row, start; refused while gold is short.
 	[Fact]
-	public void LevelUp_SpendsGoldAndUsesUpTheMaterial()
-	{
-		LevelUpWithGold(10000);
-
-		AccountInfo account = Singleton<AccountInfo>.instance;
-		Assert.Equal(PacketCode.COMM_PROTOCOL_HEROENCHANT, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
-		Assert.Equal(2, account.Heroes[2].level);
-		Assert.Equal(9700, account.account.Gold);
-		Assert.False(account.Heroes.ContainsKey(1));
-	}
-
-	[Fact]
-	public void LevelUp_RefusedWhenGoldIsShort()
+	public void LevelUp_RefusedWhenGoldIsShort_ElseSpendsGoldAndUsesUpTheMaterial()
 	{
 		UIHeroMngMain main = HeroTab(3);
 		Singleton<AccountInfo>.instance.account.Gold = 100;   // the material costs 300
@@ -103,12 +78,21 @@ public class HeroTests
 		Frames(2);
 		main.HeroStateWindow.GrowupInfo.GetComponentsInChildren<UIHeroInfo>().First(i => i.hInfo != null && i.hInfo.uid == 1).SendMessage("OnClick");
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-
 		main.HeroGrowupSlots.OnClickStart();
 		Frames(5);
-
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 		Assert.Equal(1, Singleton<AccountInfo>.instance.Heroes[2].level);
+
+		Singleton<AccountInfo>.instance.account.Gold = 10000;
+		main.HeroGrowupSlots.OnClickStart();
+		Frames(150, () => Singleton<AccountInfo>.instance.Heroes[2].level == 2);
+		Frames(90);   // the enchant effects end (buttons enabled again)
+
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		Assert.Equal(PacketCode.COMM_PROTOCOL_HEROENCHANT, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
+		Assert.Equal(2, account.Heroes[2].level);
+		Assert.Equal(9700, account.account.Gold);
+		Assert.False(account.Heroes.ContainsKey(1));
 	}
 
 	[Fact]
@@ -216,7 +200,7 @@ public class HeroTests
 	}
 
 	[Fact]
-	public void SpellGrant_RefusedWithoutTheSpellStone()
+	public void SpellGrant_RefusedWithoutTheSpellStone_TheSpellBoxListsTheOwnedATKStonesUntilTheFilterTurnsATKOff()
 	{
 		UIHeroMngMain main = HeroTab(2);
 		Request(PacketCode.COMM_PROTOCOL_LOADSPELL);   // ATK D x2, ATK C x1, DEF D x1
@@ -238,18 +222,8 @@ public class HeroTests
 
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 		Assert.Null(earring.Spell);
-	}
 
-	[Fact]
-	public void SpellBox_ListsTheOwnedATKStonesUntilTheFilterTurnsATKOff()
-	{
-		UIHeroMngMain main = HeroTab(2);
-		Request(PacketCode.COMM_PROTOCOL_LOADSPELL);   // ATK D x2, ATK C x1, DEF D x1
-		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];
-		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
-		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
-		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickEnchant();
-		Popup_EquipmentsEnchant.instance.OnClickSpellUI();
+		// The spell box lists the owned ATK stones until the filter turns ATK off.
 		Popup_EquipmentsEnchant.instance.GetComponentInChildren<UIEquipments_Spell>().OnClickSpellBox();
 		GameObject.Find("Popup_SpellBox(Clone)/ToggleHasSpell").SendMessage("OnClick");   // owned stones only
 		System.Func<eITEMOPTION[]> listed = () => Popup_SpellBox.instance.GetComponentsInChildren<UISpellItem>().Where(i => i.gameObject.activeInHierarchy).Select(i => i.resSpell.Option).ToArray();

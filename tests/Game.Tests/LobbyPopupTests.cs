@@ -51,19 +51,27 @@ public class LobbyPopupTests
 	}
 
 	[Fact]
-	public void Shop_InGameCurrencyPurchase_TakesTheServerReply_BoughtUpToItsLimitIsRefusedWithoutARequest()
+	public void Shop_NotEnoughCrystalsSendsNoPurchase_InGameCurrencyPurchase_TakesTheServerReply_BoughtUpToItsLimitIsRefusedWithoutARequest()
 	{
 		Account acc = OpenShop(EShopMainCategory.Key);
 		Assert.Equal("Shop 2", Label("Popup_Shop(Clone)/Wr_Product/UIShop_ProductInfo0/Lb_Name"));
 		Assert.Equal(1, Popup_Shop.instance.GetProductInfo(2).iMaxCount);   // the load reply's limit
+		acc.Crystal_Total = 5;
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+		BuyFirstProduct();
+		Frames(10);
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(10000, acc.Gold);
+		Assert.Equal(5, acc.Crystal_Total);
 
+		acc.Crystal_Total = 100;
 		BuyFirstProduct();
 		Frames(200, () => acc.Gold != 10000);
 
 		Assert.Equal(11000, acc.Gold);
 		Assert.Equal(90, acc.Crystal_Total);
 		Assert.Equal(1, Popup_Shop.instance.GetProductInfo(2).iBuyCount);
-		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+		sent = Singleton<NetWorkObject>.instance.PacketNum;
 
 		BuyFirstProduct();
 
@@ -89,21 +97,6 @@ public class LobbyPopupTests
 		Input.PressKey(KeyCode.Escape);
 		Frames(30);
 		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
-	}
-
-	[Fact]
-	public void Shop_NotEnoughCrystals_SendsNoPurchase()
-	{
-		Account acc = OpenShop(EShopMainCategory.Key);
-		acc.Crystal_Total = 5;
-		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-
-		BuyFirstProduct();
-		Frames(10);
-
-		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
-		Assert.Equal(10000, acc.Gold);
-		Assert.Equal(5, acc.Crystal_Total);
 	}
 
 	[Fact]
@@ -175,7 +168,8 @@ public class LobbyPopupTests
 	#endregion
 
 	#region Chat (#27)
-	static UIChatWindow OpenChatConnected()
+	[Fact]
+	public void Chat_SentLineComesBackIntoTheWindow_LinesOfBlockedUsersAreNotShown()
 	{
 		PickServer();
 		NetWorkObject net = Singleton<NetWorkObject>.instance;
@@ -183,13 +177,7 @@ public class LobbyPopupTests
 		WaitFor(() => net.TcpState == NetWorkObject.eTcpState.Enable && ChatManager.instance.GetChannel() > 0);
 		Lobby().TopInfo.OnClickChat();
 		Frames(2);
-		return UnityEngine.Object.FindObjectOfType<UIChatWindow>();
-	}
-
-	[Fact]
-	public void Chat_SentLineComesBackIntoTheWindow()
-	{
-		UIChatWindow chat = OpenChatConnected();
+		UIChatWindow chat = UnityEngine.Object.FindObjectOfType<UIChatWindow>();
 		Assert.Equal("1 " + Localization.Get(LocKeys.Channel), chat.LbChannel.text);
 
 		// Typed into the window's input and submitted there (the input's submit is the window's send).
@@ -199,12 +187,7 @@ public class LobbyPopupTests
 
 		Assert.Contains(UIChatWindow.ColorTable.My + "Guest : hello all", chat.textChat.textLabel.text);
 		Assert.Equal(string.Empty, chat.input_normal.value);
-	}
 
-	[Fact]
-	public void Chat_LinesOfBlockedUsersAreNotShown()
-	{
-		UIChatWindow chat = OpenChatConnected();
 		ChatManager.instance.BanUsers[77] = true;
 		int before = ChatData.mParagraphs.size;
 		foreach (long user in new long[] { 77, 78 })

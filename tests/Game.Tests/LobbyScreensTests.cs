@@ -165,10 +165,11 @@ public class LobbyScreensTests
 		Assert.Equal("1/5", page.LbInviteCount.text);
 	}
 
-	// #9 wiki: a comment typed on the on-screen keyboard is sent and the answers come back
-	static Popup_WikiComment OpenComments(int level)
+	// #9 wiki: a comment typed on the on-screen keyboard is sent and the answers come back; too short or too low a level sends nothing
+	[Fact]
+	public void WikiComment_TooShortOrTooLowLevelSendsNothing_TypedOnTheKeyboardIsSentAndTheAnswersReload()
 	{
-		MainLobbyController lobby = Lobby(s => s.Replace("\"level\": 1,", "\"level\": " + level + ","));
+		MainLobbyController lobby = Lobby(s => s.Replace("\"level\": 1,", "\"level\": 10,"));
 		lobby.OpenMenu(eUI.UI_HERO);
 		Frames(30);
 		((UIHeroMngMain)lobby.GetUI(eUI.UI_HERO)).OnClickAnalysis();
@@ -176,29 +177,7 @@ public class LobbyScreensTests
 		Frames(300, () => Popup_HeroAnalysis.instance.transform.Find("UIWikiList/WikiItemParents/UIWikiItem0")?.gameObject.activeSelf == true);
 		Popup_HeroAnalysis.instance.transform.Find("UIWikiList/WikiItemParents/UIWikiItem0").GetComponent<UIWikiItem>().OnClickComment();
 		Frames(300, () => Singleton<WikiInfo>.instance.comment.totalCnt > 0);
-		return Popup_WikiComment.instance;
-	}
-
-	[Fact]
-	public void WikiComment_TypedOnTheKeyboardIsSentAndTheAnswersReload()
-	{
-		Popup_WikiComment comments = OpenComments(10);
-		Singleton<WikiInfo>.instance.comment.currentPage = 2;
-		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-
-		comments.OnClickCommentWrite();
-		Assert.True(TouchScreenKeyboard.Type("Nice hero, thanks!"));
-		Frames(300, () => Singleton<WikiInfo>.instance.comment.currentPage == 1);
-
-		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
-		Assert.Equal(1, Singleton<WikiInfo>.instance.comment.currentPage);
-		Assert.Equal("Agreed.", comments.transform.Find("UICommentList/WikiItemParents/UICommentItem0/LbContents").GetComponent<UILabel>().text);
-	}
-
-	[Fact]
-	public void WikiComment_TooShortOrTooLowLevelSendsNothing()
-	{
-		Popup_WikiComment comments = OpenComments(10);
+		Popup_WikiComment comments = Popup_WikiComment.instance;
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
 		comments.OnClickCommentWrite();
 		TouchScreenKeyboard.Type("ok");
@@ -206,13 +185,23 @@ public class LobbyScreensTests
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 		Assert.Equal(Utility.Game.AppendForamtString(Localization.Get(LocKeys.Wiki_WriteContentsErrorLow), WikiInfo.ContentsMinSize), PopupMessagebox.instance.Desc);
 
+		Singleton<WikiInfo>.instance.comment.currentPage = 2;
+		comments.OnClickCommentWrite();
+		Assert.True(TouchScreenKeyboard.Type("Nice hero, thanks!"));
+		Frames(300, () => Singleton<WikiInfo>.instance.comment.currentPage == 1);
+
+		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(1, Singleton<WikiInfo>.instance.comment.currentPage);
+		Assert.Equal("Agreed.", comments.transform.Find("UICommentList/WikiItemParents/UICommentItem0/LbContents").GetComponent<UILabel>().text);
+
 		// Below the writing level no keyboard opens at all.
 		Singleton<AccountInfo>.instance.account.Level = 9;
 		comments.OnClickCommentWrite();
 		Assert.False(TouchScreenKeyboard.Type("Nice hero, thanks!"));
 		Frames(10);
-		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
 	}
+
 	// #26 special attendance: a new player's calendar opens instead of the basic one
 	[Fact]
 	public void SpecialAttendance_NewPlayersCalendarShowsItsDaysAndTheLastDaysReward()

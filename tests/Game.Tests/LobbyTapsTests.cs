@@ -8,8 +8,6 @@ using static GameHost;
 /// <summary>Lobby controls tapped as the command files tap them: the world map's own back button, a guild member's gift box.</summary>
 public class LobbyTapsTests
 {
-	static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
-
 	[Fact]
 	public void WorldMap_BackTapped_ReturnsToTheLobby()
 	{

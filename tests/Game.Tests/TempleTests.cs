@@ -28,48 +28,38 @@ public class TempleTests
 	}
 
 	// The kabbalah temple's reset button and its popup, slot 1 (skill 1 at level 3 in the log-in reply) ticked.
-	static Popup_KabbalahSkillReset OpenKabbalahReset(out UIKabbalahTemple temple)
+	[Fact]
+	public void KabbalahReset_ShowsTheSlotsAndPrice_TooFewCrystalsClosesWithoutARequest_AndEmptiesTheChosenSlot()
 	{
 		MainLobbyController mc = Lobby();
 		mc.MapController2D.OnClickKabbalahTemple();
 		Frames(5);
-		temple = (UIKabbalahTemple)mc.GetUI(eUI.UI_ACCOUNT_SKILL);
+		UIKabbalahTemple temple = (UIKabbalahTemple)mc.GetUI(eUI.UI_ACCOUNT_SKILL);
 		temple.transform.Find("BtSkillReset").SendMessage("OnClick");
 		Popup_KabbalahSkillReset popup = Popup_KabbalahSkillReset.instance;
 		popup.CheckBox[0].SendMessage("OnClick");
-		return popup;
-	}
-
-	[Fact]
-	public void KabbalahReset_ShowsTheSlotsAndPrice_AndEmptiesTheChosenSlot()
-	{
-		UIKabbalahTemple temple;
-		Popup_KabbalahSkillReset popup = OpenKabbalahReset(out temple);
 		AccountInfo info = Singleton<AccountInfo>.instance;
 		Assert.Equal("1 Lv.3\n", temple.LbSkills.text);
 		Assert.All(popup.CheckBox, box => Assert.True(box.gameObject.activeSelf));
 		Assert.Equal("50", popup.LbCount.text);
+
+		info.account.Crystal_Total = 40;
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+		popup.BtSkillReset.SendMessage("OnClick");
+		Frames(5);
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
+		Assert.Single(info.Kabbalah.SelectKabbalahDictionary(0));
+
+		info.account.Crystal_Total = 100;
+		temple.transform.Find("BtSkillReset").SendMessage("OnClick");
+		popup = Popup_KabbalahSkillReset.instance;
+		popup.CheckBox[0].SendMessage("OnClick");
 
 		Assert.Equal(ErrorCode.SUCCESS, Tap(() => popup.BtSkillReset.SendMessage("OnClick"), PacketCode.COMM_PROTOCOL_RESET_KAVALA_SKILL));
 
 		Assert.Empty(info.Kabbalah.SelectKabbalahDictionary(0));
 		Assert.Equal(50, info.account.Crystal_Total);
 		Assert.Equal(string.Empty, temple.LbSkills.text);
-	}
-
-	[Fact]
-	public void KabbalahReset_TooFewCrystals_ClosesWithoutARequest()
-	{
-		UIKabbalahTemple temple;
-		Popup_KabbalahSkillReset popup = OpenKabbalahReset(out temple);
-		Singleton<AccountInfo>.instance.account.Crystal_Total = 40;
-		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-
-		popup.BtSkillReset.SendMessage("OnClick");
-		Frames(5);
-
-		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
-		Assert.Single(Singleton<AccountInfo>.instance.Kabbalah.SelectKabbalahDictionary(0));
 	}
 
 	[Fact]
