@@ -114,7 +114,7 @@ public class BattlePopupTests
 	}
 
 	[Fact]
-	public void Battle_PauseStopsTimeAndAutoSkillRowsTurnAutoUseOnAndOff()
+	public void Battle_PauseStopsTimeAndAutoSkillRowsTurnAutoUseOnAndOff_BackKeyClosesTheTopPopupFirst_ThenOpensThePauseWindow()
 	{
 		GameController_HeroDungeon gc = StartHeroDungeon();
 		UIBattleMain ui = gc.BattleUI;
@@ -125,21 +125,8 @@ public class BattlePopupTests
 		rows[0].SendMessage("OnClick");
 		Assert.NotEqual(before, PlayerController.pc.IsAutoSkill(0));
 		Assert.EndsWith(before ? "OFF" : "ON", rows[0].text);
-		Popup_AutoSkills.instance.OnClickClose();
 
-		ui.transform.Find("BtPause").SendMessage("OnClick");
-		Assert.Equal(0f, Time.timeScale);
-		Popup_PauseWindow.instance.OnClick_Continue();
-		Assert.NotEqual(0f, Time.timeScale);
-		Assert.False(Popup_PauseWindow.instance.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void Battle_BackKeyClosesTheTopPopupFirst_ThenOpensThePauseWindow()
-	{
-		GameController_HeroDungeon gc = StartHeroDungeon();
-		gc.BattleUI.OnClickAutoSkill();
-
+		// The back key closes the top popup first, then opens the pause window.
 		Input.PressKey(KeyCode.Escape);
 		Frames(2);
 		Assert.False(Popup_AutoSkills.IsInstantiate() && Popup_AutoSkills.instance.gameObject.activeSelf);
@@ -149,6 +136,13 @@ public class BattlePopupTests
 		Frames(2);
 		Assert.True(Popup_PauseWindow.instance.gameObject.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
+		Popup_PauseWindow.instance.OnClick_Continue();
+
+		ui.transform.Find("BtPause").SendMessage("OnClick");
+		Assert.Equal(0f, Time.timeScale);
+		Popup_PauseWindow.instance.OnClick_Continue();
+		Assert.NotEqual(0f, Time.timeScale);
+		Assert.False(Popup_PauseWindow.instance.gameObject.activeSelf);
 	}
 	#endregion
 

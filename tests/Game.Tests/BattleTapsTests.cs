@@ -85,10 +85,7 @@ public class BattleTapsTests
 	[Fact]
 	public void StoryStart_RefusedWithNoHeroInTheParty()
 	{
-		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
-		MainLobbyController.StackOpenUI.Clear();
-		MainLobbyController mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
-		Frames(5);
+		MainLobbyController mc = Lobby();
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		account.account.GameKey = 30;
 		mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(1001), eBattleMode.STORY);

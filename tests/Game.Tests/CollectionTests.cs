@@ -87,34 +87,6 @@ public class CollectionTests
 		Assert.False(Active(screen, "Category1"));
 	}
 
-	// #9 wiki: the hero screen's analysis button, the board tab, a like and the comments of a post
-	[Fact]
-	public void Wiki_BoardListsThePostsOfTheHeroAndALikeAndTheCommentsReachTheServer()
-	{
-		UIHeroMngMain heroes = Open<UIHeroMngMain>(eUI.UI_HERO);
-		Frames(30);
-		heroes.OnClickAnalysis();
-		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
-		analysis.OnSelectTab((int)Popup_HeroAnalysis.eState.Board);
-		Frames(300, () => Active(analysis, "UIWikiList/WikiItemParents/UIWikiItem0"));
-
-		Component post = analysis.transform.Find("UIWikiList/WikiItemParents/UIWikiItem0");
-		Assert.Equal("Strong in the front row.", Text(post, "LbContents"));
-		Assert.Equal("Lv.5 Rival", Text(post, "LbUserInfo"));
-		Assert.False(Active(analysis, "UIWikiList/WikiItemParents/UIWikiItem1"));
-
-		post.GetComponent<UIWikiItem>().OnClickLike();
-		Frames(300, () => Text(post, "LbLikeCount") == "3");
-		Assert.Equal("3", Text(post, "LbLikeCount"));
-
-		post.GetComponent<UIWikiItem>().OnClickComment();
-		Popup_WikiComment comments = Popup_WikiComment.instance;
-		Frames(300, () => Active(comments, "UICommentList/WikiItemParents/UICommentItem0"));
-		Assert.Equal("Agreed.", Text(comments, "UICommentList/WikiItemParents/UICommentItem0/LbContents"));
-		comments.CloseWindow();
-		analysis.ClosePopup();
-	}
-
 	// #22 friends
 	[Fact]
 	public void Friends_ListShowsTheFriendsAndSendsHeartsToAll()

@@ -153,6 +153,21 @@ public static class GameHost
 		Frames(frames);
 	}
 
+	/// <summary>The text of the label at the scene path, or null while it is not shown.</summary>
+	public static string Label(string path) { GameObject go = GameObject.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
+
+	// The hero screen opened from the lobby's menu on the hero of that seq, on the state tab of that index (skill 1, equipment 2, growth 3).
+	public static UIHeroMngMain HeroScreen(long seq, int tab = 0)
+	{
+		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
+		Frames(60);
+		UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
+		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == seq).SendMessage("OnClick");
+		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[tab].gameObject);
+		Frames(3);
+		return main;
+	}
+
 	// A tap on the control at the scene path, as the command files' `click` taps it.
 	public static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
 

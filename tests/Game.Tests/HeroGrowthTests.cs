@@ -15,13 +15,7 @@ public class HeroGrowthTests
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
 		Frames(5);
-		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
-		Frames(60);   // the screen's own loads come back
-		UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
-		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == 2).SendMessage("OnClick");
-		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[3].gameObject);
-		Frames(3);
-		return main;
+		return HeroScreen(2, 3);
 	}
 
 	// The growth account: hero seq 1 (130001001) at grade 1's level cap, hero seq 2 its material. The presentation
@@ -59,7 +53,7 @@ public class HeroGrowthTests
 	}
 
 	[Fact]
-	public void Evolve_RefusedBelowTheLevelCap()
+	public void Evolve_RefusedBelowTheLevelCap_StatMastery_RefusedWithoutThreeAwakeningsAndTheTopLevel()
 	{
 		UIHeroMngMain main = GrowthTab();
 		main.HeroStateWindow.GrowupInfo.OnClickEvolutionType();
@@ -74,13 +68,8 @@ public class HeroGrowthTests
 		Assert.False(main.HeroGrowupSlots.ButtonFixedEvolution.isEnabled);
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 		Assert.Equal(3, Singleton<AccountInfo>.instance.Heroes[2].grade);
-	}
 
-	[Fact]
-	public void StatMastery_RefusedWithoutThreeAwakeningsAndTheTopLevel()
-	{
-		UIHeroMngMain main = GrowthTab();
-
+		// Stat mastery: refused without three awakenings and the top level.
 		main.HeroStateWindow.GrowupInfo.OnClickStatMasteryType();
 		Frames(2);
 

@@ -27,13 +27,7 @@ public class HeroPopupTests
 		MainLobbyController.StackOpenUI.Clear();
 		SceneManager.LoadScene("MainLobby");
 		Frames(5);
-		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
-		Frames(60);
-		UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
-		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == seq).SendMessage("OnClick");
-		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[tab].gameObject);
-		Frames(3);
-		return main;
+		return GameHost.HeroScreen(seq, tab);
 	}
 
 	static string[] Labels(Component root, string name) =>

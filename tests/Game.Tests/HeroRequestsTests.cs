@@ -32,18 +32,6 @@ public class HeroRequestsTests
 		return MainLobbyController.mc;
 	}
 
-	// The hero screen on the hero of that seq, on the tab of that index (skill 1, equipment 2).
-	static UIHeroMngMain HeroScreen(long seq, int tab = 0)
-	{
-		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
-		Frames(60);
-		UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
-		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == seq).SendMessage("OnClick");
-		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[tab].gameObject);
-		Frames(3);
-		return main;
-	}
-
 	static string Label(Component root, string name) =>
 		root.GetComponentsInChildren<UILabel>().First(l => l.gameObject.activeInHierarchy && l.name == name).text;
 

@@ -61,11 +61,7 @@ public class HeroTests
 	static UIHeroMngMain HeroTab(int tab)
 	{
 		Lobby();
-		UIHeroMngMain main = Open<UIHeroMngMain>(eUI.UI_HERO);
-		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == 2).SendMessage("OnClick");
-		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[tab].gameObject);
-		Frames(3);
-		return main;
+		return HeroScreen(2, tab);
 	}
 
 	// Level up with hero seq 1 as the material: the growth tab's enchant list, the material row, start; refused while gold is short.

@@ -20,8 +20,6 @@ public class LobbyPopupTests
 		return MainLobbyController.mc;
 	}
 
-	static string Label(string path) { GameObject go = GameObject.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
-
 	#region Shop (#25)
 	static Account OpenShop(EShopMainCategory category)
 	{

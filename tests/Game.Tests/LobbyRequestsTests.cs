@@ -35,8 +35,6 @@ public class LobbyRequestsTests
 		return MainLobbyController.mc;
 	}
 
-	static string Label(string path) { GameObject go = GameObject.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
-
 	static PopupMessagebox WaitMessage()
 	{
 		Frames(300, () => PopupMessagebox.IsInstantiate() && PopupMessagebox.instance.gameObject.activeSelf);

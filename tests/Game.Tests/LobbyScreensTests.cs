@@ -165,9 +165,10 @@ public class LobbyScreensTests
 		Assert.Equal("1/5", page.LbInviteCount.text);
 	}
 
-	// #9 wiki: a comment typed on the on-screen keyboard is sent and the answers come back; too short or too low a level sends nothing
+	// #9 wiki: the board lists the hero's posts, a like reaches the server; a comment typed on the on-screen keyboard is sent and the
+	// answers come back; too short or too low a level sends nothing
 	[Fact]
-	public void WikiComment_TooShortOrTooLowLevelSendsNothing_TypedOnTheKeyboardIsSentAndTheAnswersReload()
+	public void Wiki_BoardListsThePostsOfTheHeroAndALikeReachesTheServer_ACommentTooShortOrTooLowLevelSendsNothing_TypedOnTheKeyboardIsSentAndTheAnswersReload()
 	{
 		MainLobbyController lobby = Lobby(s => s.Replace("\"level\": 1,", "\"level\": 10,"));
 		lobby.OpenMenu(eUI.UI_HERO);
@@ -175,7 +176,15 @@ public class LobbyScreensTests
 		((UIHeroMngMain)lobby.GetUI(eUI.UI_HERO)).OnClickAnalysis();
 		Popup_HeroAnalysis.instance.OnSelectTab((int)Popup_HeroAnalysis.eState.Board);
 		Frames(300, () => Popup_HeroAnalysis.instance.transform.Find("UIWikiList/WikiItemParents/UIWikiItem0")?.gameObject.activeSelf == true);
-		Popup_HeroAnalysis.instance.transform.Find("UIWikiList/WikiItemParents/UIWikiItem0").GetComponent<UIWikiItem>().OnClickComment();
+		UIWikiItem post = Popup_HeroAnalysis.instance.transform.Find("UIWikiList/WikiItemParents/UIWikiItem0").GetComponent<UIWikiItem>();
+		Assert.Equal("Strong in the front row.", Find<UILabel>(post, "LbContents").text);
+		Assert.Equal("Lv.5 Rival", Find<UILabel>(post, "LbUserInfo").text);
+		Assert.False(Popup_HeroAnalysis.instance.transform.Find("UIWikiList/WikiItemParents/UIWikiItem1").gameObject.activeSelf);
+		post.OnClickLike();
+		Frames(300, () => Find<UILabel>(post, "LbLikeCount").text == "3");
+		Assert.Equal("3", Find<UILabel>(post, "LbLikeCount").text);
+
+		post.OnClickComment();
 		Frames(300, () => Singleton<WikiInfo>.instance.comment.totalCnt > 0);
 		Popup_WikiComment comments = Popup_WikiComment.instance;
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
