@@ -1,8 +1,6 @@
 using System.Linq;
-using System.Text;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 

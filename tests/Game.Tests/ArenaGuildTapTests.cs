@@ -1,4 +1,3 @@
-using System;
 using PD.Common;
 using UnityEngine;
 using Xunit;

@@ -1,7 +1,6 @@
 using System.Linq;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -20,10 +19,7 @@ public class ArenaRequestsTests
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
 		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
 		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD));
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
+		return LobbyScene();
 	}
 
 	static UIArenaMng Arena(MainLobbyController mc, UIArenaMng.eArenaTab tab)
@@ -36,8 +32,6 @@ public class ArenaRequestsTests
 		return arena;
 	}
 
-	static T Shown<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).OrderBy(c => c.name).FirstOrDefault();
-	static string Message() => Singleton_AssetUI<PopupMessagebox>.instance.LbDesc.text;
 
 	// The party screen filled with every hero of the account, then its start button.
 	static void StartWithAllHeroes(MainLobbyController mc)

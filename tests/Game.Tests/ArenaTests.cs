@@ -21,11 +21,6 @@ public class ArenaTests
 		return mc;
 	}
 
-	static T Active<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).OrderBy(c => c.name).ToArray() is T[] a && a.Length > 0 ? a[0] : null;
-	}
-
 	static void ClickTab(SimpleTabs tabs, int index)
 	{
 		tabs.OnClickTabs(tabs.TabSprites[index].gameObject);
@@ -49,7 +44,7 @@ public class ArenaTests
 		arena.transform.Find("Tabs/TabBattle").gameObject.SendMessage("OnClick");
 		Frames(60);
 		Assert.Equal((int)UIArenaMng.eArenaTab.Battle, arena.Tabs.CurrentTab);
-		UIArenaList_NormalBattle row = Active<UIArenaList_NormalBattle>();
+		UIArenaList_NormalBattle row = Shown<UIArenaList_NormalBattle>();
 		Assert.Equal("Lv.5 Rival", row.LbName.text);
 
 		row.transform.Find("GoBattle").gameObject.SendMessage("OnClick");
@@ -142,7 +137,7 @@ public class ArenaTests
 		Assert.Equal(1, Singleton<ResourceManager>.instance.GetResMap(8001).Continent);
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);   // the story stars the continent's rows show
 		Popup_StorySelectMap.instance.OpenWindow(1);
-		Frames(120, () => Singleton<AccountInfo>.instance.stage.ListEventMapInfo.Count > 0 && Active<UIMapItem>() != null && UnityEngine.Object.FindObjectsOfType<UIMapItem>().Any(m => m.resMap != null && m.resMap.Index == 8001));
+		Frames(120, () => Singleton<AccountInfo>.instance.stage.ListEventMapInfo.Count > 0 && Shown<UIMapItem>() != null && UnityEngine.Object.FindObjectsOfType<UIMapItem>().Any(m => m.resMap != null && m.resMap.Index == 8001));
 		Frames(5);
 		UIMapItem row = UnityEngine.Object.FindObjectsOfType<UIMapItem>().Single(m => m.resMap != null && m.resMap.Index == 8001);
 		Assert.True(row.gameObject.activeInHierarchy);

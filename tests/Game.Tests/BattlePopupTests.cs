@@ -16,9 +16,7 @@ public class BattlePopupTests
 	static T Open<T>(eUI ui) where T : MonoBehaviour
 	{
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
-		MainLobbyController.StackOpenUI.Clear();
-		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
-		Frames(3);
+		LobbyScene();
 		MainLobbyController.mc.OpenMenu(ui);
 		Frames(3);
 		return (T)MainLobbyController.mc.GetUI(ui);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -17,10 +16,7 @@ public class CollectionTests
 		foreach (PacketCode code in new[] { PacketCode.COMM_PROTOCOL_SELECT_WORLD, PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO,
 			PacketCode.COMM_PROTOCOL_LOAD_STORYMODE_STAGE, PacketCode.COMM_PROTOCOL_LOAD_PICTORIAL_BOOK, PacketCode.COMM_PROTOCOL_LOADSPELL, PacketCode.COMM_PROTOCOL_LOAD_FRIEND_LIST })
 			Reply(code);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
+		return LobbyScene();
 	}
 
 	static T Open<T>(eUI ui) where T : MonoBehaviour

@@ -15,10 +15,7 @@ public class DungeonTests
 	// The lobby scene's root, then the menu opened as a lobby button opens it.
 	static T Open<T>(eUI ui) where T : MonoBehaviour
 	{
-		MainLobbyController.StackOpenUI.Clear();
-		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
-		Frames(3);
-		MainLobbyController mc = MainLobbyController.mc;
+		MainLobbyController mc = LobbyScene();
 		mc.OpenMenu(ui);
 		return (T)mc.GetUI(ui);
 	}

@@ -102,6 +102,12 @@ public static class GameHost
 		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
 		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		return LobbyScene();
+	}
+
+	/// <summary>The lobby scene loaded afresh on the account as it stands, its screen stack empty.</summary>
+	public static MainLobbyController LobbyScene()
+	{
 		MainLobbyController.StackOpenUI.Clear();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
 		Frames(5);
@@ -116,6 +122,9 @@ public static class GameHost
 			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
 		return sb.ToString();
 	}
+
+	/// <summary>The first shown component of the type by object name (the top row of a list).</summary>
+	public static T Shown<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).OrderBy(c => c.name).FirstOrDefault();
 
 	public static string Message() { return GameObject.Find("PopupMessagebox(Clone)/LbDesc")?.GetComponent<UILabel>().text; }
 	public static void Confirm(string box = "PopupMessagebox(Clone)") { GameObject.Find(box).SendMessage("OnClick_Confirm"); Frames(30); }

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using System.Text;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 

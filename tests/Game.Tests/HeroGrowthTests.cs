@@ -1,7 +1,6 @@
 using System.Linq;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -12,9 +11,7 @@ public class HeroGrowthTests
 	static UIHeroMngMain GrowthTab()
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
+		LobbyScene();
 		return HeroScreen(2, 3);
 	}
 
@@ -26,9 +23,7 @@ public class HeroGrowthTests
 		using (new Replies("growth"))
 		{
 			Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-			MainLobbyController.StackOpenUI.Clear();
-			SceneManager.LoadScene("MainLobby");
-			Frames(5);
+			LobbyScene();
 			MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
 			Frames(60);
 			UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);

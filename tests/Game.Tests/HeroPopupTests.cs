@@ -1,7 +1,6 @@
 using System.Linq;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -12,21 +11,12 @@ using static GameHost;
 /// </summary>
 public class HeroPopupTests
 {
-	// The heroes as the log-in's hero load delivers them (the reply's HeroInfo list).
-	static void FeedHeroes(string heroes)
-	{
-		AccountInfo.instance.Heroes.Clear();   // as the request's Send does
-		new NetWork_LoadHeroInfo().Recv("{\"result\":0,\"HeroInfo\":[" + heroes + "]}");
-	}
-
 	// The lobby, the hero screen on the hero of that seq, the tab of that index (growth 3, equipment 2; open once story stage 1003 is cleared).
 	static UIHeroMngMain HeroScreen(long seq, int tab)
 	{
 		AccountInfo.instance.stage.SetStoryContinentNum(14);
 		AccountInfo.instance.stage.SetEasyStage(1003);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
+		LobbyScene();
 		return GameHost.HeroScreen(seq, tab);
 	}
 
@@ -67,7 +57,8 @@ public class HeroPopupTests
 	[Fact]
 	public void StatMastery_RefusedWithoutArcanum_ShowsTheClassStatsAndRaisesThemByTheReply()
 	{
-		FeedHeroes("{\"hero_seq\":1,\"hero_index\":133001001,\"grade\":6,\"level\":60},{\"hero_seq\":2,\"hero_index\":130001002,\"grade\":3,\"level\":1}");
+		AccountInfo.instance.Heroes.Clear();   // as the hero load's Send does, then its reply
+		new NetWork_LoadHeroInfo().Recv("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":1,\"hero_index\":133001001,\"grade\":6,\"level\":60},{\"hero_seq\":2,\"hero_index\":130001002,\"grade\":3,\"level\":1}]}");
 		AccountInfo.instance.account.ArcanumCount = 0;
 		UIHeroMngState_Growup growup = HeroScreen(1, 3).HeroStateWindow.GrowupInfo;
 		growup.OnClickStatMasteryType();
@@ -129,9 +120,7 @@ public class HeroPopupTests
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
 		new NetWork_WareHouseLoad().Recv("{\"result\":0,\"hero_list\":[{\"hero_seq\":6,\"hero_index\":130001004,\"grade\":3,\"level\":12}]}");   // the warehouse as loaded before
 		UIKabbalahTemple.heroSealedNeedRefresh = false;
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
+		LobbyScene();
 		MainLobbyController.mc.OpenMenu(eUI.UI_ACCOUNT_SKILL);
 		((UIKabbalahTemple)MainLobbyController.mc.GetUI(eUI.UI_ACCOUNT_SKILL)).OnClick_SealedHero();
 		Popup_SealedHeroInventory popup = Popup_SealedHeroInventory.instance;
@@ -208,9 +197,7 @@ public class HeroPopupTests
 	public void HeroCombineMaterialList_ShowsTheRecipesMaterialHeroes()
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
+		LobbyScene();
 		MainLobbyController.mc.OpenMenu(eUI.UI_HERO_COMBINE);
 		Frames(30);
 
@@ -246,9 +233,7 @@ public class HeroPopupTests
 	[Fact]
 	public void EquipmentsGet_AGiftBoxPieceShowsItsPopup()
 	{
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
+		LobbyScene();
 		Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_GUILD_GIFTBOX);   // the gift box's reply with a belt (item 11014)
 		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_GUILD_GIFTBOX +
 			",\"gift\":{\"item_type\":2,\"item_info\":{\"item_seq\":104,\"item_index\":11014,\"item_enchant\":0,\"option_type_main\":2,\"option_value_main\":20}}}"), false);

@@ -1,8 +1,6 @@
-using System;
 using System.Linq;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -26,10 +24,7 @@ public class HeroRequestsTests
 		foreach (PacketCode code in more) Reply(code);
 		AccountInfo.instance.stage.SetStoryContinentNum(14);
 		AccountInfo.instance.stage.SetEasyStage(1003);   // the skill and equipment tabs open
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
+		return LobbyScene();
 	}
 
 	static string Label(Component root, string name) =>

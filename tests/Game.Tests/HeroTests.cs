@@ -1,7 +1,6 @@
 using System.Linq;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -16,9 +15,7 @@ public class HeroTests
 		account.stage.SetEasyStage(1003);
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
 		Request(PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
+		LobbyScene();
 	}
 
 	static T Open<T>(eUI ui) where T : MonoBehaviour

@@ -14,10 +14,9 @@ public class LobbyPopupTests
 	static MainLobbyController Lobby()
 	{
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(300, () => MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh);
-		return MainLobbyController.mc;
+		MainLobbyController mc = LobbyScene();
+		Frames(300, () => mc.bCompleteRefresh);
+		return mc;
 	}
 
 	#region Shop (#25)

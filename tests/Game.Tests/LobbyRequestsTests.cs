@@ -29,10 +29,9 @@ public class LobbyRequestsTests
 		NetWorkObject net = Singleton<NetWorkObject>.instance;
 		net.Connect();
 		WaitFor(() => net.TcpState == NetWorkObject.eTcpState.Enable && ChatManager.instance.GetChannel() > 0);
-		MainLobbyController.StackOpenUI.Clear();
-		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
-		Frames(300, () => MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh);
-		return MainLobbyController.mc;
+		MainLobbyController mc = LobbyScene();
+		Frames(300, () => mc.bCompleteRefresh);
+		return mc;
 	}
 
 	static PopupMessagebox WaitMessage()

@@ -26,10 +26,9 @@ public class LobbyScreensTests
 		ReplyEdited(PacketCode.COMM_PROTOCOL_SELECT_WORLD, editAccount ?? (s => s));
 		foreach (PacketCode code in new[] { PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO, PacketCode.COMM_PROTOCOL_LOAD_STORYMODE_STAGE })
 			Reply(code);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(300, () => MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh);
-		return MainLobbyController.mc;
+		MainLobbyController mc = LobbyScene();
+		Frames(300, () => mc.bCompleteRefresh);
+		return mc;
 	}
 
 	static T Find<T>(Component root, string path) where T : Component { Transform t = root.transform.Find(path); return t == null ? null : t.GetComponent<T>(); }

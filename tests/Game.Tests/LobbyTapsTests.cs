@@ -32,10 +32,7 @@ public class LobbyTapsTests
 		Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_SELECT_WORLD, null);
 		Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_SELECT_WORLD + "," + account.Substring(1)), false);
 		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		MainLobbyController mc = MainLobbyController.mc;
+		MainLobbyController mc = LobbyScene();
 		Assert.Equal(501, Singleton<AccountInfo>.instance.guild.uid);
 		Assert.False(mc.lobby.BtColorGuildGiftBox.gameObject.activeSelf);   // last week's rank not loaded yet
 

@@ -78,10 +78,7 @@ public class StartFlowTests
 			Fresh();
 			foreach (PacketCode code in new[] { PacketCode.COMM_PROTOCOL_SELECT_WORLD, PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO })
 				Reply(code);
-			MainLobbyController.StackOpenUI.Clear();
-			SceneManager.LoadScene("MainLobby");
-			Frames(5);
-			MainLobbyController mc = MainLobbyController.mc;
+			MainLobbyController mc = LobbyScene();
 			var log = new StringWriter();
 			Console.SetOut(log);
 			bool shown;
