@@ -1,7 +1,6 @@
 using System.Linq;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -20,10 +19,7 @@ public class ArenaRequestsTests
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
 		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
 		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD));
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
+		return LobbyScene();
 	}
 
 	static UIArenaMng Arena(MainLobbyController mc, UIArenaMng.eArenaTab tab)
@@ -36,8 +32,6 @@ public class ArenaRequestsTests
 		return arena;
 	}
 
-	static T Shown<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).OrderBy(c => c.name).FirstOrDefault();
-	static string Message() => Singleton_AssetUI<PopupMessagebox>.instance.LbDesc.text;
 
 	// The party screen filled with every hero of the account, then its start button.
 	static void StartWithAllHeroes(MainLobbyController mc)
@@ -224,37 +218,28 @@ public class ArenaRequestsTests
 		Assert.False(analysis.UIStatistics.GoNoData.activeSelf);
 	}
 
-	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends.
-	static void Click(Component c, string path)
-	{
-		GameObject go = c.transform.Find(path).gameObject;
-		Assert.True(go.activeInHierarchy, path);
-		go.SendMessage("OnClick");
-	}
-
 	[Fact]
 	public void WikiReport_TheAnalysisButtonTheBoardTabAndAPostsReportButton_WithoutAReasonNothingIsSent_WithOneThePostIsReported()
 	{
 		MainLobbyController mc = Lobby();
 		mc.OpenMenu(eUI.UI_HERO);
 		Frames(30);
-		Click(mc.GetUI(eUI.UI_HERO), "CommunityGroup/BtAnalysis");
-		Frames(30);
+		Tap(mc.GetUI(eUI.UI_HERO), "CommunityGroup/BtAnalysis");
 		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
-		Click(analysis, "tabs/TabBoard");
+		Tap(analysis, "tabs/TabBoard", 0);
 		Frames(300, () => Shown<UIWikiItem>() != null);
 		UIWikiItem post = analysis.UIWikiList.GetComponentInChildren<UIWikiItem>();
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-		Click(post, "BtReport");
+		Tap(post, "BtReport", 0);
 		Popup_WikiReport report = Popup_WikiReport.instance;
 		Assert.True(report.gameObject.activeSelf);
-		Click(report, "BtConfirm");
+		Tap(report, "BtConfirm", 0);
 		Assert.False(report.gameObject.activeSelf);
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 
-		Click(post, "BtReport");
+		Tap(post, "BtReport", 0);
 		report.ToogleList[1].SendMessage("OnClick");
-		Click(report, "BtConfirm");
+		Tap(report, "BtConfirm", 0);
 		Frames(60, () => PopupMessagebox.IsInstantiate() && PopupMessagebox.instance.gameObject.activeSelf);
 		Assert.Equal(Localization.Get(LocKeys.Wiki_ReportComplete), Message());
 		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);

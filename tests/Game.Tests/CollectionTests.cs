@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -17,10 +16,7 @@ public class CollectionTests
 		foreach (PacketCode code in new[] { PacketCode.COMM_PROTOCOL_SELECT_WORLD, PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO, PacketCode.COMM_PROTOCOL_LOAD_ITEM_INFO,
 			PacketCode.COMM_PROTOCOL_LOAD_STORYMODE_STAGE, PacketCode.COMM_PROTOCOL_LOAD_PICTORIAL_BOOK, PacketCode.COMM_PROTOCOL_LOADSPELL, PacketCode.COMM_PROTOCOL_LOAD_FRIEND_LIST })
 			Reply(code);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		return MainLobbyController.mc;
+		return LobbyScene();
 	}
 
 	static T Open<T>(eUI ui) where T : MonoBehaviour
@@ -37,7 +33,7 @@ public class CollectionTests
 
 	// #9 hero statistics
 	[Fact]
-	public void HeroStatistics_ShowsTheRankedHeroesOfTheServersPage()
+	public void HeroStatistics_ShowsTheRankedHeroesOfTheServersPage_NextPageStopsAtTheServersLastPage()
 	{
 		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
 		Frames(300, () => Active(screen, "GoGraphArea"));
@@ -49,6 +45,12 @@ public class CollectionTests
 		Assert.Equal("Rank 1~Rank 3", Text(screen, "LbRankRange"));
 		Assert.Equal("Bronze league", Text(screen, "Category1/LbMainButton"));
 		Assert.Equal("Master league", Text(screen, "Category1/Bt5/Label"));
+
+		// The server's last page: the page buttons ask for nothing.
+		int sent = Singleton<NetWorkObject>.instance.PacketNum;
+		screen.OnClickNextPage();
+		screen.OnClickPrevPage();
+		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
 	// The league slider: open it, tap the master league; that league's page is asked for.
@@ -68,19 +70,6 @@ public class CollectionTests
 	}
 
 	[Fact]
-	public void HeroStatistics_NextPageStopsAtTheServersLastPage()
-	{
-		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
-		Frames(300, () => Active(screen, "GoGraphArea"));
-		int sent = Singleton<NetWorkObject>.instance.PacketNum;
-
-		screen.OnClickNextPage();
-		screen.OnClickPrevPage();
-
-		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
-	}
-
-	[Fact]
 	public void HeroStatistics_AnErrorReplyShowsNoData()
 	{
 		UIHeroStatistics screen = Open<UIHeroStatistics>(eUI.UI_HERO_STATISTICS);
@@ -92,34 +81,6 @@ public class CollectionTests
 		Assert.True(Active(screen, "GoNoData"));
 		Assert.False(Active(screen, "Graph0"));
 		Assert.False(Active(screen, "Category1"));
-	}
-
-	// #9 wiki: the hero screen's analysis button, the board tab, a like and the comments of a post
-	[Fact]
-	public void Wiki_BoardListsThePostsOfTheHeroAndALikeAndTheCommentsReachTheServer()
-	{
-		UIHeroMngMain heroes = Open<UIHeroMngMain>(eUI.UI_HERO);
-		Frames(30);
-		heroes.OnClickAnalysis();
-		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
-		analysis.OnSelectTab((int)Popup_HeroAnalysis.eState.Board);
-		Frames(300, () => Active(analysis, "UIWikiList/WikiItemParents/UIWikiItem0"));
-
-		Component post = analysis.transform.Find("UIWikiList/WikiItemParents/UIWikiItem0");
-		Assert.Equal("Strong in the front row.", Text(post, "LbContents"));
-		Assert.Equal("Lv.5 Rival", Text(post, "LbUserInfo"));
-		Assert.False(Active(analysis, "UIWikiList/WikiItemParents/UIWikiItem1"));
-
-		post.GetComponent<UIWikiItem>().OnClickLike();
-		Frames(300, () => Text(post, "LbLikeCount") == "3");
-		Assert.Equal("3", Text(post, "LbLikeCount"));
-
-		post.GetComponent<UIWikiItem>().OnClickComment();
-		Popup_WikiComment comments = Popup_WikiComment.instance;
-		Frames(300, () => Active(comments, "UICommentList/WikiItemParents/UICommentItem0"));
-		Assert.Equal("Agreed.", Text(comments, "UICommentList/WikiItemParents/UICommentItem0/LbContents"));
-		comments.CloseWindow();
-		analysis.ClosePopup();
 	}
 
 	// #22 friends

@@ -1,7 +1,6 @@
 using System.Linq;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -9,15 +8,6 @@ using static GameHost;
 /// and the creator screen's dodge mini game whose pig is dragged; against the server stand-in.</summary>
 public class DragJobsTests
 {
-	// The lobby with a guild made (only a guild member may enter the guild war).
-	static MainLobbyController GuildLobby()
-	{
-		MainLobbyController mc = Lobby();
-		MakeGuild(mc);
-		mc.PopUIStack();
-		return mc;
-	}
-
 	[Fact]
 	public void MiniGame_FromTheCreator_APigDraggedUnderAFallingNameEndsTheRound()
 	{

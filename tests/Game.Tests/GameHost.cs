@@ -102,6 +102,12 @@ public static class GameHost
 		Singleton<VersionChecker>.instance.className = "BattleCalc.CalculateGame";
 		Reply(PacketCode.COMM_PROTOCOL_SELECT_WORLD);
 		Reply(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		return LobbyScene();
+	}
+
+	/// <summary>The lobby scene loaded afresh on the account as it stands, its screen stack empty.</summary>
+	public static MainLobbyController LobbyScene()
+	{
 		MainLobbyController.StackOpenUI.Clear();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
 		Frames(5);
@@ -116,6 +122,9 @@ public static class GameHost
 			if (l.gameObject.activeInHierarchy && !string.IsNullOrEmpty(l.text)) sb.AppendLine(NGUITools.GetHierarchy(l.gameObject) + ": " + l.text);
 		return sb.ToString();
 	}
+
+	/// <summary>The first shown component of the type by object name (the top row of a list).</summary>
+	public static T Shown<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).OrderBy(c => c.name).FirstOrDefault();
 
 	public static string Message() { return GameObject.Find("PopupMessagebox(Clone)/LbDesc")?.GetComponent<UILabel>().text; }
 	public static void Confirm(string box = "PopupMessagebox(Clone)") { GameObject.Find(box).SendMessage("OnClick_Confirm"); Frames(30); }
@@ -133,6 +142,43 @@ public static class GameHost
 		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
 		return guild;
 	}
+
+	// The lobby with a guild made, its screen closed again (only a guild member enters the guild war and raid).
+	public static MainLobbyController GuildLobby()
+	{
+		MainLobbyController mc = Lobby();
+		MakeGuild(mc);
+		mc.PopUIStack();
+		Frames(30);
+		return mc;
+	}
+
+	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends, then the frames.
+	public static void Tap(Component c, string path, int frames = 30)
+	{
+		GameObject go = c.transform.Find(path).gameObject;
+		Xunit.Assert.True(go.activeInHierarchy, path);
+		go.SendMessage("OnClick");
+		Frames(frames);
+	}
+
+	/// <summary>The text of the label at the scene path, or null while it is not shown.</summary>
+	public static string Label(string path) { GameObject go = GameObject.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
+
+	// The hero screen opened from the lobby's menu on the hero of that seq, on the state tab of that index (skill 1, equipment 2, growth 3).
+	public static UIHeroMngMain HeroScreen(long seq, int tab = 0)
+	{
+		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
+		Frames(60);
+		UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
+		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == seq).SendMessage("OnClick");
+		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[tab].gameObject);
+		Frames(3);
+		return main;
+	}
+
+	// A tap on the control at the scene path, as the command files' `click` taps it.
+	public static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
 
 	// The tap, run until the request's reply came back through the screens' own callback.
 	public static ErrorCode Tap(Action tap, PacketCode code)

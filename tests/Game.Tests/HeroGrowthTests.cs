@@ -1,7 +1,6 @@
 using System.Linq;
 using PD.Common;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
@@ -12,16 +11,8 @@ public class HeroGrowthTests
 	static UIHeroMngMain GrowthTab()
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-		MainLobbyController.StackOpenUI.Clear();
-		SceneManager.LoadScene("MainLobby");
-		Frames(5);
-		MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
-		Frames(60);   // the screen's own loads come back
-		UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
-		main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo.uid == 2).SendMessage("OnClick");
-		main.HeroStateWindow.Tabs.OnClickTabs(main.HeroStateWindow.Tabs.TabSprites[3].gameObject);
-		Frames(3);
-		return main;
+		LobbyScene();
+		return HeroScreen(2, 3);
 	}
 
 	// The growth account: hero seq 1 (130001001) at grade 1's level cap, hero seq 2 its material. The presentation
@@ -32,9 +23,7 @@ public class HeroGrowthTests
 		using (new Replies("growth"))
 		{
 			Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
-			MainLobbyController.StackOpenUI.Clear();
-			SceneManager.LoadScene("MainLobby");
-			Frames(5);
+			LobbyScene();
 			MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
 			Frames(60);
 			UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
@@ -59,7 +48,7 @@ public class HeroGrowthTests
 	}
 
 	[Fact]
-	public void Evolve_RefusedBelowTheLevelCap()
+	public void Evolve_RefusedBelowTheLevelCap_StatMastery_RefusedWithoutThreeAwakeningsAndTheTopLevel()
 	{
 		UIHeroMngMain main = GrowthTab();
 		main.HeroStateWindow.GrowupInfo.OnClickEvolutionType();
@@ -74,13 +63,8 @@ public class HeroGrowthTests
 		Assert.False(main.HeroGrowupSlots.ButtonFixedEvolution.isEnabled);
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 		Assert.Equal(3, Singleton<AccountInfo>.instance.Heroes[2].grade);
-	}
 
-	[Fact]
-	public void StatMastery_RefusedWithoutThreeAwakeningsAndTheTopLevel()
-	{
-		UIHeroMngMain main = GrowthTab();
-
+		// Stat mastery: refused without three awakenings and the top level.
 		main.HeroStateWindow.GrowupInfo.OnClickStatMasteryType();
 		Frames(2);
 

@@ -29,13 +29,10 @@ public class LobbyRequestsTests
 		NetWorkObject net = Singleton<NetWorkObject>.instance;
 		net.Connect();
 		WaitFor(() => net.TcpState == NetWorkObject.eTcpState.Enable && ChatManager.instance.GetChannel() > 0);
-		MainLobbyController.StackOpenUI.Clear();
-		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
-		Frames(300, () => MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh);
-		return MainLobbyController.mc;
+		MainLobbyController mc = LobbyScene();
+		Frames(300, () => mc.bCompleteRefresh);
+		return mc;
 	}
-
-	static string Label(string path) { GameObject go = GameObject.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
 
 	static PopupMessagebox WaitMessage()
 	{
