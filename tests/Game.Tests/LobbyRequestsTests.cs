@@ -195,8 +195,7 @@ public class LobbyRequestsTests
 	{
 		using var server = new Replies("lobbyrequests");
 		EnterLobby();
-		GameObject.Find("MainLobby/MapController2D").SendMessage("OnClickHeroCombine");
-		Frames(60);
+		Tap(() => GameObject.Find("MainLobby/MapController2D").SendMessage("OnClickHeroCombine"), PacketCode.COMM_PROTOCOL_LOAD_HERO_COMBINE);
 		UIHeroCombine combine = (UIHeroCombine)MainLobbyController.mc.GetUI(eUI.UI_HERO_COMBINE);
 		Assert.True(combine.BtPlusItem.gameObject.activeSelf);
 		combine.OnClickPlusItem();
