@@ -61,15 +61,7 @@ public class DragJobsTests
 	[Fact]
 	public void GuildWarBattle_TheDefendersLeaderStandsOnTheField_HeroesDraggedOntoIt_FightUntilASideFalls_ThenTheEndReplyShows()
 	{
-		MainLobbyController mc = GuildLobby();
-		mc.lobby.OnClick_GuildWar();
-		Frames(60);
-		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
-		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
-		Frames(30);
-		war.transform.Find("UIGuildWarMap/GuardGrid/UIGW_GuildGuard1").gameObject.SendMessage("OnClick");
-		Frames(60);
-		MonoBehaviour party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
+		MonoBehaviour party = GuildWarParty();
 		party.SendMessage("OnClick_AutoParty");
 		Confirm();
 		party.SendMessage("OnClick_BattleStart");

@@ -153,6 +153,20 @@ public static class GameHost
 		return mc;
 	}
 
+	// The guild war's first guild, its second guard attacked: the party screen.
+	public static MonoBehaviour GuildWarParty()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
+		Frames(30);
+		war.transform.Find("UIGuildWarMap/GuardGrid/UIGW_GuildGuard1").gameObject.SendMessage("OnClick");
+		Frames(60);
+		return mc.GetUI(eUI.UI_GUILDWAR_PARTY);
+	}
+
 	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends, then the frames.
 	public static void Tap(Component c, string path, int frames = 30)
 	{

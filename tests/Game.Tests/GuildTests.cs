@@ -45,20 +45,6 @@ public class GuildTests
 		return (UIGuildRaidMng)mc.GetUI(eUI.UI_GUILDRAID);
 	}
 
-	// The guild war's first guild attacked: its party screen.
-	static MonoBehaviour GuildWarParty()
-	{
-		MainLobbyController mc = GuildLobby();
-		mc.lobby.OnClick_GuildWar();
-		Frames(60);
-		var war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
-		war.transform.Find("Guild1").gameObject.SendMessage("OnClick");
-		Frames(30);
-		war.transform.Find("UIGuildWarMap/GuardGrid/UIGW_GuildGuard1").gameObject.SendMessage("OnClick");
-		Frames(60);
-		return mc.GetUI(eUI.UI_GUILDWAR_PARTY);
-	}
-
 	// The personal raid's boss page opened from the lobby.
 	static UIPersonalRaidMng PersonalRaid(MainLobbyController mc)
 	{
