@@ -112,9 +112,19 @@ static class Program
         return true;
     }
 
+    // A segment NAME#N (after the first) is the N-th active child of that name (from 1), e.g. the second of same-named rows.
     static GameObject Find(string path)
     {
-        var go = GameObject.Find(path);
+        var parts = path.Split('/');
+        int k = Array.FindIndex(parts, p => p.Contains('#'));
+        var go = k < 0 ? GameObject.Find(path) : k > 0 ? GameObject.Find(string.Join("/", parts, 0, k)) : null;
+        for (int i = k; k > 0 && go != null && i < parts.Length; i++)
+        {
+            var s = parts[i].Split('#');
+            int n = s.Length > 1 && int.TryParse(s[1], out var m) ? m : 1;
+            var t = go.transform.Cast<Transform>().Where(c => c.name == s[0] && c.gameObject.activeInHierarchy).Skip(n - 1).FirstOrDefault();
+            go = t != null ? t.gameObject : null;
+        }
         if (go == null) Console.WriteLine("no active object at " + path);
         return go;
     }
