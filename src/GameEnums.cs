@@ -199,7 +199,7 @@ public enum ETypeRewards { }
 public enum SpellGrade { E = 0, MAX = 7 }
 
 /// <summary>Spell option indices; the first filterable one is UISpellFilter.OptionStartCount.</summary>
-public enum SpellOptionType { AttackStartNear = 1 }
+public enum SpellOptionType { AttackStartNear = 2 }
 
 /// <summary>Guild big boss status as a number (SBigBossInfo.eStatus.None is closed).</summary>
 public enum BigbossStatusType { Close = 0 }

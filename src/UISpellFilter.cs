@@ -8,10 +8,10 @@ using System.Collections.Generic;
 public class UISpellFilter : MonoBehaviour
 {
 	/// <summary>
-	/// Option toggles begin at option value 1 (ATK) and grade toggles at grade value 1; the toggle at
+	/// Option toggles begin at option value 2 and grade toggles at grade value 1; the toggle at
 	/// list index i uses mask bit i + start count.
 	/// </summary>
-	public const int OptionStartCount = 1;
+	public const int OptionStartCount = 2;
 	public const int GradeStartCount = 1;
 
 	public EmptyDelegate ResultDelegate;

@@ -193,11 +193,11 @@ public class HeroTests
 	}
 
 	[Fact]
-	public void SpellGrant_RefusedWithoutTheSpellStone_TheSpellBoxListsTheOwnedATKStonesUntilTheFilterTurnsATKOff()
+	public void SpellGrant_RefusedWithoutTheSpellStone_TheSpellBoxListsTheOwnedDEFStonesUntilTheFilterTurnsDEFOff()
 	{
 		UIHeroMngMain main = HeroTab(2);
-		Request(PacketCode.COMM_PROTOCOL_LOADSPELL);   // ATK D x2, ATK C x1, DEF D x1
-		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];   // main option ATK
+		Request(PacketCode.COMM_PROTOCOL_LOADSPELL);   // DEF D x2, DEF C x1
+		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];   // main option DEF
 		Singleton<AccountInfo>.instance.account.Gold = 100000;
 		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
 		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
@@ -205,7 +205,7 @@ public class HeroTests
 		Popup_EquipmentsEnchant.instance.OnClickSpellUI();
 
 		UISpellItem[] spells = Popup_EquipmentsEnchant.instance.GetComponentsInChildren<UISpellItem>();
-		Assert.Equal(6, spells.Count(s => s.resSpell.Option == eITEMOPTION.ATK));
+		Assert.Equal(6, spells.Count(s => s.resSpell.Option == eITEMOPTION.DEF));
 		spells.First(s => s.resSpell.Grade == ResSpellOption.eSpellGrade.SS).OnClick();   // no SS stone owned
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
 
@@ -216,18 +216,20 @@ public class HeroTests
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 		Assert.Null(earring.Spell);
 
-		// The spell box lists the owned ATK stones until the filter turns ATK off.
+		// The spell box lists the owned DEF stones until the filter turns DEF off; the filter's options begin after ATK.
 		Popup_EquipmentsEnchant.instance.GetComponentInChildren<UIEquipments_Spell>().OnClickSpellBox();
 		GameObject.Find("Popup_SpellBox(Clone)/ToggleHasSpell").SendMessage("OnClick");   // owned stones only
 		System.Func<eITEMOPTION[]> listed = () => Popup_SpellBox.instance.GetComponentsInChildren<UISpellItem>().Where(i => i.gameObject.activeInHierarchy).Select(i => i.resSpell.Option).ToArray();
-		Assert.Equal(new[] { eITEMOPTION.ATK, eITEMOPTION.ATK, eITEMOPTION.DEF }, listed().OrderBy(o => o));
+		Assert.Equal(new[] { eITEMOPTION.DEF, eITEMOPTION.DEF }, listed());
 
 		Popup_SpellBox.instance.OnClick_SpellFilter();
 		UISpellFilter filter = UnityEngine.Object.FindObjectOfType<UISpellFilter>();
-		filter.GetComponentsInChildren<SimpleCheckToggle>().First(t => t.GetComponentInChildren<UILabel>().text == Localization.Get("ATK") + "+").SendMessage("OnClick");
+		SimpleCheckToggle[] toggles = filter.GetComponentsInChildren<SimpleCheckToggle>();
+		Assert.DoesNotContain(toggles, t => t.GetComponentInChildren<UILabel>().text == Localization.Get("ATK") + "+");
+		toggles.First(t => t.GetComponentInChildren<UILabel>().text == Localization.Get("DEF") + "+").SendMessage("OnClick");
 		filter.OnClickConfirm();
 
-		Assert.Equal(new[] { eITEMOPTION.DEF }, listed());
+		Assert.Empty(listed());
 	}
 
 	[Fact]
