@@ -208,6 +208,29 @@ public class BattlePopupTests
 		Assert.Equal(7000, AccountInfo.instance.account.Gold);
 	}
 
+	/// <summary>Issue 26: products that are neither hero nor equipment open the item buy popup; its buy button sends the row's slot.</summary>
+	[Fact]
+	public void TreasureShop_ItemProductsBuyButton_SendsThePurchaseWithTheRowsSlot()
+	{
+		UITreasureShop shop = Open<UITreasureShop>(eUI.UI_TREASURE_SHOP);
+		Frames(60);
+		string first = Logged(() =>
+		{
+			Tap(shop, "WrItem/TreasureShopItem0", 5);
+			Assert.Equal(ErrorCode.SUCCESS, Tap(() => Click("UI Root/Camera/Popup_MessageImage_Buy(Clone)/BtBuy"), PacketCode.COMM_PROTOCOL_TREASURE_SHOP_BUY));
+		});
+		Confirm();
+		string second = Logged(() =>
+		{
+			Tap(shop, "WrItem/TreasureShopItem1", 5);
+			Assert.Equal(ErrorCode.SUCCESS, Tap(() => Click("UI Root/Camera/Popup_MessageImage_Buy(Clone)/BtBuy"), PacketCode.COMM_PROTOCOL_TREASURE_SHOP_BUY));
+		});
+
+		Assert.Equal(1, (int)Sent(first, PacketCode.COMM_PROTOCOL_TREASURE_SHOP_BUY)["product_slot"]);
+		Assert.Equal(2, (int)Sent(second, PacketCode.COMM_PROTOCOL_TREASURE_SHOP_BUY)["product_slot"]);
+		Assert.Equal(190, AccountInfo.instance.account.Crystal_Total);   // 100 - 10 + 100
+	}
+
 	[Fact]
 	public void TreasureShopRefresh_ConsumeBoxRefusesWhenCrystalsAreShort()
 	{

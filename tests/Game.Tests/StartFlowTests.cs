@@ -16,12 +16,20 @@ public class StartFlowTests
 		return ui != null && ui.gameObject.activeInHierarchy;
 	}
 
-	/// <summary>Plays the title as a player taps it: the agreement's two toggles, "touch to start", the first server.</summary>
-	static MainLobbyController EnterLobby()
+	/// <summary>Plays the title as a player taps it: the physical server's row of that index (where the version reply lists several)
+	/// and its confirm, the agreement's two toggles, "touch to start", the first server.</summary>
+	static MainLobbyController EnterLobby(int physicalServer = -1)
 	{
 		PlayerPrefs.DeleteKey("AgreeTerms");
 		MainLobbyController before = MainLobbyController.mc;
 		SceneManager.LoadScene("Title");
+		if (physicalServer >= 0)
+		{
+			Frames(900, Shown<Popup_SelectPhysicalServer>);
+			Tap(Popup_SelectPhysicalServer.instance.Tables.transform.GetChild(physicalServer), "toggle", 1);
+			Tap(Popup_SelectPhysicalServer.instance, "BtConfirm", 1);
+			Confirm();
+		}
 		Frames(900, Shown<Popup_Agreement>);
 		foreach (UIToggle toggle in Popup_Agreement.instance.Toggles)
 			toggle.SendMessage("OnClick");
@@ -46,6 +54,20 @@ public class StartFlowTests
 		Assert.Contains("10,000", goods);	// gold
 		Assert.Contains("100", goods);		// crystals
 		Assert.Contains("10", goods);		// battle stones
+	}
+
+	/// <summary>Issue 26: with two physical servers in the version reply, the second is picked by its row and confirmed; the start goes on to the lobby.</summary>
+	[Fact]
+	public void TwoPhysicalServers_TheSecondPicked_TheStartGoesOnToTheLobby()
+	{
+		using (new Replies("servers"))
+		{
+			MainLobbyController mc = EnterLobby(1);
+
+			Assert.Equal("Local2", Singleton<VersionChecker>.instance.SelectedServer);
+			Assert.NotNull(mc);
+			Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+		}
 	}
 
 	[Fact]
