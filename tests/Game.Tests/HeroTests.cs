@@ -192,6 +192,29 @@ public class HeroTests
 		Assert.False(popup.BtSell.isEnabled);
 	}
 
+	// The earring (no bonus option yet) enchanted +1 to +2: the reply opens its first bonus option, ATK +5.
+	[Fact]
+	public void Enchant_ThatOpensABonusOption_ShowsItAndTheConfirmComesBack()
+	{
+		UIHeroMngMain main = HeroTab(2);
+		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];
+		Singleton<AccountInfo>.instance.account.Gold = 100000;
+		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
+		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
+		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickEnchant();
+		Popup_EquipmentsEnchant popup = Popup_EquipmentsEnchant.instance;
+		Assert.Equal(eITEMOPTION.NONE, earring.GetBonusOption(0).option);
+
+		Assert.Equal(ErrorCode.SUCCESS, Tap(popup.OnClickCofirm, PacketCode.COMM_PROTOCOL_HERO_ITEM_ENCHANT));
+		Frames(300, () => popup.BtConfirm.activeSelf);
+
+		Assert.True(popup.BtConfirm.activeSelf);   // the enchant came to its end
+		Assert.Equal(2, earring.enchant);
+		Transform options = popup.transform.Find("EnchantMng/NewBonusOption");
+		Assert.False(options.Find("SpPoint1").gameObject.activeSelf);
+		Assert.Equal(Localization.Get("ATK") + " +5", options.Find("LbBonusOption1").GetComponent<UILabel>().text);
+	}
+
 	[Fact]
 	public void SpellGrant_RefusedWithoutTheSpellStone_TheSpellBoxListsTheOwnedATKStonesUntilTheFilterTurnsATKOff()
 	{
