@@ -54,12 +54,23 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void Guild_FindThenMake_TheInfoPageShowsTheGuildAndItsMembers()
+	public void Guild_FindByFilterAndByName_ThenMake_TheInfoPageShowsTheGuildAndItsMembers()
 	{
 		MainLobbyController mc = Lobby();
 		mc.MapController2D.OnClickGuildMng();
 		Frames(30);
 		Assert.Contains("GuildFind/WrapContent/guild_001/LbGuildName: Night Watch", Screen());
+
+		// The third filter choice asks with filter 1; a name search sends the name with filter 0 and lists what it found.
+		Transform find = mc.GetUI(eUI.UI_GUILD).transform.Find("GuildFind");
+		System.Text.Json.Nodes.JsonObject sent = Sent(Logged(() => Tap(find, "Slider/Buttons2")), PacketCode.COMM_PROTOCOL_LOADGUILD_FIND);
+		Assert.Equal(1, (int)sent["is_auto"]);
+		find.Find("Input_Find").GetComponent<UIInput>().value = "Night";
+		sent = Sent(Logged(() => Tap(find, "BtFind")), PacketCode.COMM_PROTOCOL_LOADGUILD_FIND);
+		Assert.Equal(0, (int)sent["is_auto"]);
+		Assert.Equal("Night", (string)sent["search_name"]);
+		Assert.Contains("GuildFind/WrapContent/guild_000/LbGuildName: Night Watch", Screen());
+		Assert.DoesNotContain("GuildFind/WrapContent/guild_001/LbGuildName", Screen());
 
 		MakeGuild(mc, "DawnRiders");
 
