@@ -69,7 +69,7 @@ public class ArenaGuildTapTests
 	}
 
 	[Fact]
-	public void HeroWiki_TheBoardsNextPageButton_LoadsThePlayersOwnPost()
+	public void HeroWiki_TheBoardsNextPageButton_LoadsThePlayersOwnPost_BestAndHotAskForTheirPostsFromPageOne()
 	{
 		// The wiki pages' account: eleven posts, the player's own alone on page 2.
 		using (new Replies("wikipages"))
@@ -88,6 +88,14 @@ public class ArenaGuildTapTests
 			Assert.Equal(2, Singleton<WikiInfo>.instance.currentPage);
 			Assert.Contains("UIWikiList/WikiItemParents/UIWikiItem0/LbContents: Keep him in the middle.", Screen());
 			Assert.False(analysis.transform.Find("UIWikiList/NextButton").gameObject.activeSelf);
+
+			// The Best filter asks for the best posts from page 1; Hot then asks for the hot ones and turns Best off.
+			System.Text.Json.Nodes.JsonObject sent = Sent(Logged(() => Tap(analysis, "UIWikiList/BtBest")), PacketCode.COMM_PROTOCOL_HERO_WIKI_LOAD);
+			Assert.Equal((int)WikiInfo.eWikiType.Best, (int)sent["sort_type"]);
+			Assert.Equal(1, (int)sent["page"]);
+			sent = Sent(Logged(() => Tap(analysis, "UIWikiList/BtHot")), PacketCode.COMM_PROTOCOL_HERO_WIKI_LOAD);
+			Assert.Equal((int)WikiInfo.eWikiType.Hot, (int)sent["sort_type"]);
+			Assert.False(analysis.UIWikiList.OnlyBestView.activeSelf);
 		}
 	}
 }
