@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One row of item slots in a wrapped list: the first Count children of the row, each showing an
-/// item and reporting its index when tapped.
+/// One row of item slots in a wrapped list: the first Count children of the row prefab (each a
+/// Slot with its icon and name), each showing an item and reporting its index when tapped.
 /// </summary>
 public struct SUIItemInfos
 {
@@ -16,10 +16,7 @@ public struct SUIItemInfos
 		SelectItems = new Slot[Count];
 		for (int i = 0; i < Count; i++)
 		{
-			GameObject child = i < parent.childCount ? parent.GetChild(i).gameObject : NGUITools.AddChild(go);
-			Slot slot = child.GetComponent<Slot>();
-			if (slot == null)
-				slot = child.AddComponent<Slot>();
+			Slot slot = parent.GetChild(i).GetComponent<Slot>();
 			slot.onSelect = onSelect;
 			SelectItems[i] = slot;
 		}
