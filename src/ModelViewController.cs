@@ -23,6 +23,7 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 	/// <summary>The mesh pool path curModel came from: it goes back to the pool, not destroyed, so the pool never hands out a destroyed model.</summary>
 	string curMeshPath = null;
 	GameObject dragModel = null;
+	GameObject summonEffect = null;
 
 	public void SetBG(eBGKind kind)
 	{
@@ -37,6 +38,7 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 	{
 		CurBG = eBGKind.None;
 		SpBG.cachedGameObject.SetActive(false);
+		CloseIfEmpty();
 	}
 
 	public void CloseModelView()
@@ -44,9 +46,26 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 		ClearModel();
 		CloseDragModel();
 		CloseBackground();
+	}
+
+	/// <summary>
+	/// With no model and no background left the view closes (a screen may close only its background), and
+	/// its camera unless a summon effect plays through it. Kept (bLive): the next screen shows its models at once.
+	/// </summary>
+	void CloseIfEmpty()
+	{
+		if (curModel != null || dragModel != null || CurBG != eBGKind.None)
+		{
+			return;
+		}
 		DetachCamera();
-		// Kept (bLive): its camera stands beside it and the next screen shows its models at once.
+		modelCamera.gameObject.SetActive(summonEffect != null && summonEffect.activeSelf);
 		CloseWindow(false, false, true);
+	}
+
+	/// <summary>Not a popup: the back key leaves the screen that shows it.</summary>
+	public override void OnEnable()
+	{
 	}
 
 	public override void OpenWindow(ResultDelegate resultDele = null)
@@ -126,6 +145,7 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 	{
 		if (!cachedGameObject.activeSelf)
 			OpenWindow(null);
+		summonEffect = effect;
 		Place(effect, modelCamera.transform, pos);
 	}
 
@@ -175,9 +195,9 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 		dragCamera = uiCamera;
 		dragTL = viewportTL;
 		dragBR = viewportBR;
+		CloseDragModel();
 		if (!cachedGameObject.activeSelf)
 			OpenWindow(null);
-		CloseDragModel();
 		dragModel = MakeHero(monsterIndex);
 		if (dragModel != null)
 			Place(dragModel, null, Vector3.zero);
@@ -189,6 +209,7 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 			Destroy(dragModel);
 		dragModel = null;
 		IsMovingSpring = false;
+		CloseIfEmpty();
 	}
 
 	public void DragModel_MoveNext(int monsterIndex, EmptyDelegate finished) { StartCoroutine(MoveDragModel(monsterIndex, 1f, finished)); }

@@ -9,6 +9,9 @@ class NetWork_GuildWar_LoadMainLobby : NetWork_Base
 {
 	public NetWork_GuildWar_LoadMainLobby() { packet_code = PacketCode.COMM_PROTOCOL_GUILDWAR_LOADMAINLOBBY; }
 
+	/// <summary>The members of the last other guild asked for: the guards of its war map.</summary>
+	public readonly System.Collections.Generic.List<GuildWarMemberInfo> Guards = new System.Collections.Generic.List<GuildWarMemberInfo>();
+
 	public void Send(long guild_seq)
 	{
 		packet.Add(packet_string.guild_seq, guild_seq);
@@ -36,6 +39,15 @@ class NetWork_GuildWar_LoadMainLobby : NetWork_Base
 
 		UIGuildWar ui = (UIGuildWar)MainLobbyController.mc.GetUI(eUI.UI_GUILDWAR);
 		AccountInfo account = AccountInfo.instance;
+		// Another guild's reply (a war map) brings only its guards; the player's own war state stays.
+		if ((long)packet[packet_string.guild_seq] != account.guild.uid)
+		{
+			ReadMembers(root.GetField(packet_string.member_info), Guards);
+			if (netCallback != null)
+				netCallback((ErrorCode)result);
+			ClearData();
+			return;
+		}
 
 		int status = 0;
 		root.GetField(ref status, packet_string.status);
@@ -75,27 +87,7 @@ class NetWork_GuildWar_LoadMainLobby : NetWork_Base
 			ui.ListGuilds.Add(g);
 		}
 
-		ui.ListMembers.Clear();
-		JSONObject members = root.GetField(packet_string.member_info);
-		for (int i = 0; members != null && i < members.Count; ++i)
-		{
-			GuildWarMemberInfo m = new GuildWarMemberInfo();
-			members[i].GetField(ref m.uid, packet_string.user_seq);
-			members[i].GetField(ref m.name, packet_string.nickname);
-			members[i].GetField(ref m.hero_index, packet_string.leader_hero_index);
-			int member_roll = 0;
-			members[i].GetField(ref member_roll, packet_string.roll);
-			m.roll = (eGuildWarRoll)member_roll;
-			members[i].GetField(ref m.last_atk_count, packet_string.last_att_count);
-			m.remain_atk_count = UIGuildWar.Max_Atk_Count - m.last_atk_count;
-			members[i].GetField(ref m.power, packet_string.power);
-			members[i].GetField(ref m.has_star, packet_string.star);
-			members[i].GetField(ref m.get_star, packet_string.steal_star);
-			members[i].GetField(ref m.lose_starByMe, packet_string.lose_star);
-			members[i].GetField(ref m.defence_count, packet_string.defence_count);
-			ui.ListMembers.Add(m);
-		}
-
+		ReadMembers(root.GetField(packet_string.member_info), ui.ListMembers);
 		ReadLogs(root.GetField(packet_string.attack_log), ui.ListAttackLog);
 		ReadLogs(root.GetField(packet_string.defence_log), ui.ListDefenceLog);
 
@@ -120,6 +112,29 @@ class NetWork_GuildWar_LoadMainLobby : NetWork_Base
 		if (netCallback != null)
 			netCallback((ErrorCode)result);
 		ClearData();
+	}
+
+	static void ReadMembers(JSONObject members, System.Collections.Generic.List<GuildWarMemberInfo> list)
+	{
+		list.Clear();
+		for (int i = 0; members != null && i < members.Count; ++i)
+		{
+			GuildWarMemberInfo m = new GuildWarMemberInfo();
+			members[i].GetField(ref m.uid, packet_string.user_seq);
+			members[i].GetField(ref m.name, packet_string.nickname);
+			members[i].GetField(ref m.hero_index, packet_string.leader_hero_index);
+			int member_roll = 0;
+			members[i].GetField(ref member_roll, packet_string.roll);
+			m.roll = (eGuildWarRoll)member_roll;
+			members[i].GetField(ref m.last_atk_count, packet_string.last_att_count);
+			m.remain_atk_count = UIGuildWar.Max_Atk_Count - m.last_atk_count;
+			members[i].GetField(ref m.power, packet_string.power);
+			members[i].GetField(ref m.has_star, packet_string.star);
+			members[i].GetField(ref m.get_star, packet_string.steal_star);
+			members[i].GetField(ref m.lose_starByMe, packet_string.lose_star);
+			members[i].GetField(ref m.defence_count, packet_string.defence_count);
+			list.Add(m);
+		}
 	}
 
 	static void ReadLogs(JSONObject logs, System.Collections.Generic.List<GuildWarLogInfo> list)

@@ -97,7 +97,7 @@ public class Popup_GuildWarRequest : SingletonUiInterface
 
     public override void CloseWindow(bool bConfirm = false, bool bMuteCloseSound = false, bool bLive = false)
     {
-        // ListMembers becomes null here, so OpenPopup passes null to the packet on the next open.
+        // ListMembers becomes null here; the closed popup is destroyed and its next open makes a new list.
         ListMembers = null;
 
         base.CloseWindow(bConfirm, bMuteCloseSound, bLive);

@@ -35,7 +35,7 @@ public class UIGuildWarMap : MonoBehaviour
 		LbStar.text = guild.has_star.ToString();
 		LbRemainAttack.text = Utility.Game.GetCountFormat(Singleton<AccountInfo>.instance.account.GuildWarRemainCount, UIGuildWar.Max_Atk_Count, false);
 		gameObject.SetActive(true);
-		// The guild's own lobby reply carries its members, the guards of its map.
+		// The guild's lobby reply carries its members, the guards of its map.
 		NetWork_GuildWar_LoadMainLobby packet = (NetWork_GuildWar_LoadMainLobby)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_GUILDWAR_LOADMAINLOBBY, NetAck_Guards);
 		packet.Send(guild.uid);
 	}
@@ -47,7 +47,7 @@ public class UIGuildWarMap : MonoBehaviour
 			return;
 		}
 		GuildItem.SetData(owner.FindGuildInfo(guild.uid));
-		List<GuildWarMemberInfo> members = owner.ListMembers;
+		List<GuildWarMemberInfo> members = ((NetWork_GuildWar_LoadMainLobby)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_GUILDWAR_LOADMAINLOBBY)).Guards;
 		GameObject prefab = ResourceManager.LoadData<GameObject>(AssetBundleNames.UIGuildWar, typeof(UIGW_GuildGuard).Name);
 		while (guards.Count < members.Count)
 		{

@@ -107,8 +107,7 @@ public class UIHeroCombine : MonoBehaviour, IManagerUI
             uiMaterialHeroInfoList[i].Clear();
         }
 		
-		// The checker is dropped here but reopening does not create a new one, so any use of it
-		// after a reopen meets a null reference.
+		// The checker is dropped here; the closed screen is destroyed and its next open makes a new one.
 		mHeroCombineChecker = null;
 
 		cachedGameObject.SetActive(false);

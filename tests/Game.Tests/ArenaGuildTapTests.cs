@@ -30,6 +30,24 @@ public class ArenaGuildTapTests
 	}
 
 	[Fact]
+	public void GuildWar_TheOpponentsMapAndAGuardAttacked_KeepThePlayersOwnWarState()
+	{
+		MainLobbyController mc = GuildLobby();
+		mc.lobby.OnClick_GuildWar();
+		Frames(60);
+		UIGuildWar war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+
+		Tap(war, "Guild1");   // guild 502's reply: its guards, and its own phase, role and attacks (none left)
+		Assert.Equal("Nightshade", Label("MainLobby/ScreenRoot/UIGuildWar(Clone)/UIGuildWarMap/GuardGrid/UIGW_GuildGuard1/LbName"));
+		Assert.Equal(new[] { "Guest", "Rival" }, war.ListMembers.ConvertAll(m => m.name));
+		Assert.Equal(UIGuildWar.EGuildWarState.WAR_ING, war.GuildWarState);
+		Tap(war, "UIGuildWarMap/GuardGrid/UIGW_GuildGuard1", 60);
+		Assert.Equal(eUI.UI_GUILDWAR_PARTY, MainLobbyController.GetCurrentUI());
+		Assert.Equal(3, AccountInfo.instance.account.GuildWarRemainCount);
+		Assert.Equal(eGuildWarRoll.None, AccountInfo.instance.account.GuildWarRoll);
+	}
+
+	[Fact]
 	public void GuildWar_TheRewardButtonThenTheLastWeekTab_ShowBothRankings()
 	{
 		MainLobbyController mc = GuildLobby();

@@ -11,16 +11,6 @@ using static GameHost;
 /// </summary>
 public class ArenaTests
 {
-	// The lobby as the player reaches it: the account's heroes loaded, the lobby scene's root made.
-	static MainLobbyController Lobby()
-	{
-		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO));
-		MainLobbyController.StackOpenUI.Clear();
-		MainLobbyController mc = new GameObject("MainLobby").AddComponent<MainLobbyController>();
-		Frames(5);
-		return mc;
-	}
-
 	static void ClickTab(SimpleTabs tabs, int index)
 	{
 		tabs.OnClickTabs(tabs.TabSprites[index].gameObject);
@@ -30,7 +20,7 @@ public class ArenaTests
 	[Fact]
 	public void Arena_LeagueOpponentsTappedPartyAndStart_TheBattleOpensWithTheVersusIntro()
 	{
-		MainLobbyController mc = GameHost.Lobby();
+		MainLobbyController mc = Lobby();
 		Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_DEFENCE_PARTY_LOAD));
 		UIArenaMng.eLastTab = UIArenaMng.eArenaTab.MyLeage;
 		mc.OpenMenu(eUI.UI_ARENA);

@@ -78,22 +78,25 @@ public class LobbyPopupTests
 	}
 
 	[Fact]
-	public void BackKey_InTheLobby_ClosesTheTopPopupFirst_ThenPopsTheScreen()
+	public void BackKey_InTheLobby_ClosesTheTopPopupFirst_ThenLeavesAScreenWithAModel_ClosingTheModelView()
 	{
 		MainLobbyController mc = Lobby();
-		mc.OpenMenu(eUI.UI_PERSONALRAID);
-		Frames(5);
+		mc.MapController2D.OnClickSummonUI();
+		Frames(60, () => mc.GetUI(eUI.UI_HERO_SUMMON) != null);
+		ModelViewController view = Singleton_AssetUI<ModelViewController>.instance;
+		Assert.True(view.gameObject.activeSelf);   // the summon screen's NPC
 		Popup_Shop.instance.OpenUI(ResItem.eType.None, EShopMainCategory.Key);
 		Frames(200, () => Popup_Shop.instance.gameObject.activeSelf);
 
 		Input.PressKey(KeyCode.Escape);
 		Frames(2);
 		Assert.False(Popup_Shop.instance.gameObject.activeSelf);
-		Assert.Equal(eUI.UI_PERSONALRAID, MainLobbyController.GetCurrentUI());
+		Assert.Equal(eUI.UI_HERO_SUMMON, MainLobbyController.GetCurrentUI());
 
 		Input.PressKey(KeyCode.Escape);
 		Frames(30);
 		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+		Assert.False(view.gameObject.activeSelf || view.modelCamera.gameObject.activeSelf);
 	}
 
 	[Fact]

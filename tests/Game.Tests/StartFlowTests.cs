@@ -71,7 +71,7 @@ public class StartFlowTests
 	[Fact]
 	public void EveryMappedMenu_OpensItsScreenFromTheLobby_WithoutAnException()
 	{
-		eUI[] noScreen = { eUI.UI_DESTINY_TEMPLE, eUI.UI_KAKAOFRIEND, eUI.UI_FRIENDVIST, eUI.UI_SPELL_HOUSE };	// the first commit names no screen for these
+		eUI[] noScreen = { eUI.UI_KAKAOFRIEND, eUI.UI_FRIENDVIST };	// the first commit names no screen for these
 		TextWriter console = Console.Out;
 		foreach (eUI ui in Enum.GetValues<eUI>().Where(u => u > eUI.UI_LOBBY && !noScreen.Contains(u)))
 		{
