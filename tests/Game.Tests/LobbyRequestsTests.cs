@@ -101,7 +101,10 @@ public class LobbyRequestsTests
 			Frames(2);
 			Popup_SimpleInput.instance.input.value = "USEDCODE";
 			Popup_SimpleInput.instance.OnClick_Confirm();
-			Assert.Equal(NetWork_Base.GetNetErrorMessage(ErrorCode.ERROR_ALREADY_MAX_COUNT), WaitMessage().Desc);
+			string refusal = WaitMessage().Desc;
+			Assert.Equal(NetWork_Base.GetNetErrorMessage(ErrorCode.ERROR_ALREADY_MAX_COUNT), refusal);
+			// The refusal reads as a text, not as the code's name.
+			Assert.NotEqual(ErrorCode.ERROR_ALREADY_MAX_COUNT.ToString(), refusal);
 			PopupMessagebox.instance.OnClick_Confirm();
 			Frames(2);
 		}
