@@ -9,7 +9,7 @@ using static GameHost;
 public class DragJobsTests
 {
 	[Fact]
-	public void MiniGame_FromTheCreator_APigDraggedUnderAFallingNameEndsTheRound()
+	public void MiniGame_FromTheCreator_APigDraggedUnderAFallingNameEndsTheRound_ClosedAndShownAgainTheNextStartsAtZero()
 	{
 		MainLobbyController mc = Lobby();
 		mc.OpenMenu(eUI.UI_CREATOR, null, true);
@@ -38,6 +38,12 @@ public class DragJobsTests
 		Assert.Contains(game.GetComponentsInChildren<KvBlock>(), b => b.isPause && b.LbName.gameObject.activeSelf && Mathf.Abs(b.LbName.transform.position.y - pig.position.y) < 150f);   // a name stopped on the pig
 		Frames(60);
 		Assert.Equal(held, game.transform.Find("LbTimer").GetComponent<UILabel>().text);
+
+		// Its close button (OnClose), the game shown again and started: the second round counts from zero.
+		Tap(game, "BtClose", 1);
+		Tap(creator, "BtMiniGame", 1);
+		Tap(game, "BtStart", 45);
+		Assert.Equal("00:00:01", game.transform.Find("LbTimer").GetComponent<UILabel>().text);
 	}
 
 	// A finger on the slot dragged off it onto the field at the screen point, held there a few frames, lifted: NGUI's messages.
