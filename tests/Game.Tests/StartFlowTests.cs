@@ -49,7 +49,7 @@ public class StartFlowTests
 	}
 
 	[Fact]
-	public void LobbyNotice_FromTheLogInReply_TickedNotToday_IsNotShownAgainThatDay()
+	public void LobbyNotice_FromTheLogInReply_TickedNotTodayAndClosedByItsButton_IsNotShownAgainThatDay()
 	{
 		using (new Replies("notice"))
 		{
@@ -58,8 +58,8 @@ public class StartFlowTests
 			Assert.True(Shown<Popup_Notice>());
 			Assert.Equal("Maintenance tomorrow from 04:00 to 06:00.", Popup_Notice.instance.LbNoticeText.text);
 
-			Popup_Notice.instance.ChkNotSeeToday();
-			Popup_Notice.instance.CloseWindow();
+			Tap(Popup_Notice.instance, "BtNotToday", 1);
+			Tap(Popup_Notice.instance, "BtClose", 1);
 			EnterLobby();
 			Frames(30, Shown<Popup_Notice>);
 
