@@ -93,7 +93,7 @@ public class StartFlowTests
 	[Fact]
 	public void EveryMappedMenu_OpensItsScreenFromTheLobby_WithoutAnException()
 	{
-		eUI[] noScreen = { eUI.UI_KAKAOFRIEND, eUI.UI_FRIENDVIST };	// the first commit names no screen for these
+		eUI[] noScreen = { eUI.UI_FRIENDVIST };	// the first commit names no screen for a visit
 		TextWriter console = Console.Out;
 		foreach (eUI ui in Enum.GetValues<eUI>().Where(u => u > eUI.UI_LOBBY && !noScreen.Contains(u)))
 		{
