@@ -69,7 +69,7 @@ public class HeroPopupTests
 		Assert.Equal(Localization.Get(LocKeys.Msg_RequireArcanum), Singleton_AssetUI<Popup_TooltipCenter>.instance.LbText1.text);
 
 		AccountInfo.instance.account.ArcanumCount = 100;
-		Assert.Equal(new[] { "ATK", "DEF", "HP", "CRITICAL", "HIT_RATING" }, Labels(growup.StatMasteryTable, "LbStatName"));
+		Assert.Equal(new[] { "ATK", "DEF", "HP", "CRITICAL", "HIT_RATING" }.Select(Localization.Get), Labels(growup.StatMasteryTable, "LbStatName"));
 		Assert.All(Labels(growup.StatMasteryTable, "LbPoint"), p => Assert.Equal("0/10", p));
 
 		growup.OnClickStatNormalGrow();
