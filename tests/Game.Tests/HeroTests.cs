@@ -278,5 +278,12 @@ public class HeroTests
 		Assert.False(account.Heroes.ContainsKey(1) || account.Heroes.ContainsKey(2));
 		Assert.Equal(140001003, account.Heroes[7].heroIndex);
 		Assert.Equal(9000, account.account.Gold);
+
+		// The reveal covers the screen's own controls until its confirm.
+		Frames(300, () => combine.FX_HeroCombine.BtConfirm.gameObject.activeInHierarchy);
+		Assert.False(combine.GridMaterialHeroList.gameObject.activeInHierarchy);
+		combine.FX_HeroCombine.OnClickConfirm();
+		Frames(30);
+		Assert.True(combine.GridMaterialHeroList.gameObject.activeInHierarchy);
 	}
 }

@@ -162,7 +162,8 @@ public class LobbyPopupTests
 		Lobby().lobby.OnClick_Memorandum();
 		Frames(2);
 
-		Assert.Equal("Long ago the continent was at peace.", Label("Popup_Memorendum(Clone)/uiMemorandum/PrologueDesc"));
+		Assert.Equal("Long ago the continent was at peace.", Label("Popup_Memorendum(Clone)/uiMemorandum/PrologueScroll/PrologueDesc"));
+		Assert.Null(Shown<UINpcItem>());   // the NPC rows sit in the hidden NPC scroll
 		Popup_Memorendum.instance.OnClickClose();
 	}
 	#endregion
