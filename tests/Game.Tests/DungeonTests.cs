@@ -92,11 +92,11 @@ public class DungeonTests
 		UIDeathKnightMain ui = Open<UIDeathKnightMain>(eUI.UI_DEATH_KNIGHT);
 		Frames(3);
 		// The knight's line: its death knight (233001001) listed, the owned knight the target.
-		UIHeroInfo row = ui.transform.Find("uiOwnHeroList/WrapContent/UIHeroInfo_000").GetComponent<UIHeroInfo>();
+		UIHeroInfo row = ui.transform.Find("GmMainUI/uiOwnHeroList/WrapContent/UIHeroInfo_000").GetComponent<UIHeroInfo>();
 		Assert.Equal(ResourceManager.instance.GetResCreature(233001001).IconName, row.transform.Find("SpUnitIcon").GetComponent<UISprite>().spriteName);
 
 		ui.OnClickDeathKnightControl();
-		string prices = Screen(ui.transform.Find("uiDeathKnightControl/uiEnchant"));
+		string prices = Screen(ui.transform.Find("GmMainUI/uiDeathKnightControl/uiEnchant"));
 		Assert.Contains("5,000", prices);
 		Assert.Contains(ResourceManager.instance.GetResCreature(130011002).Name, prices);
 		ui.OnClickDeathKnightEnchant();
@@ -107,8 +107,8 @@ public class DungeonTests
 		Assert.Equal(5000, AccountInfo.instance.account.Gold);
 
 		Frames(70);   // the 2 s effect, then the next step
-		Assert.Contains("LbCurDeathKnightLevel: +2", Screen(ui.transform.Find("uiDeathKnightControl/uiEnchant")));
-		Assert.Contains("LbCount: (5000/5000)", Screen(ui.transform.Find("uiDeathKnightControl/uiEnchant/uiLevelInfo/Price2")));   // step 3's gold against the reply's
+		Assert.Contains("LbCurDeathKnightLevel: +2", Screen(ui.transform.Find("GmMainUI/uiDeathKnightControl/uiEnchant")));
+		Assert.Contains("LbCount: (5000/5000)", Screen(ui.transform.Find("GmMainUI/uiDeathKnightControl/uiEnchant/uiLevelInfo/Price2")));   // step 3's gold against the reply's
 	}
 
 	[Fact]
