@@ -212,8 +212,8 @@ public class GuildTests
 		Singleton<AccountInfo>.instance.PersonalRaid.clearCount = 0;
 		UIPersonalRaidMng raid = PersonalRaid(mc);
 		string screen = Screen();
-		Assert.Contains("UIPersonalRaidMng(Clone)/LbBossName: Raid Boss", screen);
-		Assert.Contains("UIPersonalRaidMng(Clone)/LbClearCount: (19/19)", screen);
+		Assert.Contains("UIPersonalRaidMng(Clone)/MainPage/LbBossName: Raid Boss", screen);
+		Assert.Contains("UIPersonalRaidMng(Clone)/MainPage/LbClearCount: (19/19)", screen);
 
 		raid.OnClick_Enter();
 		Frames(30);
@@ -233,6 +233,6 @@ public class GuildTests
 		MainLobbyController mc = Lobby();
 		Singleton<AccountInfo>.instance.PersonalRaid.Status = SBigBossInfo.eStatus.None;
 		Assert.False(PersonalRaid(mc).BtEnter.isEnabled);
-		Assert.Contains("UIPersonalRaidMng(Clone)/LbRemainTime: 00:00:00", Screen());
+		Assert.Contains("UIPersonalRaidMng(Clone)/MainPage/LbRemainTime: 00:00:00", Screen());
 	}
 }
