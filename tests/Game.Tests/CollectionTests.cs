@@ -102,12 +102,12 @@ public class CollectionTests
 		Frames(5);
 
 		// Hero 140001003: birth grade 4 (ten-millions digit), the third constellation (Snake).
-		book.OnClickHeroBirthGrade(book.transform.Find("BtGrade4").gameObject);
+		book.OnClickHeroBirthGrade(book.transform.Find("GmBirthGradeSelect/HeroBirthGradeTable/HeroBirthGradeGrid/BtGrade4").gameObject);
 		Frames(60, () => Active(book, "GmPictoralBookList"));
 		book.ConstellationTabs.ForceClickTab(2);
 		Frames(5);
 
-		Transform row = book.transform.Find("UIPictorialBookList/WrapContent/Row1");
+		Transform row = book.transform.Find("GmPictoralBookList/UIPictorialBookList/WrapContent/Row1");
 		Assert.True(row.gameObject.activeSelf);
 		Assert.Equal(ResourceManager.instance.GetResCreature(140001003).IconName, row.Find("Hero0/SpUnitIcon").GetComponent<UISprite>().spriteName);
 		Assert.False(row.Find("Hero1").gameObject.activeSelf);
