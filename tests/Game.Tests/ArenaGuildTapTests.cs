@@ -96,7 +96,7 @@ public class ArenaGuildTapTests
 			mc.OpenMenu(eUI.UI_HERO);
 			Frames(30);
 			UIHeroMngMain heroes = (UIHeroMngMain)mc.GetUI(eUI.UI_HERO);
-			Tap(heroes, "CommunityGroup/BtAnalysis");
+			Tap(heroes, "HeroManage/CommunityGroup/BtAnalysis");
 			Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
 			Tap(analysis, "tabs/TabBoard");
 			Frames(300, () => analysis.UIWikiList.GetComponentInChildren<UIWikiItem>() != null);

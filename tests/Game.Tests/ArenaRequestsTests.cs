@@ -224,7 +224,7 @@ public class ArenaRequestsTests
 		MainLobbyController mc = Lobby();
 		mc.OpenMenu(eUI.UI_HERO);
 		Frames(30);
-		Tap(mc.GetUI(eUI.UI_HERO), "CommunityGroup/BtAnalysis");
+		Tap(mc.GetUI(eUI.UI_HERO), "HeroManage/CommunityGroup/BtAnalysis");
 		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
 		Tap(analysis, "tabs/TabBoard", 0);
 		Frames(300, () => Shown<UIWikiItem>() != null);
