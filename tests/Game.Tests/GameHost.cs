@@ -139,7 +139,7 @@ public static class GameHost
 		Popup_GuildMake.instance.Input_GuildName.value = name;
 		Popup_GuildMake.instance.Input_GuildNotice.value = "Everyone welcome";
 		Popup_GuildMake.instance.transform.Find("ConfirmCreate").gameObject.SendMessage("OnClick");
-		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/LbMyGrade"));
+		Frames(120, () => Singleton<AccountInfo>.instance.guild.members != null && Screen().Contains("GuildInfo/MyInfoParent/LbMyGrade"));
 		return guild;
 	}
 

@@ -98,7 +98,7 @@ public class GuildRequestsTests
 		Frames(60);
 		Assert.Equal(502, Guild.uid);
 		Assert.True(Guild.joinedPast);
-		Assert.Contains("GuildInfo/LbMyGrade:", Screen());
+		Assert.Contains("GuildInfo/MyInfoParent/LbMyGrade:", Screen());
 	}
 
 	[Fact]

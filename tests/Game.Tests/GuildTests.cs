@@ -78,7 +78,7 @@ public class GuildTests
 		Assert.Equal(9500, Singleton<AccountInfo>.instance.account.Gold);
 		string screen = Screen();
 		Assert.Contains("GuildInfo/LbGuildName: Local Guild", screen);
-		Assert.Contains("GuildInfo/LbMyGrade: Guild master", screen);
+		Assert.Contains("GuildInfo/MyInfoParent/LbMyGrade: Guild master", screen);
 		Assert.Contains("GuildInfo/WrapContent/member_000/LbNickname: Rival", screen);
 	}
 
