@@ -39,6 +39,31 @@ public class HeroTests
 		Assert.Equal(ResourceManager.instance.GetResCreature(130001002).Name, main.LbHeroName.text);
 	}
 
+	// The category dropdown's Race: the list shows the race headers only, a tapped header opens its heroes, and the
+	// hero screen made anew starts on Race again.
+	[Fact]
+	public void HeroList_RaceGroupsTheHeroesUnderHeadersThatOpen_AndIsRemembered()
+	{
+		Lobby();
+		UIHeroListMng_Base list = Open<UIHeroMngMain>(eUI.UI_HERO).HeroListBottom;
+		Tap(list, "Slider/MainButton");
+		Tap(list, "Slider/Buttons4");
+
+		UIHeroListCategory[] headers = list.GetComponentsInChildren<UIHeroListCategory>().Where(h => h.gameObject.activeSelf).ToArray();
+		Assert.Equal(new[] { "Alliance", "Nature", "Emperor", "Angel", "Devil", "None" }, headers.Select(h => h.LbName.text));
+		Assert.DoesNotContain(list.uiHeroItems, i => i.gameObject.activeSelf);
+		headers[0].SendMessage("OnClick");
+		Frames(5);
+		HeroInfo[] shown = list.uiHeroItems.Where(i => i.gameObject.activeSelf).Select(i => i.hInfo).ToArray();
+		Assert.Equal(2, shown.Length);
+		Assert.All(shown, h => Assert.Equal(ResCreature.eRace.Alliance, ResourceManager.instance.GetResCreature(h.heroIndex).Race));
+
+		LobbyScene();
+		list = Open<UIHeroMngMain>(eUI.UI_HERO).HeroListBottom;
+		Assert.Equal("Race", list.transform.Find("Slider/MainButton/LbMainButton").GetComponent<UILabel>().text);
+		Assert.Equal(6, list.GetComponentsInChildren<UIHeroListCategory>().Count(h => h.gameObject.activeSelf));
+	}
+
 	[Fact]
 	public void HeroLock_RefusedForAHeroInTheArenaDefenceParty()
 	{
