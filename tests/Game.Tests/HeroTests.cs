@@ -270,12 +270,12 @@ public class HeroTests
 		System.Func<eITEMOPTION[]> listed = () => Popup_SpellBox.instance.GetComponentsInChildren<UISpellItem>().Where(i => i.gameObject.activeInHierarchy).Select(i => i.resSpell.Option).ToArray();
 		Assert.Equal(new[] { eITEMOPTION.DEF, eITEMOPTION.DEF }, listed());
 
-		Popup_SpellBox.instance.OnClick_SpellFilter();
+		Tap(Popup_SpellBox.instance, "BtFilter", 1);
 		UISpellFilter filter = UnityEngine.Object.FindObjectOfType<UISpellFilter>();
 		SimpleCheckToggle[] toggles = filter.GetComponentsInChildren<SimpleCheckToggle>();
 		Assert.DoesNotContain(toggles, t => t.GetComponentInChildren<UILabel>().text == Localization.Get("ATK") + "+");
 		toggles.First(t => t.GetComponentInChildren<UILabel>().text == Localization.Get("DEF") + "+").SendMessage("OnClick");
-		filter.OnClickConfirm();
+		Tap(filter, "BtConfirm", 1);
 
 		Assert.Empty(listed());
 	}
