@@ -280,11 +280,9 @@ public class HeroTests
 		Assert.Empty(listed());
 	}
 
-	[Fact]
-	public void CombineRun_PickedMaterialsAreUsedUpForTheNewHero()
+	// Picks the owned hero into each of the first recipe's two slots and confirms the combine (10000 gold before).
+	static void RunCombine(UIHeroCombine combine)
 	{
-		Lobby();
-		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		account.account.Gold = 10000;
 		account.account.MaxHeroNum = 50;   // as the log-in gives it
@@ -297,6 +295,15 @@ public class HeroTests
 		}
 		combine.OnClickCombineHeroRun();
 		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+	}
+
+	[Fact]
+	public void CombineRun_PickedMaterialsAreUsedUpForTheNewHero()
+	{
+		Lobby();
+		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
+		AccountInfo account = Singleton<AccountInfo>.instance;
+		RunCombine(combine);
 		Frames(300, () => account.Heroes.ContainsKey(7));
 
 		Assert.Equal(PacketCode.COMM_PROTOCOL_HERO_COMBINE, Singleton<NetWorkObject>.instance.LastSendPacket.packet_code);
@@ -310,5 +317,29 @@ public class HeroTests
 		combine.FX_HeroCombine.OnClickConfirm();
 		Frames(30);
 		Assert.True(combine.GridMaterialHeroList.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void CombineScreen_BackKeyLeavesItInOnePress_BeforeAndAfterACombine_ButDoesNothingDuringTheReveal()
+	{
+		Lobby();
+		Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
+		Input.PressKey(KeyCode.Escape);
+		Frames(30);
+		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+
+		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
+		RunCombine(combine);
+		Frames(300, () => combine.FX_HeroCombine.BtConfirm.gameObject.activeInHierarchy);
+		Input.PressKey(KeyCode.Escape);
+		Frames(30);
+		Assert.Equal(eUI.UI_HERO_COMBINE, MainLobbyController.GetCurrentUI());
+		Assert.True(combine.FX_HeroCombine.BtConfirm.gameObject.activeInHierarchy);
+
+		combine.FX_HeroCombine.BtConfirm.SendMessage("OnClick");
+		Frames(30);
+		Input.PressKey(KeyCode.Escape);
+		Frames(30);
+		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
 	}
 }
