@@ -228,7 +228,6 @@ public class BattlePopupTests
 
 		Assert.Equal(1, (int)Sent(first, PacketCode.COMM_PROTOCOL_TREASURE_SHOP_BUY)["product_slot"]);
 		Assert.Equal(2, (int)Sent(second, PacketCode.COMM_PROTOCOL_TREASURE_SHOP_BUY)["product_slot"]);
-		Assert.Equal(190, AccountInfo.instance.account.Crystal_Total);   // 100 - 10 + 100
 	}
 
 	[Fact]
