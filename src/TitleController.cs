@@ -25,10 +25,13 @@ public class TitleController : MonoBehaviour
 	public eStep Step { get { return step; } }
 	AssetBundlePatcher patcher;
 	long lDownloadSize = 0;
+	/// <summary>No language stored yet: InitLanguage stores English, and the picker shows after the version check.</summary>
+	bool bFirstLanguage = false;
 
 	void Start()
 	{
 		Time.timeScale = 1f;
+		bFirstLanguage = PlayerPrefs.HasKey(Utility.PrefKeys.LanguageValue) == false;
 		Utility.Game.InitLanguage();
 		LbVersion.text = Define.Version;
 		EventDelegate.Add(BtStart.onClick, OnClick_Start);
@@ -66,6 +69,13 @@ public class TitleController : MonoBehaviour
 		{
 			Fail(version.error);
 			yield break;
+		}
+		if (bFirstLanguage)
+		{
+			bool bChosen = false;
+			Popup_SelectLanguage.instance.OpenWindow(version.servers, delegate(bool b) { bChosen = true; });
+			while (!bChosen)
+				yield return null;
 		}
 		if (version.servers.Count > 1 && string.IsNullOrEmpty(version.SelectedServer))
 		{

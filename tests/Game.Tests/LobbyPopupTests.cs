@@ -237,8 +237,10 @@ public class LobbyPopupTests
 	{
 		using (new Replies("new"))   // a new account
 		{
-			// The title as a player taps it: the agreement, touch to start, the first world (no character there yet).
+			// The title as a player taps it: the language picker's confirm (English), the agreement, touch to start, the first world (no character there yet).
 			SceneManager.LoadScene("Title");
+			Frames(900, () => UnityEngine.Object.FindObjectOfType<Popup_SelectLanguage>() != null);
+			Tap(Popup_SelectLanguage.instance, "BtConfirm", 1);
 			Frames(900, () => Popup_Agreement.IsInstantiate() && Popup_Agreement.instance.gameObject.activeSelf);
 			foreach (UIToggle toggle in Popup_Agreement.instance.Toggles) toggle.SendMessage("OnClick");
 			TitleController title = UnityEngine.Object.FindObjectOfType<TitleController>();

@@ -16,13 +16,22 @@ public class StartFlowTests
 		return ui != null && ui.gameObject.activeInHierarchy;
 	}
 
-	/// <summary>Plays the title as a player taps it: the physical server's row of that index (where the version reply lists several)
-	/// and its confirm, the agreement's two toggles, "touch to start", the first server.</summary>
-	static MainLobbyController EnterLobby(int physicalServer = -1)
+	/// <summary>Plays the title as a player taps it: on the first start the language picker (English checked; another language's row
+	/// tapped) and its confirm, null where no picker is due; the physical server's row of that index (where the version reply
+	/// lists several) and its confirm, the agreement's two toggles, "touch to start", the first server.</summary>
+	static MainLobbyController EnterLobby(int physicalServer = -1, string language = "English")
 	{
 		PlayerPrefs.DeleteKey("AgreeTerms");
 		MainLobbyController before = MainLobbyController.mc;
 		SceneManager.LoadScene("Title");
+		if (language != null)
+		{
+			Frames(900, Shown<Popup_SelectLanguage>);
+			Assert.True(Shown<Popup_SelectLanguage>() && Popup_SelectLanguage.instance.Tables.transform.Find("English/toggle").GetComponent<UIToggle>().value);
+			if (language != "English")
+				Tap(Popup_SelectLanguage.instance.Tables, language + "/toggle", 1);
+			Tap(Popup_SelectLanguage.instance, "BtConfirm", 1);
+		}
 		if (physicalServer >= 0)
 		{
 			Frames(900, Shown<Popup_SelectPhysicalServer>);
@@ -70,6 +79,20 @@ public class StartFlowTests
 		}
 	}
 
+	/// <summary>Issue 32: the first start's language picker, Korean picked: the lobby shows the Korean column (the guild building's
+	/// name); the next start shows no picker and keeps Korean.</summary>
+	[Fact]
+	public void FirstStart_KoreanPicked_TheLobbyShowsKorean_TheNextStartKeepsItWithoutAPicker()
+	{
+		string GuildName() => GameObject.Find("MainLobby/MapController2D/BulidingParent/Guild").GetComponent<LobbyMapObject>().GetNameObject().GetComponent<UILabel>().text;
+
+		EnterLobby(language: "Korean");
+		Assert.Equal("길드", GuildName());
+
+		EnterLobby(language: null);
+		Assert.Equal("길드", GuildName());
+	}
+
 	[Fact]
 	public void LobbyNotice_FromTheLogInReply_TickedNotTodayAndClosedByItsButton_IsNotShownAgainThatDay()
 	{
@@ -82,7 +105,7 @@ public class StartFlowTests
 
 			Tap(Popup_Notice.instance, "BtNotToday", 1);
 			Tap(Popup_Notice.instance, "BtClose", 1);
-			EnterLobby();
+			EnterLobby(language: null);
 			Frames(30, Shown<Popup_Notice>);
 
 			Assert.False(Shown<Popup_Notice>());
