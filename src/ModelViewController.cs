@@ -38,7 +38,6 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 	{
 		CurBG = eBGKind.None;
 		SpBG.cachedGameObject.SetActive(false);
-		CloseIfEmpty();
 	}
 
 	public void CloseModelView()
@@ -49,10 +48,10 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 	}
 
 	/// <summary>
-	/// With no model and no background left the view closes (a screen may close only its background), and
-	/// its camera unless a summon effect plays through it. Kept (bLive): the next screen shows its models at once.
+	/// With no model and no background left at the end of a frame the view closes, once (a screen may close only its background,
+	/// or close it and set another), and its camera unless a summon effect plays through it. Kept (bLive): the next screen shows its models at once.
 	/// </summary>
-	void CloseIfEmpty()
+	void LateUpdate()
 	{
 		if (curModel != null || dragModel != null || CurBG != eBGKind.None)
 		{
@@ -209,7 +208,6 @@ public class ModelViewController : Singleton_AssetUI<ModelViewController>
 			Destroy(dragModel);
 		dragModel = null;
 		IsMovingSpring = false;
-		CloseIfEmpty();
 	}
 
 	public void DragModel_MoveNext(int monsterIndex, EmptyDelegate finished) { StartCoroutine(MoveDragModel(monsterIndex, 1f, finished)); }

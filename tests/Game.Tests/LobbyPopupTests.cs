@@ -77,10 +77,14 @@ public class LobbyPopupTests
 		Assert.Equal(11000, acc.Gold);
 	}
 
+	/// <summary>Put on the close sound: each play of it (each window closed) counts.</summary>
+	sealed class CloseSound : MonoBehaviour { public static int Played; void Awake() { Played++; } }
+
 	[Fact]
-	public void BackKey_InTheLobby_ClosesTheTopPopupFirst_ThenLeavesAScreenWithAModel_ClosingTheModelView()
+	public void BackKey_InTheLobby_ClosesTheTopPopupFirst_ThenLeavesAScreenWithAModel_ClosingTheModelViewOnce()
 	{
 		MainLobbyController mc = Lobby();
+		((GameObject)Resources.Load(SoundKeys.sound_lobby_touch_close)).AddComponent<CloseSound>();
 		mc.MapController2D.OnClickSummonUI();
 		Frames(60, () => mc.GetUI(eUI.UI_HERO_SUMMON) != null);
 		ModelViewController view = Singleton_AssetUI<ModelViewController>.instance;
@@ -92,11 +96,28 @@ public class LobbyPopupTests
 		Frames(2);
 		Assert.False(Popup_Shop.instance.gameObject.activeSelf);
 		Assert.Equal(eUI.UI_HERO_SUMMON, MainLobbyController.GetCurrentUI());
+		int closes = CloseSound.Played;
 
 		Input.PressKey(KeyCode.Escape);
 		Frames(30);
 		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
 		Assert.False(view.gameObject.activeSelf || view.modelCamera.gameObject.activeSelf);
+		Assert.Equal(closes + 1, CloseSound.Played);   // the model view's close
+	}
+
+	[Fact]
+	public void Laboratory_AnotherTab_SetsTheModelViewsBackgroundAgain_WithoutClosingTheView()
+	{
+		MainLobbyController mc = Lobby();
+		((GameObject)Resources.Load(SoundKeys.sound_lobby_touch_close)).AddComponent<CloseSound>();
+		mc.OpenMenu(eUI.UI_LABORATORY);
+		Frames(30);
+		int closes = CloseSound.Played;
+
+		((UILaboratory)mc.GetUI(eUI.UI_LABORATORY)).uiMenuTabs.ForceClickTab(2);
+		Frames(2);
+		Assert.Equal(closes, CloseSound.Played);
+		Assert.True(Singleton_AssetUI<ModelViewController>.instance.gameObject.activeSelf);
 	}
 
 	[Fact]
