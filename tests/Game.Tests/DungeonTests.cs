@@ -181,6 +181,7 @@ public class DungeonTests
 		Frames(30);
 		Assert.Equal(ResourceManager.instance.treasureMapsHell.Datas[0].Name, house.WorldMap.MapItems_0[0].LbMapName.text);
 		Assert.False(house.WorldMap.MapItems_0[5].gameObject.activeSelf);   // five hell floors a page
+		Assert.False(house.WorldMap.LbTitle.gameObject.activeInHierarchy || house.WorldMap.LbInitTimer.gameObject.activeInHierarchy);   // no gate title or reset timer
 
 		house.WorldMap.OnClickRanking();
 		Frames(300, () => Popup_TreasureHellRank.IsInstantiate());
