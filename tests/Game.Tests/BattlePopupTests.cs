@@ -116,6 +116,7 @@ public class BattlePopupTests
 	{
 		GameController_HeroDungeon gc = StartHeroDungeon();
 		UIBattleMain ui = gc.BattleUI;
+		Assert.Same(ui, Assert.Single(UnityEngine.Object.FindObjectsOfType<UIBattleMain>()));   // one battle HUD
 		ui.BtAutoSkill.SendMessage("OnClick");
 		UILabel[] rows = Popup_AutoSkills.instance.Grid.GetComponentsInChildren<UILabel>();
 		Assert.Equal(3, rows.Length);   // one per party hero's skill
