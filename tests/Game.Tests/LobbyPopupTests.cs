@@ -50,7 +50,7 @@ public class LobbyPopupTests
 	[Fact]
 	public void Shop_NotEnoughCrystalsSendsNoPurchase_InGameCurrencyPurchase_TakesTheServerReply_BoughtUpToItsLimitIsRefusedWithoutARequest()
 	{
-		Account acc = OpenShop(EShopMainCategory.Key);
+		Account acc = OpenShop(EShopMainCategory.Gold);
 		Assert.Equal("Shop 2", Label("Popup_Shop(Clone)/Wr_Product/UIShop_ProductInfo0/Lb_Name"));
 		Assert.Equal(1, Popup_Shop.instance.GetProductInfo(2).iMaxCount);   // the load reply's limit
 		acc.Crystal_Total = 5;
