@@ -266,7 +266,8 @@ public class HeroTests
 
 		// The spell box lists the owned DEF stones until the filter turns DEF off; the filter's options begin after ATK.
 		Popup_EquipmentsEnchant.instance.GetComponentInChildren<UIEquipments_Spell>().OnClickSpellBox();
-		GameObject.Find("Popup_SpellBox(Clone)/ToggleHasSpell").SendMessage("OnClick");   // owned stones only
+		Assert.Null(GameObject.Find("Popup_SpellBox(Clone)/SpellFilter"));   // it opens on its list, the filter hidden
+		GameObject.Find("Popup_SpellBox(Clone)/Body/ToggleHasSpell").SendMessage("OnClick");   // owned stones only
 		System.Func<eITEMOPTION[]> listed = () => Popup_SpellBox.instance.GetComponentsInChildren<UISpellItem>().Where(i => i.gameObject.activeInHierarchy).Select(i => i.resSpell.Option).ToArray();
 		Assert.Equal(new[] { eITEMOPTION.DEF, eITEMOPTION.DEF }, listed());
 
