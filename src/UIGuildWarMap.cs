@@ -67,10 +67,6 @@ public class UIGuildWarMap : MonoBehaviour
 
 	void OnSelectGuard(GuildWarMemberInfo Member)
 	{
-		if (Singleton<AccountInfo>.instance.account.GuildWarRemainCount <= 0)
-		{
-			return;
-		}
 		selectedGuard = Member;
 		NetWork_GuildWar_LoadAttackParty packet = (NetWork_GuildWar_LoadAttackParty)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_GUILDWAR_LOADATTACK_PARTY, NetAck_AttackParty);
 		packet.Send(Member.uid);

@@ -48,6 +48,18 @@ public class ArenaGuildTapTests
 	}
 
 	[Fact]
+	public void GuildWar_NoAttackLeft_TheGuardsPartyScreenRefusesTheStart()
+	{
+		using (new Replies("gwnoattack"))   // the lobby: all three attacks used
+		{
+			MonoBehaviour party = GuildWarParty();
+			string log = Logged(() => Tap(party, "BtStart", 10));
+			Assert.Equal("Gw low attack count", Message());
+			Assert.DoesNotContain("http " + PacketCode.COMM_PROTOCOL_GUILDWAR_START + " ", log);
+		}
+	}
+
+	[Fact]
 	public void GuildWar_TheRewardButtonThenTheLastWeekTab_ShowBothRankings()
 	{
 		MainLobbyController mc = GuildLobby();
