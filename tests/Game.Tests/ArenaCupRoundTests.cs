@@ -22,6 +22,8 @@ public class ArenaCupRoundTests
 				mc.lobby.OnClick_ArenaCup();
 				Frames(60);
 				UIArenaCupMng cup = (UIArenaCupMng)mc.GetUI(eUI.UI_ARENA_CUP);
+				Tap(cup, "ListOfMatches/Round16_2/BtRound");   // the bracket's group 2: its round view lists that group's players
+				Assert.Equal(new[] { "Storm", "Ember" }, cup.transform.Find("Battle/UserGrid").GetComponentsInChildren<UILabel>().Where(l => l.name == "LbUserName").Select(l => l.text));
 				cup.UserGrid.GetComponentsInChildren<UIArenaCupUserItem>().First(r => r.GetComponentsInChildren<UILabel>().Any(l => l.text == "Rival")).OnClick_Fight();
 				Frames(60);
 			});

@@ -43,20 +43,29 @@ public class ArenaTests
 		Assert.Equal(eBattleMode.ARENA, SceneController.Mode);
 		Assert.Equal(2001, Singleton<AccountInfo>.instance.EnemyParty.UserSeq);
 
+		// Back to the opponents; the second, Friend, is the one fought: his own party loads and the start names him.
+		mc.PopUIStack();
+		Frames(60);
+		Tap(mc.GetUI(eUI.UI_ARENA), "BattleTab/WrapList/UIArenaList_NormalBattle1/GoBattle", 60);
+
 		AccountInfo account = Singleton<AccountInfo>.instance;
 		account.account.BattleStone = 10;
 		foreach (long uid in account.Heroes.Keys.ToArray()) account.PartyManager.party.AddPartySlot(uid);
-		((UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY)).OnClick_BattleStart();
-		Frames(5);
-		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();   // the party is not full: start anyway
-		Frames(60, () => LoadingController.LoadMapInfo != null && LoadingController.LoadMapInfo.Index == 9001);
+		string log = Logged(() =>
+		{
+			((UIPartyMng_Normal)mc.GetUI(eUI.UI_PARTY)).OnClick_BattleStart();
+			Frames(5);
+			Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();   // the party is not full: start anyway
+			Frames(60, () => LoadingController.LoadMapInfo != null && LoadingController.LoadMapInfo.Index == 9001);
+		});
+		Assert.Equal(2002, (long)Sent(log, PacketCode.COMM_PROTOCOL_ARENA_START)["target_seq"]);
 		Assert.Equal(9, account.account.BattleStone);
 		Assert.Equal(9001, LoadingController.LoadMapInfo.Index);
 
 		Frames(600, () => UnityEngine.Object.FindObjectOfType<UIArenaVS>() is UIArenaVS v && v.gameObject.activeSelf);
 		UIArenaVS vs = UnityEngine.Object.FindObjectOfType<UIArenaVS>();
 		Assert.Equal("Lv.1 Guest", vs.LbLeftName.text);
-		Assert.Equal("Lv.5 Rival", vs.LbRightName.text);
+		Assert.Equal("Lv.4 Friend", vs.LbRightName.text);
 		Assert.Equal(1, vs.TrRightPos.childCount);   // the opponent leader's model
 	}
 
