@@ -83,6 +83,7 @@ public class ArenaGuildTapTests
 			});
 			Assert.Contains("http " + PacketCode.COMM_PROTOCOL_LOADGUILDRAID_CUMULATIVE + " ", log);
 			Assert.Contains("UserRankPage/WrapContent/user_000/LbRaidScore: Stack guild raid score: 800", Screen());
+			Assert.Contains("UserRankPage/multyButton/Buttons0: Current rank", Screen());
 		}
 	}
 

@@ -118,6 +118,7 @@ public class GuildTests
 		string screen = Screen();
 		Assert.Contains("MainPage/LbBossname: Raid Boss", screen);
 		Assert.Contains("MainPage/uiMembers/LbMyPracticeCount: (5/5)", screen);
+		Assert.Contains("MainPage/LbBossHpPer: 100.00% Boss HP 100,000", screen);
 
 		raid.MainPage.OnClickPracticeMode();
 		Frames(30);
