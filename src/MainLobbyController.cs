@@ -113,7 +113,7 @@ public class MainLobbyController : MonoBehaviour
 
 	void Update()
 	{
-		if (!Input.GetKeyDown(KeyCode.Escape) || ScreenChanger.isChanging)
+		if (!Input.GetKeyDown(KeyCode.Escape) || ScreenChanger.isChanging || UIButton.DisableAll || WaitingIndicator.PlayIndicator)
 			return;
 		// The top popup closes first, as the battle's back key does.
 		if (Singleton_PrefabUI_Count.PressBackKeyLastPrefabUI())

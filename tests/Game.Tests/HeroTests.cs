@@ -168,6 +168,27 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void SummonEffect_TakesNoBackKey_ThenItsResultShowsAndTheButtonsAnswer()
+	{
+		UISummon summon = OpenSummon();
+		Singleton<AccountInfo>.instance.account.Gold = 10000;
+		summon.OnClickSummonOnce();
+		Singleton_AssetUI<PopupMessagebox>.instance.OnClick_Confirm();
+		Frames(300, () => UIButton.DisableAll);   // the effect runs
+		Frames(20);
+		Input.PressKey(KeyCode.Escape);
+		Frames(30);
+		Assert.True(summon.EffectSummon.gameObject.activeInHierarchy);   // the effect is not left
+
+		Frames(300, () => summon.EffectSummon.BtReturnSummon.activeInHierarchy);
+		Assert.Equal(ResourceManager.instance.GetResCreature(140001003).Name, summon.EffectSummon.LbHeroName.text);
+		Tap(summon.EffectSummon, "BtReturnSummon", 60);
+		Click("MainLobby/TopInfo/ReturnButton");
+		Frames(30);
+		Assert.Equal(eUI.UI_LOBBY, MainLobbyController.GetCurrentUI());
+	}
+
+	[Fact]
 	public void BookSummon_RefusedWithoutABook()
 	{
 		UISummon summon = OpenSummon();
