@@ -1,4 +1,4 @@
-/// <summary>Localization keys: each key's string is its own name.</summary>
+/// <summary>Localization keys: each key's string is its own name, with {0} where the name holds a number.</summary>
 public static class LocKeys
 {
 	public const string Accept = "Accept";
@@ -530,8 +530,8 @@ public static class LocKeys
 	public const string PushMsg_Research = "PushMsg_Research";
 	public const string PushMsg_Trainer = "PushMsg_Trainer";
 	public const string RaidProgress = "RaidProgress";
-	public const string RaidRewardDesc = "RaidRewardDesc";
-	public const string RaidRewardRank = "RaidRewardRank";
+	public const string RaidRewardDesc = "RaidRewardDesc_{0}";
+	public const string RaidRewardRank = "RaidRewardRank_{0}";
 	public const string RaidScoreInfo = "RaidScoreInfo";
 	public const string RankFormat = "RankFormat";
 	public const string RcvHeart = "RcvHeart";

@@ -151,7 +151,11 @@ public class ArenaGuildScreensTests
 
 		raid.MainPage.OnClick_ShowReward();
 		Frames(10);
-		Assert.Equal(10, Popup_RaidRewards.instance.RewardGrid.GetComponentsInChildren<UIRaidReward>().Length);
+		UIRaidReward[] rows = Popup_RaidRewards.instance.RewardGrid.GetComponentsInChildren<UIRaidReward>();
+		Assert.Equal(10, rows.Select(r => r.LbRank.text).Distinct().Count());   // each grade its own rank and desc text
+		Assert.Equal(10, rows.Select(r => r.LbDesc.text).Distinct().Count());
+		Assert.Equal("Raid ranks 28~30", rows[9].LbRank.text);
+		Assert.Equal("1 Grade", rows[0].LbGrade.text);
 
 		raid.MainPage.uiMembers.OnClick_RaidGradeInfo();
 		Frames(10);
