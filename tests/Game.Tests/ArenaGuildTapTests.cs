@@ -100,6 +100,29 @@ public class ArenaGuildTapTests
 	}
 
 	[Fact]
+	public void Guild_TheRankTabsAllTimeChoiceThenTheLastRaids_EachShowsItsOwnRows()
+	{
+		MainLobbyController mc = Lobby();
+		mc.MapController2D.OnClickGuildMng();
+		Frames(30);
+		UIGuildMng guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
+		Tap(guild, "Tabs/TabRank");
+
+		Tap(guild, "RankPage/multyButton/MainButton", 10);
+		Tap(guild, "RankPage/multyButton/Buttons0");
+		string screen = Screen();
+		Assert.Contains("RankPage/WrapContent/guild_002/LbGuildScore: Guild trophy score: 10", screen);
+		Assert.Contains("RankPage/WrapContent/guild_002/Trophies/LbIron: 1", screen);
+
+		Tap(guild, "RankPage/multyButton/MainButton", 10);
+		Tap(guild, "RankPage/multyButton/Buttons0");
+		screen = Screen();
+		Assert.Contains("RankPage/WrapContent/guild_000/LbGuildScore: Guild raid score: 1,200", screen);
+		Assert.DoesNotContain("LbIron", screen);
+		Assert.DoesNotContain("guild_002", screen);
+	}
+
+	[Fact]
 	public void HeroWiki_TheBoardsNextPageButton_LoadsThePlayersOwnPost_BestAndHotAskForTheirPostsFromPageOne()
 	{
 		// The wiki pages' account: eleven posts, the player's own alone on page 2.
