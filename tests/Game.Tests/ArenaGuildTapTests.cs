@@ -43,6 +43,7 @@ public class ArenaGuildTapTests
 		Assert.Equal(UIGuildWar.EGuildWarState.WAR_ING, war.GuildWarState);
 		Tap(war, "UIGuildWarMap/GuardGrid/UIGW_GuildGuard1", 60);
 		Assert.Equal(eUI.UI_GUILDWAR_PARTY, MainLobbyController.GetCurrentUI());
+		Assert.Contains("EnemySlots/LbDeckPower: 1,500", Screen());   // Nightshade's own party
 		Assert.Equal(3, AccountInfo.instance.account.GuildWarRemainCount);
 		Assert.Equal(eGuildWarRoll.None, AccountInfo.instance.account.GuildWarRoll);
 	}

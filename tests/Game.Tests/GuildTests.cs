@@ -149,7 +149,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void GuildWar_TheMapListsTheGuards_TheSecondIsAttacked_AutoPartyAndStart()
+	public void GuildWar_TheMapListsTheGuards_TheFirstIsAttacked_HisOwnPartyShownAndStarted()
 	{
 		MainLobbyController mc = GuildLobby();
 		mc.lobby.OnClick_GuildWar();
@@ -167,10 +167,10 @@ public class GuildTests
 		MonoBehaviour party = null;
 		string log = Logged(() =>
 		{
-			war.transform.Find("UIGuildWarMap/GuardGrid/UIGW_GuildGuard1").gameObject.SendMessage("OnClick");
+			war.transform.Find("UIGuildWarMap/GuardGrid/UIGW_GuildGuard0").gameObject.SendMessage("OnClick");
 			Frames(60);
 			Assert.Equal(eUI.UI_GUILDWAR_PARTY, MainLobbyController.GetCurrentUI());
-			Assert.Contains("EnemySlots/LbDeckPower: 1,500", Screen());
+			Assert.Contains("EnemySlots/LbDeckPower: 1,300", Screen());   // Ironhide's row: power 1,300, a knight leads
 
 			party = mc.GetUI(eUI.UI_GUILDWAR_PARTY);
 			party.SendMessage("OnClick_AutoParty");
@@ -178,9 +178,11 @@ public class GuildTests
 			Assert.True(Singleton<AccountInfo>.instance.PartyManager.party.GetExistSlotCount() > 0);
 			StartBattle(party);
 		});
-		Assert.Equal(2004, (long)Sent(log, PacketCode.COMM_PROTOCOL_GUILDWAR_LOADATTACK_PARTY)["target_seq"]);
-		Assert.Equal(2004, (long)Sent(log, PacketCode.COMM_PROTOCOL_GUILDWAR_START)["target_seq"]);
-		Assert.Equal("Nightshade", Singleton<AccountInfo>.instance.EnemyParty.strUserName);
+		Assert.Equal(2003, (long)Sent(log, PacketCode.COMM_PROTOCOL_GUILDWAR_LOADATTACK_PARTY)["target_seq"]);
+		Assert.Equal(2003, (long)Sent(log, PacketCode.COMM_PROTOCOL_GUILDWAR_START)["target_seq"]);
+		EnemyPartyInfo enemy = Singleton<AccountInfo>.instance.EnemyParty;
+		Assert.Equal("Ironhide", enemy.strUserName);
+		Assert.Equal(130001001, enemy.Heroes[enemy.lLeaderHeroSeq].heroIndex);
 
 		Assert.Equal(eBattleMode.GUILDWAR, SceneController.Mode);
 		Assert.Contains(Scene(), new[] { LoadingController.LoadingScene, SceneController.MapInfo.SceneName });
