@@ -88,14 +88,16 @@ public class NetWorkObject : Singleton<NetWorkObject>
             m_Parser.Add(code, packet);
         }
         packet.netCallback = callback;
+        packet.fWaitTime = fWaitTime;
         return packet;
     }
 
-    /// <summary>Posts the request; its reply comes back through RecvParser.</summary>
+    /// <summary>Posts the request with the waiting indicator open; its reply comes back through RecvParser.</summary>
     public void Send(NetWork_Base packet)
     {
         if (!m_Parser.ContainsKey(packet.packet_code))
             m_Parser.Add(packet.packet_code, packet);
+        Singleton_AssetUI<WaitingIndicator>.instance.SendProtocol(packet.packet_code, packet.fWaitTime);
         LastSendPacket = packet;
         LastSendTCP = false;
         Singleton<NetWork.WebClient>.instance.Send(packet.packet_code, packet.packet, false);
@@ -156,7 +158,10 @@ public class NetWorkObject : Singleton<NetWorkObject>
         }
         NetWork_Base request;
         if (m_Parser.TryGetValue(code, out request))
+        {
+            Singleton_AssetUI<WaitingIndicator>.instance.RecvProtocol(code);
             request.Recv(json);
+        }
         else if (OnTcpRecv != null)
             OnTcpRecv(code, json);
         // A reply or error may carry a notice ({index, text}); the lobby shows it once a day.

@@ -21,6 +21,8 @@ public class NetWork_Base
     public PacketCode packet_code = PacketCode.NONE;
     public Dictionary<string, object> packet = new Dictionary<string, object>();
     public NetworkDelegate netCallback = null;
+    /// <summary>The waiting indicator's show time that the caller passed to GetPacket, handed to it at the send.</summary>
+    public float fWaitTime = 0f;
 
     /// <summary>Called with the reply's JSON text.</summary>
     public virtual void Recv(string Packet)

@@ -28,6 +28,11 @@ public class SingletonUiInterface : MonoBehaviour
 
 	protected virtual void AttachCamera()
 	{
+		// A window that its Awake keeps across scenes (DontDestroyOnLoad) stays a root: under a scene's camera it would go with that scene.
+		if (cachedGameObject.scene.name == "DontDestroyOnLoad")
+		{
+			return;
+		}
 		GameObject uiCamera = GameObject.FindGameObjectWithTag(Singleton_StringKeys.UICamera);
 		if (uiCamera == null)
 		{

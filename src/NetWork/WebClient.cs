@@ -65,6 +65,7 @@ namespace NetWork
                 Singleton<NetWorkObject>.instance.RecvParser(reply, false);
                 yield break;
             }
+            Singleton_AssetUI<WaitingIndicator>.instance.RecvProtocol(code);
             NetWork_Base request;
             if (!bSilent && Singleton<NetWorkObject>.instance.m_Parser.TryGetValue(code, out request))
                 request.ErrorResult(ErrorCode.Network_Fail);

@@ -25,6 +25,7 @@ namespace UnityEngine
         }
 
         public Transform transform => m_Transform;
+        public SceneManagement.Scene scene => new SceneManagement.Scene(m_Transform.root.m_GameObject.m_Scene);
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }

@@ -227,7 +227,7 @@ public class ArenaRequestsTests
 		Tap(mc.GetUI(eUI.UI_HERO), "HeroManage/CommunityGroup/BtAnalysis");
 		Popup_HeroAnalysis analysis = Popup_HeroAnalysis.instance;
 		Tap(analysis, "tabs/TabBoard", 0);
-		Frames(300, () => Shown<UIWikiItem>() != null);
+		Frames(300, () => Shown<UIWikiItem>() != null && !WaitingIndicator.PlayIndicator);
 		UIWikiItem post = analysis.UIWikiList.GetComponentInChildren<UIWikiItem>();
 		int sent = Singleton<NetWorkObject>.instance.PacketNum;
 		Tap(post, "BtReport", 0);

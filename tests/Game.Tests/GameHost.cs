@@ -105,12 +105,13 @@ public static class GameHost
 		return LobbyScene();
 	}
 
-	/// <summary>The lobby scene loaded afresh on the account as it stands, its screen stack empty.</summary>
+	/// <summary>The lobby scene loaded afresh on the account as it stands, its screen stack empty, its requests answered (the waiting indicator closed).</summary>
 	public static MainLobbyController LobbyScene()
 	{
 		MainLobbyController.StackOpenUI.Clear();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("MainLobby");
 		Frames(5);
+		Frames(300, () => !WaitingIndicator.PlayIndicator);
 		return MainLobbyController.mc;
 	}
 

@@ -86,7 +86,7 @@ public class LobbyPopupTests
 		MainLobbyController mc = Lobby();
 		((GameObject)Resources.Load(SoundKeys.sound_lobby_touch_close)).AddComponent<CloseSound>();
 		mc.MapController2D.OnClickSummonUI();
-		Frames(60, () => mc.GetUI(eUI.UI_HERO_SUMMON) != null);
+		Frames(60, () => mc.GetUI(eUI.UI_HERO_SUMMON) != null && !WaitingIndicator.PlayIndicator);
 		ModelViewController view = Singleton_AssetUI<ModelViewController>.instance;
 		Assert.True(view.gameObject.activeSelf);   // the summon screen's NPC
 		Popup_Shop.instance.OpenUI(ResItem.eType.None, EShopMainCategory.Key);

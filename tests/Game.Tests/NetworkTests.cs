@@ -1,5 +1,7 @@
+using System.Linq;
 using PD.Common;
 using Xunit;
+using static GameHost;
 
 // The game runs on one thread: its singletons and request objects are shared, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,5 +28,29 @@ public class NetworkTests
         Assert.Equal(ErrorCode.ERROR_Not_Enough_Crystal, got);
         Assert.Empty(request.packet);
         Assert.Null(request.netCallback);
+    }
+
+    [Fact]
+    public void ASentRequestOpensTheWaitingIndicatorWithItsWaitTime_ATapMeanwhileIsRefused_TheReplyClosesIt()
+    {
+        Lobby();
+        MainLobbyController.mc.OpenMenu(eUI.UI_HERO);
+        Frames(30);
+        UIHeroMngMain main = (UIHeroMngMain)MainLobbyController.mc.GetUI(eUI.UI_HERO);
+        UIHeroInfo other = main.HeroListBottom.uiHeroItems.First(i => i.gameObject.activeSelf && i.hInfo != null && i.hInfo != main.SelectedHeroInfo);
+        ErrorCode got = ErrorCode.Network_Fail;
+        ((NetWork_DayCheck)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_DAY_CHECK, c => got = c, 5f)).Send();
+
+        WaitingIndicator indicator = Singleton_AssetUI<WaitingIndicator>.instance;
+        Assert.True(WaitingIndicator.PlayIndicator && indicator.gameObject.activeSelf);
+        Assert.False(indicator.SpLoading.gameObject.activeSelf);   // the spinner waits out the 5 s passed
+        other.SendMessage("OnClick");
+        Assert.NotSame(other.hInfo, main.SelectedHeroInfo);
+
+        WaitFor(() => got != ErrorCode.Network_Fail);
+        Frames(1);
+        Assert.False(WaitingIndicator.PlayIndicator || indicator.gameObject.activeSelf);
+        other.SendMessage("OnClick");
+        Assert.Same(other.hInfo, main.SelectedHeroInfo);
     }
 }
