@@ -10,15 +10,25 @@ using static GameHost;
 /// result window's buttons.</summary>
 public class BattleTapsTests
 {
+	// The message of the NPC message that the last fight tapped on (a scenario's), or null.
+	static string npcMessage;
+
 	// Every hero into the open party screen's slots, its start tapped (a not-full party is confirmed), frames until the result window shows its buttons.
 	static T Fight<T>(string buttons) where T : MonoBehaviour
 	{
+		npcMessage = null;
 		foreach (long uid in Singleton<AccountInfo>.instance.Heroes.Keys.ToArray()) Singleton<AccountInfo>.instance.PartyManager.party.AddPartySlot(uid);
 		Click("MainLobby/ScreenRoot/UIPartyMng_Normal(Clone)/BtStart");
 		Frames(10);
 		if (GameObject.Find("PopupMessagebox(Clone)") != null) Confirm();
 		for (int i = 0; i < 400 && !(Object.FindObjectOfType<T>() is T w && w.transform.Find(buttons) is Transform b && b.gameObject.activeInHierarchy); i++)
 		{
+			// A scenario's NPC message holds the battle until its next button is tapped.
+			if (GameObject.Find("Popup_NPCmessage(Clone)/BtNext") != null)
+			{
+				npcMessage = Label("Popup_NPCmessage(Clone)/LbNpcMsg");
+				Click("Popup_NPCmessage(Clone)/BtNext");
+			}
 			// The reward box's popup waits for its confirm before the buttons show.
 			if (GameObject.Find("Popup_BattleGet(Clone)/BtConfirm") != null) Click("Popup_BattleGet(Clone)/BtConfirm");
 			Frames(30);
@@ -66,8 +76,11 @@ public class BattleTapsTests
 		Singleton<AccountInfo>.instance.account.GameKey = 30;
 		mc.OpenBattlePartyMng(Singleton<ResourceManager>.instance.GetResMap(1001), eBattleMode.STORY);
 		Frames(60);
-		Fight<UIResultWindow>("BottomButtons/BtStage_Retry");
+		string log = Logged(() => Fight<UIResultWindow>("BottomButtons/BtStage_Retry"));
 
+		// The account's furthest stage is 1001: its start-of-map scenario showed its NPC message, tapped on; nothing failed.
+		Assert.Equal("Npc msg 1", npcMessage);
+		Assert.DoesNotContain("[Exception]", log);
 		// The loading scene fetched the server's battle calculation; both sides spawned and fought until the enemies fell.
 		Assert.NotNull(CalculateGameManager.instance.GetCalculateGame());
 		Unit[] units = Enumerable.Range(0, GameController.gc.GetUnitNum()).Select(GameController.gc.GetUnit).ToArray();   // the fallen hide a while after
@@ -80,6 +93,7 @@ public class BattleTapsTests
 		Assert.Contains("UIResultWindow(Clone)/ResultUnits/heroGrid/Hero0/LbLevel: Lv1", screen);
 		Assert.Equal(ErrorCode.SUCCESS, Tap(() => Click("UIBattleMain(Clone)/AnchorCenter/UIResultWindow(Clone)/BottomButtons/BtStage_Retry"), PacketCode.COMM_PROTOCOL_STORYMODE_START));
 		Assert.Equal(1001, SceneController.MapInfo.Index);
+		Assert.False(TutorialManager.isScenario);   // the retry plays no scenario again
 	}
 
 	[Fact]
