@@ -9,7 +9,7 @@ class NetWork_GuildWar_LoadMainLobby : NetWork_Base
 {
 	public NetWork_GuildWar_LoadMainLobby() { packet_code = PacketCode.COMM_PROTOCOL_GUILDWAR_LOADMAINLOBBY; }
 
-	/// <summary>The members of the last other guild asked for: the guards of its war map.</summary>
+	/// <summary>The members of the last guild asked for: the guards of its war map.</summary>
 	public readonly System.Collections.Generic.List<GuildWarMemberInfo> Guards = new System.Collections.Generic.List<GuildWarMemberInfo>();
 
 	public void Send(long guild_seq)
@@ -39,10 +39,10 @@ class NetWork_GuildWar_LoadMainLobby : NetWork_Base
 
 		UIGuildWar ui = (UIGuildWar)MainLobbyController.mc.GetUI(eUI.UI_GUILDWAR);
 		AccountInfo account = AccountInfo.instance;
+		ReadMembers(root.GetField(packet_string.member_info), Guards);
 		// Another guild's reply (a war map) brings only its guards; the player's own war state stays.
 		if ((long)packet[packet_string.guild_seq] != account.guild.uid)
 		{
-			ReadMembers(root.GetField(packet_string.member_info), Guards);
 			if (netCallback != null)
 				netCallback((ErrorCode)result);
 			ClearData();

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The war map of one opponent guild: its crest, stars and defence count; the guild's lobby
+/// The war map of one guild: its crest, stars and defence count; the guild's lobby
 /// reply lists its guards (the guild's row and a row per guard). Tapping a guard loads that
 /// member's attack party and opens the guild war party screen against that member.
 /// </summary>
