@@ -30,17 +30,28 @@ public class ArenaGuildTapTests
 	}
 
 	[Fact]
-	public void GuildWar_TheOpponentsMapAndAGuardAttacked_KeepThePlayersOwnWarState()
+	public void GuildWar_TheOwnAndTheOpponentsMapsListTheirOwnMembers_AGuardAttackedKeepsThePlayersOwnWarState()
 	{
 		MainLobbyController mc = GuildLobby();
 		mc.lobby.OnClick_GuildWar();
 		Frames(60);
 		UIGuildWar war = (UIGuildWar)mc.GetUI(eUI.UI_GUILDWAR);
+		const string guard = "MainLobby/ScreenRoot/UIGuildWar(Clone)/UIGuildWarMap/GuardGrid/UIGW_GuildGuard";
 
+		Tap(war, "Guild0");   // the own guild's reply (501): its members
+		Assert.Equal("Guest", Label(guard + "0/LbName"));
+		Assert.Equal("Rival", Label(guard + "1/LbName"));
+		Tap(war, "UIGuildWarMap/BtClose");
 		Tap(war, "Guild1");   // guild 502's reply: its guards, and its own phase, role and attacks (none left)
-		Assert.Equal("Nightshade", Label("MainLobby/ScreenRoot/UIGuildWar(Clone)/UIGuildWarMap/GuardGrid/UIGW_GuildGuard1/LbName"));
+		Assert.Equal("Nightshade", Label(guard + "1/LbName"));
 		Assert.Equal(new[] { "Guest", "Rival" }, war.ListMembers.ConvertAll(m => m.name));
 		Assert.Equal(UIGuildWar.EGuildWarState.WAR_ING, war.GuildWarState);
+		Tap(war, "UIGuildWarMap/BtClose");
+		Tap(war, "Guild0");
+		Assert.Equal("Rival", Label(guard + "1/LbName"));
+		Assert.Null(Label(guard + "2/LbName"));
+		Tap(war, "UIGuildWarMap/BtClose");
+		Tap(war, "Guild1");
 		Tap(war, "UIGuildWarMap/GuardGrid/UIGW_GuildGuard1", 60);
 		Assert.Equal(eUI.UI_GUILDWAR_PARTY, MainLobbyController.GetCurrentUI());
 		Assert.Contains("EnemySlots/LbDeckPower: 1,500", Screen());   // Nightshade's own party
