@@ -53,4 +53,28 @@ public class NetworkTests
         other.SendMessage("OnClick");
         Assert.Same(other.hInfo, main.SelectedHeroInfo);
     }
+
+    [Fact]
+    public void AFailedRequest_ClosesTheWaitingIndicator_AndItsMessageReadsAsWords()
+    {
+        Lobby();
+        string dir = System.IO.Path.Combine(System.AppContext.BaseDirectory, "replies-notjson");
+        System.IO.Directory.CreateDirectory(dir);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, PacketCode.COMM_PROTOCOL_DAY_CHECK + ".json"), "not JSON");
+        try
+        {
+            using (new Replies("notjson"))   // the server fails on the reply file and answers 404
+            {
+                ((NetWork_DayCheck)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_DAY_CHECK, null, 5f)).Send();
+                WaitFor(() => Message() != null);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(dir, true);
+        }
+        Frames(1);
+        Assert.False(WaitingIndicator.PlayIndicator || Singleton_AssetUI<WaitingIndicator>.instance.gameObject.activeSelf);
+        Assert.Equal("The network connection failed. Please try again.", Message());
+    }
 }
