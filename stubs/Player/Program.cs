@@ -76,7 +76,8 @@ static class Program
                 if (Enum.TryParse<KeyCode>(rest, out var key)) Input.PressKey(key);
                 else Console.WriteLine("no key " + rest);
                 break;
-            case "click": { var go = Find(rest); if (go != null) PlayerUi.Click(go); break; }
+            // A finger taps once the waiting indicator (a request unanswered) is gone, as a player waits out the spinner.
+            case "click": { for (int i = 0; i < 300 && WaitingIndicator.PlayIndicator; i++) Run(1); var go = Find(rest); if (go != null) PlayerUi.Click(go); break; }
             case "drag":
                 {
                     // drag PATH DX DY [STEPS]: screen pixels, up positive, one step a frame (PATH may hold spaces).

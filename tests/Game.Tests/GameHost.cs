@@ -77,6 +77,9 @@ public static class GameHost
 		while (!until() && clock.ElapsedMilliseconds < milliseconds) { EngineHost.RunFrame(1f / 30f); Thread.Sleep(10); }
 	}
 
+	/// <summary>Runs frames while the waiting indicator is open (a request unanswered): a player waits out the spinner before he taps.</summary>
+	public static void Settle() => WaitFor(() => !WaitingIndicator.PlayIndicator);
+
 	/// <summary>The request sent as the game sends it (its own Send()), run until the server's reply came back.</summary>
 	public static ErrorCode Request(PacketCode code)
 	{
@@ -128,7 +131,7 @@ public static class GameHost
 	public static T Shown<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).OrderBy(c => c.name).FirstOrDefault();
 
 	public static string Message() { return GameObject.Find("PopupMessagebox(Clone)/LbDesc")?.GetComponent<UILabel>().text; }
-	public static void Confirm(string box = "PopupMessagebox(Clone)") { GameObject.Find(box).SendMessage("OnClick_Confirm"); Frames(30); }
+	public static void Confirm(string box = "PopupMessagebox(Clone)") { Settle(); GameObject.Find(box).SendMessage("OnClick_Confirm"); Frames(30); }
 
 	// The guild building, its create tab and the make popup, as the player fills and taps them.
 	public static UIGuildMng MakeGuild(MainLobbyController mc, string name = "DawnRiders")
@@ -149,6 +152,7 @@ public static class GameHost
 	{
 		MainLobbyController mc = Lobby();
 		MakeGuild(mc);
+		Settle();
 		mc.PopUIStack();
 		Frames(30);
 		return mc;
@@ -171,6 +175,7 @@ public static class GameHost
 	// A finger's tap on the control at `path` under `c`: the OnClick message a touch sends, then the frames.
 	public static void Tap(Component c, string path, int frames = 30)
 	{
+		Settle();
 		GameObject go = c.transform.Find(path).gameObject;
 		Xunit.Assert.True(go.activeInHierarchy, path);
 		go.SendMessage("OnClick");
@@ -193,13 +198,19 @@ public static class GameHost
 	}
 
 	// A tap on the control at the scene path, as the command files' `click` taps it.
-	public static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
+	public static void Click(string path) { Settle(); GameObject.Find(path).SendMessage("OnClick"); }
 
-	// The tap, run until the request's reply came back through the screens' own callback.
+	// The tap, run until the request's reply came back through the screens' own callback. A reply may be read while the tap
+	// runs (its download done before the request's coroutine first looks, as when the thread is held up right after the send):
+	// then it is the last one read.
 	public static ErrorCode Tap(Action tap, PacketCode code)
 	{
 		ErrorCode got = ErrorCode.Network_Fail;
+		Settle();
+		string last = Singleton<NetWorkObject>.instance.LastRecvPacket;
 		tap();
+		var read = ReferenceEquals(Singleton<NetWorkObject>.instance.LastRecvPacket, last) ? null : System.Text.Json.Nodes.JsonNode.Parse(Singleton<NetWorkObject>.instance.LastRecvPacket);
+		if (read != null && (int)read["protocol"] == (int)code) return (ErrorCode)(int)read["result"];
 		NetWork_Base packet = Singleton<NetWorkObject>.instance.GetPacket(code);
 		NetworkDelegate screens = packet.netCallback;
 		packet.netCallback = c => { got = c; if (screens != null) screens(c); };
