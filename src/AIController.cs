@@ -458,7 +458,7 @@ public class AIController : MonoBehaviour
             }
         }
 
-        if (NextState != State.CrowdControl)
+        if (NextState != State.CrowdControl && NextState != State.Exit && NextState != State.DisableNormalAction)
         {
             ChangeState(State.FindTarget, true);
         }
@@ -495,7 +495,7 @@ public class AIController : MonoBehaviour
         {
             ChangeState(NextState, true);
         }
-        else if(NextState != State.DisableNormalAction)
+        else if(NextState != State.DisableNormalAction && NextState != State.Exit && NextState != State.CrowdControl)
         {
             ChangeState(State.FindTarget,true);
         }
