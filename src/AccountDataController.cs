@@ -29,10 +29,11 @@ public static class AccountDataController
 
     static void NetAck_LoadHero(ErrorCode Code)
     {
-        // A failed step stops the chain silently: the callback never fires and isNeedRefresh stays
+        // A failed step stops the chain and reports failure to the callback; isNeedRefresh stays
         // true, so the next call sends the whole chain again.
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -44,6 +45,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -55,6 +57,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -66,6 +69,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -76,6 +80,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -89,6 +94,7 @@ public static class AccountDataController
     {
         if (code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -100,6 +106,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -111,6 +118,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -122,6 +130,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -133,6 +142,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -144,6 +154,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -157,6 +168,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -168,6 +180,7 @@ public static class AccountDataController
     {
         if (Code != ErrorCode.OK)
         {
+            FailRequest();
             return;
         }
 
@@ -182,6 +195,14 @@ public static class AccountDataController
         if (callback != null)
         {
             callback(true);
+        }
+    }
+
+    static void FailRequest()
+    {
+        if (callback != null)
+        {
+            callback(false);
         }
     }
 }
