@@ -901,14 +901,19 @@ public class AccountInfo : Singleton<AccountInfo>
         // Otherwise the callback gets SUCCESS at once.
         if (bForceMember || IsCheckLoadFriendMember())
         {
-            var loadGuild = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_FRIEND_LIST, RefreshResultDele) as NetWork_Friend_List;
+            var loadGuild = Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_LOAD_FRIEND_LIST, (ErrorCode Code) =>
+            {
+                if (RefreshResultDele == ResultDele) RefreshResultDele = null;
+                if (ResultDele != null) ResultDele(Code);
+            }) as NetWork_Friend_List;
             loadGuild.Send();
         }
         else
         {
-            // RefreshResultDele is not cleared on this path, so a non-null callback blocks later
-            // friend refreshes until something resets it.
-            if (RefreshResultDele != null) RefreshResultDele(ErrorCode.SUCCESS);
+            // RefreshResultDele is cleared before the callback runs, so later friend refreshes
+            // are not blocked.
+            RefreshResultDele = null;
+            if (ResultDele != null) ResultDele(ErrorCode.SUCCESS);
         }
     }
 
