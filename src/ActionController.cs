@@ -187,6 +187,7 @@ public class ActionController : MonoBehaviour
 		ClearReferenceCharacterEffect();
 		Effects = null;
 		PlayedEffect.Clear();
+		if( _shadow.go != null ) Destroy( _shadow.go );
 		_shadow.go =null;_shadow.tr = null;
 		Owner = null;
 	}
