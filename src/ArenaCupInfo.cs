@@ -429,13 +429,13 @@ public class ArenaCupInfo
 			}
 			else//bot
 			{
-				SGuildWarBot bot_info = Singleton<ResourceManager>.instance.FindGuildWarBotByDummyUId(HeroSeq[hero]);
+				SGuildWarBot bot_info = Singleton<ResourceManager>.instance.FindGuildWarBot(HeroSeq[hero]);
 
 				// A bot is first registered as a friend hero; only a non-negative slot gets
 				// filled, so a failed registration leaves that slot empty.
-				int party_slot = Singleton<AccountInfo>.instance.PartyManager.party.AddFriendPartySlot(FriendHeroInfo.EType.NONE, HeroSeq[hero], bot_info.hero_index);
+				int party_slot = Singleton<AccountInfo>.instance.PartyManager.party.AddFriendPartySlot(FriendHeroInfo.EType.NONE, bot_info.dummy_uid, bot_info.hero_index);
 				if (0 <= party_slot)
-					Singleton<AccountInfo>.instance.PartyManager.party.AddPartySlot(party_slot, HeroSeq[hero]);
+					Singleton<AccountInfo>.instance.PartyManager.party.AddPartySlot(party_slot, bot_info.dummy_uid);
 			}
 		}
 	}
