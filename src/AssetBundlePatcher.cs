@@ -118,7 +118,9 @@ public class AssetBundlePatcher : MonoBehaviour {
 		CustomAssetBundleManager.IncludedScenesInBundle.Clear();
 		StringReader reader = new StringReader(str);
 		string line;
-		while ((line = reader.ReadLine()) != null) {
+		string pending = null;
+		while ((line = (pending != null ? pending : reader.ReadLine())) != null) {
+			pending = null;
             if (line.StartsWith("BundleName:")) {
 				string name = line.Substring("BundleName:".Length);
 				string infoLine = reader.ReadLine();
@@ -149,6 +151,9 @@ public class AssetBundlePatcher : MonoBehaviour {
 							CustomAssetBundleManager.IncludedScenesInBundle.Add(infoArray[j], info.name);
 						}
 					}
+				}
+				else {
+					pending = infoLine;
 				}
 			}
 		}
@@ -311,8 +316,10 @@ public class AssetBundlePatcher : MonoBehaviour {
 				}
 				yield return null;
 			}
-			if (isError)
+			if (isError) {
+				yield return StartCoroutine(DownloadCompleted());
 				yield break;
+			}
 
 			EncryptedPlayerPrefs.SetString(kvp.Key, kvp.Value.crc.ToString());
 			++fDownloadCount;
@@ -327,8 +334,10 @@ public class AssetBundlePatcher : MonoBehaviour {
 				string.IsNullOrEmpty(strError)) {
 				yield return null;
 			}
-			if (isError)
+			if (isError) {
+				yield return StartCoroutine(DownloadCompleted());
 				yield break;
+			}
 		}
 
 		yield return StartCoroutine(DownloadCompleted());
@@ -414,6 +423,8 @@ public class AssetBundlePatcher : MonoBehaviour {
 
 		string path = GetSaveFilePath();
 		string tempCompressZipFile	= Utility.Game.AppendString(path, tempZipFileName);
+		if (!File.Exists(tempCompressZipFile))
+			yield break;
 		string outputFile			= string.Empty;
 
 		using (FileStream fsSource = new FileStream(tempCompressZipFile, FileMode.Open, FileAccess.Read)) {
