@@ -267,6 +267,7 @@ public class AutoRestartManager : Singleton<AutoRestartManager>
 		{
 			// Stopping cancels the popup closer and the delayed callback coroutines.
 			StopAllCoroutines();
+			ReleaseAfterCallBlock();
 
 			if (bReset)
 			{
@@ -295,6 +296,7 @@ public class AutoRestartManager : Singleton<AutoRestartManager>
 	{
 		// Any previous closer is stopped first, so at most one runs.
 		StopAllCoroutines();
+		ReleaseAfterCallBlock();
 		if (IsAutoOn() == false) return;
 
 		if (bOn)
@@ -326,7 +328,7 @@ public class AutoRestartManager : Singleton<AutoRestartManager>
 		if (CorAfterCallDele != null)
 		{
 			StopCoroutine(CorAfterCallDele);
-			CorAfterCallDele = null;
+			ReleaseAfterCallBlock();
 		}
 
 		AfterCallDele = CallDele;
@@ -343,8 +345,18 @@ public class AutoRestartManager : Singleton<AutoRestartManager>
 		Singleton_AssetUI<WaitingIndicator>.instance.ForceBlock();
 		yield return new WaitForSeconds(fSecond);
 		Singleton_AssetUI<WaitingIndicator>.instance.ForceRelease();
+		CorAfterCallDele = null;
 
 		AfterCallDele();
+	}
+	//-------------------------------------------
+	private void ReleaseAfterCallBlock()
+	{
+		if (CorAfterCallDele != null)
+		{
+			CorAfterCallDele = null;
+			Singleton_AssetUI<WaitingIndicator>.instance.ForceRelease();
+		}
 	}
 	//-------------------------------------------
 	public void OffShowResult()
