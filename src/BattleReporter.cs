@@ -22,8 +22,7 @@ public class BattleReporter : Singleton<BattleReporter>
     public float battleTotalTime;
 
     /// <summary>
-    /// These defence figures are not reset by Clear, so they carry over into later battles until
-    /// something else resets them.
+    /// These defence figures are reset by Clear along with the other per-battle stats.
     /// </summary>
     int iMaxDefHero = 0;
     float fMaxDef = 0;
@@ -42,6 +41,10 @@ public class BattleReporter : Singleton<BattleReporter>
 
         fBeginTime = 0.0f;
         battleTotalTime = 0.0f;
+
+        iMaxDefHero = 0;
+        fMaxDef = 0;
+        fPureDef = 0;
     }
 
     public void Begin()
