@@ -27,11 +27,11 @@ public class ButtonDeathKnight : MonoBehaviour
         // 캐릭별 초기화
         iCurDeathKnightLevel = 0;
 
-        // InInfo is used here before the null check below, so a null InInfo throws at this line.
-        ResCreature pCreature = Singleton<ResourceManager>.instance.GetResCreature(InInfo.heroIndex);
+        // A null InInfo leaves pCreature null, so the icon is hidden below.
+        ResCreature pCreature = null != InInfo ? Singleton<ResourceManager>.instance.GetResCreature(InInfo.heroIndex) : null;
 
         // 죽음의 기사라면
-        if (null != Singleton<ResourceManager>.instance.GetResDeathKnightCharInfo(pCreature.GroupID))
+        if (null != pCreature && null != Singleton<ResourceManager>.instance.GetResDeathKnightCharInfo(pCreature.GroupID))
         {
             // 소지자라면
             if (null != InInfo && 0 < InInfo.DeathKnightLevel)
