@@ -352,6 +352,7 @@ public class CameraMover : MonoBehaviour
 
 	private void InitFrustumColliders()
 	{
+		this.rigidBody = base.GetComponent<Rigidbody>();
 		if (this.listFrustums.Count == 0)
 		{
 			return;
@@ -375,7 +376,6 @@ public class CameraMover : MonoBehaviour
 			frustumObject.SetActive(false);
 			this.listFrustumColliders.Add(frustumObject);
 		}
-		this.rigidBody = base.GetComponent<Rigidbody>();
 	}
 
 	private void SpringOriginPosition()
@@ -497,7 +497,7 @@ public class CameraMover : MonoBehaviour
 			Vector3 vLocal = worldToLocal.MultiplyPoint(vWorld);
 			// vScales holds the box sizes recorded in InitCamera, at the same indices as
 			// AreaControlInfos.
-			Vector3 vHalfExtents = worldToLocal.MultiplyVector(this.vScales[areaIndex]) * 0.5f;
+			Vector3 vHalfExtents = this.vScales[areaIndex] * 0.5f;
 			bool bClampedX = true;
 			bool bClampedZ = true;
 			if (vLocal.x > vHalfExtents.x)
@@ -933,6 +933,7 @@ public class CameraMover : MonoBehaviour
 		{
 			this.vOriginEndPos = this.cameraTransformsBoss[this.NextIndex].vPos;
 			this.qEndRot = this.cameraTransformsBoss[this.NextIndex].qRot;
+			this.vEndPos = this.vOriginEndPos;
 		}
 		else
 		{
