@@ -28,6 +28,11 @@ public class CPacket : IDisposable
             return CBuffer.buffer;
         }
 
+        static public bool IsShared(byte[] target)
+        {
+            return target == CBuffer.buffer;
+        }
+
         static public void ReleaseBuffer()
         {
             if (is_lock == true)
@@ -80,7 +85,7 @@ public class CPacket : IDisposable
 
     private void Dispose(bool disposing)
     {
-        if (disposing)
+        if (disposing && buffer != null && CBuffer.IsShared(buffer))
         {
             CBuffer.ReleaseBuffer();
         }
@@ -138,7 +143,7 @@ public class CPacket : IDisposable
 
 		public byte pop_byte()
     {
-        byte data = (byte)BitConverter.ToInt16(buffer, position);
+        byte data = buffer[position];
         position += 1;
         return data;
     }
