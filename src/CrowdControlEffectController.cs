@@ -121,6 +121,8 @@ public class CrowdControlEffectController : MonoBehaviour
 	
 	int iAirboneState = 0;	// 0: none 1:start 2:while 3:fall 
 	
+	IEnumerator airboneAction = null;
+	
 	void PlayAction()
 	{
 		if( CurrentCC == Unit.ECrowdControl.Airborne )
@@ -131,11 +133,14 @@ public class CrowdControlEffectController : MonoBehaviour
 			// longer EndTime just extends the hover.
 			if( iAirboneState == 0 )
 			{
+				airboneAction = action;
 				StartCoroutine( action );
 			}
 			else if( iAirboneState == 3 )
 			{
-				StopCoroutine( action );
+				if( airboneAction != null )
+					StopCoroutine( airboneAction );
+				airboneAction = action;
 				StartCoroutine( action );	
 			}
 		}
@@ -195,7 +200,7 @@ public class CrowdControlEffectController : MonoBehaviour
 		// moves fStart back, so a unit already at half height skips a sixth of a turn.
 		float dad = Mathf.Asin(fDelta/fAirboneHeight) / Mathf.PI;
 
-		fStart += dad/(1f/2f) * fMoveYTime;
+		fStart -= dad/(1f/2f) * fMoveYTime;
 		
 		Vector3 pos = vDefaultLocalPosition;
 		float fDefaultY = vDefaultLocalPosition.y;
