@@ -174,9 +174,11 @@ public class EnemyPartyInfo
 		for (int i = 0; i < HeroSeq.Length; ++i)
 		{
 			System.Int64 uid = HeroSeq [i];
-			// Every slot uid must be in Heroes, or the indexer throws; an unfilled slot of 0
+			// Every slot uid must be in Heroes, or the check fails; an unfilled slot of 0
 			// counts too.
-			HeroInfo info = Heroes [uid];
+			HeroInfo info;
+			if (!Heroes.TryGetValue(uid, out info))
+				return false;
 			if (info.grade < Singleton<AccountInfo>.instance.Arena.iBanHeroGrade)
 				return false;
 		}
