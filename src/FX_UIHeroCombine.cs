@@ -182,10 +182,13 @@ public class FX_UIHeroCombine : MonoBehaviour
     {
         // The hero info appears after a fixed delay of 2.5 seconds, unless skip is pressed first.
         yield return new WaitForSeconds(2.5f);
-        ShowHeroInfo();
+        if (mHeroCombineChecker != null)
+        {
+            ShowHeroInfo();
 
-        BtCanSkip.cachedGameObject.SetActive(false);
-        BtConfirm.cachedGameObject.SetActive(true);
+            BtCanSkip.cachedGameObject.SetActive(false);
+            BtConfirm.cachedGameObject.SetActive(true);
+        }
         Singleton<MusicManager>.instance.PlayMusic(Singleton<MusicManager>.instance.lastMusicName, 1.0f);
     }
 
