@@ -48,6 +48,7 @@ public class FX_UISummon : MonoBehaviour
 	private List<HeroInfo> HeroList;
 
 	private UIHeroInfo OldSelectHero;
+	private bool bSummonPlaying;
 	/// <summary>
 	/// Each hero cell reports clicks to OnSelectedHero.
 	/// </summary>
@@ -164,9 +165,10 @@ public class FX_UISummon : MonoBehaviour
 
 	IEnumerator WaitSummon()
 	{
-		// All buttons stay disabled for the 7 s effect; SummonEnd is the only place here that
-		// turns them back on, so any path out must reach it.
+		// All buttons stay disabled for the 7 s effect; SummonEnd turns them back on, or OnDisable
+		// if the object is turned off before the effect ends.
 		UIButton.DisableAll = true;
+		bSummonPlaying = true;
 		yield return new WaitForSeconds(7f);
 		SummonEnd();
 	}
@@ -205,6 +207,7 @@ public class FX_UISummon : MonoBehaviour
         Singleton<MusicManager>.instance.StopAllMusic();
         Singleton<MusicManager>.instance.PlayLobbyBGM();
 		UIButton.DisableAll = false;
+		bSummonPlaying = false;
 	}
 
 	public void ReturnWaitSummon()
@@ -227,6 +230,14 @@ public class FX_UISummon : MonoBehaviour
 		if (MainLobbyController.mc != null)
 		{
 			MainLobbyController.mc.EscapeFunc -= ReturnWaitSummon;
+		}
+
+		if (bSummonPlaying)
+		{
+			bSummonPlaying = false;
+			Singleton<MusicManager>.instance.StopAllMusic();
+			Singleton<MusicManager>.instance.PlayLobbyBGM();
+			UIButton.DisableAll = false;
 		}
 
 		if (FX_Summon_Result != null)
