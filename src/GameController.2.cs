@@ -517,9 +517,8 @@ public class Skill_Pillaroffire : Skill
 		
 		fDamageRate = (float)MathEvaluator.Evaluate( Res_Skill.Param1, fSkillLevel ) * 0.01f;
 		fForSeconds = (float)MathEvaluator.Evaluate( Res_Skill.Param2, fSkillLevel );
-		// The tick interval is cut to a whole number of seconds by the int cast, so a table value
-		// of 1.5 gives 1.
-		fTickSeconds = (int)MathEvaluator.Evaluate( Res_Skill.Param3, fSkillLevel );
+		// The tick interval keeps its fractional part, so a table value of 1.5 gives 1.5.
+		fTickSeconds = (float)MathEvaluator.Evaluate( Res_Skill.Param3, fSkillLevel );
 		int a;
 		if (int.TryParse (Res_Skill.Param4, out a)) {
 			iEffectDamage = a;
