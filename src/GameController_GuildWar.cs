@@ -386,7 +386,7 @@ public class GameController_GuildWar : GameController
         BattleBegin.Send(SceneController.MapInfo.Index, Singleton<AccountInfo>.instance.EnemyParty.UserSeq);
 
         // This waits until NetAck_BattleStart moves the state on. If the server returns an error,
-        // the state stays BattleReady and this loop never ends.
+        // the battle returns to the lobby.
         while (battleState == GameController.BattleState.BattleReady)
         {
             yield return new WaitForSeconds(0.1f);
@@ -396,7 +396,14 @@ public class GameController_GuildWar : GameController
     private void NetAck_BattleStart(ErrorCode Code)
     {
         if (Code != ErrorCode.SUCCESS)
+        {
+            // These two return to the lobby from the packet's own message.
+            if (Code != ErrorCode.ERROR_GUILDWAR_NOT_ING && Code != ErrorCode.ERROR_GUILDWAR_BATTLETIME_OVER)
+            {
+                ReturnLobby();
+            }
             return;
+        }
 						
     	battleState = GameController.BattleState.BattleBegin;
     }
