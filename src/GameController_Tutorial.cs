@@ -36,6 +36,7 @@ public class GameController_Tutorial : GameController
 	{
 		// Fallen units are queued here for revival.
 		UnitDiedCallbacks += DiedUnitCallback;
+		StartCoroutine(RevieTick());
 
 		CurrentArea = TutorialStartArea;
 		cameraMover = UnityEngine.Object.FindObjectOfType<CameraMover>();
