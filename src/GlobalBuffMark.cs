@@ -80,16 +80,19 @@ public class GlobalBuffMark : MonoBehaviour
         AppliedValue = (int)System.Math.Round(fOriginalValue, System.MidpointRounding.AwayFromZero) * iOverlapCount;
     }
 
+    void Awake()
+    {
+        // Subscribes for the lifetime of the object so that changes to global buffs refresh the mark
+        // even while it is hidden; OnDestroy unsubscribes again.
+        AccountInfo.ChangeGlobalBuffNoti += ChangedBuffSate;
+    }
+
     void OnEnable()
     {
-        // Subscribes while enabled so that changes to global buffs refresh the mark; OnDisable
-        // unsubscribes again.
-        AccountInfo.ChangeGlobalBuffNoti += ChangedBuffSate;
-
         ChangedBuffSate();
     }
 
-    void OnDisable()
+    void OnDestroy()
     {
         AccountInfo.ChangeGlobalBuffNoti -= ChangedBuffSate;
     }
