@@ -406,11 +406,11 @@ public class HeroCombineInfoEx
             bDailyReset = true;
         }
 
-        if (AccountInfo.ServerTime.DayOfWeek != InChkServerTime.DayOfWeek)
+        if (AccountInfo.ServerTime.Date != InChkServerTime.Date)
         {
-            // The weekly reset happens only when today is the reset weekday itself; a session that
-            // skips over Monday without ever landing on Monday gets no reset.
-            if (dtWeeklyEndTime.DayOfWeek == AccountInfo.ServerTime.DayOfWeek)
+            // The weekly reset happens when the latest Monday boundary (one week before
+            // dtWeeklyEndTime) lies after the last check.
+            if (InChkServerTime < dtWeeklyEndTime.AddDays(-7))
             {
                 bWeeklyReset = true;
             }
