@@ -493,9 +493,10 @@ public class HeroInfo : ItemInfo
 			if (currMaxSlotCount != value)
 			{
 				// The new array is sized in whole sets. Earlier sets keep their positions because
-				// sets are laid out one after another. The copy carries over the full old length.
+				// sets are laid out one after another. The copy carries over as much of the old
+				// length as fits.
 				long[] arrEquipments = new long[value * (int)eITEMSLOT.slot_accesory];
-				System.Array.Copy(equipments, arrEquipments, equipments.Length);
+				System.Array.Copy(equipments, arrEquipments, System.Math.Min(equipments.Length, arrEquipments.Length));
 				equipments = arrEquipments;
 			}
 		}
@@ -690,6 +691,9 @@ public class HeroInfo : ItemInfo
 
 	public bool HasReachedMaxStatMastery()
 	{
+		if(null == _statMasteryInfo)
+			return false;
+
 		return _statMasteryInfo.DoAllStatsHaveMaxPoints();
 	}
 
