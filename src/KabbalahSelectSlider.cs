@@ -41,9 +41,6 @@ public class KabbalahSelectSlider : MonoBehaviour
 		}
 		
 		// 슬라이더 각 값을 갱신. 
-		if( Singleton<AccountInfo>.instance.Kabbalah.maxSlotCount >= slider.Buttons.Length )
-			return;
-		
 		for( int i =0; i<slider.Buttons.Length; i++ )
 		{
 			if( i < Singleton<AccountInfo>.instance.Kabbalah.maxSlotCount )
@@ -59,7 +56,8 @@ public class KabbalahSelectSlider : MonoBehaviour
 		}
 		
 		// 불열린 슬롯은 제외하고,  변경되는 갯수만큼 빼서 제하면.. 사이즈는 맞게된다더라.. l0l 
-		slider.ResizeBG( slider.Buttons.Length - Singleton<AccountInfo>.instance.Kabbalah.maxSlotCount );
+		if( Singleton<AccountInfo>.instance.Kabbalah.maxSlotCount < slider.Buttons.Length )
+			slider.ResizeBG( slider.Buttons.Length - Singleton<AccountInfo>.instance.Kabbalah.maxSlotCount );
 		
 		slider.ForceClickButton( Singleton<AccountInfo>.instance.Kabbalah.GetKabbalahIndexOnMode() );
 		slider.LbMainButton.text = Singleton<AccountInfo>.instance.Kabbalah.GetName( Singleton<AccountInfo>.instance.Kabbalah.GetKabbalahIndexOnMode() );
