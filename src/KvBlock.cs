@@ -112,7 +112,8 @@ public class KvBlock : MonoBehaviour
 
     void Update()
     {
-        if(isPause)
+        // A block whose label is hidden (cleared, or locked and waiting for its delayed spawn) does not move.
+        if(isPause || !LbName.cachedGameObject.activeSelf)
         {
             return;
         }
