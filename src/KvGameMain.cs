@@ -62,6 +62,12 @@ public class KvGameMain : MonoBehaviour
         GlobalSpeed = 0f;
         SpawningPool.ChangeGlobalSpeed(GlobalSpeed);
 
+        Times = 0.0;
+        timeSpan = TimeSpan.Zero;
+        LbTimer.text = timeSpan.ToString();
+        AddSpecial = false;
+        IncTickSpawnTime = 20f;
+
         // The first difficulty step comes 5 s after the start.
         DifficultyTime = Time.time + 5f;
 
