@@ -103,6 +103,7 @@ public class KvSpawningPool : MonoBehaviour
     public void ClearPool()
     {
         bStart = false;
+        StopAllCoroutines();
 
         for (int i = 0; i < Blocks.Length; i++)
         {
@@ -140,6 +141,11 @@ public class KvSpawningPool : MonoBehaviour
     {
         // A random 0–2 s delay staggers blocks from the same tick.
         yield return new WaitForSeconds(Random.Range(0.0f, 2.0f));
+
+        while (bStart == false)
+        {
+            yield return null;
+        }
 
         block.Spawn(Random.Range(-360f, 360f));
     }
