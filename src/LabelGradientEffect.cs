@@ -58,6 +58,10 @@ public class LabelGradientEffect : MonoBehaviour
             // touched.
             Awake();
         }
+        else
+        {
+            label.applyGradient = true;
+        }
         
         counting = 0;
         
