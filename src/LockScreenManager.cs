@@ -36,6 +36,10 @@ public class LockScreenManager
     public void Disable()
     {
         bUsable = false;
+        if (LockScreen != null)
+        {
+            Object.Destroy(LockScreen);
+        }
         LockScreen = null;
     }
     
