@@ -356,8 +356,8 @@ public class MeshPool
 	}
 
 	/// <summary>
-	/// Hands out the first idle material for the path, or creates one. A new element starts in use
-	/// only when bUse is true, so by default it can be handed out again while still referenced.
+	/// Hands out the first idle material for the path, or creates one. A new element starts in use,
+	/// like a reused one, so it is not handed out again while still referenced.
 	/// </summary>
 	public Material GetMtrl (string path, bool bUse=false)
 	{
@@ -381,7 +381,7 @@ public class MeshPool
 		{			
 			return null;
 		}
-		MtrlElement ge = new MtrlElement (Mtrl, bUse);
+		MtrlElement ge = new MtrlElement (Mtrl, true);
 		// Recorded so Return can restore the shader.
 		ge.shaderName = Mtrl.shader.name;
 		list.Add(ge);
@@ -445,7 +445,7 @@ public class MeshPool
 		}
 		
 		// Captures the prefab's initial transform and step offset for Return to restore.
-		MeshElement ge = new MeshElement (go, bUse);
+		MeshElement ge = new MeshElement (go, true);
 		ge.vLocalPosition = go.transform.localPosition;
 		ge.vLocalRotation = go.transform.localEulerAngles;
 		ge.vLocalScale	  = go.transform.localScale;
