@@ -37,7 +37,7 @@ internal class NetWork_DayCheck : NetWork_Base {
 		JSONObject jsonReward = recvData.GetField( packet_string.connectpackage_reward_index );
 		// The reward block is optional. The popup flag is raised only when the block is present,
 		// and it is never cleared here.
-		if ( !jsonReward.IsNull ) {
+		if ( jsonReward != null && !jsonReward.IsNull ) {
 			jsonReward.GetField( ref strTemp, packet_string.recv_time );
 
 			if ( !System.DateTime.TryParse( strTemp, out AccountInfo.instance.package.recentRewardTime ) ) {
@@ -50,7 +50,7 @@ internal class NetWork_DayCheck : NetWork_Base {
 
 		// 출석체크 보상정보
 		JSONObject jsonAttend = recvData.GetField( packet_string.attendance );
-		if ( !jsonAttend.IsNull ) {
+		if ( jsonAttend != null && !jsonAttend.IsNull ) {
 			Int32 iTemp = 0;
 			// iTemp is reused for the type below. A missing field leaves the previous value in
 			// place instead of zero.
@@ -74,7 +74,7 @@ internal class NetWork_DayCheck : NetWork_Base {
 		JSONObject jsonKakao = recvData.GetField( packet_string.kakao_info );
 		// Invite counters are overwritten only when the block is sent, so without it they keep
 		// their previous values.
-		if ( !jsonKakao.IsNull ) {
+		if ( jsonKakao != null && !jsonKakao.IsNull ) {
 			jsonKakao.GetField( ref KakaoHandler.instance.totalInviteFriendCount, packet_string.friend_invite_count );
 
 			// 얘들은 일일 초기화 횟수 정보
