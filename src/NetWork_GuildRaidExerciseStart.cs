@@ -87,18 +87,26 @@ class NetWork_GuildRaidExerciseStart : NetWork_Base
                 JSONObject json_helper = json.GetField(packet_string.helper);
                 if (json_helper != null)
                 {
-                    // A single dictionary is shared by all helpers, so each helper's DicItems
-                    // holds every helper's items read so far.
+                    // A fresh dictionary is made for each helper, so each helper's DicItems
+                    // holds only that helper's items.
                     Dictionary<long, EquipmentInfo> allHelperItems = new Dictionary<long, EquipmentInfo>();
+                    int nFriend = 0;
                     for (int i = 0; i < json_helper.Count; i++)
                     {
-                        // Helpers are matched to PartyFriend by index; extra reply entries beyond
-                        // the party are ignored.
-                        if (Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend.Count <= i)
+                        // Helpers are matched in order to the PartyFriend entries that were sent
+                        // (guild members only); extra reply entries beyond them are ignored.
+                        while (nFriend < Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend.Count &&
+                            !Singleton<AccountInfo>.instance.guild.members.ContainsKey(Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend[nFriend].ownerUID))
+                        {
+                            ++nFriend;
+                        }
+                        if (Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend.Count <= nFriend)
                             break;
 
                         HeroInfo helperHeroInfo = RecvNetData.ReadHeroData(json_helper[i].GetField(packet_string.HeroInfo));
-                        Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend[i].hInfo = helperHeroInfo;
+                        Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend[nFriend].hInfo = helperHeroInfo;
+                        ++nFriend;
+                        allHelperItems = new Dictionary<long, EquipmentInfo>();
 
                         JSONObject json_items = json_helper[i].GetField(packet_string.ItemInfo);
                         if (!json_items.IsNull)
