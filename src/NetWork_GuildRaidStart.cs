@@ -124,18 +124,23 @@ internal class NetWork_GuildRaidStart : NetWork_Base
         if (joHelperInfo != null)
         {
 			ItemPocket info_ItemMerge = new ItemPocket();
-			// Reply helpers are matched to PartyFriend by position. Any entries beyond the local
-			// friend count are ignored.
+			// Reply helpers are matched in order to the PartyFriend entries that were sent (guild
+			// members only). Any entries beyond those friends are ignored.
+			int nFriend = 0;
 			for (int i = 0; i < joHelperInfo.Count; i++)
 			{
-				if (Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend.Count <= i)
+				while (nFriend < Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend.Count &&
+					!Singleton<AccountInfo>.instance.guild.members.ContainsKey(Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend[nFriend].ownerUID))
+					++nFriend;
+				if (Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend.Count <= nFriend)
 					break;
 
-				SGuildMember guildMember_info = Singleton<AccountInfo>.instance.guild.GetGuildMemberInfo(Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend[i].ownerUID);
+				info_ItemMerge = new ItemPocket();
+				SGuildMember guildMember_info = Singleton<AccountInfo>.instance.guild.GetGuildMemberInfo(Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend[nFriend].ownerUID);
                 // Marks every matched helper's owner as on raid cooldown.
                 guildMember_info.bGuildRaidCool = true;
 				HeroInfo heroInfo = RecvNetData.ReadHeroData(joHelperInfo[i].GetField(packet_string.HeroInfo));
-				Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend[i].hInfo = heroInfo;
+				Singleton<AccountInfo>.instance.PartyManager.party.PartyFriend[nFriend].hInfo = heroInfo;
 				
 				JSONObject joItems = joHelperInfo[i].GetField(packet_string.ItemInfo);
 				if (joItems.IsNull == false)
@@ -146,9 +151,10 @@ internal class NetWork_GuildRaidStart : NetWork_Base
 						info_ItemMerge.Add(itemInfo.uid, itemInfo);
 					}
 				}
-                // One merged dictionary is built across all helpers and assigned to each hero. Add
+                // Each helper's items are collected in its own dictionary and assigned to its hero. Add
                 // throws on a duplicate item uid.
                 heroInfo.DicItems = info_ItemMerge;
+                ++nFriend;
 			}
         }
 
