@@ -77,7 +77,7 @@ class NetWork_LoadGuildCumulative : NetWork_Base
 		int  curRank = -1;
 		for(int i = 0; i < NetDataManager.GuildDatas.Count; i ++)
 		{
-			if(NetDataManager.GuildDatas[i].LastWeekRaidPoint == curParam)
+			if(NetDataManager.GuildDatas[i].RankPoint == curParam)
 			{
 				NetDataManager.GuildDatas[i].iRank = curRank;
 			}
@@ -86,7 +86,7 @@ class NetWork_LoadGuildCumulative : NetWork_Base
 				NetDataManager.GuildDatas[i].iRank = i + 1;
 			}
 			
-			curParam = NetDataManager.GuildDatas[i].LastWeekRaidPoint;
+			curParam = NetDataManager.GuildDatas[i].RankPoint;
 			curRank = NetDataManager.GuildDatas[i].iRank;
 		}
 		
