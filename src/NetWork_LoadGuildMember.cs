@@ -102,9 +102,13 @@ class NetWork_LoadGuildMember : NetWork_Base
 
             string timeText = string.Empty;
             member_list[i].GetField(ref timeText, packet_string.storymode_cooltime, null);
-            // DateTime.Parse throws on a missing or unreadable value, unlike the TryParse used
-            // elsewhere.
-            gMember.CallTime_Story = System.DateTime.Parse(timeText);
+            // A missing or unreadable value falls back to DateTime.MinValue.
+            System.DateTime storyTime;
+            if(false == System.DateTime.TryParse(timeText, out storyTime))
+            {
+                storyTime = DateTime.MinValue;
+            }
+            gMember.CallTime_Story = storyTime;
 
 
             // Rank and play count are cast to byte, so values over 255 wrap; for example, 300
@@ -130,9 +134,9 @@ class NetWork_LoadGuildMember : NetWork_Base
 				}
 			}
 			
-			if(gMember.GuildGrade == GuildInfo.eMemberGrade.MASTER)
+			if(IsMyGuild && gMember.GuildGrade == GuildInfo.eMemberGrade.MASTER)
 			{
-				// MasterSeq is set even when viewing another guild.
+				// MasterSeq is set only for the player's own guild.
 				Singleton<AccountInfo>.instance.guild.MasterSeq = gMember.uid;
 			}
 			
