@@ -190,8 +190,9 @@ class NetWork_SelectWorld : NetWork_Base
         if (DateTime.TryParse(treasureLastRefreshTime, out Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime) == false)
             Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime = DateTime.MaxValue;
         // The next refresh is the last refresh plus the shop's interval, e.g. 10:00 plus 180
-        // minutes gives 13:00. When parsing failed, adding minutes to DateTime.MaxValue throws.
-        Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime = Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime.AddMinutes(Singleton<ResourceManager>.instance.GetResTreasureShop().iRefreshMinute);
+        // minutes gives 13:00. When parsing failed, the time stays at DateTime.MaxValue.
+        if (Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime != DateTime.MaxValue)
+            Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime = Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime.AddMinutes(Singleton<ResourceManager>.instance.GetResTreasureShop().iRefreshMinute);
 
         // awaken stone
         JSONObject currList = jUserData.GetField(packet_string.AwakenStoneInfo);
