@@ -40,7 +40,8 @@ internal class NetWork_Treasure_Shop_Load : NetWork_Base
 		}
 		// The configured refresh minutes are then added to the parsed time, so a time of 10:00
 		// with 60 minutes stored becomes 11:00.
-		Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime = Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime.AddMinutes(Singleton<ResourceManager>.instance.GetResTreasureShop().iRefreshMinute);
+		if (Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime != DateTime.MaxValue)
+			Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime = Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime.AddMinutes(Singleton<ResourceManager>.instance.GetResTreasureShop().iRefreshMinute);
 		Singleton<AccountInfo>.instance.TreasureShop.NewListBuffer();
 		JSONObject field = jSONObject.GetField(packet_string.product_list);
 		for (int i = 0; i < field.Count; i++)
