@@ -783,6 +783,8 @@ public class PartyInfo
         for (int i=0;i< Singleton<AccountInfo>.instance.PartyManager.party.GetSlotCount();i++)
         {
             long lheroUid = Singleton<AccountInfo>.instance.PartyManager.party.GetPartySlotUID(i);
+            if (lheroUid == 0)
+                continue;
             HeroInfo heroInfo = Singleton<AccountInfo>.instance.Heroes[lheroUid];
 
             if (heroInfo.grade < Singleton<AccountInfo>.instance.Arena.iBanHeroGrade)
