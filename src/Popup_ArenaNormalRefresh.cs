@@ -53,7 +53,7 @@ public class Popup_ArenaNormalRefresh : SingletonUiInterface
 		base.Init();
 
 		ResArenaLeague ResLeague = Singleton<ResourceManager>.instance.GetArenaLeague(Singleton<AccountInfo>.instance.Arena.CurMyInfo.eLeague);
-		// The cost is read once in Init from the league the player is in at that time.
+		// The cost is read in Init and read again from the current league each time the window opens.
 		iPaidCost = ResLeague.iRefreshCost;
 	}
 	
@@ -78,6 +78,7 @@ public class Popup_ArenaNormalRefresh : SingletonUiInterface
 	{
 		base.OpenWindow (resultDele);
 
+		iPaidCost = Singleton<ResourceManager>.instance.GetArenaLeague(Singleton<AccountInfo>.instance.Arena.CurMyInfo.eLeague).iRefreshCost;
 		UpdateCrystal();
 		StartCoroutine(CorCooltimeFunc());
 	}
