@@ -259,6 +259,7 @@ public class Popup_BattleGet : SingletonUiInterface
 	{
 		if (bResult)
 		{
+			itemSellList.Clear();
 			if (isCheck)
 			{
 				itemSellList.AddRange(items);
@@ -272,8 +273,8 @@ public class Popup_BattleGet : SingletonUiInterface
 	}
 
 	/// <summary>
-	/// In group mode the accumulated list is sent; it is emptied only on a successful reply, so a
-	/// failed request keeps its entries for the next attempt.
+	/// In group mode the queued list is sent; it is emptied on a successful reply and rebuilt
+	/// from scratch at the start of each group sale.
 	/// </summary>
 	void PopupCallbackSell(bool bResult)
 	{
