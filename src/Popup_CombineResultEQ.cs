@@ -145,10 +145,10 @@ public class Popup_CombineResultEQ : SingletonUiInterface
 		item.SetData( eInfo );
 		uiBonusOption.SetData( eInfo );
 
-		// Only the matching label is switched on; neither is switched off here, so a reused popup
-		// relies on the prefab or close path to hide the other.
-		if( isExcellent ){ LbResultExcellent.cachedGameObject.SetActive(true); }
-		else			 { LbResultSuccess.cachedGameObject.SetActive  (true);	}
+		// Only the matching label is switched on; the other is switched off so a reused popup
+		// never shows both.
+		if( isExcellent ){ LbResultExcellent.cachedGameObject.SetActive(true); LbResultSuccess.cachedGameObject.SetActive(false); }
+		else			 { LbResultSuccess.cachedGameObject.SetActive  (true);	LbResultExcellent.cachedGameObject.SetActive(false); }
 
 		if( !GmFXStarGroup.activeSelf) GmFXStarGroup.SetActive(true);
 
@@ -169,10 +169,11 @@ public class Popup_CombineResultEQ : SingletonUiInterface
 		// Timing for the reveal is computed by UpdateStarIcon, so that call must come first.
 		uiAnimStarIcons.DelayDrawStarIcon( );
 
-		for( int i =0; i<SelectedItem.grade; i++ )
+		for( int i =0; i<GmStarIcons.Length; i++ )
 		{
-			if( !GmStarIcons[i].activeSelf ) GmStarIcons[i].SetActive( true ) ;
-			if( !GmDummyNodes[i].activeSelf ) GmDummyNodes[i].SetActive( true );
+			bool on = i < SelectedItem.grade;
+			if( GmStarIcons[i].activeSelf != on ) GmStarIcons[i].SetActive( on ) ;
+			if( GmDummyNodes[i].activeSelf != on ) GmDummyNodes[i].SetActive( on );
 		}
 
 		//동적으로 그려지는 별갯수에 따른 갱신을 위해. 
