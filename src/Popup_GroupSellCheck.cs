@@ -72,6 +72,7 @@ public class Popup_GroupSellCheck : Singleton_AssetUI<Popup_GroupSellCheck>
         {
             GroupSellLists = new List<EquipmentInfo>();
         }
+        GroupSellLists.Clear();
 
         ItemSellCallback = Callback;
         SelectItem = InSelectItems;
@@ -128,6 +129,8 @@ public class Popup_GroupSellCheck : Singleton_AssetUI<Popup_GroupSellCheck>
             return;
         }
 
+        iGroupSellCost = 0;
+
         using( Dictionary<long, EquipmentInfo>.Enumerator e = DicTargetEquipData.GetEnumerator() )
         {
             int baseGrade = SelectItem.grade;
@@ -152,7 +155,7 @@ public class Popup_GroupSellCheck : Singleton_AssetUI<Popup_GroupSellCheck>
                 GroupSellLists.Add( item );
                 
                 ResItemSellingPrice sellingPrice = Singleton<ResourceManager>.instance.GetItemSellingPrice(item.grade, item.GetBonusGrade());
-                // Added to whatever the total already holds; it is not reset here.
+                // Added to the total, which is reset before the scan.
                 iGroupSellCost += sellingPrice.iSellingPrice;
             }
         }
@@ -167,6 +170,7 @@ public class Popup_GroupSellCheck : Singleton_AssetUI<Popup_GroupSellCheck>
 
         ItemSellCallback = Callback;
         SelectSpell = Spell;
+        iGroupSellCount = 0;
         
         iSellCountFirst = Singleton<AccountInfo>.instance.GetSpellStoneCount( SelectSpell.Index );
         iSellCostFirst = iSellCountFirst * Singleton<ResourceManager>.instance.GetSpellCost( SelectSpell.Grade ).SellGold;
