@@ -34,11 +34,11 @@ public class Popup_Help : Singleton_AssetUI<Popup_Help>
     #endregion
     #region Public Method
     /// <summary>
-    /// Reopening the topic already shown does nothing, including not calling OpenWindow again.
+    /// Reopening the topic already shown only opens the window, without refreshing its content.
     /// </summary>
     public void OpenHelp(int iIndex = 10000, bool bExpandProcess = true)
     {
-        if (LastOpenIndex == iIndex) return;
+        if (LastOpenIndex == iIndex) { OpenWindow(); return; }
 
         UpdateHelpData(iIndex);
         UpdateCategoryItem(iIndex, bExpandProcess);
