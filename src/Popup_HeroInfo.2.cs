@@ -101,7 +101,7 @@ public class Popup_HeroInfo_Detail : Singleton_AssetUI<Popup_HeroInfo_Detail>
             iResGrade = iGrade;
         }
 
-        uiHeroSkillListInfo.SetData(false, resIndex, 0, iResGrade, hInfo);
+        uiHeroSkillListInfo.SetData(false, resIndex, iResGrade, 0, hInfo);
         // Every open starts in the simple view, whatever was showing last time.
         isHeroDetailStat = false;
 
