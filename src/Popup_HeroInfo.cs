@@ -26,6 +26,9 @@ public class Popup_HeroInfo : Singleton_AssetUI<Popup_HeroInfo>
     public UIHeroSkillList uiHeroSkillList;
 
     bool isEnabledBtn = true;
+    bool bBtnLookSaved = false;
+    Color colSkillMinMaxLabel;
+    string strSkillMinMaxSprite;
 
     #region Open, Close
     public void OpenPopup(int iResIndex, int iLevel, int iDeathKnightLevel, int iGrade = -1, HeroInfo info = null, ResultDelegate resultDele = null)
@@ -67,11 +70,28 @@ public class Popup_HeroInfo : Singleton_AssetUI<Popup_HeroInfo>
         // only -2 or lower keeps it on.
         if (iGrade > -2)
         {
+            if (!bBtnLookSaved)
+            {
+                colSkillMinMaxLabel = LbSkillMinMax.color;
+                strSkillMinMaxSprite = BtSkillMinMax.tweenTarget.GetComponent<UISprite>().spriteName;
+                bBtnLookSaved = true;
+            }
+
             isEnabledBtn = false;
 
             // Disable Btn
             LbSkillMinMax.color = Color.gray;
             BtSkillMinMax.tweenTarget.GetComponent<UISprite>().spriteName = Utility.Game.GetButtonColorSprite(Utility.Game.eButtonColor.gray);
+        }
+        else
+        {
+            isEnabledBtn = true;
+
+            if (bBtnLookSaved)
+            {
+                LbSkillMinMax.color = colSkillMinMaxLabel;
+                BtSkillMinMax.tweenTarget.GetComponent<UISprite>().spriteName = strSkillMinMaxSprite;
+            }
         }
 
         // minmax button
