@@ -80,6 +80,7 @@ public class Popup_NPCmessage : SingletonUiInterface
 
         if (InMessage == null)
         {
+            OldTimeScale = Time.timeScale;
             CloseWindow(true, true);
             return;
         }
