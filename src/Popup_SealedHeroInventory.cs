@@ -76,7 +76,8 @@ public class Popup_SealedHeroInventory : SingletonUiInterface {
         sealedHeroList.Sort(CompareGradeFunc);
 
         // PrecacheListItem must run before UpdateList, because UpdateList indexes into sHeroInfos.
-        PrecacheListItem();
+        if (null == sHeroInfos)
+            PrecacheListItem();
 
         WrapList.onInitializeItem = UpdateHeroList;
         UpdateList(true);
@@ -123,12 +124,11 @@ public class Popup_SealedHeroInventory : SingletonUiInterface {
         int raceSortNum2 = GetRaceSortNum(r2.Race);
 
         // The two isDK checks run before any grade check, so DK heroes always sort first. When
-        // both heroes are DK this returns -1 both ways, so their order among themselves is not
-        // fixed.
-        if (h1.isDK)
+        // both heroes are DK, the later checks decide their order among themselves.
+        if (h1.isDK && !h2.isDK)
             return -1;
 
-        if (h2.isDK)
+        if (h2.isDK && !h1.isDK)
             return 1;
 
         if (r1.Grade > r2.Grade)
