@@ -120,8 +120,8 @@ public class Popup_SelectOption : SingletonUiInterface {
     //tutorial이나 raid 같은 앱내에서 설정하는 경우
     //인덱스를 직접 돌려준다.
     public void OpenPopup_Custom(int InSelectOptionIndex, IntDelegate selectCompletedDele = null, ResultDelegate resultDele = null) {
-        // mail is cleared on this path, so SelectedItemCallback, which reads mail.iIndex, depends
-        // on the mail path having been used.
+        // mail is cleared on this path, so SelectedItemCallback reports the choice through
+        // selectCompletedDele instead of the mail box.
         mail = null;
         item = null;
 
@@ -295,7 +295,10 @@ public class Popup_SelectOption : SingletonUiInterface {
             // id and the chosen index.
             CloseWindow(bResult);
 
-            Popup_MailBox.instance.OnClickReceive(mail.iIndex, selectedItemIndex);
+            if (null != mail)
+                Popup_MailBox.instance.OnClickReceive(mail.iIndex, selectedItemIndex);
+            else if (null != OnSelectCompleted)
+                OnSelectCompleted(selectedItemIndex);
         }
     }
 
@@ -409,10 +412,17 @@ public class Popup_SelectOption : SingletonUiInterface {
     }
 
     /// <summary>
-    /// Only the pool that matches selectType is rebuilt. Pools for the other types keep whatever
-    /// they held before.
+    /// The rows of the last open are destroyed, and only the pool that matches selectType is
+    /// rebuilt.
     /// </summary>
     private void PrecacheListItem() {
+        Transform wrapTrans = this.WrapList.transform;
+        for (int childIdx = wrapTrans.childCount - 1; childIdx >= 0; childIdx--) {
+            GameObject oldRow = wrapTrans.GetChild(childIdx).gameObject;
+            oldRow.transform.parent = null;
+            Destroy(oldRow);
+        }
+
         switch (selectType) {
             case ResItem.eType.Hero: {
                     Transform parent = this.WrapList.transform;
