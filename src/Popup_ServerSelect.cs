@@ -132,7 +132,7 @@ public class Popup_ServerSelect : Singleton_PrefabUI<Popup_ServerSelect>
 		if(Code == ErrorCode.ERROR_Success)
 		{
 			// goto town hall
-			this.servers.Clear();
+			if (this.servers != null) this.servers.Clear();
 			this.CloseWindow(true);
 		}
     }
