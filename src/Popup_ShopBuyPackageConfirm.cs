@@ -73,6 +73,9 @@ public class Popup_ShopBuyPackageConfirm : SingletonUiInterface
             if (!GoActive.activeSelf)
                 GoActive.SetActive(true);
 
+            if (!Lb_BuyBtn.cachedGameObject.activeSelf)
+                Lb_BuyBtn.cachedGameObject.SetActive(true);
+
             Lb_Name.text = resShop.ProductName;
             Sp_Icon.spriteName = resShop.ShopIcon;
             Sp_Icon.AdjustBaseSize();
