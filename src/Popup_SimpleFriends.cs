@@ -105,6 +105,9 @@ public class Popup_SimpleFriends : SingletonUiInterface
 
 		WrapContent.onInitializeItem = OnInitializeMemberList;
 		ResetMemberData();
+
+		MemberScroll.ResetPosition();
+		WrapContent.SortAlphabetically();
 	}
 	
 	private void ResetMemberData()
