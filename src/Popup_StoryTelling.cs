@@ -162,17 +162,20 @@ public class Popup_StoryTelling : SingletonUiInterface
 		CurrentPage = 0;
 		bAutoView = true;
 		PageToggles.Clear();
-		for (int i = 0; i < uiGrid.transform.childCount; ++i)
+		for (int i = uiGrid.transform.childCount - 1; i >= 0; --i)
 		{
 			// Passing cachedGameObject as the second argument is taken by Unity as
 			// allowDestroyingAssets.
-			GameObject.DestroyImmediate(uiGrid.transform.GetChild(i), cachedGameObject);
+			GameObject.DestroyImmediate(uiGrid.transform.GetChild(i).gameObject, cachedGameObject);
 		}
 
-		// A page toggle is created only for content that has a voice object, so PageToggles can be
-		// shorter than contents.
+		// A page toggle is created for every content, so PageToggles matches contents.
 		for (int i = 0; i < contents.Count; ++i)
 		{
+			GameObject go = Instantiate(PageToggleItem, Vector3.zero, Quaternion.identity) as GameObject;
+			go.transform.parent = uiGrid.transform;
+			go.transform.localScale = Vector3.one;
+			PageToggles.Add(go.GetComponent<UIToggle>());
 			if (contents[i].voiceObject == null)
 				continue;
 			GameObject obj = Instantiate(contents[i].voiceObject, Vector3.zero, Quaternion.identity) as GameObject;
@@ -184,10 +187,6 @@ public class Popup_StoryTelling : SingletonUiInterface
 				if( fClipLen > contents[i].autoSeconds)
 					contents[i].autoSeconds = fClipLen;
 			}
-			GameObject go = Instantiate(PageToggleItem, Vector3.zero, Quaternion.identity) as GameObject;
-			go.transform.parent = uiGrid.transform;
-			go.transform.localScale = Vector3.one;
-			PageToggles.Add(go.GetComponent<UIToggle>());
 		}
 		uiGrid.repositionNow = true;
 
