@@ -21,6 +21,7 @@ public class Popup_TutorialNickname : Singleton_AssetUI<Popup_TutorialNickname>
 		// 튜토리얼임.
 		if ( TutorialManager.isTutorial == false )
 		{
+			OldTimeScale = Time.timeScale;
 			CloseWindow(false, false);
 			return;
 		}
