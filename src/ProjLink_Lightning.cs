@@ -19,6 +19,7 @@ public class ProjLink_Lightning : ProjLinkMaker {
 	
 	protected override void ReturnLink () {
 		StopCoroutine ("Tick");
+		Targets.Clear ();
 		cachedGameObject.SetActive(false);
 		Singleton<ProjectilePool>.instance.ReturnLineMaker (this, ProjectilePool.ELinkMakerType.Lightning);
 	}
@@ -134,8 +135,8 @@ public class ProjLink_Lightning : ProjLinkMaker {
 			++i;
 			yield return new WaitForSeconds (0.02f);
 		}
-		// Unlike the healing link, this return does not call DataClear, so Targets and the
-		// stretched scales are left as they are.
+		// Unlike the healing link, this return does not call DataClear; Targets are cleared, but
+		// the stretched scales are left as they are.
 		ReturnLink ();
 	}
 }
