@@ -124,7 +124,7 @@ public class ProjLink_Protection : ProjLinkMaker {
 			Effect	eff = Targets[idx].eff;
 			Unit	to = Targets[idx].Target;
 			if ( to.isDied == false ) {
-				MeshFilter mf = eff.GetComponentInChildren<MeshFilter> ();
+				MeshFilter mf = eff != null ? eff.GetComponentInChildren<MeshFilter> () : null;
 				if ( mf != null && mf.mesh != null ) {
 					Bounds	bounds = mf.mesh.bounds;
 					MeshRenderer meshr = eff.GetComponentInChildren<MeshRenderer> ();
@@ -149,7 +149,9 @@ public class ProjLink_Protection : ProjLinkMaker {
 					}
 				}
 			} else {
-				Targets[idx].eff.TurnOffEffect();
+				if ( eff != null ) {
+					eff.TurnOffEffect();
+				}
 				// The index still advances after removal, so the next target is skipped this pass.
 				Targets.RemoveAt (idx);
 			}
