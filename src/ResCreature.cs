@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -154,28 +155,28 @@ public class ResCreature
 		return IsStatMasteryUpgradableClass () && IsStatMasteryUpgradableType ();
 	}
 
-	public float AttackPower { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackPower, currentKeyBytes)); } }
-	public float ManaRegen { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedManaRegen, currentKeyBytes)); } }
-	public float CriticalStrike { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedCriticalStrike, currentKeyBytes)); } }
-	public float CriticalStrikeRating { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedCriticalStrikeRating, currentKeyBytes)); } }
+	public float AttackPower { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackPower, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ManaRegen { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedManaRegen, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float CriticalStrike { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedCriticalStrike, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float CriticalStrikeRating { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedCriticalStrikeRating, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float HitRating { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedHitRating, currentKeyBytes)); } }
-	public float Piercing { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedPiercing, currentKeyBytes)); } }
-	public float Momentum { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedMomentum, currentKeyBytes)); } }
+	public float HitRating { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedHitRating, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float Piercing { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedPiercing, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float Momentum { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedMomentum, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float HitRating_Debuff { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedHitRating_Debuff, currentKeyBytes)); } }
-	public float FightBack { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedFightBack, currentKeyBytes)); } }
-	public float AttackSpeed { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackSpeed, currentKeyBytes)); } }
+	public float HitRating_Debuff { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedHitRating_Debuff, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float FightBack { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedFightBack, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float AttackSpeed { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackSpeed, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float Defense { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedDefense, currentKeyBytes)); } }
-	public double HP { get { return double.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedHP, currentKeyBytes)); } }
+	public float Defense { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedDefense, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public double HP { get { return double.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedHP, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float Sight { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedSight, currentKeyBytes)); } }
-	public float AttackRange { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackRange, currentKeyBytes)); } }
-	public float AttackAngle { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackAngle, currentKeyBytes)); } }
-	public float SightAngle { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedSightAngle, currentKeyBytes)); } }
+	public float Sight { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedSight, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float AttackRange { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackRange, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float AttackAngle { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackAngle, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float SightAngle { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedSightAngle, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float AttackFrequency { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackFrequency, currentKeyBytes)); } }
+	public float AttackFrequency { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackFrequency, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
 	/// <summary>
 	/// An empty splash radius gives 0 instead of a parse failure; other stats require a value.
@@ -184,30 +185,30 @@ public class ResCreature
 		get {
 			if (string.IsNullOrEmpty (encryptedAttackSplashRadius))
 				return 0f;
-			return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackSplashRadius, currentKeyBytes));
+			return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedAttackSplashRadius, currentKeyBytes), CultureInfo.InvariantCulture);
 		}
 	}
 
-	public float MoveSpeed { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedMoveSpeed, currentKeyBytes)); } }
-	public float RunSpeed { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedRunSpeed, currentKeyBytes)); } }
+	public float MoveSpeed { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedMoveSpeed, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float RunSpeed { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedRunSpeed, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float BloodSuck { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedBloodSuck, currentKeyBytes)); } }
-	public float HPRegen { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedHPRegen, currentKeyBytes)); } }
+	public float BloodSuck { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedBloodSuck, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float HPRegen { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedHPRegen, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float ResistCriticalStrike { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistCriticalStrike, currentKeyBytes)); } }
-	public float ResistCriticalStrikeRating { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistCriticalStrikeRating, currentKeyBytes)); } }
+	public float ResistCriticalStrike { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistCriticalStrike, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ResistCriticalStrikeRating { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistCriticalStrikeRating, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float Evasion { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedEvasion, currentKeyBytes)); } }
-	public float Resist_Debuff { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResist_Debuff, currentKeyBytes)); } }
-	public float ResistPiercing { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistPiercing, currentKeyBytes)); } }
+	public float Evasion { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedEvasion, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float Resist_Debuff { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResist_Debuff, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ResistPiercing { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistPiercing, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
-	public float ResistFreezing { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistFreezing, currentKeyBytes)); } }
-	public float ResistParalysis { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistParalysis, currentKeyBytes)); } }
-	public float ResistPetrifaction { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistPetrifaction, currentKeyBytes)); } }
-	public float ResistStun { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistStun, currentKeyBytes)); } }
-	public float ResistDistract { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistDistract, currentKeyBytes)); } }
-	public float ResistAirborne { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistAirborne, currentKeyBytes)); } }
-	public float ResistOppression { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistOppression, currentKeyBytes)); } }
+	public float ResistFreezing { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistFreezing, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ResistParalysis { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistParalysis, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ResistPetrifaction { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistPetrifaction, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ResistStun { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistStun, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ResistDistract { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistDistract, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ResistAirborne { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistAirborne, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float ResistOppression { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedResistOppression, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
 	public string encryptedIndex;
 	public string cachedName;
