@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 using Utility;
 
 [System.Serializable]
@@ -59,7 +60,7 @@ public class ResDeathKnightGrowth
     {
         get
         {
-            return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedAtkUP, key));
+            return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedAtkUP, key), CultureInfo.InvariantCulture);
         }
     }
 
@@ -68,7 +69,7 @@ public class ResDeathKnightGrowth
     {
         get
         {
-            return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedDefUP, key));
+            return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedDefUP, key), CultureInfo.InvariantCulture);
         }
     }
 
@@ -77,7 +78,7 @@ public class ResDeathKnightGrowth
     {
         get
         {
-            return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedHPUP, key));
+            return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedHPUP, key), CultureInfo.InvariantCulture);
         }
     }
 
@@ -89,7 +90,7 @@ public class ResDeathKnightGrowth
     {
         get
         {
-            return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedLevel, key));
+            return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedLevel, key), CultureInfo.InvariantCulture);
         }
     }
 
