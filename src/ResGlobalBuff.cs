@@ -81,7 +81,7 @@ public class ResGlobalBuff
 
     /// <summary>
     /// When true, the buff value is treated as a fixed amount. The HPR/MPR classes of the five
-    /// class groups are listed, but the All group's are not.
+    /// class groups and of the All group are listed.
     /// </summary>
     public static bool bIsFixValueClass( eClass eClass )
     {
@@ -106,6 +106,8 @@ public class ResGlobalBuff
         case eClass.Heartmax_Up:
         case eClass.AngHPR_Up:
         case eClass.AngMPR_Up:
+        case eClass.AllHPR_Up:
+        case eClass.AllMPR_Up:
             return true;
         }
 
