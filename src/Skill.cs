@@ -67,6 +67,7 @@ public class Skill : MonoBehaviour
 			ePEP = pep;
 			StartTime = t;
 			TickTime = t;
+			iOverlapCount = 1;
 		}
 	}
 
