@@ -237,7 +237,8 @@ public class Skill_Assassination : Skill
 
         // The opening hit lands 0.5 s after the chain appears.
         yield return new WaitForSeconds(0.5f);
-        GC.Attack(Owner, TargetEnemy, this, 1f);
+        if (TargetEnemy != null)
+            GC.Attack(Owner, TargetEnemy, this, 1f);
 
         while (true)
         {
