@@ -37,6 +37,7 @@ public class Skill_AttackAndExplosion  : Skill
 	{
 		// Starts at zero, so only a unit at a positive distance can become the target.
 		float fFarthestPos = 0f;
+		TargetEnemy = null;
 		for( int i = 0 ; i < GC.GetCurrentAreaUnitNum(); i++ )
 		{
 			Unit ut = GC.GetCurrentAreaUnit(i);
