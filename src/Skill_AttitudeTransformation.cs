@@ -36,6 +36,8 @@ public class Skill_AttitudeTransformation : Skill
     int iTransformEffectIndex = 0;
     float fHealHPRate = 0f;
 
+    bool bRevertedAtStart = false;
+
     public override void SetParameters(float fSkillLevel)
     {
         base.SetParameters(fSkillLevel);
@@ -102,6 +104,7 @@ public class Skill_AttitudeTransformation : Skill
         
         AddTarget(Owner,null, EPlayEffectPosition.Feet, true, false);
 
+        bRevertedAtStart = Owner.isChangedModel;
         if (Owner.isChangedModel == true)
         {
             Owner.ChangeModel(Owner, iResIndex, out iResIndex, this);
@@ -139,8 +142,13 @@ public class Skill_AttitudeTransformation : Skill
         if (false == base.Active())
             return false;
         //능력치 변경
-        Owner.ChangeModel(Owner, iResIndex, out iResIndex, this);
-        Owner.ChangeMaxHP();
+        if (bRevertedAtStart)
+            bRevertedAtStart = false;
+        else
+        {
+            Owner.ChangeModel(Owner, iResIndex, out iResIndex, this);
+            Owner.ChangeMaxHP();
+        }
 
         //추가 hp회복 0.5 = 50% 
         double healValue = Owner.GetMaxHP() * fHealHPRate;
