@@ -91,8 +91,13 @@ public class Skill_Beburned : Skill
 
                     if (unit.IsInRadius(Owner.GetFeetPosition(), eff_range))
                     {
-                        // One damage variable is passed by ref to every victim, so changes one
-                        // unit makes carry over to the next.
+                        // The damage values passed by ref are reset for each victim, so changes one
+                        // unit makes do not carry over to the next.
+                        talent_damage = (float)Owner.GetMaxHP() * fDamageRateMaxHP;
+                        fOriDamage = talent_damage;
+                        IsCritical = false;
+                        IsEvasion = false;
+                        IsPiercing = false;
                         unit.TakeDamage(Owner, ref talent_damage, ref IsCritical, ref IsEvasion, ref IsPiercing, this, ref fOriDamage, 0, true);
                         if (iEffectDamage > 0)
                         {
