@@ -302,7 +302,7 @@ public class Skill_BitterCold : Skill
                     if (pUnit.isDied) continue;
 
                     // 반경 안에 있는 적
-                    if (Owner.GetTeamIndex() != pUnit.GetTeamIndex() && pUnit.IsInRadius(effSkill.cachedTransform.position, fAtkRadius))
+                    if (Owner.GetTeamIndex() != pUnit.GetTeamIndex() && TargetEnemy != null && pUnit.IsInRadius(effSkill != null ? effSkill.cachedTransform.position : TargetEnemy.tr.position, fAtkRadius))
                     {
                         TargetElement te = FindTarget(pUnit);
                         if (te == null)
