@@ -176,7 +176,7 @@ public class Skill_Bloodcontract : Skill
             AddTarget(ut, eff, posAlign, true);
         }
 
-        if (iBulletIndex > 0 && Owner.acController)
+        if (iBulletIndex > 0 && Owner.acController && Owner.acController.RangeAttackData != null && Owner.acController.RangeAttackData.Length > 0)
         {
             // Swaps the owner's ranged projectile for the skill bullet while the buff lasts.
             Owner.acController.RangeAttackData[0].Index = iBulletIndex;
