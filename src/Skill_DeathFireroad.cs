@@ -242,7 +242,7 @@ public class Skill_DeathFireroad : Skill
 		fCurDistance = fAtkRadius * 2.0f;
 		// The first hit reaches twice the radius along the line; fCurDistance is then reset so the
 		// ticks grow from zero.
-		SimpleAttackRadius(Owner, this, vSkillStartPos, fCurDistance, fAtkRadius, false);
+		SimpleAttackRadius(Owner, this, vSkillStartPos, fCurDistance, fAtkRadius, true);
 		fCurDistance = 0.0f;
 		
 		StartCoroutine(TickExplodeffect());
@@ -315,6 +315,7 @@ public class Skill_DeathFireroad : Skill
 				{
 					//	예외처리
 					float fDamage		= (float)TargetEnemyList[j].GetMaxHP() * fDecHPRate;
+					fDamage				= Mathf.Min(fDamage, fMaxDamageVal);
 					float fOrigDamage	= fDamage;
 					bool IsCritical             = false;
 					bool bEvasion				= false;
