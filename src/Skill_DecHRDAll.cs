@@ -14,7 +14,7 @@ using Utility;
 public class Skill_DecHRDAll : Skill
 {
 	/// <summary>
-	/// The names and the header say this lowers hit rate, but the value here is positive.
+	/// The names and the header say this lowers hit rate, and the value here is negative.
 	/// </summary>
 	static readonly string		name_DecRate = "DecHRDAll";
 	CryptoFloat				encryptedDecRate = new CryptoFloat(name_DecRate, 0.0f);
@@ -25,8 +25,8 @@ public class Skill_DecHRDAll : Skill
 	public override void SetParameters(float fSkillLevel)
 	{
 		base.SetParameters(fSkillLevel);
-		// Not negated: Param1 of 10 gives +0.10 through GetAddHitRate_Value.
-		fDecRate = (float)MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel) * 0.01f;
+		// Negated: Param1 of 10 gives -0.10 through GetAddHitRate_Value.
+		fDecRate = -(float)MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel) * 0.01f;
 
 		// An empty Param2 means no race limit; otherwise it must be an integer race id.
 		if (string.IsNullOrEmpty(Res_Skill.Param2))		Race = ResCreature.eRace.None;
