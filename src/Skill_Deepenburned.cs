@@ -158,7 +158,9 @@ public class Skill_Deepenburned : Skill
                 continue;
 			if (ut.IsInRadius(Target.GetFeetPosition(), fRange))
 			{
-				ut.TakeDamage(Target, ref fDamage, ref b1, ref b2, ref b3, this, ref fOriDamage, 0, true);
+				float fTargetDamage = fDamage, fTargetOriDamage = fOriDamage;
+				bool bt1 = b1, bt2 = b2, bt3 = b3;
+				ut.TakeDamage(Target, ref fTargetDamage, ref bt1, ref bt2, ref bt3, this, ref fTargetOriDamage, 0, true);
 				if (this.iEffectDamage > 0)
 				{
 					Effect eff = EffectPool.instance.GetEffect(iEffectDamage, ut.thisGameObject);
