@@ -92,8 +92,8 @@ public class Skill_Doublefetters : Skill
 
         ListTargets.Clear();
 
-        // The first iCount targetable units fill the list; a later unit replaces the first entry
-        // it outranks in attack power.
+        // The first iCount targetable units fill the list; a later unit replaces the weakest entry
+        // if it outranks it in attack power.
         for (int i = 0; i < GC.GetCurrentAreaUnitNum(); ++i)
         {
             Unit ut = GC.GetCurrentAreaUnit(i);
@@ -108,15 +108,19 @@ public class Skill_Doublefetters : Skill
             {
                 //전투력이 높은놈 순으로 고를려구 
                 float fPower = ut.GetAttackPower();
+                int iWeakest = -1;
+                float fWeakestPower = fPower;
                 for (int j = 0; j < ListTargets.Count; ++j)
                 {
                     float fTempPower = ListTargets[j].GetAttackPower();
-                    if (fPower > fTempPower)
+                    if (fTempPower < fWeakestPower)
                     {
-                        ListTargets[j] = ut;
-                        break;
+                        iWeakest = j;
+                        fWeakestPower = fTempPower;
                     }
                 }
+                if (iWeakest >= 0)
+                    ListTargets[iWeakest] = ut;
             }
         }
 
