@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Collections;
 
@@ -51,8 +52,8 @@ public class Skill_Downwardblow : Skill
 
         // Params 4 and 5 are plain timings, not level formulas; the dash lasts end minus start, so
         // end must exceed start or no dash happens.
-        fJumpStartTime = float.Parse(Res_Skill.Param4);
-        fJumpEndTime = float.Parse(Res_Skill.Param5);
+        fJumpStartTime = float.Parse(Res_Skill.Param4, CultureInfo.InvariantCulture);
+        fJumpEndTime = float.Parse(Res_Skill.Param5, CultureInfo.InvariantCulture);
 
         int iTempEIndex = 0;
         if (int.TryParse(Res_Skill.Param6, out iTempEIndex))
