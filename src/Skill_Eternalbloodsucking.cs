@@ -72,7 +72,7 @@ public class Skill_Eternalbloodsucking : Skill
 	/// </summary>
 	public override bool PostAttack (Unit Attacker, Unit Victim, float fDamage, bool IsCritical, bool bEvasion, bool bPiercing, Skill sk, float fOrigDamage)
 	{
-		if (sk == null || sk.IsSkillAttack() == false)
+		if (bEvasion == false && (sk == null || sk.IsSkillAttack() == false))
 		{
 			double recovery = fOrigDamage * fRate;
 			// Skips the heal and its effect when the rate or damage is zero or negative.
