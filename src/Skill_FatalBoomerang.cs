@@ -203,8 +203,8 @@ public class Skill_FatalBoomerang : Skill
 	bool isPlayedChain;
 	void ChainAttack(Unit FromUnit)
 	{
-		// The chain ends when every collected target has been hit.
-		if(ChainTargets.Count <= 0 || ChainTargets.Count <= iAttackCount)
+		// The chain ends when every collected target has been hit or the jump limit is reached.
+		if(ChainTargets.Count <= 0 || ChainTargets.Count <= iAttackCount || iAttackCount >= iMaxCount)
 		{
 			isPlayedChain = false;
 			return;
