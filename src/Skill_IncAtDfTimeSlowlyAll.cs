@@ -63,9 +63,9 @@ public class Skill_IncAtDfTimeSlowlyAll : Skill
 	}
 	protected override void StartSkill()
 	{
-		// A zero interval returns here. The division in the rating getters would otherwise divide
-		// by zero.
-		if (fIncTime == 0.0f)
+		// An interval that truncates to zero whole seconds returns here. The division in the rating
+		// getters would otherwise divide by zero.
+		if ((int)fIncTime == 0)
 			return;
 
 		if (fAtkRate == 0.0f && fDefRate == 0.0f)
