@@ -144,7 +144,7 @@ public class Skill_IncAtkAndRange : Skill {
   }
 
   public override bool PreAttack(Unit Attacker, Unit Victim, ref float fDamage, ref bool IsCritical, ref bool bEvasion, ref bool bPiercing, ref Skill sk, ref float fOrigDamage, ref int iStep) {
-    if (Attacker == Owner) {
+    if (Attacker == Owner || Victim != Owner) {
       return true;
     }
 
@@ -161,9 +161,9 @@ public class Skill_IncAtkAndRange : Skill {
     if (Attacker == Owner && !bFanAttacking) {
       if (!bEvasion) {
         AddTarget(Victim, null);
+        // The main victim is excluded so the cone does not hit it a second time.
+        FanAttack(Victim);
       }
-      // The main victim is excluded so the cone does not hit it a second time.
-      FanAttack(Victim);
     }
     return true;
   }
