@@ -107,11 +107,12 @@ public class Skill_RollingAttack : Skill
 	}
 
 	///<param name="ut2">	적.
-	static int Compare(Unit ut1, Unit ut2)
+	int Compare(Unit ut1, Unit ut2)
 	{
-		// The comparer returns -1, 0 or 1 at random, so the sort gives a random, inconsistent
-		// order and not one by distance.
-		return Random.Range(0, 3) - 1;
+		// The comparer orders units by their distance from the owner, nearest first.
+		float fDist1 = (ut1.GetFeetPosition() - Owner.GetFeetPosition()).sqrMagnitude;
+		float fDist2 = (ut2.GetFeetPosition() - Owner.GetFeetPosition()).sqrMagnitude;
+		return fDist1.CompareTo(fDist2);
 	}
 
 	/// <summary>	스킬 발동.
