@@ -63,7 +63,7 @@ public class Skill_Sacrifice : Skill
             if (ut == Owner)
                 continue;
 
-            if ( ut.IsCanTarget( ut, true, true, false, true, false ) == false )
+            if ( Owner.IsCanTarget( ut, true, true, false, true, false ) == false )
             {
                 continue;
             }
