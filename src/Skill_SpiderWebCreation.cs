@@ -122,9 +122,9 @@ public class Skill_SpiderWebCreation : Skill
 
 			fRadius				= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel);
 			fForSeconds			= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel);
-			// Param3 is a negative percent, and the -0.01 factor flips it, e.g. -10 becomes 0.1
+			// Param3 is a negative percent, and the 0.01 factor keeps its sign, e.g. -10 becomes -0.1
 			// here.
-			fDecMoveSpeed		= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * -0.01f;
+			fDecMoveSpeed		= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel) * 0.01f;
 			fTickSeconds		= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param4, fSkillLevel);
 			// Percent to fraction: at level 3, 10 + 5 * 2 = 20 gives 0.2 of the damage per tick.
 			fTickDamageRate		= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param5, fSkillLevel) * 0.01f;
