@@ -57,9 +57,9 @@ public class Skill_SpiritAttack : Skill
 		base.SetParameters(fSkillLevel);
 	
 		fDamageRate			= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel) * 0.01f;
-        // Param2 is scaled by 0.01, so the table value is in hundredths of a second before the
+        // Param2 is the delay in seconds before the
         // strike lands.
-        fDelayAttackTime	= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel) * 0.01f;
+        fDelayAttackTime	= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel);
         fForSeconds			= (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel);
 		
         // 효과 적용::CC
