@@ -121,8 +121,8 @@ public class Skill_TargetWideDownsize : Skill
 		Vector3 vDir = TargetEnemy.GetFeetPosition() - Owner.GetFeetPosition();
 		// Stops short by the owner's attack range and never goes past fJumpDist; e.g. distance 10,
 		// range 2, jump 6 gives 6, distance 5 gives 3. A target already inside attack range gives
-		// a negative value, which moves the owner backward.
-		float fHowFar = Mathf.Min( fJumpDist, vDir.magnitude - Owner.GetAttackRange() );
+		// 0, so the owner stays in place.
+		float fHowFar = Mathf.Max( 0f, Mathf.Min( fJumpDist, vDir.magnitude - Owner.GetAttackRange() ) );
 		Vector3 vTargetPos = Owner.GetFeetPosition() + vDir.normalized * fHowFar;
 		// Speed is chosen so the dash lasts fJumpTime; a zero fJumpTime divides by zero.
 		float fMoveSpeed = fHowFar / fJumpTime;
