@@ -230,7 +230,7 @@ public class Skill_TeleportTransfer : Skill
 				effect.PlayEffect( Owner.GetBip001Position() );
 		}
 		
-		for( int i = 0; i < Attacker.Buffer.Count; )
+		for( int i = 0, iMoved = 0; i < Attacker.Buffer.Count && iMoved < iDebuffCount; )
 		{
 			Buff buff = Attacker.Buffer[i];
 			
@@ -240,7 +240,10 @@ public class Skill_TeleportTransfer : Skill
 				&& buff.owner != Victim
 				&& buff.owner != Attacker
 				&& buff.ReplaceTarget( Attacker, Victim ) )
+			{
+				++iMoved;
 				continue;
+			}
 			
 			++i;
 		}
