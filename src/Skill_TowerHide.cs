@@ -84,10 +84,10 @@ public class Skill_TowerHide : Skill
                 continue;
             }
 
-            // The radius test uses the owner's own feet position, not the target's.
+            // The radius test uses the target's feet position.
             if (Owner != target &&
 				true == Owner.IsCanTarget(target, true, true, false, true) &&
-				Owner.IsInRadius(Owner.GetFeetPosition(), fMaxRadius))
+				Owner.IsInRadius(target.GetFeetPosition(), fMaxRadius))
 			{
 				// FindTarget guards against adding a unit that is already hidden.
 				Skill.TargetElement selTarget = FindTarget(target);
