@@ -229,6 +229,7 @@ public class Skill_UndergroundTunnelDash : Skill
         Owner.SetLookat(TargetEnemy.GetFeetPosition());
 
         Vector3 vDir = TargetEnemy.GetFeetPosition() - Owner.GetFeetPosition();
+        vDirection = vDir.normalized;
 
         // 적 타겟과 나의 거리
         float fTerm = vDir.magnitude - (Owner.GetAttackRange() * 0.5f + Owner.GetRadius() + TargetEnemy.GetRadius());
