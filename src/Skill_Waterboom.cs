@@ -92,13 +92,16 @@ public class Skill_Waterboom : Skill
 	public override void Action()
 	{
 		TargetEnemy = null;
-		// Action takes the first enemy in range with no property filter, so it can pick an enemy
-		// that IsUsable skipped.
+		// Action takes the first enemy in range that passes the same property filter as IsUsable.
 		for (int i = 0; i < GC.GetCurrentAreaUnitNum(); i++)
 		{
 			Unit Target = GC.GetCurrentAreaUnit(i);
 			if (Owner.IsCanTarget(Target, false, true, true, true, false) == true)
 			{
+				if (IsNoneOrSameProperty(Target) == false)
+				{
+					continue;
+				}
 				float fDistance = fRadius;
 				if (Owner.IsInRadius(Target.GetFeetPosition(), fDistance))
 				{
