@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Summoned minion skill that orbits the nearest enemy and deals area damage around its current
@@ -73,12 +74,12 @@ public class Skill_WhirlwindMinion : Skill {
         fDistance    = ((float)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel*1.0f));
 
         /// 자신의 중심으로 빠르게 회전하는 속도 
-        if( !float.TryParse(Res_Skill.Param4, out RotateSpeed )) {
+        if( !float.TryParse(Res_Skill.Param4, NumberStyles.Float, CultureInfo.InvariantCulture, out RotateSpeed )) {
             RotateSpeed = 500.0f;
         }
 
         /// 가장 가까운 타겟으로 이동하는 속도 
-        if( !float.TryParse(Res_Skill.Param5, out MoveSpeed )) {
+        if( !float.TryParse(Res_Skill.Param5, NumberStyles.Float, CultureInfo.InvariantCulture, out MoveSpeed )) {
             MoveSpeed = 10.0f;
         }
 
@@ -120,6 +121,7 @@ public class Skill_WhirlwindMinion : Skill {
         }
         else
         {
+            fForSeconds = (Owner is Minion_Marionette) ? ((Minion_Marionette)Owner).fLifeTime : 20.0f;
             Active();
         }
     }
@@ -152,7 +154,7 @@ public class Skill_WhirlwindMinion : Skill {
 
 
         Minion_Marionette mm = Owner as Minion_Marionette;
-        mm.EndLife();
+        if (mm != null) mm.EndLife();
     }
 
     /// 스킬이 끝났을때 데이터를 클리어한다 .
