@@ -198,8 +198,11 @@ public class Skill_WideAttackBuff : Skill {
             if (fDamage <= 0.0f)
                 continue;
 
-            // The crit, evasion and piercing flags are passed by ref and are not reset per victim,
-            // so values set for one victim carry over to the next.
+            // The crit, evasion and piercing flags are passed by ref and are reset per victim,
+            // so values set for one victim do not carry over to the next.
+            IsCritical      = false;
+            bEvasion        = false;
+            bPiercing       = false;
             ut.TakeDamage(Owner, ref fDamage, ref IsCritical, ref bEvasion, ref bPiercing, this, ref fOrigDamage, 0, true);
             if (iEffIndex_Damage > 0)
             {
