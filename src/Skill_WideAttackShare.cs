@@ -90,9 +90,8 @@ public class Skill_WideAttackShare : Skill
         {
             Unit ut = GC.GetCurrentAreaUnit(i);
 
-            // Only team index is checked, not IsCanTarget, so this can include units the AI check
-            // ignores.
-            if (Owner.GetTeamIndex() == ut.GetTeamIndex()) 
+            // Team index and IsCanTarget are both checked, matching the units the AI check counts.
+            if (Owner.GetTeamIndex() == ut.GetTeamIndex() || Owner.IsCanTarget(ut) == false) 
                 continue;
             
             if(Mathf.Abs(Vector3.Distance(feet, ut.GetFeetPosition())) > fDist + ut.GetRadius())
