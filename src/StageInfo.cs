@@ -301,7 +301,7 @@ public class StageInfo
             case eBattleMode.STORY:
                 {
                     int Continent = map.Continent;
-                    int SubStage = GetStory_SubStage(map.Continent, map.Difficulty);
+                    int SubStage = Continent <= ContinentNum ? GetStory_SubStage(map.Continent, map.Difficulty) : 0;
 
                     // Any difficulty also requires the continent to be reached on Easy. Hard
                     // progress alone does not open a continent beyond the Easy frontier.
@@ -1008,6 +1008,8 @@ public class WikiInfo : Singleton<WikiInfo>
                 tempDic = new Dictionary<ResCreature.eConstellation, int>();
                 DicConstellationGroup.Add(res.UpgradeID, tempDic);
             }
+            else
+                tempDic = DicConstellationGroup[res.UpgradeID];
             if (temGroupID != groupID)
             {
                 if (tempDic.ContainsKey(res.Constellation) == false)
