@@ -833,7 +833,8 @@ public class TutorialManager : Singleton<TutorialManager>
     {
         // The current time scale is captured before it may be zeroed, so IncNextSubStep and
         // CloseTutorial can restore it. A saved value of 0 is never restored by them.
-        OldTimeScale = Time.timeScale;
+        if (Time.timeScale != 0f)
+            OldTimeScale = Time.timeScale;
 
         // Any sub_info containing "stop" freezes gameplay while the player is asked to tap.
         // sub_info must not be null here.
@@ -1340,6 +1341,7 @@ public class TutorialManager : Singleton<TutorialManager>
                 // Parks on the final entry, not the AutoReturn entry itself, so the single
                 // IncNextSubStep from CallbackReturnUI ends the run.
                 SubIndex = CurrentTutorial.Count - 1;
+                IsWaitNext = true;
                 ReturnUI();
                 return;
             }
