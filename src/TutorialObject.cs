@@ -139,8 +139,8 @@ public class TutorialObject : MonoBehaviour
 		if (panel != null) 
 			Object.DestroyImmediate(panel);
 		
-		UIDragScrollView scrollView = go.GetComponent<UIDragScrollView>();
-		if(scrollView != null)
-			scrollView.enabled = true;
+		UIDragScrollView[] scrollViews = go.GetComponentsInChildren<UIDragScrollView>();
+		for(int i=0; i<scrollViews.Length; ++i)
+			scrollViews[i].enabled = true;
 	}
 }
