@@ -23,6 +23,9 @@ public class TutorialObject_ComboUpdown : TutorialObject
     /// </summary>
     void Callback_ChangeCombo()
     {
+        if (!SavedOnClick)
+            return;
+
         if (combo.count == combo.MaxCount)
         {
             Deactive();
