@@ -9,6 +9,8 @@ public class TutorialObject_PartyCountWait : TutorialObject
 
     protected int iCheckPartyCount;
 	private int PartyScollOldDepth;
+	private int AllySlotsOldDepth;
+	private bool AllySlotsPanelAdded;
 	private IEnumerator CoCheckParty;
 
 	void Awake()
@@ -52,8 +54,8 @@ public class TutorialObject_PartyCountWait : TutorialObject
 	}
 
 	/// <summary>
-	/// Raises both the hero list and the ally slots; only the hero list depth is saved, since the
-	/// ally panel is destroyed in Deactive.
+	/// Raises both the hero list and the ally slots; both depths are saved, and an ally panel
+	/// added here is destroyed in Deactive.
 	/// </summary>
 	protected override UIPanel CreatePanel( GameObject go )
 	{
@@ -70,7 +72,9 @@ public class TutorialObject_PartyCountWait : TutorialObject
         if( panels[1] == null )
         {
             panels[1] = AllySlots.AddComponent<UIPanel>();
+            AllySlotsPanelAdded = true;
         }
+        AllySlotsOldDepth = panels[1].depth;
 
         for (int i = 0; i < panels.Length; ++i)
         {
@@ -97,10 +101,13 @@ public class TutorialObject_PartyCountWait : TutorialObject
         thisPanel = AllySlots.GetComponent<UIPanel>();
         if (thisPanel != null)
         {
-            // Removes the ally slot UIPanel outright rather than restoring its depth, including
-            // one that already existed before Active added or reused it.
-            DestroyImmediate(thisPanel);
+            // Removes the ally slot UIPanel if Active added it; otherwise restores its depth.
+            if (AllySlotsPanelAdded)
+                DestroyImmediate(thisPanel);
+            else
+                thisPanel.depth = AllySlotsOldDepth;
         }
+        AllySlotsPanelAdded = false;
         SavedOnClick = false;
         if( CoCheckParty != null )
         {
