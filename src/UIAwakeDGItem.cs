@@ -92,6 +92,7 @@ public class UIAwakeDGItem : MonoBehaviour
         if(Expand.activeSelf)
         {
             // 테이블 위치 바꾸기 화면 밖으로 날아가서
+            Expand.SetActive(false);
             OnClick();
         }
         else				// 미리 만들어놓기
