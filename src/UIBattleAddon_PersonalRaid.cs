@@ -104,6 +104,7 @@ public class UIBattleAddon_PersonalRaid : SingletonUiInterface
     public void CloseUI()
     {
         StopAllCoroutines();
+        CorBossWraith = null;
         cachedGameObject.SetActive(false);
     }
 
