@@ -253,7 +253,7 @@ public class UIBattleMain : MonoBehaviour
             for (int i = Skills.Length - 1; i >= 0; --i)
             {
                 bool isRight = false;
-                Skills[i].transform.parent = GetParentUltimateSkill(i, out isRight);
+                Skills[i].transform.SetParent(GetParentUltimateSkill(i, out isRight), false);
                 Skills[i].ChangeFxCharge(isRight);
             }
         }
@@ -262,7 +262,7 @@ public class UIBattleMain : MonoBehaviour
             for (int i = 0; i < Skills.Length; ++i)
             {
                 bool isRight = false;
-                Skills[i].transform.parent = GetParentUltimateSkill(i, out isRight);
+                Skills[i].transform.SetParent(GetParentUltimateSkill(i, out isRight), false);
                 Skills[i].ChangeFxCharge(isRight);
             }
         }
