@@ -46,6 +46,8 @@ public class UIBattleSkill : MonoBehaviour
 			
 		}
 		
+		if( skill != null )
+			SpSkillIcon.cachedGameObject.SetActive(true);
 		SpConstellationBg.spriteName = Utility.Game.GetHeroSlotOfSprite(Owner.res_Creature.Constellation);
 		SpUnitIcon.spriteName = Owner.res_Creature.IconName;
 		// With no skill, the icon was hidden above, so skill is not read on that path.
