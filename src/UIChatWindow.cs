@@ -287,6 +287,7 @@ public class UIChatWindow : MonoBehaviour
             var col = input_normal.GetComponent<BoxCollider2D>();
             col.enabled =
                 ChatManager.CheckOnNotice(ChatManager.eChatType.CHAT_SHOUT)
+            &&  Singleton<AccountInfo>.instance.account.Level >= Singleton<ChatManager>.instance.shoutLevel
             &&  Singleton<AccountInfo>.instance.CheckEnoughPrice(
                     eConsumeType.Crystal, 
                     Singleton<ChatManager>.instance.shoutPrice, true);
