@@ -83,7 +83,8 @@ public class UICommentItem : MonoBehaviour
 			// Example: viewCnt 10, totalCnt 21 on page 3 leaves 20 comments, so page 3 would be
 			// empty and page 2 is requested.
 			if ((Singleton<WikiInfo>.instance.comment.totalCnt - 1) % WikiInfo.CommentInfo.viewCnt == 0
-			    && Singleton<WikiInfo>.instance.comment.currentPage > 1)
+			    && Singleton<WikiInfo>.instance.comment.currentPage > 1
+			    && Singleton<WikiInfo>.instance.comment.currentPage > (Singleton<WikiInfo>.instance.comment.totalCnt - 1) / WikiInfo.CommentInfo.viewCnt)
 			{
 				--Singleton<WikiInfo>.instance.comment.currentPage ;
 			}
