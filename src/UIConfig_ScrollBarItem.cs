@@ -112,7 +112,10 @@ public class UIConfig_ScrollBarItem : UIConfig_Item
                     break;
             }
 
-			if(scrollBar.numberOfSteps > 0){
+			if(scrollBar.numberOfSteps > 0 &&
+			   (configType == ConfigType.CT_GraphicQuality ||
+			    configType == ConfigType.CT_Resolution ||
+			    configType == ConfigType.CT_FrameRate)){
             	float valueFrc = 1.0f/(float)(scrollBar.numberOfSteps-1);
             	// Turns the saved index back into a fraction; index 2 of 3 steps gives 1.0.
             	scrollBar.value = value * valueFrc;
