@@ -156,6 +156,9 @@ void UpdateGoodsValue()
 
 public void OpenUI()
 {
+	if (mDeathKnightCtrl == null)
+		mDeathKnightCtrl = new DeathKnightCtrl();
+
 	if (MainLobbyController.mc != null && MainLobbyController.mc.TopInfo != null)
 	{
 		// The lobby top bar is hidden while this screen is open, and CloseUI shows it again.
@@ -685,6 +688,7 @@ void BeginEvolution_SelectDeathHero()
 	else
 	{
 		EndEvolution_SelectDeathHero(null);
+		BeginEvolution_SelectMaterialHero();
 	}
 }
 
@@ -738,7 +742,7 @@ void BeginEvolution_SelectMaterialHero()
 			Popup_UniqueHeroSelect.instance.OnCheckSelectCondition = CheckSelectHeroCondtion;
 			Popup_UniqueHeroSelect.instance.OnSelectCompleteHero = EndEvolution_SelectMaterialHero;
 			Popup_UniqueHeroSelect.instance.OnCheckUsableHero = CheckMaterialHero;
-			Popup_UniqueHeroSelect.instance.OpenUI(heroList, null, true, CallbackEvolutionSelectDeathHero);
+			Popup_UniqueHeroSelect.instance.OpenUI(heroList, null, true, CallbackEvolutionSelectMaterialHero);
 		}
 	}
 	else
@@ -756,6 +760,14 @@ void EndEvolution_SelectMaterialHero(HeroInfo hInfo)
 	mMaterialHeroInfo = hInfo;
 
 	Singleton_AssetUI<PopupMessagebox>.instance.OpenPopup(MessageBoxType.MBT_Both, CallbackDoEvolution, null, Localization.Get(LocKeys.DK_EvolutionConfirm));
+}
+
+void CallbackEvolutionSelectMaterialHero(bool bResult)
+{
+	if (!bResult)
+	{
+		mMaterialHeroInfo = null;
+	}
 }
 
 void CallbackDoEvolution(bool bResult)
@@ -884,6 +896,7 @@ void BeginEnchant_SelectDeathHero()
 	else
 	{
 		EndEnchant_SelectDeathHero(null);
+		BeginEnchant_SelectMaterialHero();
 	}
 }
 
