@@ -188,9 +188,10 @@ public class UIEnemySlots_Normal : MonoBehaviour
                 }
 
                 long uid = Singleton<AccountInfo>.instance.EnemyParty.HeroSeq[i];
-                // Unlike the guild war screen, a missing seq throws here instead of showing an
+                // As on the guild war screen, a missing seq leaves hInfo null and shows an
                 // empty slot.
-                HeroInfo hInfo = Singleton<AccountInfo>.instance.EnemyParty.Heroes[uid];
+                HeroInfo hInfo = null;
+                Singleton<AccountInfo>.instance.EnemyParty.Heroes.TryGetValue(uid, out hInfo);
 
                 this.uiEnemyInfo[i].SetData(hInfo, true);
             }
