@@ -325,6 +325,8 @@ public class UIEquipments_Enchant : MonoBehaviour
         else
         {
             ResetEnchantInfo();
+            Popup_EquipmentsEnchant.instance.SetActiveBlocker(false);
+            EnchantState = eEnchantState.Wait;
         }
     }
     #endregion
@@ -389,6 +391,8 @@ public class UIEquipments_Enchant : MonoBehaviour
         else
         {
             ResetEnchantInfo();
+            Popup_EquipmentsEnchant.instance.SetActiveBlocker(false);
+            EnchantState = eEnchantState.Wait;
         }
     }
 
