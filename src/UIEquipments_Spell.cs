@@ -128,8 +128,10 @@ public class UIEquipments_Spell : MonoBehaviour
 
         RefreshSpellDatas();
 
-        // A spell picked on an earlier open is kept, but its cost is set again because the buff
-        // values may have changed.
+        // A spell picked on an earlier open is kept while it is still in the list, but its cost is
+        // set again because the buff values may have changed.
+        if (SelectedSpell != null && !ListSpellData.Exists(s => s.Index == SelectedSpell.Index))
+            SelectedSpell = null;
         if (SelectedSpell == null)
             SetDefaultSelectSpell();
         else
@@ -163,12 +165,12 @@ public class UIEquipments_Spell : MonoBehaviour
     {
         for (int i = 0; i < uiSpellItems.Length; ++i)
         {
-            // Slots run in order, so the first empty slot is hidden and the loop ends; later slots
-            // keep their old state.
+            // Slots without a spell are hidden.
             if (ListSpellData.Count <= i)
             {
                 uiSpellItems[i].cachedGameObject.SetActive(false);
-                break;
+                uiSpellItems[i].resSpell = null;
+                continue;
             }
 
             uiSpellItems[i].cachedGameObject.SetActive(true);
