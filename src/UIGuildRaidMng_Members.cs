@@ -62,6 +62,8 @@ public class UIGuildRaidMng_Members : MonoBehaviour
 			}
 		}
 
+		LbMyBattleCount.cachedGameObject.SetActive(true);
+		LbMyPracticeCount.cachedGameObject.SetActive(true);
 		cachedGameObject.SetActive(true);
 		
 		ResetMemberData();
@@ -69,7 +71,7 @@ public class UIGuildRaidMng_Members : MonoBehaviour
 
 	public void CloseUI()
 	{
-		// These labels are hidden here and never reshown in this class.
+		// These labels are hidden here and reshown in OpenUI.
 		LbMyBattleCount.cachedGameObject.SetActive(false);
 		LbMyPracticeCount.cachedGameObject.SetActive(false);
 
