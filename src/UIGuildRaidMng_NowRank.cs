@@ -261,6 +261,7 @@ public class UIGuildRaidMng_NowRank : MonoBehaviour
 		}
 		
 		PageCount = 1;
+		OldDataCount = 0;
 		GetGuildDatas(NetLoadRankGuild);		
 	}
 	
