@@ -132,6 +132,10 @@ public class UIHeroConstellaction_Statistics : MonoBehaviour
 					{
 						++iIndex ;
 						KeyValuePair<ResContentsNameKey.eContentsState, int> cur = itr.Current;
+						if (!LbContentsName[iIndex].cachedGameObject.activeSelf)
+							LbContentsName[iIndex].cachedGameObject.SetActive(true);
+						if (!LbContentsGrade[iIndex].cachedGameObject.activeSelf)
+							LbContentsGrade[iIndex].cachedGameObject.SetActive(true);
 						string nameKey = Singleton<ResourceManager>.instance.GetContentsNameKey(cur.Key);
 						if ( !string.IsNullOrEmpty(nameKey) )
 						{
