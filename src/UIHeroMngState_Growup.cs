@@ -403,10 +403,17 @@ public class UIHeroMngState_Growup : MonoBehaviour
 
         bool isPreRank = true;
         bool bPossibleAwaken = SelectedHero.CanAwaken();
-        // This loop runs over every pooled item and indexes awaken.data with the same index. It
-        // assumes the pool is no longer than the current data array.
+        // This loop runs over every pooled item and indexes awaken.data with the same index.
+        // Pooled items beyond the current data array are hidden.
         for( int index = 0; index < AwakeItems.Count; ++index )
         {
+            if (index >= dataLength)
+            {
+                AwakeItems[index].cachedGameObject.SetActive(false);
+                continue;
+            }
+            AwakeItems[index].cachedGameObject.SetActive(true);
+
             // Once one stage's level exceeds the hero's awakening, this and all later stages are
             // marked as not yet reached. The flag never turns back to true.
             if (awaken.data[index].Level > SelectedHero.awakening)
@@ -983,8 +990,8 @@ public class UIHeroMngState_Growup : MonoBehaviour
         // A tutorial click is handled locally and never reaches the server or the stock checks.
         if (TutorialStatMastery(step, step)) return;
 
-        // DisableAll stays set from the send until the animation coroutine finishes, which blocks
-        // repeated requests.
+        // DisableAll stays set from the send until the animation coroutine finishes or the request
+        // fails, which blocks repeated requests.
         if (UIButton.DisableAll || WaitingIndicator.PlayIndicator) return;
 
         if( Singleton<AccountInfo>.instance.account.ArcanumCount < _statMasteryPriceList[step].ConsumeCount )
@@ -1008,15 +1015,17 @@ public class UIHeroMngState_Growup : MonoBehaviour
         NetWork_HeroMastery netWork = (NetWork_HeroMastery)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_HERO_MASTERY, NetworkCallbackStatUpgrade);
         netWork.Send(SelectedHero.uid, _statMasteryPriceList[step].LotteryType);
 
-        // On an error code the callback returns without clearing DisableAll, so buttons stay
-        // disabled unless something else resets it.
+        // On an error code the callback clears DisableAll before returning.
         UIButton.DisableAll = true;
     }
 
     void NetworkCallbackStatUpgrade(ErrorCode Code)
     {
         if (ErrorCode.None != Code) 
+        {
+            UIButton.DisableAll = false;
             return;
+        }
 
         UpdateStatMasteryWidgets();
         // The static Lucky and point arrays are expected to be filled by the packet handler before
@@ -1212,10 +1221,9 @@ public class UIHeroMngState_Growup : MonoBehaviour
     static public int CompareGradeFunc_Reverse(HeroInfo h1, HeroInfo h2)
     {
         // Held heroes always sort after every other hero, whichever argument they are passed as.
-        // If both are held, the result depends on argument order, so the comparison is not
-        // symmetric for that pair.
-        if (h1.IsHoldHero) return 1;
-        if (h2.IsHoldHero) return -1;
+        // If both are held, the remaining keys decide their order.
+        if (h1.IsHoldHero && !h2.IsHoldHero) return 1;
+        if (h2.IsHoldHero && !h1.IsHoldHero) return -1;
 
 		if (h1.grade > h2.grade) return 1;
 		if (h1.grade < h2.grade) return -1;
@@ -1253,8 +1261,8 @@ public class UIHeroMngState_Growup : MonoBehaviour
     /// </summary>
     static public int CompareRaceFunc_Reverse(HeroInfo h1, HeroInfo h2)
     {
-        if (h1.IsHoldHero) return 1;
-        if (h2.IsHoldHero) return -1;
+        if (h1.IsHoldHero && !h2.IsHoldHero) return 1;
+        if (h2.IsHoldHero && !h1.IsHoldHero) return -1;
 
         ResCreature resCreature1 = Singleton<ResourceManager>.instance.GetResCreature(h1.heroIndex);
         ResCreature resCreature2 = Singleton<ResourceManager>.instance.GetResCreature(h2.heroIndex);
@@ -1301,8 +1309,8 @@ public class UIHeroMngState_Growup : MonoBehaviour
     /// </summary>
     static public int CompareLevelFunc_Reverse(HeroInfo h1, HeroInfo h2)
     {
-        if (h1.IsHoldHero) return 1;
-        if (h2.IsHoldHero) return -1;
+        if (h1.IsHoldHero && !h2.IsHoldHero) return 1;
+        if (h2.IsHoldHero && !h1.IsHoldHero) return -1;
 
         if (h1.level > h2.level) return 1;
         if (h1.level < h2.level) return -1;
