@@ -251,6 +251,7 @@ public class UIHeroStatistics : MonoBehaviour, IManagerUI
 		SetTabLabel();
 		
 		SetDefaultTab();
+		lastTabState = ResContentsNameKey.eContentsState.NONE;
 		
 		contentsTab.SelectedCallback = OnSelectTab;
 		contentsTab.ForceClickTab(GetTabIndex(currentTabState));
