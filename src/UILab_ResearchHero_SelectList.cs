@@ -409,6 +409,7 @@ public class UILab_ResearchHero_SelectList : MonoBehaviour {
 	{
 		if (Singleton<ResourceManager>.instance.isLockContents(GlobalLockInfo.CONTENTS_NAME.HERO_EVOLUTION_RANDOM))
 		{
+			BtFixedEvolution.isEnabled = !isTargetHeroMode && SingletonTemplate<Lab_ResearchHeroCtrl>.Instance.mTargetHeroList.Count > 0;
 			return;
 		}
 
