@@ -59,6 +59,7 @@ public class UILab_ResearchRes : MonoBehaviour
     {
         ResetResourceData(true);
         RefreshRemainKey();
+        Update3DModel();
 
         cachedGameObject.SetActive(true);
         // This resumes the looping sound when a state sound was set before the screen opened,
@@ -72,6 +73,7 @@ public class UILab_ResearchRes : MonoBehaviour
         if (SoundPlayTick != null)
             StopCoroutine(SoundPlayTick);
         SoundPlayTick = null;
+        strSoundKey = string.Empty;
         // Resetting to None makes the next Update3DModel treat the state as changed, so the
         // animation and sound play again.
         eOldState = Lab_ResearchResCtrl.EState.None;
@@ -175,10 +177,13 @@ public class UILab_ResearchRes : MonoBehaviour
     }
     void RefreshData(int InIndex)
     {
-        // The item is found by offset from the first pooled item's iRefIndex; InIndex must fall
-        // within the pooled range or the indexing throws.
-        int iIndex = InIndex - ListResourceItem[0].iRefIndex;
-        ListResourceItem[iIndex].RefreshData();
+        // The item is found by matching iRefIndex among the visible pooled items.
+        for (int i = 0; i < ListResourceItem.Count; ++i) {
+            if (ListResourceItem[i].cachedGameObject.activeSelf && ListResourceItem[i].iRefIndex == InIndex) {
+                ListResourceItem[i].RefreshData();
+                break;
+            }
+        }
 
         RefreshRemainKey();
     }
