@@ -160,7 +160,7 @@ public class UIMailBoxItem : MonoBehaviour
 	{
 		// 만료시간 체크
 		TimeSpan RemainTime = MailData.DTExpireTime.Subtract(AccountInfo.ServerTime);
-		if( RemainTime.TotalSeconds < 1)
+		if( MailData.DTExpireTime != DateTime.MinValue && RemainTime.TotalSeconds < 1)
 		{
 			Singleton_AssetUI<PopupMessagebox>.instance.OpenPopup(MessageBoxType.MBT_Confirm, null, string.Empty, Localization.Get(LocKeys.Msg_MailKeepTimeExpire));
 			Popup_MailBox.instance.RemoveMailItem(MailData.iIndex);
