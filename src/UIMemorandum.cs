@@ -229,9 +229,9 @@ public class UIMemorandum : MonoBehaviour
 		BtPrevPage.SetActive( PageIndex > 0);
 		BtNextPage.SetActive( ListScenario.Count > PageIndex +1);
 		
-		// Rows exist only if there are more messages than the current page index; otherwise the
+		// Rows exist only if the current page has messages; otherwise the
 		// list is hidden.
-		int Count = ListNpcMessage.Count <= PageIndex ? 0: ListNpcMessage.Count;
+		int Count = ListNpcMessage.Count;
 		// The wrap content counts toward negative indices, so the range runs from -(Count-1) to 0.
 		NpcWrapContent.minIndex = -(Count -1);
 
