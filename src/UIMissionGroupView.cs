@@ -57,9 +57,12 @@ public class UIMissionGroupView : MonoBehaviour
 		{
 			this.wrapContent.ResetChildPositions();
 			this.scrollView.ResetPosition();
-			// Clicking the first row reselects a group after a reset, so the mission view never
-			// keeps showing a removed group.
-			this._items[0].OnClick();
+			// Clicking the first row reselects a group after a reset when any group remains, so the
+			// mission view never keeps showing a removed group.
+			if (this._missionGroups.Count > 0)
+			{
+				this._items[0].OnClick();
+			}
 		}
 		else
 		{
