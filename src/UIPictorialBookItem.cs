@@ -257,7 +257,9 @@ public class UIPictorialBookItem : MonoBehaviour
 			var creature = Singleton<ResourceManager>.instance.GetResCreature(list_hero_index[0]);
 			if(Singleton<AccountInfo>.instance.Pictorial.CanTakeReward_Group(creature.GroupID, true))
 			{
-				var packet = (NetWork_PictorialBookReward)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_PICTORIAL_BOOK_REWARD, NetCallbackReward);
+				int rewardGroupID = creature.GroupID;
+				int rewardHeroIndex = list_hero_index[0];
+				var packet = (NetWork_PictorialBookReward)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_PICTORIAL_BOOK_REWARD, (ErrorCode Code) => NetCallbackReward(Code, rewardGroupID, rewardHeroIndex));
 				packet.Send(creature.GroupID, 0, 1);
 			}
 		}
@@ -267,18 +269,16 @@ public class UIPictorialBookItem : MonoBehaviour
 		}
 	}
 
-	private void NetCallbackReward(ErrorCode Code)
+	// Uses the group and hero captured when the request was sent, so a recycled row is not read.
+	private void NetCallbackReward(ErrorCode Code, int groupID, int heroIndex)
 	{
 		if (Code == ErrorCode.Success)
 		{
 			var pictorialBook = (UIPictorialBook)MainLobbyController.mc.GetUI(eUI.UI_PICTORIAL_BOOK);
 			if (pictorialBook != null)
 			{
-				// Re-reads list_hero_index when the reply arrives, so the row must still hold the
-				// same group then.
-				var creature = Singleton<ResourceManager>.instance.GetResCreature(list_hero_index[0]);
-				pictorialBook.Callback_TakeReward(creature.GroupID, 0, true);
-				pictorialBook.UpdateHeroInfo(list_hero_index[0]);
+				pictorialBook.Callback_TakeReward(groupID, 0, true);
+				pictorialBook.UpdateHeroInfo(heroIndex);
 			}
 		}
 	}
