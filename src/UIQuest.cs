@@ -142,6 +142,10 @@ public class UIQuest : MonoBehaviour
             Popup_Quest.instance.OpenPopup(null);
             return;
         }
+        if (Code != ErrorCode.SUCCESS)
+        {
+            return;
+        }
 
         // Local state is updated first, then the stored record is replaced with one whose reward
         // level is one higher, before the popup refreshes.
