@@ -75,8 +75,8 @@ public class UIResultUnits : MonoBehaviour
 
         for (int i = 0; i < heroInfos.Length; ++i)
         {
-            // The count sound plays once if any hero can still level; a null entry here throws.
-            if (!heroInfos[i].IsMaxLevel())
+            // The count sound plays once if any hero can still level; null entries are skipped.
+            if (heroInfos[i] != null && !heroInfos[i].IsMaxLevel())
             {
                 Singleton<SoundManager>.instance.Active(gameObject, SoundKeys.sound_combat_result_count, eSoundType.SoundsUI);
                 break;
