@@ -47,11 +47,14 @@ public class UISkillDisplayItem : MonoBehaviour
 			return;
 		}
 
-		// A null inInfo leaves hInfo from an earlier call in place, so a reused card can still
-		// judge grade by a previous hero.
+		// A null inInfo clears hInfo, so the grade check falls back to the creature's base grade.
 		if (inInfo != null)
 		{
 			hInfo = inInfo;
+		}
+		else
+		{
+			hInfo = null;
 		}
 
 		skillType = InType;
