@@ -441,8 +441,8 @@ public class UISummon : MonoBehaviour, IManagerUI
 			DateTime dtStart = dicSpellsBooks[ i ].GetStartDateTime();
 			DateTime dtEnd = dicSpellsBooks[ i ].GetEndDateTime();
 
-			// resItem is used here even when the lookup above returned null.
-			if( resItem.Type == ResItem.eType.Specialspells )
+			// Books whose item lookup returned null are never treated as special books.
+			if( resItem != null && resItem.Type == ResItem.eType.Specialspells )
 			{
 				if( dtStart > Utility.Game.DBTimeMinValue && dtEnd > Utility.Game.DBTimeMinValue )
 				{
