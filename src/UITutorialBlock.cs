@@ -43,6 +43,7 @@ public class UITutorialBlock : MonoBehaviour
         SourceCamera = is3D ? Utility.Game.FindMainCamera() : TargetCamera;
 
         ArrowTarget = TargetObject.transform;
+        worldPos = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
         HandDefault.SetActive(true);
         HandBattleSkill.SetActive(false);
         PnArrow.gameObject.SetActive(true);
