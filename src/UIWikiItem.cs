@@ -187,7 +187,8 @@ public class UIWikiItem : MonoBehaviour
 		{
 			// Step back a page when this delete empties the last page. With viewCnt 10, totalCnt
 			// 21 and page 3: (21 - 1) % 10 == 0, so page becomes 2. Page 1 is never left.
-			if( ( Singleton<WikiInfo>.instance.totalCnt - 1 ) % WikiInfo.viewCnt == 0 && Singleton<WikiInfo>.instance.currentPage > 1)
+			if( ( Singleton<WikiInfo>.instance.totalCnt - 1 ) % WikiInfo.viewCnt == 0 && Singleton<WikiInfo>.instance.currentPage > 1
+				&& Singleton<WikiInfo>.instance.currentPage > ( Singleton<WikiInfo>.instance.totalCnt - 1 ) / WikiInfo.viewCnt )
 			{
 				Singleton<WikiInfo>.instance.currentPage--;
 			}
