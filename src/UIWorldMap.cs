@@ -245,6 +245,7 @@ public class UIWorldMap : MonoBehaviour, IManagerUI
 			{
 				// 101 maps to list index 0. Values below 101 give a negative index.
 				int continent = iAutoOpen - (int)eAutoOpen.World - 1;
+				iAutoOpen = (int)eAutoOpen.None;
 
 				if(continent < ListWorldMapItem.Count)
 					OnSelectContinent(ListWorldMapItem[continent]);
