@@ -93,8 +93,9 @@ public class UIWorldMapItem : MonoBehaviour
 				
 				if(sub > 0)
 				{
-					// Hell with 9 or more sub-stages and its last map cleared is shown as master.
-					if(i == 3 && sub >= 9)
+					// Hell with 9 or more sub-stages and its last map cleared is shown as master; while
+					// hell is locked, very hard is.
+					if((i == 4 || (i == 3 && Singleton<ResourceManager>.instance.isLockContents(GlobalLockInfo.CONTENTS_NAME.STORYMODE_HELL))) && sub >= 9)
 					{
 						var maps = Singleton<ResourceManager>.instance.GetMapsInContinent(Continent, i);
 						if( Singleton<AccountInfo>.instance.stage.IsClearedMap( maps[maps.Count-1] ) )
