@@ -1692,6 +1692,8 @@ public class Unit : AIPath
 	/// </summary>
 	private void SetAnimationInfo()
 	{
+		AttackAnimationNames.Clear();
+		bHasSprintAnimation = false;
 		UnitAnim = Model.GetComponent<Animation>();
 		if (!(UnitAnim != null))
 		{
