@@ -88,8 +88,8 @@ public class Skill_HPPoison : Skill
 
         fDamageRate = ((float)Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel)) * 0.01f;
         fForSeconds = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel);
-        // The tick interval is cut to whole seconds, so 1.5 becomes 1.
-        fTickSeconds = (int)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel);
+        // The tick interval keeps its fractional part, so 1.5 stays 1.5.
+        fTickSeconds = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel);
         // Param4 is cut to an int before the percent scaling, so 2.9 becomes 0.02.
         fTickDamageRate = ((int)Utility.MathEvaluator.Evaluate(Res_Skill.Param4, fSkillLevel)) * 0.01f;
         fTickDamageMax = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param5, fSkillLevel);
