@@ -47,7 +47,7 @@ public class AIController_Dummy : AIController
             }
         }
 
-        if (NextState != State.CrowdControl)
+        if (NextState != State.CrowdControl && NextState != State.Exit)
         {
             Owner.Died();
         }
