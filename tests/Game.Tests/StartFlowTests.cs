@@ -79,6 +79,19 @@ public class StartFlowTests
 		}
 	}
 
+	/// <summary>One of the account's loads at the world's entry refused: the loading still goes on to the lobby.</summary>
+	[Fact]
+	public void AccountLoadRefused_TheLoadingGoesOnToTheLobby()
+	{
+		using (new Replies("loadrefused"))
+		{
+			MainLobbyController mc = EnterLobby();
+
+			Assert.NotNull(mc);
+			Assert.Equal("MainLobby", SceneManager.GetActiveScene().name);
+		}
+	}
+
 	/// <summary>Issue 32: the first start's language picker, Korean picked: the lobby shows the Korean column (the guild building's
 	/// name); the next start shows no picker and keeps Korean.</summary>
 	[Fact]
