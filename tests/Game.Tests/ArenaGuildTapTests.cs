@@ -72,6 +72,27 @@ public class ArenaGuildTapTests
 	}
 
 	[Fact]
+	public void GuildWar_TheBattlesStartRefusedInTheBattleScene_ReturnsToTheLobbyWithoutAnEndRequest()
+	{
+		using (new Replies("gwrefused"))
+		{
+			MonoBehaviour party = GuildWarParty();
+			party.SendMessage("OnClick_AutoParty");
+			Confirm();
+			string log = Logged(() =>
+			{
+				party.SendMessage("OnClick_BattleStart");
+				Frames(10);
+				Confirm();
+				Frames(30 * 60, () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainLobby" && MainLobbyController.mc != null && MainLobbyController.mc.bCompleteRefresh);
+			});
+			Assert.Contains("http " + PacketCode.COMM_PROTOCOL_GUILDWAR_BATTLE_START + " ", log);
+			Assert.Equal("MainLobby", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.DoesNotContain("http " + PacketCode.COMM_PROTOCOL_GUILDWAR_END + " ", log);
+		}
+	}
+
+	[Fact]
 	public void GuildWar_TheRewardButtonThenTheLastWeekTab_ShowBothRankings()
 	{
 		MainLobbyController mc = GuildLobby();
