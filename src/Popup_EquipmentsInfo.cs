@@ -282,6 +282,7 @@ public class Popup_EquipmentsInfo : Singleton_AssetUI<Popup_EquipmentsInfo>
     {
         if ( bResult )
         {
+            ItemSellList.Clear();
             if( isCheck )
                 ItemSellList.AddRange(items);
             else
@@ -335,7 +336,7 @@ public class Popup_EquipmentsInfo : Singleton_AssetUI<Popup_EquipmentsInfo>
     {
         if (Code == ErrorCode.Success)
         {
-            // Cleared only on success; on failure the queued items stay in the list.
+            // Cleared on success; after a failure the next sale starts the list afresh.
             ItemSellList.Clear();
 
             Singleton<SoundManager>.instance.Active(null, SoundKeys.sound_lobby_item_sell, eSoundType.SoundsUI);
