@@ -46,6 +46,29 @@ public class DragJobsTests
 		Assert.Equal("00:00:01", game.transform.Find("LbTimer").GetComponent<UILabel>().text);
 	}
 
+	// A round lost (a name lands on the pig) and the start button tapped again, the game not closed between: the new round counts from zero.
+	[Fact]
+	public void MiniGame_ALostRoundStartedAgain_CountsFromZero()
+	{
+		MainLobbyController mc = Lobby();
+		mc.OpenMenu(eUI.UI_CREATOR, null, true);
+		Frames(10);
+		var creator = (UICreator)mc.GetUI(eUI.UI_CREATOR);
+		creator.OnClickMiniGame();
+		Frames(2);
+		KvGameMain game = creator.GetComponentInChildren<KvGameMain>();
+		Transform start = game.transform.Find("BtStart"), pig = game.transform.Find("Pig");
+		Tap(game, "BtStart", 1);
+		KvBlock falling = null;
+		Frames(30 * 5, () => (falling = game.GetComponentsInChildren<KvBlock>().FirstOrDefault(b => b.LbName.gameObject.activeSelf)) != null);
+		pig.gameObject.SendMessage("OnDrag", new Vector2(falling.LbName.transform.localPosition.x - pig.localPosition.x, 0f), SendMessageOptions.RequireReceiver);
+		Frames(30 * 30, () => start.gameObject.activeSelf);
+		Assert.NotEqual("00:00:00", game.transform.Find("LbTimer").GetComponent<UILabel>().text);
+
+		Tap(game, "BtStart", 45);
+		Assert.Equal("00:00:01", game.transform.Find("LbTimer").GetComponent<UILabel>().text);
+	}
+
 	// A finger on the slot dragged off it onto the field at the screen point, held there a few frames, lifted: NGUI's messages.
 	static void DragOut(GameObject slot, Vector2 to)
 	{
