@@ -65,6 +65,25 @@ public class StartFlowTests
 		Assert.Contains("10", goods);		// battle stones
 	}
 
+	/// <summary>An account whose treasure shop was never refreshed: the log-in reply's and the shop's refresh time come empty (as the
+	/// daily heart's does); the account loads and the shop's list loads.</summary>
+	[Fact]
+	public void AnEmptyTreasureShopRefreshTime_TheLogInReplyAndTheShopsListStillLoad()
+	{
+		ErrorCode Read(PacketCode code, string from)
+		{
+			ErrorCode got = ErrorCode.Network_Fail;
+			string reply = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "replies", code + ".json")).Trim().Replace(from, "\"init_time\": \"\"");
+			Singleton<NetWorkObject>.instance.GetPacket(code, c => got = c);
+			Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)code + "," + reply.Substring(1)), false);
+			return got;
+		}
+
+		Assert.Equal(ErrorCode.SUCCESS, Read(PacketCode.COMM_PROTOCOL_SELECT_WORLD, "\"init_time\": \"2000-01-01 00:00:00\""));
+		Assert.Equal(ErrorCode.SUCCESS, Read(PacketCode.COMM_PROTOCOL_TREASURE_SHOP_LOAD, "\"init_time\": \"2030-01-01 00:00:00\""));
+		Assert.Equal(2, Singleton<AccountInfo>.instance.TreasureShop.ProductList.Count(p => p.iSlotNum > 0));
+	}
+
 	/// <summary>Issue 26: with two physical servers in the version reply, the second is picked by its row and confirmed; the start goes on to the lobby.</summary>
 	[Fact]
 	public void TwoPhysicalServers_TheSecondPicked_TheStartGoesOnToTheLobby()
