@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Utility;
+using System.Globalization;
 
 [Serializable]
 public class ResBalanceData
@@ -53,9 +54,8 @@ public class ResBalanceData
             if (CryptoDamageCtrlVal == null)
             {
                 CryptoDamageCtrlVal = new CryptoFloat(DamageCtrlValKey, 0.0f);
-                // float.Parse uses the current culture and throws if the decrypted text is not a
-                // number.
-                CryptoDamageCtrlVal.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedDamageCtrlVal, key));
+                // float.Parse throws if the decrypted text is not a number.
+                CryptoDamageCtrlVal.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedDamageCtrlVal, key), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -82,7 +82,7 @@ public class ResBalanceData
             if (CryptoMinAttackLevel == null)
             {
                 CryptoMinAttackLevel = new CryptoFloat(MinAttackLevelKey, 0.0f);
-                CryptoMinAttackLevel.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMinAttackLevel, key));
+                CryptoMinAttackLevel.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMinAttackLevel, key), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -110,7 +110,7 @@ public class ResBalanceData
             if (CryptoMinDefenseLevel == null)
             {
                 CryptoMinDefenseLevel = new CryptoFloat(MinDefenceLevelKey, 0.0f);
-                CryptoMinDefenseLevel.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMinDefenseLevel, key));
+                CryptoMinDefenseLevel.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMinDefenseLevel, key), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -137,7 +137,7 @@ public class ResBalanceData
             if (CryptoMinHP == null)
             {
                 CryptoMinHP = new CryptoFloat(MinHPKey, 0.0f);
-                CryptoMinHP.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMinHP, key));
+                CryptoMinHP.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMinHP, key), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -165,7 +165,7 @@ public class ResBalanceData
             if (CryptoMinAttackSpeed == null)
             {
                 CryptoMinAttackSpeed = new CryptoFloat(MinAttackSpeedKey, 0.0f);
-                CryptoMinAttackSpeed.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMinAttackSpeed, key));
+                CryptoMinAttackSpeed.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMinAttackSpeed, key), CultureInfo.InvariantCulture);
             }
             else
             {
