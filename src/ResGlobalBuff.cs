@@ -3,6 +3,7 @@ using UnityEngine;
 using System;
 using System.Text;
 using Utility;
+using System.Globalization;
 
 
 [System.Serializable]
@@ -227,7 +228,7 @@ public class ResGlobalBuff
                 CryptoType = new CryptoFloat(TypeKey, 0.0f);
                 // The type is stored as float text; the cast to eType truncates, so 1.0 gives
                 // shop.
-                CryptoType.value = float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedType, currentKeyBytes));
+                CryptoType.value = float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedType, currentKeyBytes), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -256,7 +257,7 @@ public class ResGlobalBuff
             if (CryptoClass == null)
             {
                 CryptoClass = new CryptoFloat(ClassKey, 0.0f);
-                CryptoClass.value = float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedClass, currentKeyBytes));
+                CryptoClass.value = float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedClass, currentKeyBytes), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -280,21 +281,21 @@ public class ResGlobalBuff
     {
         get
         {
-            return float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedValue1, currentKeyBytes));
+            return float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedValue1, currentKeyBytes), CultureInfo.InvariantCulture);
         }
     }
     public float fValue2
     {
         get
         {
-            return float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedValue2, currentKeyBytes));
+            return float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedValue2, currentKeyBytes), CultureInfo.InvariantCulture);
         }
     }
     public float fValue3
     {
         get
         {
-            return float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedValue3, currentKeyBytes));
+            return float.Parse(Utility.PacketCryptoServiceProvider.Decrypt(encryptedValue3, currentKeyBytes), CultureInfo.InvariantCulture);
         }
     }
 
