@@ -3,6 +3,7 @@ using UnityEngine;
 using System;
 using Utility;
 using System.Text;
+using System.Globalization;
 #endregion // USING
 
 /// <summary>
@@ -60,7 +61,7 @@ public class ResItemOptionInfo
 			if (CryptoOption == null)
 			{
 				CryptoOption = new CryptoFloat (OptionKey, 0f);
-				CryptoOption.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedOption, currentKeyBytes));		
+				CryptoOption.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedOption, currentKeyBytes), CultureInfo.InvariantCulture);		
 			}
 			else
 			{
@@ -75,11 +76,11 @@ public class ResItemOptionInfo
 	/// </summary>
 	public float Value
 	{
-		get { return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedValue, currentKeyBytes)); }
+		get { return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedValue, currentKeyBytes), CultureInfo.InvariantCulture); }
 	}
 	
 	public float Value_Seal {
-		get { return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedValue_Seal, currentKeyBytes)); }
+		get { return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedValue_Seal, currentKeyBytes), CultureInfo.InvariantCulture); }
 	}
 	#endregion // ENCRYPTION KEY AND FUNCTIONS
 }
