@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using Utility;
 using System.Security.Cryptography;
+using System.Globalization;
 
 [Serializable]
 public class ResKabbalah
@@ -79,7 +80,7 @@ public class ResKabbalah
             if (CryptoClass == null)
             {
                 CryptoClass = new CryptoFloat(ClassKey, 0f);
-                CryptoClass.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedClass, currentKeyBytes));
+                CryptoClass.value = float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedClass, currentKeyBytes), CultureInfo.InvariantCulture);
             }
             else
             {
@@ -121,7 +122,7 @@ public class ResKabbalah
         --iLevel;
         if (iLevel < 0 || iLevel >= LevelData.Length)
             return 0f;
-        return float.Parse(PacketCryptoServiceProvider.Decrypt(LevelData[iLevel].encryptedValue, currentKeyBytes));
+        return float.Parse(PacketCryptoServiceProvider.Decrypt(LevelData[iLevel].encryptedValue, currentKeyBytes), CultureInfo.InvariantCulture);
     }
 
     public int GetLevelUpCost(int iLevel)
