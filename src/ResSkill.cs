@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Skill table row. Index, CoolTime and Mana are encrypted strings, decrypted on every get; the
@@ -30,8 +31,8 @@ public class ResSkill
 	public string encryptedCoolTime;
 	public string encryptedMana;
 	public int Index { get { return int.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedIndex, key)); } }
-	public float CoolTime { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedCoolTime, currentKeyBytes)); } }
-	public float Mana { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedMana, currentKeyBytes)); } }
+	public float CoolTime { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedCoolTime, currentKeyBytes), CultureInfo.InvariantCulture); } }
+	public float Mana { get { return float.Parse (Utility.PacketCryptoServiceProvider.Decrypt (encryptedMana, currentKeyBytes), CultureInfo.InvariantCulture); } }
 
 	public string NameKey;
 	public string Name { get { return Localization.Get (NameKey); } }
