@@ -3,6 +3,7 @@ using UnityEngine;
 using System;
 using System.Text;
 using Utility;
+using System.Globalization;
 #endregion // USING
 
 /// <summary>
@@ -88,13 +89,13 @@ public class ResStatMastery
 
 	public float maxPoint { 
 		get { 
-			return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMaxPoint, currentKeyBytes));
+			return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedMaxPoint, currentKeyBytes), CultureInfo.InvariantCulture);
 		} 
 	}
 
 	public float valuePerPoint { 
 		get { 
-			return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedValuePerPoint, currentKeyBytes));
+			return float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedValuePerPoint, currentKeyBytes), CultureInfo.InvariantCulture);
 		} 
 	}
 
