@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Area skill that damages every targetable enemy after a delay and lowers each hit unit's defence
@@ -46,7 +47,7 @@ public class Skill_AllDefDebuff : Skill
 
 		float iTemp2 = 0;
 		// A Param7 that fails to parse keeps the delay at zero, leaving only the one-frame wait.
-		if (float.TryParse(Res_Skill.Param7, out iTemp2)) fDelayAttackTime = iTemp2;
+		if (float.TryParse(Res_Skill.Param7, NumberStyles.Float, CultureInfo.InvariantCulture, out iTemp2)) fDelayAttackTime = iTemp2;
 	}
 
 	public override bool Active()
