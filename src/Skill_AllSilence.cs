@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 //침묵 - 스킬 사용 못함
 public class Skill_AllSilence : Skill
@@ -43,7 +44,7 @@ public class Skill_AllSilence : Skill
 
         {
             float fDE = 0.0f;
-            if (float.TryParse(Res_Skill.Param3, out fDE))
+            if (float.TryParse(Res_Skill.Param3, NumberStyles.Float, CultureInfo.InvariantCulture, out fDE))
             {
                 fDelayEffectTime = fDE;
             }
