@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Utility;
+using System.Globalization;
 
 public class Skill_Assassination : Skill
 {
@@ -70,7 +71,7 @@ public class Skill_Assassination : Skill
             PrecacheEffect(iEffIndex_Dmg, 5);
 
         float fResult = 0f;
-        if (float.TryParse(Res_Skill.Param7, out fResult))
+        if (float.TryParse(Res_Skill.Param7, NumberStyles.Float, CultureInfo.InvariantCulture, out fResult))
             fDashTime = fResult;
 
         // This runs every time the parameters are set, so the bone lookup follows the owner's
