@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Utility;
+using System.Globalization;
 
 /// <summary>
 /// Swarm skill: marks enemies, damages them every fTickSeconds for iMaxCount ticks, and heals every
@@ -138,7 +139,7 @@ public class Skill_BloodsuckBat : Skill
 		{
 			this.iHealEffect = 1004;
 		}
-		if (!float.TryParse(this.Res_Skill.Param7, out this.fActiveHPPercent))
+		if (!float.TryParse(this.Res_Skill.Param7, NumberStyles.Float, CultureInfo.InvariantCulture, out this.fActiveHPPercent))
 		{
 			this.fActiveHPPercent = 50f;
 		}
