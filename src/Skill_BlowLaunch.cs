@@ -3,6 +3,7 @@ using System.Collections;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Utility;
+using System.Globalization;
 
 /// <summary>
 /// Chained dash skill: hooks the enemy with the highest attack power, hits it after 0.5 seconds,
@@ -49,7 +50,7 @@ public class Skill_BlowLaunch : Skill
 		base.SetParameters(fSkillLevel);
 		this.fArrowDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel) * 0.01f;
 		float num;
-		if (float.TryParse(this.Res_Skill.Param2, out num))
+		if (float.TryParse(this.Res_Skill.Param2, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
 		{
 			this.fDashSpeed = num;
 		}
