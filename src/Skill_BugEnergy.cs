@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Attack aimed at the enemy with the highest attack power that does area damage around it, either
@@ -27,7 +28,7 @@ public class Skill_BugEnergy : Skill
         fDamageRate = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel) * 0.01f;
         float fParamVal = 0.0f;
         // Params 3 to 5 are optional; when they do not parse, the field keeps its earlier value.
-        if (float.TryParse(Res_Skill.Param3, out fParamVal))
+        if (float.TryParse(Res_Skill.Param3, NumberStyles.Float, CultureInfo.InvariantCulture, out fParamVal))
         {
             fDelayAttackTime = fParamVal;
         }
