@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Marks an area under the target and deals damage over time to every enemy inside it, once per
@@ -62,7 +63,7 @@ public class Skill_FireAimedShot : Skill
 		fTickSeconds = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param4, fSkillLevel);
 
 		float value ;
-		if(float.TryParse(Res_Skill.Param5, out value))
+		if(float.TryParse(Res_Skill.Param5, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 		{
 			fDelayAttackTime = value;
 		}
