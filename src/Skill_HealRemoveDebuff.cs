@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Removes random debuffs from each targetable ally, then heals all of them after a delay, scaled
@@ -37,7 +38,7 @@ public class Skill_HealRemoveDebuff : Skill
 		PrecacheEffect( iEffectSkill , 3 );
 		
 		float fVal=0.0f;
-		if( float.TryParse( Res_Skill.Param5 , out fVal ) )
+		if( float.TryParse( Res_Skill.Param5 , NumberStyles.Float, CultureInfo.InvariantCulture, out fVal ) )
 		{
 			this.fDelayHealTime = fVal;
 		}
