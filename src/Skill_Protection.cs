@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class Skill_Protection : Skill
 {
@@ -33,10 +34,10 @@ public class Skill_Protection : Skill
 		
 				float fTemp;
         // Param3 and Param4 are percentages; when parsing fails the defaults of 0.5 and 1.0 stay.
-        if (float.TryParse(Res_Skill.Param3, out fTemp))
+        if (float.TryParse(Res_Skill.Param3, NumberStyles.Float, CultureInfo.InvariantCulture, out fTemp))
             fHPRate_AI = fTemp * 0.01f;
 			
-        if (float.TryParse(Res_Skill.Param4, out fTemp))
+        if (float.TryParse(Res_Skill.Param4, NumberStyles.Float, CultureInfo.InvariantCulture, out fTemp))
             fRand = fTemp * 0.01f;
 
         Singleton<EffectPool>.instance.ForcePrecache(1005, 1);
