@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Skill that, once active, repeatedly damages every valid target within a radius of the caster's
@@ -617,7 +618,7 @@ public class Skill_RangeSummon : Skill
         iAIType = int.Parse(Res_Skill.Param5);
 
         float fv;
-        if (float.TryParse(Res_Skill.Param6, out fv))
+        if (float.TryParse(Res_Skill.Param6, NumberStyles.Float, CultureInfo.InvariantCulture, out fv))
         {
             fDelaySpawnTime = fv;
         }
