@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 //Ally이 죽은 좌표에서 MP가 회복되는 기술을 사용
 
@@ -39,7 +40,7 @@ public class Skill_ReviveandMPUp : Skill
 		fRecoveryMPRate = ((float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel)) * 0.01f;
 
         float fTmp;
-        if (float.TryParse(Res_Skill.Param3, out fTmp))
+        if (float.TryParse(Res_Skill.Param3, NumberStyles.Float, CultureInfo.InvariantCulture, out fTmp))
             fDelayTime = fTmp;
 		
 		int iEffIndex;
