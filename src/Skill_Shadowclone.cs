@@ -1,5 +1,6 @@
 using UnityEngine;
 using Utility;
+using System.Globalization;
 
 /// <summary>
 /// One hidden clone is spawned per skill; each cast shows it beside the owner and may swap the two
@@ -61,7 +62,7 @@ public class Skill_Shadowclone : Skill
         }
 
         float temp2 = 0;
-        bool check2 = float.TryParse(Res_Skill.Param6, out temp2);
+        bool check2 = float.TryParse(Res_Skill.Param6, NumberStyles.Float, CultureInfo.InvariantCulture, out temp2);
         if (check2 == true)
         {
             // Param6 is a percentage swap chance; when it does not parse the swap always happens.
