@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Summons one pooled minion near a chosen enemy; the minion is created once in SetParameters and
@@ -42,7 +43,7 @@ public class Skill_SummonAttack : Skill
 		if(int.TryParse(Res_Skill.Param7, out tempInt))
 			iEffIndex_Damage = tempInt;
 		float tempFloat;
-		if(float.TryParse(Res_Skill.Param8, out tempFloat))
+		if(float.TryParse(Res_Skill.Param8, NumberStyles.Float, CultureInfo.InvariantCulture, out tempFloat))
 			fDelayAttackRadiusTime = tempFloat;
 		if(!string.IsNullOrEmpty(Res_Skill.Param9))
 			fMeleeWeight = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param9, fSkillLevel);
