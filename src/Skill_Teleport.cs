@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Teleports behind the enemy with the lowest defense, strikes it, and returns to the starting spot
@@ -28,7 +29,7 @@ public class Skill_Teleport : Skill
 		float fTemp = 0f;
 		// Read as a plain number, not a level formula; an unparsable value leaves the previous
 		// delay.
-		if( float.TryParse( Res_Skill.Param2, out fTemp ) )
+		if( float.TryParse( Res_Skill.Param2, NumberStyles.Float, CultureInfo.InvariantCulture, out fTemp ) )
 			fDelayMoveOriTime = fTemp;
 		
 		int iTemp = 0;
