@@ -1,5 +1,6 @@
 using UnityEngine;
 using Utility;
+using System.Globalization;
 
 /// <summary>
 /// The owner roams between enemies while dealing radius damage each second until fForSeconds have
@@ -76,7 +77,7 @@ public class Skill_Whirlwind : Skill
 		
 		
 		float fVal;
-		if (float.TryParse(Res_Skill.Param6, out fVal))
+		if (float.TryParse(Res_Skill.Param6, NumberStyles.Float, CultureInfo.InvariantCulture, out fVal))
 		{
 			fDelayDisableTime = fVal;
 		}
