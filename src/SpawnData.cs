@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Utility;
+using System.Globalization;
 
 /// <summary>
 /// Spawn table row: one enemy of a map's spawn set (Index = ResMap.SpawnIndex). The values are
@@ -33,7 +34,7 @@ public class SpawnData
 	public int Index { get { return int.Parse(PacketCryptoServiceProvider.Decrypt(encryptedIndex, key)); } }
 	public virtual int AreaIndex { get { return Int(encryptedAreaIndex); } set { } }
 	public virtual int SpawnPointIndex { get { return Int(encryptedSpawnPointIndex); } set { } }
-	public virtual float SpawnTime { get { return string.IsNullOrEmpty(encryptedSpawnTime) ? 0f : float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedSpawnTime, currentKeyBytes)); } set { } }
+	public virtual float SpawnTime { get { return string.IsNullOrEmpty(encryptedSpawnTime) ? 0f : float.Parse(PacketCryptoServiceProvider.Decrypt(encryptedSpawnTime, currentKeyBytes), CultureInfo.InvariantCulture); } set { } }
 	public virtual int Wave { get { return Int(encryptedWave); } set { } }
 	public int UnitIndex { get { return Int(encryptedUnitIndex); } }
 	public int UnitLevel { get { return Int(encryptedUnitLevel); } }
