@@ -136,6 +136,19 @@ public class HeroPopupTests
 	}
 
 	[Fact]
+	public void SealedHeroes_DeathKnightsAmongThemselvesShowTheHigherGradeFirst()
+	{
+		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
+		new NetWork_WareHouseLoad().Recv("{\"result\":0,\"hero_list\":[{\"hero_seq\":6,\"hero_index\":130001004,\"grade\":3,\"level\":1,\"deathknight_floor\":1},{\"hero_seq\":7,\"hero_index\":140001003,\"grade\":4,\"level\":1,\"deathknight_floor\":1}]}");
+		UIKabbalahTemple.heroSealedNeedRefresh = false;
+		LobbyScene();
+		MainLobbyController.mc.OpenMenu(eUI.UI_ACCOUNT_SKILL);
+		((UIKabbalahTemple)MainLobbyController.mc.GetUI(eUI.UI_ACCOUNT_SKILL)).OnClick_SealedHero();
+
+		Assert.Equal(new long[] { 7, 6 }, Popup_SealedHeroInventory.instance.GetComponentsInChildren<UIHeroInfo>().Where(h => h.hInfo != null).Select(h => h.hInfo.uid));
+	}
+
+	[Fact]
 	public void CombineEQ_PicksUnequippedPiecesIntoTheSlotsUnlessVetoed_TwoPiecesCombineIntoTheRepliedPiece()
 	{
 		Request(PacketCode.COMM_PROTOCOL_LOAD_HERO_INFO);
