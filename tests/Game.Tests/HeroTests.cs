@@ -261,6 +261,27 @@ public class HeroTests
 		Assert.Equal(Localization.Get("ATK") + " +5", options.Find("LbBonusOption1").GetComponent<UILabel>().text);
 	}
 
+	// The server refuses the enchant: the screen takes taps again, its confirm back.
+	[Fact]
+	public void Enchant_RefusedByTheServer_TheConfirmComesBackAndTheBlockerCloses()
+	{
+		UIHeroMngMain main = HeroTab(2);
+		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];
+		Singleton<AccountInfo>.instance.account.Gold = 100000;
+		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
+		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
+		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickEnchant();
+		Popup_EquipmentsEnchant popup = Popup_EquipmentsEnchant.instance;
+
+		popup.OnClickCofirm();
+		Assert.False(popup.BtConfirm.activeSelf);
+		Reply(PacketCode.COMM_PROTOCOL_HERO_ITEM_ENCHANT, (int)ErrorCode.ERROR_ALREADY_MAX_COUNT);
+		Frames(30);
+
+		Assert.True(popup.BtConfirm.activeSelf);
+		Assert.False(popup.transform.Find("Blocker").gameObject.activeSelf);
+	}
+
 	[Fact]
 	public void SpellGrant_RefusedWithoutTheSpellStone_TheSpellBoxListsTheOwnedDEFStonesUntilTheFilterTurnsDEFOff()
 	{
