@@ -64,6 +64,25 @@ public class DungeonTests
 		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
+	// A dungeon row opened, another day picked and the first day again: the row is shown opened as it was left.
+	[Fact]
+	public void StarDungeon_AnOpenedAwakenRowStaysOpenWhenItsDayIsShownAgain()
+	{
+		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
+		Frames(200, () => ui.IsEnableStarDungeon(0) && ui.Tabs.CurrentTab == 0);
+		ClickWith(ui.BtConstellation[2], ui.OnClick_Constellation);
+		Frames(5);
+		UIAwakeDGItem row = ui.Table.GetComponentInChildren<UIAwakeDGItem>();
+		row.OnClick();
+		Assert.True(row.Expand.activeSelf);
+
+		ClickWith(ui.BtConstellation[3], ui.OnClick_Constellation);
+		ClickWith(ui.BtConstellation[2], ui.OnClick_Constellation);
+		Frames(5);
+
+		Assert.True(row.Expand.activeSelf);
+	}
+
 	[Fact]
 	public void StarDungeon_FailedAwakenLoadAsksNoHeroList()
 	{
