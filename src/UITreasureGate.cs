@@ -52,16 +52,15 @@ public class UITreasureGate : MonoBehaviour
 		DateTime releaseDate;
 		// The reset falls on day ReleaseDays of each month at 00:00:01. On or after that day it
 		// counts to next month's date. For example, with reset day 5: on the 5th it counts to the
-		// 5th of next month, and on the 3rd to the 5th of this month.
-		if( AccountInfo.ServerTime.Day >= ReleaseDays )
+		// 5th of next month, and on the 3rd to the 5th of this month. A day past the target
+		// month's length is clamped to that month's last day.
+		if( AccountInfo.ServerTime.Day >= Mathf.Min(ReleaseDays, DateTime.DaysInMonth(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month)) )
 		{
 			DateTime NextMonth = AccountInfo.ServerTime.AddMonths(1);
-			// DateTime throws if ReleaseDays is outside 1 to the number of days in the target
-			// month.
-			releaseDate = new DateTime(NextMonth.Year, NextMonth.Month, ReleaseDays, 0, 0, 1);
+			releaseDate = new DateTime(NextMonth.Year, NextMonth.Month, Mathf.Min(ReleaseDays, DateTime.DaysInMonth(NextMonth.Year, NextMonth.Month)), 0, 0, 1);
 		}
 		else
-			releaseDate = new DateTime(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month, ReleaseDays, 0, 0, 1);
+			releaseDate = new DateTime(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month, Mathf.Min(ReleaseDays, DateTime.DaysInMonth(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month)), 0, 0, 1);
 		
 		TimeSpan ts = releaseDate.Subtract( AccountInfo.ServerTime );
 		Utility.Game.sharedSB.Length = 0;
