@@ -184,6 +184,26 @@ public class DungeonTests
 		Assert.Equal(7012, SceneController.MapInfo.Index);
 	}
 
+	// A track whose reset day (30) is past the end of the month counted to (February): the gate and the track's map
+	// count to that month's last day.
+	[Fact]
+	public void Treasure_AResetDayPastTheMonthsEnd_CountsToThatMonthsLastDay()
+	{
+		AccountInfo.ServerTime = new DateTime(2027, 1, 31, 11, 30, 0);
+		MainLobbyController mc = LobbyScene();
+		AccountInfo.instance.stage.treasureInitTimer[1] = 30;
+		mc.OpenMenu(eUI.UI_TREASURE_HOUSE);
+		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
+		Frames(3);
+		UITreasureHouse house = (UITreasureHouse)mc.GetUI(eUI.UI_TREASURE_HOUSE);
+		UITreasureGate gate = house.GateGrid.GetComponentsInChildren<UITreasureGate>()[1];
+		Assert.StartsWith("Day 27 12h", gate.LbTimer.text);   // to February 28th
+
+		gate.OnClick_Enter();
+		Frames(30);
+		Assert.StartsWith("Day 27 12h", house.WorldMap.LbInitTimer.text);
+	}
+
 	[Fact]
 	public void Treasure_HellModeOpensOnlyAfterEveryNormalMapIsCleared()
 	{
