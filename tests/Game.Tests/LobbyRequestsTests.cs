@@ -85,6 +85,24 @@ public class LobbyRequestsTests
 		Assert.Equal(1, Popup_Quest.instance.DicNetQuestInfos[1].quest_reward);
 	}
 
+	// A reward the server refuses (an error other than the two that reload the quests) is not taken.
+	[Fact]
+	public void QuestReward_RefusedLeavesTheQuestUntaken()
+	{
+		using var server = new Replies("lobbyrequests");
+		EnterLobby().lobby.OnClickQuest();
+		const string row = "Popup_Quest(Clone)/WrapContent/quest_000";
+		Frames(200, () => Label(row + "/LbQulify") == "(1/1)");
+		UIQuest quest = GameObject.Find(row).GetComponent<UIQuest>();
+		GameObject complete = (GameObject)typeof(UIQuest).GetField("Complete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(quest);
+
+		quest.OnClickTake();
+		Reply(PacketCode.COMM_PROTOCOL_QUEST_REWARD, (int)ErrorCode.ERROR_ALREADY_MAX_COUNT);
+		Frames(30);
+		Assert.False(complete.activeSelf);
+		Assert.Equal(0, Popup_Quest.instance.DicNetQuestInfos[1].quest_reward);
+	}
+
 	[Fact]
 	public void Coupon_RefusedShowsTheServersError_TakenShowsTheCouponMessage()
 	{
