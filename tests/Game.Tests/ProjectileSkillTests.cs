@@ -9,8 +9,8 @@ using static GameHost;
 
 /// <summary>
 /// The rules of the battle's projectiles and of the skills the story stage's goblins carry (Monster_5002/5003 of
-/// CharacterDataStorage): story stage 1001 is started as the party screen starts it, and each rule is played on the
-/// spawned units before the fight begins.
+/// CharacterDataStorage) or its units are given: story stage 1001 is started as the party screen starts it, and each rule
+/// is played on the spawned units.
 /// </summary>
 public class ProjectileSkillTests
 {
@@ -35,6 +35,19 @@ public class ProjectileSkillTests
 		Frames(30 * 60, () => GameController.gc != null && GameController.gc.GetCurrentAreaUnitNum() >= 5);
 		Assert.Equal(GameController.BattleState.BattleWaiting, GameController.gc.battleState);
 		return GameController.gc;
+	}
+
+	// The unit given a skill as Unit.InitSkills gives one: its first table row with that class and those parameters (the rest "0"),
+	// on an object of its own, cast without an animation.
+	static T Carry<T>(Unit u, params string[] param) where T : Skill
+	{
+		ResSkill rs = (ResSkill)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(u.Skills[0].Res_Skill, null);
+		rs.ClassName = typeof(T).Name;
+		for (int i = 0; i < 9; i++) typeof(ResSkill).GetField("Param" + (i + 1)).SetValue(rs, i < param.Length ? param[i] : "0");
+		T sk = new GameObject(Skill.name + typeof(T).Name).AddComponent<T>();
+		sk.Init(rs, Skill.ESkillType.Normal, "", u, u.GC, 1f);
+		u.Skills.Add(sk);
+		return sk;
 	}
 
 	static List<Unit> Team(GameController gc, int team) => Enumerable.Range(0, gc.GetUnitNum()).Select(gc.GetUnit).Where(u => u.GetTeamIndex() == team).ToList();
@@ -133,5 +146,15 @@ public class ProjectileSkillTests
 		hero.stat.CriticalStrikeRating = 100f;   // a sure critical hit (the rating is in percent): Param1 20% of it returns
 		gc.Attack(hero, goblin, null);
 		Assert.Equal(taken[goblin] * 0.2f, back[hero], 1);
+	}
+
+	[Fact]
+	public void BloodPact_OnAMeleeOwner_CastsWithoutItsBullet()
+	{
+		GameController gc = StartStory();
+		Unit hero = Team(gc, 0).First(u => u.acController.RangeAttackData.Length == 0);   // melee: no ranged shot to swap
+		Skill_Bloodcontract pact = Carry<Skill_Bloodcontract>(hero, "2", "20", "10", "50", "0", "0", "1");   // Param7: bullet 1
+
+		Assert.Null(Xunit.Record.Exception(pact.Action));
 	}
 }
