@@ -157,4 +157,26 @@ public class ProjectileSkillTests
 
 		Assert.Null(Xunit.Record.Exception(pact.Action));
 	}
+
+	[Fact]
+	public void FireRoad_TickDamage_StopsAtItsMaximum()
+	{
+		GameController gc = StartStory();
+		Unit goblin = Team(gc, 1)[0];
+		// Radius 3 for 3 s, a tick each 0.5 s of 10% of the victim's max HP (about 375 on a hero), at most 50.
+		Skill_DeathFireroad road = Carry<Skill_DeathFireroad>(goblin, "3", "3", "100", "10", "0.5", "50");
+		Frames(30 * 60, () => gc.battleState == GameController.BattleState.BattleBegin);   // the heroes in the goblins' area
+		var got = new List<float>();
+		foreach (Unit hero in Team(gc, 0))
+		{
+			hero.SetPosition(goblin.GetFeetPosition() + Vector3.right * 2f);   // all on the road, whichever the goblin aims at
+			hero.delegate_TakeDamage += (a, v, d, c, e, p, sk, o) => { if (sk == road) got.Add(d); };
+		}
+		road.Action();
+		got.Clear();   // the first strike, a skill attack
+		Frames(60);
+
+		Assert.NotEmpty(got);
+		Assert.All(got, d => Assert.True(d <= 50f, d.ToString()));
+	}
 }
