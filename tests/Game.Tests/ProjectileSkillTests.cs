@@ -179,4 +179,16 @@ public class ProjectileSkillTests
 		Assert.NotEmpty(got);
 		Assert.All(got, d => Assert.True(d <= 50f, d.ToString()));
 	}
+
+	[Fact]
+	public void TeamGrowth_WithAnIntervalUnderASecond_LeavesTheBattleStatsWhole()
+	{
+		GameController gc = StartStory();
+		Carry<Skill_IncAtDfTimeSlowlyAll>(Team(gc, 0)[0], "0.5", "3", "3");   // a step of 3% attack and defence each 0.5 s
+		Frames(30 * 60, () => gc.battleState == GameController.BattleState.BattleBegin);
+		Frames(30);
+
+		Assert.Equal(GameController.BattleState.BattleBegin, gc.battleState);
+		foreach (Unit u in Team(gc, 0)) Assert.Null(Xunit.Record.Exception(u.UpdateBuffer));
+	}
 }
