@@ -3,6 +3,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 public class TutorialManager : Singleton<TutorialManager>
@@ -503,7 +504,7 @@ public class TutorialManager : Singleton<TutorialManager>
             case TutorialData.eBehaviour.Light:
                 IsWaitNext = true;
                 float lightTime = 0;
-                if (!float.TryParse(CurrentTutorial[SubIndex].sub_info, out lightTime))
+                if (!float.TryParse(CurrentTutorial[SubIndex].sub_info, NumberStyles.Float, CultureInfo.InvariantCulture, out lightTime))
                     lightTime = 0.25f;
                 Singleton_AssetUI<Popup_Light>.instance.OpenLight(lightTime, Callback_NpcMessage);
                 break;
@@ -924,7 +925,7 @@ public class TutorialManager : Singleton<TutorialManager>
         }
 
         float waitTime = 0;
-        if (!float.TryParse(mustBeTime, out waitTime))
+        if (!float.TryParse(mustBeTime, NumberStyles.Float, CultureInfo.InvariantCulture, out waitTime))
             waitTime = 0;
 
         if (hasEffect)
