@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 [Serializable]
@@ -253,7 +254,7 @@ public class CinematicEventController : MonoBehaviour
         // intParameter counts tenths of a second, e.g. 15 gives a 1.5 second shake.
         float sec = aEvent.intParameter * 0.1f;
         float parameterOneThree;
-        if (!float.TryParse(aEvent.stringParameter, out parameterOneThree))
+        if (!float.TryParse(aEvent.stringParameter, NumberStyles.Float, CultureInfo.InvariantCulture, out parameterOneThree))
         {
             // An empty or unreadable string falls back to 0.2.
             parameterOneThree = 0.2f;
