@@ -139,7 +139,7 @@ public class Skill_BitterCold : Skill
 
         fDamageRate = (float)(Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel)) * 0.01f;
         fForSeconds = (int)(Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel)); // 시간 얼려진 시간 
-        fTickSeconds = (int)(Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel));     // 1초 마다
+        fTickSeconds = (float)(Utility.MathEvaluator.Evaluate(Res_Skill.Param3, fSkillLevel));     // 1초 마다
         fAtkRadius = (int)(Utility.MathEvaluator.Evaluate(Res_Skill.Param4, fSkillLevel));     // 반경
         fDecAtkSpeed = (int)(Utility.MathEvaluator.Evaluate(Res_Skill.Param5, fSkillLevel)) * -0.01f;   // 퍼센트 감소
         fDecMoveSpeed = (int)(Utility.MathEvaluator.Evaluate(Res_Skill.Param6, fSkillLevel)) * -0.01f;  // 퍼센트 감소
