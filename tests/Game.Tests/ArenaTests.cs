@@ -129,6 +129,29 @@ public class ArenaTests
 		Assert.False(Singleton<AccountInfo>.instance.ArenaCup.bSetDefParty);
 	}
 
+	// A saved cup defence party with a bot (by hero index): the back tap closes its screen and the bot goes back in under its dummy uid.
+	[Fact]
+	public void ArenaCup_DefencePartySavedWithABot_BackClosesTheScreenAndKeepsTheBot()
+	{
+		using (new Replies("cupbot"))
+		{
+			MainLobbyController mc = Lobby();
+			Assert.Equal(ErrorCode.SUCCESS, Request(PacketCode.COMM_PROTOCOL_WINNERSCUP_DEFENCEPARTY_LOAD));
+			mc.OpenMenu(eUI.UI_ARENA_CUP);
+			Frames(60);
+			((UIArenaCupMng)mc.GetUI(eUI.UI_ARENA_CUP)).OnClick_DefParty();
+			Frames(10);
+			Assert.Equal(eUI.UI_ARENA_CUP_PARTY, MainLobbyController.GetCurrentUI());
+			string log = Logged(() => { Click("MainLobby/TopInfo/ReturnButton"); Frames(10); });
+
+			Assert.DoesNotContain("[Exception]", log);
+			Assert.Equal(eUI.UI_ARENA_CUP, MainLobbyController.GetCurrentUI());
+			SGuildWarBot bot = Singleton<ResourceManager>.instance.FindGuildWarBot(130001004);
+			Assert.Equal(bot.dummy_uid, Singleton<AccountInfo>.instance.PartyManager.party.GetPartySlotUID(3, false));
+			Assert.Equal(130001004, Singleton<AccountInfo>.instance.PartyManager.party.GetFriendHeroIndex(bot.dummy_uid));
+		}
+	}
+
 	[Fact]
 	public void EventMap_StageListLoadsTheEventAndAddsItsRow()
 	{
