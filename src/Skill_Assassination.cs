@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Utility;
+using System.Globalization;
 
 public class Skill_Assassination : Skill
 {
@@ -70,7 +71,7 @@ public class Skill_Assassination : Skill
             PrecacheEffect(iEffIndex_Dmg, 5);
 
         float fResult = 0f;
-        if (float.TryParse(Res_Skill.Param7, out fResult))
+        if (float.TryParse(Res_Skill.Param7, NumberStyles.Float, CultureInfo.InvariantCulture, out fResult))
             fDashTime = fResult;
 
         // This runs every time the parameters are set, so the bone lookup follows the owner's
@@ -237,7 +238,8 @@ public class Skill_Assassination : Skill
 
         // The opening hit lands 0.5 s after the chain appears.
         yield return new WaitForSeconds(0.5f);
-        GC.Attack(Owner, TargetEnemy, this, 1f);
+        if (TargetEnemy != null)
+            GC.Attack(Owner, TargetEnemy, this, 1f);
 
         while (true)
         {

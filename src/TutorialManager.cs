@@ -3,6 +3,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 public class TutorialManager : Singleton<TutorialManager>
@@ -503,7 +504,7 @@ public class TutorialManager : Singleton<TutorialManager>
             case TutorialData.eBehaviour.Light:
                 IsWaitNext = true;
                 float lightTime = 0;
-                if (!float.TryParse(CurrentTutorial[SubIndex].sub_info, out lightTime))
+                if (!float.TryParse(CurrentTutorial[SubIndex].sub_info, NumberStyles.Float, CultureInfo.InvariantCulture, out lightTime))
                     lightTime = 0.25f;
                 Singleton_AssetUI<Popup_Light>.instance.OpenLight(lightTime, Callback_NpcMessage);
                 break;
@@ -833,7 +834,8 @@ public class TutorialManager : Singleton<TutorialManager>
     {
         // The current time scale is captured before it may be zeroed, so IncNextSubStep and
         // CloseTutorial can restore it. A saved value of 0 is never restored by them.
-        OldTimeScale = Time.timeScale;
+        if (Time.timeScale != 0f)
+            OldTimeScale = Time.timeScale;
 
         // Any sub_info containing "stop" freezes gameplay while the player is asked to tap.
         // sub_info must not be null here.
@@ -923,7 +925,7 @@ public class TutorialManager : Singleton<TutorialManager>
         }
 
         float waitTime = 0;
-        if (!float.TryParse(mustBeTime, out waitTime))
+        if (!float.TryParse(mustBeTime, NumberStyles.Float, CultureInfo.InvariantCulture, out waitTime))
             waitTime = 0;
 
         if (hasEffect)
@@ -1340,6 +1342,7 @@ public class TutorialManager : Singleton<TutorialManager>
                 // Parks on the final entry, not the AutoReturn entry itself, so the single
                 // IncNextSubStep from CallbackReturnUI ends the run.
                 SubIndex = CurrentTutorial.Count - 1;
+                IsWaitNext = true;
                 ReturnUI();
                 return;
             }

@@ -64,6 +64,25 @@ public class DungeonTests
 		Assert.Equal(before, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
+	// A dungeon row opened, another day picked and the first day again: the row is shown opened as it was left.
+	[Fact]
+	public void StarDungeon_AnOpenedAwakenRowStaysOpenWhenItsDayIsShownAgain()
+	{
+		UIConstellationDungeon ui = Open<UIConstellationDungeon>(eUI.UI_STAR_DUNGEON);
+		Frames(200, () => ui.IsEnableStarDungeon(0) && ui.Tabs.CurrentTab == 0);
+		ClickWith(ui.BtConstellation[2], ui.OnClick_Constellation);
+		Frames(5);
+		UIAwakeDGItem row = ui.Table.GetComponentInChildren<UIAwakeDGItem>();
+		row.OnClick();
+		Assert.True(row.Expand.activeSelf);
+
+		ClickWith(ui.BtConstellation[3], ui.OnClick_Constellation);
+		ClickWith(ui.BtConstellation[2], ui.OnClick_Constellation);
+		Frames(5);
+
+		Assert.True(row.Expand.activeSelf);
+	}
+
 	[Fact]
 	public void StarDungeon_FailedAwakenLoadAsksNoHeroList()
 	{
@@ -163,6 +182,26 @@ public class DungeonTests
 		Assert.Equal(eUI.UI_PARTY, MainLobbyController.GetCurrentUI());
 		Assert.Equal(eBattleMode.TREASURE, SceneController.Mode);
 		Assert.Equal(7012, SceneController.MapInfo.Index);
+	}
+
+	// A track whose reset day (30) is past the end of the month counted to (February): the gate and the track's map
+	// count to that month's last day.
+	[Fact]
+	public void Treasure_AResetDayPastTheMonthsEnd_CountsToThatMonthsLastDay()
+	{
+		AccountInfo.ServerTime = new DateTime(2027, 1, 31, 11, 30, 0);
+		MainLobbyController mc = LobbyScene();
+		AccountInfo.instance.stage.treasureInitTimer[1] = 30;
+		mc.OpenMenu(eUI.UI_TREASURE_HOUSE);
+		Frames(200, () => AccountInfo.instance.stage.treasureStage[3] > 0);
+		Frames(3);
+		UITreasureHouse house = (UITreasureHouse)mc.GetUI(eUI.UI_TREASURE_HOUSE);
+		UITreasureGate gate = house.GateGrid.GetComponentsInChildren<UITreasureGate>()[1];
+		Assert.StartsWith("Day 27 12h", gate.LbTimer.text);   // to February 28th
+
+		gate.OnClick_Enter();
+		Frames(30);
+		Assert.StartsWith("Day 27 12h", house.WorldMap.LbInitTimer.text);
 	}
 
 	[Fact]
