@@ -5,7 +5,7 @@ using Xunit;
 using static GameHost;
 
 /// <summary>
-/// The arena cup (job 12) from the lobby's button: the fight against a group's player, its round and banned heroes as the
+/// The arena cup from the lobby's button: the fight against a group's player, its round and banned heroes as the
 /// round reply gives them (the cup account of stubs/GameServer/replies-cup); the requests checked as the server stand-in logs them.
 /// </summary>
 public class ArenaCupRoundTests

@@ -209,7 +209,7 @@ public class BattlePopupTests
 		Assert.Equal(7000, AccountInfo.instance.account.Gold);
 	}
 
-	/// <summary>Issue 26: products that are neither hero nor equipment open the item buy popup; its buy button sends the row's slot.</summary>
+	/// <summary>Products that are neither hero nor equipment open the item buy popup; its buy button sends the row's slot.</summary>
 	[Fact]
 	public void TreasureShop_ItemProductsBuyButton_SendsThePurchaseWithTheRowsSlot()
 	{

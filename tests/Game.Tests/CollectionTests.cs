@@ -31,7 +31,7 @@ public class CollectionTests
 	static string Text(Component root, string path) { return root.transform.Find(path).GetComponent<UILabel>().text; }
 	static bool Active(Component root, string path) { return root.transform.Find(path).gameObject.activeSelf; }
 
-	// #9 hero statistics
+	// Hero statistics
 	[Fact]
 	public void HeroStatistics_ShowsTheRankedHeroesOfTheServersPage_NextPageStopsAtTheServersLastPage()
 	{
@@ -83,7 +83,7 @@ public class CollectionTests
 		Assert.False(Active(screen, "Category1"));
 	}
 
-	// #22 friends
+	// Friends
 	[Fact]
 	public void Friends_ListShowsTheFriendsAndSendsHeartsToAll()
 	{
@@ -94,7 +94,7 @@ public class CollectionTests
 		Assert.Equal(ErrorCode.SUCCESS, Tap(screen.FriendGame.OnClick_SendHeartAll, PacketCode.COMM_PROTOCOL_SEND_HEART_FRIEND));
 	}
 
-	// #10 pictorial book: its hero rows, filed by the birth grade digit of the hero index
+	// Pictorial book: its hero rows, filed by the birth grade digit of the hero index
 	[Fact]
 	public void PictorialBook_BirthGradePageListsItsHeroRowsUnderTheChosenConstellation()
 	{
@@ -139,7 +139,7 @@ public class CollectionTests
 		Assert.False(Popup_PictorialBookReward.instance.gameObject.activeSelf);
 	}
 
-	// #22 friends: the manage tab
+	// Friends: the manage tab
 	[Fact]
 	public void Friends_ManageTabAcceptsARequestAndSearchesByName()
 	{
@@ -196,7 +196,7 @@ public class CollectionTests
 		Assert.False(visited.RightButtons.activeSelf);
 	}
 
-	// #24 creator
+	// Creator
 	[Fact]
 	public void Creator_CreditsScrollToTheEndAndTheLogoCallsTheBoss()
 	{

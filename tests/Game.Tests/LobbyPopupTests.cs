@@ -19,7 +19,7 @@ public class LobbyPopupTests
 		return mc;
 	}
 
-	#region Shop (#25)
+	#region Shop
 	static Account OpenShop(EShopMainCategory category)
 	{
 		Lobby();
@@ -134,7 +134,7 @@ public class LobbyPopupTests
 	}
 	#endregion
 
-	#region Mail box, memorandum (#26)
+	#region Mail box, memorandum
 	static void TapReceive(string row) { Popup_MailBox.instance.transform.Find("Grid/" + row + "/BtReceive").SendMessage("OnClick"); }
 
 	[Fact]
@@ -189,7 +189,7 @@ public class LobbyPopupTests
 	}
 	#endregion
 
-	#region Chat (#27)
+	#region Chat
 	[Fact]
 	public void Chat_SentLineComesBackIntoTheWindow_LinesOfBlockedUsersAreNotShown()
 	{
@@ -222,7 +222,7 @@ public class LobbyPopupTests
 	}
 	#endregion
 
-	#region Settings (#28)
+	#region Settings
 	[Fact]
 	public void Settings_ChangesAreStoredOnClose_AndOnlyAChangedPushOptionGoesToTheServer()
 	{
@@ -252,7 +252,7 @@ public class LobbyPopupTests
 	}
 	#endregion
 
-	#region Tutorial (#29)
+	#region Tutorial
 	[Fact]
 	public void NewAccount_PlaysTheTutorialBattle_NamesItself_AndReachesTheLobby()
 	{

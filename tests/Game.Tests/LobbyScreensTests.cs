@@ -33,7 +33,7 @@ public class LobbyScreensTests
 
 	static T Find<T>(Component root, string path) where T : Component { Transform t = root.transform.Find(path); return t == null ? null : t.GetComponent<T>(); }
 
-	// #26 attendance: entering the lobby on a day whose check recorded attendance opens the calendar
+	// Attendance: entering the lobby on a day whose check recorded attendance opens the calendar
 	[Fact]
 	public void Attendance_RecordedTodayOpensTheCalendarOnLobbyEntry()
 	{
@@ -55,7 +55,7 @@ public class LobbyScreensTests
 		Assert.False(Singleton<AccountInfo>.instance.attendance.isAttended);
 	}
 
-	// #28 account: the account panel's enchant button
+	// Account: the account panel's enchant button
 	[Fact]
 	public void AccountEnchant_ShowsTheScorePointsAndWhatTheLearntEnchantsAdd()
 	{
@@ -72,7 +72,7 @@ public class LobbyScreensTests
 		Assert.Equal(Localization.Get(ResGlobalBuff.eClass.Heroexp_up.ToString()) + " +20", popup.LbEffects.text);
 	}
 
-	// #25 shop: a lottery box product opens the draw; drawing buys it and the draw stops on the item the reply names
+	// Shop: a lottery box product opens the draw; drawing buys it and the draw stops on the item the reply names
 	[Fact]
 	public void Shop_LotteryBoxDrawBuysTheBoxAndShowsTheWonItem()
 	{
@@ -101,7 +101,7 @@ public class LobbyScreensTests
 		Assert.True(box.BtGamble.isEnabled);   // a shop box may be drawn again
 	}
 
-	// #26 mail: a lottery box mail opens the draw; drawing claims the mail and the draw stops on the reply's item
+	// Mail: a lottery box mail opens the draw; drawing claims the mail and the draw stops on the reply's item
 	[Fact]
 	public void MailBox_LotteryMailsDrawClaimsItAndEndsOnTheRepliedItem()
 	{
@@ -128,7 +128,7 @@ public class LobbyScreensTests
 		Assert.Equal("3", Popup_MailBox.instance.LbCount.text);
 	}
 
-	// #27 chat options: a notice kind turned off is stored and its row unticked
+	// Chat options: a notice kind turned off is stored and its row unticked
 	[Fact]
 	public void ChatOption_TurningANoticeKindOffStoresItAndUnticksTheRow()
 	{
@@ -146,7 +146,7 @@ public class LobbyScreensTests
 		Assert.False(rows[0].SpCheck.gameObject.activeSelf);
 	}
 
-	// #22 Kakao friends: the group chats page lists the chats the Kakao service handed over and today's invites
+	// Kakao friends: the group chats page lists the chats the Kakao service handed over and today's invites
 	[Fact]
 	public void KakaoChats_ListTheChatsAndTodaysInvites()
 	{
@@ -164,7 +164,7 @@ public class LobbyScreensTests
 		Assert.Equal("1/5", page.LbInviteCount.text);
 	}
 
-	// #9 wiki: the board lists the hero's posts, a like reaches the server; a comment typed on the on-screen keyboard is sent and the
+	// Wiki: the board lists the hero's posts, a like reaches the server; a comment typed on the on-screen keyboard is sent and the
 	// answers come back; too short or too low a level sends nothing
 	[Fact]
 	public void Wiki_BoardListsThePostsOfTheHeroAndALikeReachesTheServer_ACommentTooShortOrTooLowLevelSendsNothing_TypedOnTheKeyboardIsSentAndTheAnswersReload()
@@ -210,7 +210,7 @@ public class LobbyScreensTests
 		Assert.Equal(sent + 1, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
-	// #26 special attendance: a new player's calendar opens instead of the basic one
+	// Special attendance: a new player's calendar opens instead of the basic one
 	[Fact]
 	public void SpecialAttendance_NewPlayersCalendarShowsItsDaysAndTheLastDaysReward()
 	{
@@ -228,7 +228,7 @@ public class LobbyScreensTests
 		Assert.Equal("Day 7", popup.LastReward.LbToday.text);
 	}
 
-	// #25 growth package: a bought package's level reward is taken once the account reaches the level
+	// Growth package: a bought package's level reward is taken once the account reaches the level
 	[Fact]
 	public void GrowthPackage_ReachedLevelRewardIsTakenAndTheRowShowsItTaken()
 	{
@@ -249,7 +249,7 @@ public class LobbyScreensTests
 		Assert.False(rows[0].ButtonGetReward.gameObject.activeSelf);
 	}
 
-	// #25 shop: a big package opens the package popup; buying it goes to the store (unpaid)
+	// Shop: a big package opens the package popup; buying it goes to the store (unpaid)
 	[Fact]
 	public void ShopPackage_BigPopupShowsTheProductAndItsBuyGoesToTheStore()
 	{
@@ -274,7 +274,7 @@ public class LobbyScreensTests
 		Assert.Equal(100, Singleton<AccountInfo>.instance.account.Crystal_Total);
 	}
 
-	// #28 account level-up: a stage end that raises the account fills the level-up popup the result window opens
+	// Account level-up: a stage end that raises the account fills the level-up popup the result window opens
 	[Fact]
 	public void AccountLevelUp_StageEndRaisingTheAccountFillsTheLevelUpPopup()
 	{

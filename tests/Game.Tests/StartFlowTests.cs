@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static GameHost;
 
-/// <summary>From the title scene to the lobby (job 1), and the lobby's opening chain (job 2).</summary>
+/// <summary>From the title scene to the lobby, and the lobby's opening chain.</summary>
 public class StartFlowTests
 {
 	static bool Shown<T>() where T : MonoBehaviour
@@ -84,7 +84,7 @@ public class StartFlowTests
 		Assert.Equal(2, Singleton<AccountInfo>.instance.TreasureShop.ProductList.Count(p => p.iSlotNum > 0));
 	}
 
-	/// <summary>Issue 26: with two physical servers in the version reply, the second is picked by its row and confirmed; the start goes on to the lobby.</summary>
+	/// <summary>With two physical servers in the version reply, the second is picked by its row and confirmed; the start goes on to the lobby.</summary>
 	[Fact]
 	public void TwoPhysicalServers_TheSecondPicked_TheStartGoesOnToTheLobby()
 	{
@@ -111,7 +111,7 @@ public class StartFlowTests
 		}
 	}
 
-	/// <summary>Issue 32: the first start's language picker, Korean picked: the lobby shows the Korean column (the guild building's
+	/// <summary>The first start's language picker, Korean picked: the lobby shows the Korean column (the guild building's
 	/// name); the next start shows no picker and keeps Korean.</summary>
 	[Fact]
 	public void FirstStart_KoreanPicked_TheLobbyShowsKorean_TheNextStartKeepsItWithoutAPicker()
@@ -144,7 +144,7 @@ public class StartFlowTests
 		}
 	}
 
-	/// <summary>Issue 10: each menu opens its screen from the lobby (a party screen as the game opens it, for a map and mode) and goes back.</summary>
+	/// <summary>Each menu opens its screen from the lobby (a party screen as the game opens it, for a map and mode) and goes back.</summary>
 	[Fact]
 	public void EveryMappedMenu_OpensItsScreenFromTheLobby_WithoutAnException()
 	{
@@ -182,7 +182,7 @@ public class StartFlowTests
 		}
 	}
 
-	// #2 lobby map: a building tapped on the lobby scene opens its screen; the top bar's back button returns to the map
+	// Lobby map: a building tapped on the lobby scene opens its screen; the top bar's back button returns to the map
 	[Fact]
 	public void LobbyBuilding_TappedOpensItsScreen_TopBarBackReturnsToTheMap()
 	{

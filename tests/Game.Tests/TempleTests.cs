@@ -4,7 +4,7 @@ using Xunit;
 using static GameHost;
 
 /// <summary>
-/// The temples on the lobby map (#20, #23): the destiny temple's dice board, the kabbalah skill reset and the
+/// The temples on the lobby map: the destiny temple's dice board, the kabbalah skill reset and the
 /// spell house, each from its building against the game server stand-in.
 /// </summary>
 public class TempleTests
