@@ -4,9 +4,9 @@ using UnityEngine;
 using Xunit;
 using static GameHost;
 
-/// <summary>Jobs played by dragging: the guild war battle whose heroes are summoned by dragging them out of their slots,
+/// <summary>Played by dragging: the guild war battle whose heroes are summoned by dragging them out of their slots,
 /// and the creator screen's dodge mini game whose pig is dragged; against the server stand-in.</summary>
-public class DragJobsTests
+public class DragTests
 {
 	[Fact]
 	public void MiniGame_FromTheCreator_APigDraggedUnderAFallingNameEndsTheRound_ClosedAndShownAgainTheNextStartsAtZero()

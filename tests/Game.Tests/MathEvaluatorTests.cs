@@ -1,7 +1,7 @@
 using Utility;
 using Xunit;
 
-public class GroundworkTests
+public class MathEvaluatorTests
 {
 	[Fact]
 	public void MathEvaluator_SkillFormulaAtLevel()
