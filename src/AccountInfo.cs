@@ -13,7 +13,7 @@ public class AccountInfo : Singleton<AccountInfo>
 {
     public enum eDice { Colorless, Odd, Even }
     public static class eRaidStateType { public const SBigBossInfo.eStatus NoneEvent = SBigBossInfo.eStatus.None; }
-    private const float fCheckTerm = (float)0.3f;
+    private const float fCheckTerm = 0.3f;
 
     public int WorldIndex;
     public string LoginToken;

@@ -45,7 +45,7 @@ public class NumLabelStepChanger : MonoBehaviour
 	void Show()
 	{
 		long v = (long)Mathf.Round(fCurValue);
-		Label.text = (bPlus && v > 0 ? "+" : string.Empty) + Utility.Game.GetMoneyFormatString((float)v);
+		Label.text = (bPlus && v > 0 ? "+" : string.Empty) + Utility.Game.GetMoneyFormatString(v);
 	}
 
 	void Update()

@@ -45,7 +45,7 @@ public class Popup_SpellBox : SingletonUiInterface {
 		
 		SpellWraper.onInitializeItem = OnInitialize_Spells;
 		ToggleHasSpell.ChangedCallback = OnToggleHasSpell;
-		OldSpellOption_Filter = (int)0;
+		OldSpellOption_Filter = 0;
 	}
 
 	public void OpenPopup(ResultDelegate resultDele = null)
@@ -53,8 +53,8 @@ public class Popup_SpellBox : SingletonUiInterface {
 		OpenWindow(resultDele);
 
 		// -1 never equals a stored mask, so the filter below always rebuilds on opening.
-		OldSpellOption_Filter = (int)-1;
-		OldSpellGrade_Filter = (int)-1;
+		OldSpellOption_Filter = -1;
+		OldSpellGrade_Filter = -1;
 
 		ToggleHasSpell.isToggle = (PlayerPrefs.HasKey(Utility.PrefKeys.HasSpellFlag)?PlayerPrefs.GetInt(Utility.PrefKeys.HasSpellFlag):0) > 0;
 		UpdateSpellFilter(false);

@@ -51,8 +51,8 @@ public class Skill_IncAspeedtimeAll : Skill
 	{
 		base.Init(rs, InType, strAnim, InOwner, InGC, fSkillLevel);
 		// The pools are warmed at init so the first cast does not spawn effects mid-battle.
-		Singleton<EffectPool>.instance.ForcePrecache(iEffectOwner, (int)1);
-		Singleton<EffectPool>.instance.ForcePrecache(iEffectBuff, (int)4);
+		Singleton<EffectPool>.instance.ForcePrecache(iEffectOwner, 1);
+		Singleton<EffectPool>.instance.ForcePrecache(iEffectBuff, 4);
 	}
 	public override bool IsUsableAI()
 	{

@@ -55,7 +55,7 @@ public class Skill_IncAtkAStemp : Skill
 
 		if (iEffIndex_Buff > 0)
 		{
-			Singleton<EffectPool>.instance.ForcePrecache(iEffIndex_Buff, (int)1);
+			Singleton<EffectPool>.instance.ForcePrecache(iEffIndex_Buff, 1);
 		}
 	}
 	public override bool IsUsableAI()

@@ -284,7 +284,7 @@ public class UIBattleMain : MonoBehaviour
         for (int i = 0; i < Singleton<AccountInfo>.instance.PartyManager.party.GetSlotCount(); ++i)
         {
             long unitUID = Singleton<AccountInfo>.instance.PartyManager.party.GetPartySlotUID(i, true);
-            if (unitUID <= (long)0)
+            if (unitUID <= 0)
                 continue;
 
             // 배치된 펫 데이터 확인

@@ -175,7 +175,7 @@ public class UIHeroDetailInfo : MonoBehaviour
 
                 // The level cap is grade times ten, e.g. grade 4 gives 40; a recipe level at or
                 // above it shows the Max text instead of the number.
-                int iMaxLevel = (int)InInfo.Grade * 10;
+                int iMaxLevel = InInfo.Grade * 10;
                 if (InInfo.Level >= iMaxLevel)
                 {
                     Utility.Game.sharedSB.AppendFormat(Localization.Get(LocKeys.LevelCount), Localization.Get(LocKeys.LOC_Max));
