@@ -213,7 +213,7 @@ public class HeroInfo : ItemInfo
 		}
 		
 		// 히어로 스킬
-		for(int j = 0; j < 2; j++ )
+		for(int j = 0; j < ResCreature.HeroSkillNum; j++ )
 		{
 			int HeroSkill = res.GetHeroSkill(j);
 			// Hero skills unlock only once the grade reaches the skill's usable grade.
@@ -222,7 +222,7 @@ public class HeroInfo : ItemInfo
 		}
 		
 		//일반 스킬
-		for( int i = 0; i < 4; i++ )
+		for( int i = 0; i < ResCreature.SkillNum; i++ )
 		{
 			int Skill = res.GetSkill(i);
 			if( Skill > 0 )

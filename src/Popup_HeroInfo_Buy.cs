@@ -240,7 +240,7 @@ public class Popup_HeroInfo_Buy : Singleton_AssetUI<Popup_HeroInfo_Buy>
             }
         }
 
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < ResCreature.HeroSkillNum; i++)
         {
             hSkillIndex = resC.GetHeroSkill(i);
             if (hSkillIndex > 0)
@@ -269,7 +269,7 @@ public class Popup_HeroInfo_Buy : Singleton_AssetUI<Popup_HeroInfo_Buy>
             }
         }
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < ResCreature.SkillNum; i++)
         {
             hSkillIndex = resC.GetSkill(i);
             if (hSkillIndex > 0)

@@ -244,12 +244,12 @@ public class UIDeathKnightStat : MonoBehaviour
             OriSkillList.Add(resCharInfo.LeaderSkill);
             OriSkillList.Add(resCharInfo.UltimateSkill);
             OriSkillList.Add(resCharInfo.RaceSkill);
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < ResCreature.HeroSkillNum; i++)
             {
                 int iSkillIndex = resCharInfo.GetHeroSkill(i);
                 if (iSkillIndex > 0) OriSkillList.Add(iSkillIndex);
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < ResCreature.SkillNum; i++)
             {
                 int iSkillIndex = resCharInfo.GetSkill(i);
                 if (iSkillIndex > 0) OriSkillList.Add(iSkillIndex);

@@ -230,7 +230,7 @@ public class UIHeroMngState_Skill : MonoBehaviour
 		}
 
 		// 영웅 스킬
-		for (int i = 0; i < 2; ++i)
+		for (int i = 0; i < ResCreature.HeroSkillNum; ++i)
 		{
 			Skillindex = rc.GetHeroSkill(i);
 			if (Skillindex > 0)
@@ -252,7 +252,7 @@ public class UIHeroMngState_Skill : MonoBehaviour
 		}
 
 		// 일반 스킬
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < ResCreature.SkillNum; ++i)
 		{
 			Skillindex = rc.GetSkill(i);
 			if (Skillindex > 0)

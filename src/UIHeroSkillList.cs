@@ -28,9 +28,9 @@ public class UIHeroSkillList : MonoBehaviour
 		Add(ref count, resC.RaceSkill, Skill.ESkillType.Race, 6, bMax, iSkillLevel, resIndex, heroGrade, hInfo);
 		Add(ref count, resC.UltimateSkill, Skill.ESkillType.Ultimate, Utility.Game.HeroSkillMaxLevel, bMax, iSkillLevel, resIndex, heroGrade, hInfo);
 		Add(ref count, resC.LeaderSkill, Skill.ESkillType.Leader, 6, bMax, iSkillLevel, resIndex, heroGrade, hInfo);
-		for (int i = 0; i < 2; ++i)
+		for (int i = 0; i < ResCreature.HeroSkillNum; ++i)
 			Add(ref count, resC.GetHeroSkill(i), Skill.ESkillType.Hero, 6, bMax, iSkillLevel, resIndex, heroGrade, hInfo);
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < ResCreature.SkillNum; ++i)
 			Add(ref count, resC.GetSkill(i), Skill.ESkillType.Normal, Utility.Game.HeroSkillMaxLevel, bMax, iSkillLevel, resIndex, heroGrade, hInfo);
 		for (int i = count; i < items.Count; ++i)
 			items[i].gameObject.SetActive(false);
