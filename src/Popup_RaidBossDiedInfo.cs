@@ -91,8 +91,8 @@ public class Popup_RaidBossDiedInfo : SingletonUiInterface
 		
 		for( int i = 0; i < BossKillMembers.Count; ++i )
 		{
-			// Surplus rows are hidden, but rows that are filled are never set active again here,
-			// so a row hidden on an earlier opening stays hidden.
+			// Surplus rows are hidden; SetData shows a filled row again, so a row hidden on an
+			// earlier opening is shown once it is filled.
 			if(ListKillDatas.Count <= i)
 			{
 				BossKillMembers[i].gameObject.SetActive(false);
