@@ -461,8 +461,8 @@ public class Unit : AIPath
 	/// </summary>
 	protected bool IsMovableNode(Pathfinding.Node node)
 	{
-		Vector3 a = (Vector3)node.position;
-		a.y = 0f;
+		Vector3 nodePos = (Vector3)node.position;
+		nodePos.y = 0f;
 		for (int i = 0; i < GC.GetCurrentAreaUnitNum(); i++)
 		{
 			Unit currentAreaUnit = GC.GetCurrentAreaUnit(i);
@@ -472,9 +472,9 @@ public class Unit : AIPath
 			}
 			Vector3 vec = currentAreaUnit.GetFeetPosition();
 			vec.y = 0f;
-			float num = Vector3.Distance(vec, a);
-			float num2 = GetRadius() + currentAreaUnit.GetRadius() + Radius_Epsilon;
-			if (num < num2)
+			float distance = Vector3.Distance(vec, nodePos);
+			float clearance = GetRadius() + currentAreaUnit.GetRadius() + Radius_Epsilon;
+			if (distance < clearance)
 			{
 				return false;
 			}
@@ -482,9 +482,9 @@ public class Unit : AIPath
 			{
 				vec = currentAreaUnit.destination;
 				vec.y = 0f;
-				num = Vector3.Distance(vec, a);
-				num2 = Mathf.Min(Radius_Min, num2);
-				if (num < num2)
+				distance = Vector3.Distance(vec, nodePos);
+				clearance = Mathf.Min(Radius_Min, clearance);
+				if (distance < clearance)
 				{
 					return false;
 				}
@@ -535,57 +535,57 @@ public class Unit : AIPath
 		nodeCollector.CollectNodes(node, false);
 		// Unit vector from the target toward this unit; the angle test uses it to prefer nodes on
 		// this unit's side of the target.
-		Vector3 b = (GetFeetPosition() - vTarget).normalized;
-		Vector3 vector;
+		Vector3 toSelfDir = (GetFeetPosition() - vTarget).normalized;
+		Vector3 scoreOrigin;
 		// bNearTarget scores candidates by distance to the target; otherwise they are scored by
 		// distance to this unit.
 		if (bNearTarget)
 		{
-			vector = vTarget;
+			scoreOrigin = vTarget;
 		}
 		else
 		{
-			vector = GetFeetPosition();
+			scoreOrigin = GetFeetPosition();
 		}
-		vector.y = 0f;
+		scoreOrigin.y = 0f;
 		vTarget.y = 0f;
 		for (int i = 0; i < nodeCollector.nodes.Count; i++)
 		{
-			Pathfinding.Node node2 = nodeCollector.nodes[i];
-			Vector3 vector2 = (Vector3)node2.position;
-			vector2.y = 0f;
-			float num = Vector3.Distance(vTarget, vector2);
+			Pathfinding.Node candidate = nodeCollector.nodes[i];
+			Vector3 candidatePos = (Vector3)candidate.position;
+			candidatePos.y = 0f;
+			float distance = Vector3.Distance(vTarget, candidatePos);
 			// Prune nodes outside fCheckRadius of the target, and nodes more than 1 unit farther
 			// from the target than the best score so far. The bound tightens as fMinDist shrinks.
-			if (!(fCheckRadius < num) && !(fMinDist + 1f < num))
+			if (!(fCheckRadius < distance) && !(fMinDist + 1f < distance))
 			{
-				float num2 = 0f;
+				float anglePenalty = 0f;
 				if (!bIgnoreAngle)
 				{
 					// Nodes behind the target, with a negative dot product, are rejected. Kept
 					// nodes add a penalty of 1 - dot: 0 on the line from the target toward this
 					// unit, up to 1 at 90°.
-					num2 = Vector3.Dot((vector2 - vTarget).normalized, b);
-					if (num2 < 0f)
+					anglePenalty = Vector3.Dot((candidatePos - vTarget).normalized, toSelfDir);
+					if (anglePenalty < 0f)
 					{
 						continue;
 					}
-					num2 = 1f - num2;
+					anglePenalty = 1f - anglePenalty;
 				}
 				// A blocked node is not a candidate, but the search continues through its
 				// neighbours. A crowd around the target therefore pushes the result outward, still
 				// limited by fCheckRadius.
-				if (!IsMovableNode(node2))
+				if (!IsMovableNode(candidate))
 				{
-					FindBestMovableNode(node2, ref BestNode, ref fMinDist, fCheckRadius, vTarget, bNearTarget, bIgnoreAngle);
+					FindBestMovableNode(candidate, ref BestNode, ref fMinDist, fCheckRadius, vTarget, bNearTarget, bIgnoreAngle);
 					continue;
 				}
-				num = Vector3.Distance(vector2, vector);
-				num += num2;
-				if (fMinDist > num)
+				distance = Vector3.Distance(candidatePos, scoreOrigin);
+				distance += anglePenalty;
+				if (fMinDist > distance)
 				{
-					BestNode = node2;
-					fMinDist = num;
+					BestNode = candidate;
+					fMinDist = distance;
 				}
 			}
 		}
@@ -847,18 +847,18 @@ public class Unit : AIPath
 			// not themselves heading into MoveTo. Lighter units are pushed instead.
 			if (!(currentAreaUnit == this) && !currentAreaUnit.isDied && !currentAreaUnit.isImpossibleTargeting && currentAreaUnit.GetAIState() != AIController.State.MoveTo && currentAreaUnit.aiController.nextState != AIController.State.MoveTo && !(currentAreaUnit.weight < weight))
 			{
-				float num = currentAreaUnit.GetRadius() + radius;
+				float combinedRadius = currentAreaUnit.GetRadius() + radius;
 				vec2 = currentAreaUnit.GetFeetPosition();
 				// Copies the other unit's height so the overlap test is horizontal only.
 				vec.y = vec2.y;
-				if (!(Vector3.Distance(vec2, vec) > num))
+				if (!(Vector3.Distance(vec2, vec) > combinedRadius))
 				{
 					// A melee hunter steps to a free node near its target, so it keeps attacking
 					// instead of being pushed away.
 					if (GetAIState() == AIController.State.HuntTarget && unitTarget != null && isMeleeType)
 					{
 						vec2 = unitTarget.GetFeetPosition();
-						if (GetNearestPositionTarget(vec2, ref vec, num + 20f, bNearTarget: true))
+						if (GetNearestPositionTarget(vec2, ref vec, combinedRadius + 20f, bNearTarget: true))
 						{
 							vec2 = vec;
 						}
@@ -868,8 +868,8 @@ public class Unit : AIPath
 						vec = GetFeetPosition();
 						// Otherwise it steps directly away from the overlapping unit by the
 						// combined radius.
-						vec2 = vec + (vec - currentAreaUnit.GetFeetPosition()).normalized * num;
-						if (GetNearestPositionTarget(vec2, ref vec, num + 20f, bNearTarget: true))
+						vec2 = vec + (vec - currentAreaUnit.GetFeetPosition()).normalized * combinedRadius;
+						if (GetNearestPositionTarget(vec2, ref vec, combinedRadius + 20f, bNearTarget: true))
 						{
 							vec2 = vec;
 						}
