@@ -1086,8 +1086,8 @@ public class Unit : AIPath
 			{
 				continue;
 			}
-			float num = Vector3.Angle(tr.forward, hit.normal);
-			if (isDashing && num > 140f)
+			float hitAngle = Vector3.Angle(tr.forward, hit.normal);
+			if (isDashing && hitAngle > 140f)
 			{
 				if (isDashing)
 				{
@@ -1108,18 +1108,18 @@ public class Unit : AIPath
 		// fraction is 0.5, so the push runs at sin(π/4) ≈ 0.71 of Momentum.
 		if (EndTime_KnockBack > Time.time)
 		{
-			float num = (EndTime_KnockBack - Time.time) / 0.2f;
-			num = Mathf.Sin((float)Math.PI * num * 0.5f);
-			Vector3 vector = Momentum * fDeltaTime * num;
+			float knockBackScale = (EndTime_KnockBack - Time.time) / 0.2f;
+			knockBackScale = Mathf.Sin((float)Math.PI * knockBackScale * 0.5f);
+			Vector3 knockBackMove = Momentum * fDeltaTime * knockBackScale;
 			if (navController == null)
 			{
 				if (controller != null)
 				{
-					controller.SimpleMove(vector);
+					controller.SimpleMove(knockBackMove);
 				}
 				else
 				{
-					base.transform.Translate(vector * fDeltaTime, Space.World);
+					base.transform.Translate(knockBackMove * fDeltaTime, Space.World);
 				}
 			}
 			// Every movement branch re-validates the position; the argument only tags which branch
@@ -1131,23 +1131,23 @@ public class Unit : AIPath
 			return;
 		}
 		// Crowd control suppresses dash travel as well as normal movement.
-		bool flag = GetAIState() == AIController.State.CrowdControl;
-		if (!flag && bDashing)
+		bool isCrowdControlled = GetAIState() == AIController.State.CrowdControl;
+		if (!isCrowdControlled && bDashing)
 		{
-			Vector3 vector2 = DashDestination - GetFeetPosition();
-			vector2.y = 0f;
+			Vector3 dashVelocity = DashDestination - GetFeetPosition();
+			dashVelocity.y = 0f;
 			// Steering is recomputed toward the destination each physics step; dashSpeed follows
 			// the dash curve.
-			vector2 = vector2.normalized * dashSpeed;
+			dashVelocity = dashVelocity.normalized * dashSpeed;
 			if (navController == null)
 			{
 				if (controller != null)
 				{
-					controller.SimpleMove(vector2);
+					controller.SimpleMove(dashVelocity);
 				}
 				else
 				{
-					base.transform.Translate(vector2 * fDeltaTime, Space.World);
+					base.transform.Translate(dashVelocity * fDeltaTime, Space.World);
 				}
 			}
 			if (processDash != null)
@@ -1157,7 +1157,7 @@ public class Unit : AIPath
 			CheckPosition(3);
 		}
 		// Normal path following is skipped for the whole dash and the whole crowd-control state.
-		if (flag || bDashing)
+		if (isCrowdControlled || bDashing)
 		{
 			return;
 		}
@@ -1201,11 +1201,11 @@ public class Unit : AIPath
 		}
 		else if (unitTarget != null && bLookAtTarget)
 		{
-			Vector3 forward2 = unitTarget.GetFeetPosition() - GetFeetPosition();
-			forward2.y = 0f;
-			if (forward2 != Vector3.zero)
+			Vector3 toTarget = unitTarget.GetFeetPosition() - GetFeetPosition();
+			toTarget.y = 0f;
+			if (toTarget != Vector3.zero)
 			{
-				RotateTowards(forward2);
+				RotateTowards(toTarget);
 			}
 		}
 		else if (GetTeamIndex() == 0 && spawnPointIndex > 0)
