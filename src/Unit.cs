@@ -1108,7 +1108,7 @@ public class Unit : AIPath
 		// fraction is 0.5, so the push runs at sin(π/4) ≈ 0.71 of Momentum.
 		if (EndTime_KnockBack > Time.time)
 		{
-			float knockBackScale = (EndTime_KnockBack - Time.time) / 0.2f;
+			float knockBackScale = (EndTime_KnockBack - Time.time) / KnockBackLength;
 			knockBackScale = Mathf.Sin((float)Math.PI * knockBackScale * 0.5f);
 			Vector3 knockBackMove = Momentum * fDeltaTime * knockBackScale;
 			if (navController == null)
@@ -1388,7 +1388,7 @@ public class Unit : AIPath
 		set
 		{
 			Momentum = value;
-			EndTime_KnockBack = Time.time + 0.2f;
+			EndTime_KnockBack = Time.time + KnockBackLength;
 		}
 	}
 
