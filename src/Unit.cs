@@ -1767,30 +1767,30 @@ public class Unit : AIPath
 		{
 			daController.Clear();
 		}
-		ResCreature resCreature = null;
-		ResCreature resCreature2 = null;
+		ResCreature replacedResCreature = null;
+		ResCreature newResCreature = null;
 		// When reverting, the current mesh belongs to the saved resource and must be returned to
 		// that pool, not the base one.
 		if (res_Creature.Index == iResIndex || iResIndex == 0)
 		{
-			resCreature = Singleton<ResourceManager>.instance.GetResCreature(SavedResIndex);
-			resCreature2 = res_Creature;
+			replacedResCreature = Singleton<ResourceManager>.instance.GetResCreature(SavedResIndex);
+			newResCreature = res_Creature;
 		}
 		else
 		{
-			resCreature = res_Creature;
-			resCreature2 = Singleton<ResourceManager>.instance.GetResCreature(iResIndex);
+			replacedResCreature = res_Creature;
+			newResCreature = Singleton<ResourceManager>.instance.GetResCreature(iResIndex);
 		}
 		if (Model != null)
 		{
-			Singleton<ResourceManager>.instance.ReturnMesh(resCreature, Model);
+			Singleton<ResourceManager>.instance.ReturnMesh(replacedResCreature, Model);
 		}
 		if (Mtrl != null)
 		{
-			Singleton<ResourceManager>.instance.ReturnMtrl(resCreature, Mtrl);
+			Singleton<ResourceManager>.instance.ReturnMtrl(replacedResCreature, Mtrl);
 		}
-		Singleton<ResourceManager>.instance.Create3DModel(resCreature2, out Model, out Mtrl, bBundle: true);
-		SavedResIndex = resCreature2.Index;
+		Singleton<ResourceManager>.instance.Create3DModel(newResCreature, out Model, out Mtrl, bBundle: true);
+		SavedResIndex = newResCreature.Index;
 		// The pooled model's local transform is captured before re-parenting and restored
 		// afterwards, so parenting does not change its pose or scale.
 		Vector3 localScale = Model.transform.localScale;
@@ -1855,7 +1855,7 @@ public class Unit : AIPath
 			acController.CachedEffect();
 			acController.SetActiveShadow(true);
 		}
-		iReturnResIndex = resCreature.Index;
+		iReturnResIndex = replacedResCreature.Index;
 		if (delegate_ChangeModel != null)
 		{
 			delegate_ChangeModel(this, Operator, sk);
