@@ -1569,7 +1569,7 @@ public class Unit : AIPath
 		float value = sk.GetSkillPropertyRate() - GetResistCrowdControl(sk.GetSkillProperty());
 		if (Utility.Math.IsInRandom(value))
 		{
-			bool flag = false;
+			bool claimed = false;
 			if (delegate_CrowdControl != null)
 			{
 				// Every subscriber is invoked, even after one has claimed the crowd control; any
@@ -1580,11 +1580,11 @@ public class Unit : AIPath
 					SetCrowdControl_Delegate setCrowdControl_Delegate = (SetCrowdControl_Delegate)invocationList[i];
 					if (setCrowdControl_Delegate(this, sk, Time.time))
 					{
-						flag = true;
+						claimed = true;
 					}
 				}
 			}
-			if (flag)
+			if (claimed)
 			{
 				return true;
 			}
@@ -1622,13 +1622,13 @@ public class Unit : AIPath
 
 	public float CrowdControlDecTimeRate()
 	{
-		float num = 0f;
+		float decRate = 0f;
 		for (int i = 0; i < Buffer.Count; i++)
 		{
-			num += Buffer[i].GetSkillPropertyDecTimeRate(CC_State);
+			decRate += Buffer[i].GetSkillPropertyDecTimeRate(CC_State);
 		}
 		// Clamped so stacked reductions can at most cancel the duration, never make it negative.
-		return Mathf.Clamp(num, 0f, 1f);
+		return Mathf.Clamp(decRate, 0f, 1f);
 	}
 
 	public bool SetCrowdControl_Test(ECrowdControl InState, float InStartTime)
