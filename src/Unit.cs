@@ -1606,8 +1606,8 @@ public class Unit : AIPath
 		ChangeAIState(AIController.State.CrowdControl, bForceChange: true);
 		// The step caps at CrowdControlMax (2); reaching it plays the heavier camera shake. The
 		// count resets only when the after-effect window ends in UpdateCrowdControl.
-		CC_Count = Mathf.Min(2, CC_Count + 1);
-		if (CC_Count >= 2)
+		CC_Count = Mathf.Min(CrowdControlMax, CC_Count + 1);
+		if (CC_Count >= CrowdControlMax)
 		{
 			sk.PlayShakeCamera(ResSkill.eShakeType.Over2Step);
 		}
@@ -1637,7 +1637,7 @@ public class Unit : AIPath
 		CC_EndTime = InStartTime + 10f;
 		CC_EndTimeAfterEffect = InStartTime + 10f;
 		ChangeAIState(AIController.State.CrowdControl, bForceChange: true);
-		CC_Count = Mathf.Min(2, CC_Count + 1);
+		CC_Count = Mathf.Min(CrowdControlMax, CC_Count + 1);
 		if (cceController == null)
 		{
 			cceController = GetComponent<CrowdControlEffectController>();
