@@ -2131,18 +2131,18 @@ public class Unit : AIPath
 
 	protected Vector3 GetSpawnPosition(Unit Caller)
 	{
-		Vector3 vector = Caller.GetFeetPosition() + Caller.tr.right * 0.5f;
+		Vector3 spawnPosition = Caller.GetFeetPosition() + Caller.tr.right * 0.5f;
 		Vector3 vDest = Vector3.zero;
 		float fCheckRadius = 10f;
-		if (Caller.GetNearestPositionTarget(vector, ref vDest, fCheckRadius, bNearTarget: true, bIgnoreAngle: true))
+		if (Caller.GetNearestPositionTarget(spawnPosition, ref vDest, fCheckRadius, bNearTarget: true, bIgnoreAngle: true))
 		{
-			vector = vDest;
+			spawnPosition = vDest;
 		}
 		else
 		{
-			vector = Caller.GetFeetPosition() + Caller.tr.right * 0.5f;
+			spawnPosition = Caller.GetFeetPosition() + Caller.tr.right * 0.5f;
 		}
-		return vector;
+		return spawnPosition;
 	}
 
 	public void LockTarget(Unit ut)
@@ -2159,12 +2159,12 @@ public class Unit : AIPath
 	protected void SetCollider()
 	{
 		CharacterCtrl = GetComponent<CharacterController>();
-		CharacterController component = Model.GetComponent<CharacterController>();
-		CharacterCtrl.center = component.center;
-		CharacterCtrl.height = component.height;
-		CharacterCtrl.radius = component.radius;
-		CharacterCtrl.slopeLimit = component.slopeLimit;
-		CharacterCtrl.stepOffset = component.stepOffset;
+		CharacterController modelController = Model.GetComponent<CharacterController>();
+		CharacterCtrl.center = modelController.center;
+		CharacterCtrl.height = modelController.height;
+		CharacterCtrl.radius = modelController.radius;
+		CharacterCtrl.slopeLimit = modelController.slopeLimit;
+		CharacterCtrl.stepOffset = modelController.stepOffset;
 		SavedStepOffset = CharacterCtrl.stepOffset;
 		controller = CharacterCtrl;
 	}
@@ -2255,20 +2255,20 @@ public class Unit : AIPath
 	private void UpdateStepOffset()
 	{
 		CharacterController characterController = GetComponent<CharacterController>();
-		CharacterController characterController2 = null;
-		float num = 0.4f;
+		CharacterController modelController = null;
+		float stepOffset = 0.4f;
 		if (characterController != null)
 		{
-			num = Mathf.Min(characterController.height, SavedStepOffset * (fModelScale / stat.Scale));
-			characterController.stepOffset = num;
+			stepOffset = Mathf.Min(characterController.height, SavedStepOffset * (fModelScale / stat.Scale));
+			characterController.stepOffset = stepOffset;
 		}
 		if (Model != null)
 		{
-			characterController2 = Model.GetComponent<CharacterController>();
-			if (characterController2 != null)
+			modelController = Model.GetComponent<CharacterController>();
+			if (modelController != null)
 			{
-				num = Mathf.Min(characterController2.height, SavedStepOffset * (fModelScale / stat.Scale));
-				characterController2.stepOffset = num;
+				stepOffset = Mathf.Min(modelController.height, SavedStepOffset * (fModelScale / stat.Scale));
+				modelController.stepOffset = stepOffset;
 			}
 		}
 	}
