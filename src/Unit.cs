@@ -2392,16 +2392,16 @@ public class Unit : AIPath
 
 	protected virtual void InitSkills()
 	{
-		int num = res_Creature.UltimateSkill;
+		int skillIndex = res_Creature.UltimateSkill;
 		int skillLevel;
-		if (num > 0)
+		if (skillIndex > 0)
 		{
-			UpdateDeathKnightSkillIndex(ref num);
-			ResSkill resSkill = Singleton<ResourceManager>.instance.GetResSkill(num);
-			GameObject gameObject = new GameObject(Utility.Game.AppendString(Skill.name, resSkill.Index.ToString()));
-			UltimateSkill = (gameObject.AddComponent(Type.GetType(resSkill.ClassName)) as Skill);
-			skillLevel = heroInfo.GetSkillLevel(num);
-			UltimateSkill.Init(resSkill, Skill.ESkillType.Ultimate, res_Creature.UltimateSkill_Anim, this, GC, skillLevel);
+			UpdateDeathKnightSkillIndex(ref skillIndex);
+			ResSkill resUltimateSkill = Singleton<ResourceManager>.instance.GetResSkill(skillIndex);
+			GameObject ultimateSkillObject = new GameObject(Utility.Game.AppendString(Skill.name, resUltimateSkill.Index.ToString()));
+			UltimateSkill = (ultimateSkillObject.AddComponent(Type.GetType(resUltimateSkill.ClassName)) as Skill);
+			skillLevel = heroInfo.GetSkillLevel(skillIndex);
+			UltimateSkill.Init(resUltimateSkill, Skill.ESkillType.Ultimate, res_Creature.UltimateSkill_Anim, this, GC, skillLevel);
 			Skills.Add(UltimateSkill);
 			// The ultimate runs on AI for enemies, auto-play mode and friend units; a team-0
 			// player unit casts it manually.
@@ -2410,39 +2410,39 @@ public class Unit : AIPath
 				UltimateSkill.SetAutoAI(b: true);
 			}
 		}
-		num = res_Creature.RaceSkill;
-		if (num > 0)
+		skillIndex = res_Creature.RaceSkill;
+		if (skillIndex > 0)
 		{
-			UpdateDeathKnightSkillIndex(ref num);
-			ResSkill resSkill2 = Singleton<ResourceManager>.instance.GetResSkill(num);
-			GameObject gameObject2 = new GameObject(Utility.Game.AppendString(Skill.name, resSkill2.Index.ToString()));
-			RaceSkill = (gameObject2.AddComponent(Type.GetType(resSkill2.ClassName)) as Skill);
-			skillLevel = heroInfo.GetSkillLevel(num);
-			RaceSkill.Init(resSkill2, Skill.ESkillType.Race, res_Creature.RaceSkill_Anim, this, GC, skillLevel);
+			UpdateDeathKnightSkillIndex(ref skillIndex);
+			ResSkill resRaceSkill = Singleton<ResourceManager>.instance.GetResSkill(skillIndex);
+			GameObject raceSkillObject = new GameObject(Utility.Game.AppendString(Skill.name, resRaceSkill.Index.ToString()));
+			RaceSkill = (raceSkillObject.AddComponent(Type.GetType(resRaceSkill.ClassName)) as Skill);
+			skillLevel = heroInfo.GetSkillLevel(skillIndex);
+			RaceSkill.Init(resRaceSkill, Skill.ESkillType.Race, res_Creature.RaceSkill_Anim, this, GC, skillLevel);
 			Skills.Add(RaceSkill);
 			RaceSkill.SetAutoAI(b: true);
 		}
-		num = res_Creature.LeaderSkill;
-		skillLevel = heroInfo.GetSkillLevel(num);
+		skillIndex = res_Creature.LeaderSkill;
+		skillLevel = heroInfo.GetSkillLevel(skillIndex);
 		// The leader skill exists only if this hero is its side's party leader and has the skill
 		// levelled.
-		bool flag = false;
+		bool isPartyLeader = false;
 		if (GetTeamIndex() == 0)
 		{
-			flag = Singleton<AccountInfo>.instance.PartyManager.IsLeaderHeroInParty(heroInfo.uid);
+			isPartyLeader = Singleton<AccountInfo>.instance.PartyManager.IsLeaderHeroInParty(heroInfo.uid);
 		}
 		else
 		{
 			HeroInfoMe enemyParty = Singleton<AccountInfo>.instance.EnemyParty;
-			flag = (enemyParty.lLeaderHeroSeq == heroInfo.uid);
+			isPartyLeader = (enemyParty.lLeaderHeroSeq == heroInfo.uid);
 		}
-		if (flag && skillLevel > 0 && num > 0)
+		if (isPartyLeader && skillLevel > 0 && skillIndex > 0)
 		{
-			UpdateDeathKnightSkillIndex(ref num);
-			ResSkill resSkill3 = Singleton<ResourceManager>.instance.GetResSkill(num);
-			GameObject gameObject3 = new GameObject(Utility.Game.AppendString(Skill.name, resSkill3.Index.ToString()));
-			LeaderSkill = (gameObject3.AddComponent(Type.GetType(resSkill3.ClassName)) as Skill);
-			LeaderSkill.Init(resSkill3, Skill.ESkillType.Leader, res_Creature.LeaderSkill_Anim, this, GC, skillLevel);
+			UpdateDeathKnightSkillIndex(ref skillIndex);
+			ResSkill resLeaderSkill = Singleton<ResourceManager>.instance.GetResSkill(skillIndex);
+			GameObject leaderSkillObject = new GameObject(Utility.Game.AppendString(Skill.name, resLeaderSkill.Index.ToString()));
+			LeaderSkill = (leaderSkillObject.AddComponent(Type.GetType(resLeaderSkill.ClassName)) as Skill);
+			LeaderSkill.Init(resLeaderSkill, Skill.ESkillType.Leader, res_Creature.LeaderSkill_Anim, this, GC, skillLevel);
 			Skills.Add(LeaderSkill);
 			if (GetTeamIndex() != 0 || Utility.Game.IsAutoPlayMode(SceneController.Mode))
 			{
@@ -2451,31 +2451,31 @@ public class Unit : AIPath
 		}
 		for (int i = 0; i < 2; i++)
 		{
-			num = res_Creature.GetHeroSkill(i);
-			skillLevel = heroInfo.GetSkillLevel(num);
-			if (skillLevel > 0 && num > 0)
+			skillIndex = res_Creature.GetHeroSkill(i);
+			skillLevel = heroInfo.GetSkillLevel(skillIndex);
+			if (skillLevel > 0 && skillIndex > 0)
 			{
-				UpdateDeathKnightSkillIndex(ref num);
-				ResSkill resSkill4 = Singleton<ResourceManager>.instance.GetResSkill(num);
-				GameObject gameObject4 = new GameObject(Utility.Game.AppendString(Skill.name, resSkill4.Index.ToString()));
+				UpdateDeathKnightSkillIndex(ref skillIndex);
+				ResSkill resHeroSkill = Singleton<ResourceManager>.instance.GetResSkill(skillIndex);
+				GameObject heroSkillObject = new GameObject(Utility.Game.AppendString(Skill.name, resHeroSkill.Index.ToString()));
 				// HeroSkill keeps only the last hero skill created; both are in Skills.
-				HeroSkill = (gameObject4.AddComponent(Type.GetType(resSkill4.ClassName)) as Skill);
-				HeroSkill.Init(resSkill4, Skill.ESkillType.Hero, res_Creature.HeroSkill_Anim, this, GC, skillLevel);
+				HeroSkill = (heroSkillObject.AddComponent(Type.GetType(resHeroSkill.ClassName)) as Skill);
+				HeroSkill.Init(resHeroSkill, Skill.ESkillType.Hero, res_Creature.HeroSkill_Anim, this, GC, skillLevel);
 				Skills.Add(HeroSkill);
 				HeroSkill.SetAutoAI(b: true);
 			}
 		}
 		for (int j = 0; j < 4; j++)
 		{
-			num = res_Creature.GetSkill(j);
-			skillLevel = heroInfo.GetSkillLevel(num);
-			if (skillLevel > 0 && num > 0)
+			skillIndex = res_Creature.GetSkill(j);
+			skillLevel = heroInfo.GetSkillLevel(skillIndex);
+			if (skillLevel > 0 && skillIndex > 0)
 			{
-				UpdateDeathKnightSkillIndex(ref num);
-				ResSkill resSkill5 = Singleton<ResourceManager>.instance.GetResSkill(num);
-				GameObject gameObject5 = new GameObject(Utility.Game.AppendString(Skill.name, resSkill5.Index.ToString()));
-				Skill skill = gameObject5.AddComponent(Type.GetType(resSkill5.ClassName)) as Skill;
-				skill.Init(resSkill5, Skill.ESkillType.Normal, res_Creature.SkillAnims[j], this, GC, skillLevel);
+				UpdateDeathKnightSkillIndex(ref skillIndex);
+				ResSkill resNormalSkill = Singleton<ResourceManager>.instance.GetResSkill(skillIndex);
+				GameObject normalSkillObject = new GameObject(Utility.Game.AppendString(Skill.name, resNormalSkill.Index.ToString()));
+				Skill skill = normalSkillObject.AddComponent(Type.GetType(resNormalSkill.ClassName)) as Skill;
+				skill.Init(resNormalSkill, Skill.ESkillType.Normal, res_Creature.SkillAnims[j], this, GC, skillLevel);
 				Skills.Add(skill);
 				skill.SetAutoAI(b: true);
 			}
