@@ -2449,7 +2449,7 @@ public class Unit : AIPath
 				LeaderSkill.SetAutoAI(b: true);
 			}
 		}
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < ResCreature.HeroSkillNum; i++)
 		{
 			skillIndex = res_Creature.GetHeroSkill(i);
 			skillLevel = heroInfo.GetSkillLevel(skillIndex);
@@ -2465,7 +2465,7 @@ public class Unit : AIPath
 				HeroSkill.SetAutoAI(b: true);
 			}
 		}
-		for (int j = 0; j < 4; j++)
+		for (int j = 0; j < ResCreature.SkillNum; j++)
 		{
 			skillIndex = res_Creature.GetSkill(j);
 			skillLevel = heroInfo.GetSkillLevel(skillIndex);
