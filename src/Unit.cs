@@ -2531,21 +2531,21 @@ public class Unit : AIPath
 	{
 		if (!(RepeatAnim == null))
 		{
-			float num = RepeatAnim.time;
-			num += Time.deltaTime * fRepeatTimeFactor * fRepeatScale;
+			float animTime = RepeatAnim.time;
+			animTime += Time.deltaTime * fRepeatTimeFactor * fRepeatScale;
 			// Reverses direction at either bound, e.g. 0.2→0.6→0.2 at scale 1. The sign of
 			// fRepeatTimeFactor persists into the next repeat.
-			if (num > fRepeatEndTime)
+			if (animTime > fRepeatEndTime)
 			{
-				num = fRepeatEndTime;
+				animTime = fRepeatEndTime;
 				fRepeatTimeFactor *= -1f;
 			}
-			else if (num < fRepeatStartTime)
+			else if (animTime < fRepeatStartTime)
 			{
-				num = fRepeatStartTime;
+				animTime = fRepeatStartTime;
 				fRepeatTimeFactor *= -1f;
 			}
-			RepeatAnim.time = num;
+			RepeatAnim.time = animTime;
 		}
 	}
 
@@ -2634,14 +2634,14 @@ public class Unit : AIPath
 		{
 			return;
 		}
-		Vector3 a;
+		Vector3 velocity;
 		if (canMove)
 		{
-			a = controller.velocity;
-			Vector3 vector = tr.InverseTransformDirection(a);
+			velocity = controller.velocity;
+			Vector3 localVelocity = tr.InverseTransformDirection(velocity);
 			if (string.Equals(CurrentAnimState.name, "Run"))
 			{
-				if (vector.z >= 3f && bHasSprintAnimation)
+				if (localVelocity.z >= 3f && bHasSprintAnimation)
 				{
 					PlayRunAnimation();
 				}
@@ -2649,13 +2649,13 @@ public class Unit : AIPath
 				{
 					// Run playback follows forward speed over 2.5, never below 0.1; for example, 2
 					// m/s gives 0.8 × animationSpeed.
-					float num = Mathf.Max(0.1f, vector.z / 2.5f);
-					CurrentAnimState.speed = num * animationSpeed;
+					float runSpeedScale = Mathf.Max(0.1f, localVelocity.z / 2.5f);
+					CurrentAnimState.speed = runSpeedScale * animationSpeed;
 				}
 			}
 			else if (string.Equals(CurrentAnimState.name, "Sprint"))
 			{
-				if (vector.z < 3f)
+				if (localVelocity.z < 3f)
 				{
 					PlayRunAnimation();
 				}
@@ -2663,14 +2663,14 @@ public class Unit : AIPath
 				{
 					// Sprint playback follows forward speed over 4, never below 0.3. Dropping
 					// under 3 m/s switches back to Run.
-					float num2 = Mathf.Max(0.3f, vector.z / 4f);
-					CurrentAnimState.speed = num2 * animationSpeed;
+					float sprintSpeedScale = Mathf.Max(0.3f, localVelocity.z / 4f);
+					CurrentAnimState.speed = sprintSpeedScale * animationSpeed;
 				}
 			}
 		}
 		else
 		{
-			a = Vector3.zero;
+			velocity = Vector3.zero;
 		}
 		if (CurrentAnimState.wrapMode == WrapMode.Loop)
 		{
@@ -2709,18 +2709,18 @@ public class Unit : AIPath
 		else if (string.Equals(CurrentAnimState.name, "Heal"))
 		{
 			AnimationState animationState = UnitAnim["Heal"];
-			float attackSpeed2 = CalculateGameManager.instance.GetCalculateGame().GetAttackSpeed(this);
+			float healAttackSpeed = CalculateGameManager.instance.GetCalculateGame().GetAttackSpeed(this);
 			if (animationState != null)
 			{
-				if (attackSpeed2 < fHealAnimTimeLength)
+				if (healAttackSpeed < fHealAnimTimeLength)
 				{
-					attackSpeed2 = fHealAnimTimeLength / attackSpeed2;
+					healAttackSpeed = fHealAnimTimeLength / healAttackSpeed;
 				}
 				else
 				{
-					attackSpeed2 = 1f;
+					healAttackSpeed = 1f;
 				}
-				CurrentAnimState.speed = attackSpeed2;
+				CurrentAnimState.speed = healAttackSpeed;
 			}
 		}
 		else if (CurrentAnimState.speed <= 0f)
@@ -2739,8 +2739,8 @@ public class Unit : AIPath
 		{
 			if (isMeleeType)
 			{
-				bool flag = GC.Attack(this, unitTarget, null, stat.AttackFrequency);
-				if (flag && fPauseTime > 0f)
+				bool hit = GC.Attack(this, unitTarget, null, stat.AttackFrequency);
+				if (hit && fPauseTime > 0f)
 				{
 					EndTime_PauseAttack = Time.time + fPauseTime;
 				}
