@@ -1067,7 +1067,7 @@ public class Unit : AIPath
 	private void PlayRunAnimation()
 	{
 		float moveSpeed = GetMoveSpeed();
-		if (moveSpeed >= 3f && bHasSprintAnimation)
+		if (moveSpeed >= MinSprintSpeed && bHasSprintAnimation)
 		{
 			PlayAnimation("Sprint", 1f, 0.2f, bIsLoop: true);
 		}
@@ -2641,7 +2641,7 @@ public class Unit : AIPath
 			Vector3 localVelocity = tr.InverseTransformDirection(velocity);
 			if (string.Equals(CurrentAnimState.name, "Run"))
 			{
-				if (localVelocity.z >= 3f && bHasSprintAnimation)
+				if (localVelocity.z >= MinSprintSpeed && bHasSprintAnimation)
 				{
 					PlayRunAnimation();
 				}
@@ -2649,13 +2649,13 @@ public class Unit : AIPath
 				{
 					// Run playback follows forward speed over 2.5, never below 0.1; for example, 2
 					// m/s gives 0.8 × animationSpeed.
-					float runSpeedScale = Mathf.Max(0.1f, localVelocity.z / 2.5f);
+					float runSpeedScale = Mathf.Max(0.1f, localVelocity.z / MaxSpeed);
 					CurrentAnimState.speed = runSpeedScale * animationSpeed;
 				}
 			}
 			else if (string.Equals(CurrentAnimState.name, "Sprint"))
 			{
-				if (localVelocity.z < 3f)
+				if (localVelocity.z < MinSprintSpeed)
 				{
 					PlayRunAnimation();
 				}
@@ -2663,7 +2663,7 @@ public class Unit : AIPath
 				{
 					// Sprint playback follows forward speed over 4, never below 0.3. Dropping
 					// under 3 m/s switches back to Run.
-					float sprintSpeedScale = Mathf.Max(0.3f, localVelocity.z / 4f);
+					float sprintSpeedScale = Mathf.Max(0.3f, localVelocity.z / MaxSprintSpeed);
 					CurrentAnimState.speed = sprintSpeedScale * animationSpeed;
 				}
 			}
