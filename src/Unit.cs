@@ -2853,8 +2853,8 @@ public class Unit : AIPath
 				return false;
 			}
 		}
-		float num = GetSight() + GetRadius();
-		if (Vector3.Distance(ut.GetFeetPosition(), GetFeetPosition()) > num)
+		float sightReach = GetSight() + GetRadius();
+		if (Vector3.Distance(ut.GetFeetPosition(), GetFeetPosition()) > sightReach)
 		{
 			return false;
 		}
@@ -2876,12 +2876,12 @@ public class Unit : AIPath
 
 	public bool IsInSightAngle(Unit ut)
 	{
-		float num = 0f;
+		float angle = 0f;
 		Vector3 forward = ut.GetFeetPosition() - GetFeetPosition();
 		forward.y = 0f;
-		num = Vector3.Angle(tr.forward, forward.normalized);
+		angle = Vector3.Angle(tr.forward, forward.normalized);
 		// SightAngle is the full cone, so 120 allows 60° either side of forward.
-		if (num <= GetSightAngle() * 0.5f)
+		if (angle <= GetSightAngle() * 0.5f)
 		{
 			return true;
 		}
@@ -2901,13 +2901,13 @@ public class Unit : AIPath
 		}
 		// Edge-to-edge on the XZ plane: 0.5 + 0.5 + range 2 reaches 3 between centres, or 2.4 with
 		// fRatio 0.8. Same-team units are never in range.
-		float num = GetRadius() + ut.GetRadius() + GetAttackRange();
+		float reach = GetRadius() + ut.GetRadius() + GetAttackRange();
 		Vector3 feetPosition = GetFeetPosition();
-		Vector3 feetPosition2 = ut.GetFeetPosition();
+		Vector3 targetFeetPosition = ut.GetFeetPosition();
 		feetPosition.y = 0f;
-		feetPosition2.y = 0f;
-		float num2 = Vector3.Distance(feetPosition, feetPosition2);
-		if (num * fRatio >= num2)
+		targetFeetPosition.y = 0f;
+		float distance = Vector3.Distance(feetPosition, targetFeetPosition);
+		if (reach * fRatio >= distance)
 		{
 			return true;
 		}
@@ -2916,9 +2916,9 @@ public class Unit : AIPath
 
 	public bool IsInSiteRange(Unit ut)
 	{
-		float num = stat.Sight + ut.GetRadius();
-		float num2 = Vector3.Distance(GetFeetPosition(), ut.GetFeetPosition());
-		if (num >= num2)
+		float reach = stat.Sight + ut.GetRadius();
+		float distance = Vector3.Distance(GetFeetPosition(), ut.GetFeetPosition());
+		if (reach >= distance)
 		{
 			return true;
 		}
@@ -2927,9 +2927,9 @@ public class Unit : AIPath
 
 	public bool IsInSiteRange(Unit ut, out float dist)
 	{
-		float num = stat.Sight + ut.GetRadius();
+		float reach = stat.Sight + ut.GetRadius();
 		dist = Vector3.Distance(GetFeetPosition(), ut.GetFeetPosition());
-		if (num >= dist)
+		if (reach >= dist)
 		{
 			return true;
 		}
@@ -2948,10 +2948,10 @@ public class Unit : AIPath
 		}
 		while (true)
 		{
-			int num = UnityEngine.Random.Range(0, AttackAnimationNames.Count);
-			if (num != iPrevAttackAnimIndex)
+			int animIndex = UnityEngine.Random.Range(0, AttackAnimationNames.Count);
+			if (animIndex != iPrevAttackAnimIndex)
 			{
-				iPrevAttackAnimIndex = num;
+				iPrevAttackAnimIndex = animIndex;
 				break;
 			}
 		}
