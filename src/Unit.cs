@@ -3238,17 +3238,17 @@ public class Unit : AIPath
 		Vector3 feetPosition = GetFeetPosition();
 		if (!(float.IsNaN(feetPosition.x) || float.IsNaN(feetPosition.y) || float.IsNaN(feetPosition.z)))
 		{
-			Vector3 vector = Vector3.zero;
-			Vector3 feetPosition2 = GetFeetPosition();
-			feetPosition2.y += 10000f;
-			Ray ray = new Ray(feetPosition2, Vector3.up * -1f);
+			Vector3 newPosition = Vector3.zero;
+			Vector3 rayOrigin = GetFeetPosition();
+			rayOrigin.y += 10000f;
+			Ray ray = new Ray(rayOrigin, Vector3.up * -1f);
 			if (Physics.Raycast(ray, out RaycastHit hitInfo, float.PositiveInfinity, customLayerMask))
 			{
 				if (GetFeetPosition().y < hitInfo.point.y - GetHeight() - 0.1f)
 				{
-					vector = hitInfo.point;
-					vector.y += GetHeight() + 0.5f;
-					base.transform.position = vector;
+					newPosition = hitInfo.point;
+					newPosition.y += GetHeight() + 0.5f;
+					base.transform.position = newPosition;
 				}
 				return;
 			}
@@ -3260,12 +3260,12 @@ public class Unit : AIPath
 				Unit currentAreaUnit = GC.GetCurrentAreaUnit(i);
 				if (!(currentAreaUnit == this) && !currentAreaUnit.isDied)
 				{
-					vector = currentAreaUnit.GetFeetPosition();
-					if (!(float.IsNaN(vector.x) || float.IsNaN(vector.y) || float.IsNaN(vector.z)))
+					newPosition = currentAreaUnit.GetFeetPosition();
+					if (!(float.IsNaN(newPosition.x) || float.IsNaN(newPosition.y) || float.IsNaN(newPosition.z)))
 					{
-						currentAreaUnit.GetNearestPositionTarget(vector, ref vector, 10f);
-						vector.y += 0.5f;
-						base.transform.position = vector;
+						currentAreaUnit.GetNearestPositionTarget(newPosition, ref newPosition, 10f);
+						newPosition.y += 0.5f;
+						base.transform.position = newPosition;
 					}
 				}
 			}
@@ -3292,14 +3292,14 @@ public class Unit : AIPath
 		}
 		if (bDashing)
 		{
-			Vector3 vector = (DashDestination - GetFeetPosition()).normalized;
+			Vector3 toDestination = (DashDestination - GetFeetPosition()).normalized;
 			// A dash ends on timeout, or on overshoot, when the direction to the target flips
 			// against the start direction; overshoot snaps exactly onto DashDestination.
 			if (EndTime_Dash < Time.time)
 			{
 				bDashing = false;
 			}
-			else if (!(Vector3.Dot(vector, DashDirection) > 0f))
+			else if (!(Vector3.Dot(toDestination, DashDirection) > 0f))
 			{
 				tr.position = DashDestination;
 				bDashing = false;
