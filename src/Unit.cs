@@ -3368,15 +3368,15 @@ public class Unit : AIPath
 		{
 			if (!isDisableHPRegen)
 			{
-				double num = GetHP();
-				num += (double)GetHPRegen() * (double)fRegenTickTime;
-				SetHP(num);
+				double hp = GetHP();
+				hp += (double)GetHPRegen() * (double)fRegenTickTime;
+				SetHP(hp);
 			}
 			if (!isDisableMPRegen)
 			{
-				float num2 = GetMana();
-				num2 += GetManaRegen() * fRegenTickTime;
-				SetMana(num2);
+				float mana = GetMana();
+				mana += GetManaRegen() * fRegenTickTime;
+				SetMana(mana);
 			}
 			fRegenTime += fRegenTickTime;
 		}
@@ -3384,12 +3384,12 @@ public class Unit : AIPath
 
 	public float GetAddEnemyDefense(Skill sk, Unit utEnemy)
 	{
-		float num = 0f;
+		float total = 0f;
 		for (int i = 0; i < Buffer.Count; i++)
 		{
-			num += Buffer[i].GetAddEnemyDefense(sk, utEnemy);
+			total += Buffer[i].GetAddEnemyDefense(sk, utEnemy);
 		}
-		return num;
+		return total;
 	}
 
 	public void TakeTaunt(Unit ut)
@@ -3437,30 +3437,30 @@ public class Unit : AIPath
 	/// </summary>
 	public int GetNum_Debuff()
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < Buffer.Count; i++)
 		{
 			if (Buffer[i].buffType != ResSkill.eBuffType.Debuff || Buffer[i].owner.GetTeamIndex() == GetTeamIndex())
 			{
 				continue;
 			}
-			num++;
+			count++;
 		}
-		return num;
+		return count;
 	}
 
 	public int GetNum_Buff()
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < Buffer.Count; i++)
 		{
 			if (Buffer[i].buffType != ResSkill.eBuffType.Buff || Buffer[i].owner.GetTeamIndex() != GetTeamIndex())
 			{
 				continue;
 			}
-			num++;
+			count++;
 		}
-		return num;
+		return count;
 	}
 
 	public bool RemoveDebuff_All()
@@ -3516,8 +3516,8 @@ public class Unit : AIPath
 			// A comparer that returns a random order shuffles the candidates, so which ones are
 			// removed is random.
 			randList.Sort(CompareRandom);
-			int num = Mathf.Min(InRemoveCount, randList.Count);
-			for (int j = 0; j < num; j++)
+			int removeCount = Mathf.Min(InRemoveCount, randList.Count);
+			for (int j = 0; j < removeCount; j++)
 			{
 				randList[j].RemoveTarget(this);
 			}
@@ -3546,8 +3546,8 @@ public class Unit : AIPath
 		if (randList.Count > 0)
 		{
 			randList.Sort(CompareRandom);
-			int num = Mathf.Min(InRemoveCount, randList.Count);
-			for (int j = 0; j < num; j++)
+			int removeCount = Mathf.Min(InRemoveCount, randList.Count);
+			for (int j = 0; j < removeCount; j++)
 			{
 				randList[j].RemoveTarget(this);
 			}
@@ -3839,17 +3839,17 @@ public class Unit : AIPath
 
 	public void IncreaseCoolTime(float fValue, bool bIsPercent = true, Skill.ESkillType InType = Skill.ESkillType.Normal)
 	{
-		bool flag = false;
+		bool increased = false;
 		for (int i = 0; i < Skills.Count; i++)
 		{
 			Skill skill = Skills[i];
 			if (skill.Type == InType)
 			{
 				skill.IncreaseCoolTime(fValue, bIsPercent);
-				flag = true;
+				increased = true;
 			}
 		}
-		if (flag)
+		if (increased)
 		{
 			Skill.EPlayEffectPosition ePos = Skill.EPlayEffectPosition.AttachBone;
 			Effect effect = Singleton<EffectPool>.instance.CreateEffect(EffectNumber.eFX.CooltimeUP, this, out ePos);
