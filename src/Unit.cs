@@ -4227,12 +4227,12 @@ public class Unit : AIPath
 		{
 			return 0f;
 		}
-		float num = 0f;
+		float addRate = 0f;
 		for (int i = 0; i < Buffer.Count; i++)
 		{
-			num += Buffer[i].GetAddSplashDamage_Rate();
+			addRate += Buffer[i].GetAddSplashDamage_Rate();
 		}
-		attackSplashRadius += attackSplashRadius * num;
+		attackSplashRadius += attackSplashRadius * addRate;
 		return attackSplashRadius;
 	}
 
@@ -4253,8 +4253,8 @@ public class Unit : AIPath
 		{
 			return 0f;
 		}
-		float num = Mathf.Clamp(weight / fVictimWeight, 0f, 2f);
-		return Stat.Momentum * num;
+		float weightRatio = Mathf.Clamp(weight / fVictimWeight, 0f, 2f);
+		return Stat.Momentum * weightRatio;
 	}
 
 	public float GetLevel()
@@ -4268,18 +4268,18 @@ public class Unit : AIPath
 	public float GetBloodSuck()
 	{
 		float bloodSuck = Stat.BloodSuck;
-		float num = bloodSuck * BuffStatRate.fAdd_BloodSuckRating + BuffStatRate.fAdd_BloodSuckValue;
-		float num2 = 0f;
+		float buffBonus = bloodSuck * BuffStatRate.fAdd_BloodSuckRating + BuffStatRate.fAdd_BloodSuckValue;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num2 = bloodSuck * ConstellationBuffInfo.Stat.fAdd_BloodSuckRating;
+			constellationBonus = bloodSuck * ConstellationBuffInfo.Stat.fAdd_BloodSuckRating;
 		}
-		float num3 = bloodSuck + num + num2;
-		if (num3 < 0f)
+		float total = bloodSuck + buffBonus + constellationBonus;
+		if (total < 0f)
 		{
-			num3 = 0f;
+			total = 0f;
 		}
-		return num3;
+		return total;
 	}
 
 	public float GetHPRegen()
@@ -4321,9 +4321,9 @@ public class Unit : AIPath
 
 	public float GetRunSpeed()
 	{
-		float num = Stat.RunSpeed;
-		num += num * BuffStatRate.fAdd_MoveSpeed;
-		return Mathf.Max(0f, num);
+		float runSpeed = Stat.RunSpeed;
+		runSpeed += runSpeed * BuffStatRate.fAdd_MoveSpeed;
+		return Mathf.Max(0f, runSpeed);
 	}
 
 	public virtual float GetAttackPower()
@@ -4343,8 +4343,8 @@ public class Unit : AIPath
 	{
 		if (fAddMana > 0f && sk != null)
 		{
-			float num = fAddMana * BuffStatRate.fAdd_SkillAddManaDecRating;
-			fAddMana = Mathf.Max(0f, fAddMana - num);
+			float reduction = fAddMana * BuffStatRate.fAdd_SkillAddManaDecRating;
+			fAddMana = Mathf.Max(0f, fAddMana - reduction);
 		}
 		SetMana(GetMana() + fAddMana);
 	}
@@ -4372,74 +4372,74 @@ public class Unit : AIPath
 	public float GetHitRating()
 	{
 		float hitRating = Stat.HitRating;
-		float num = hitRating * BuffStatRate.fAdd_HitRate_Rating + BuffStatRate.fAdd_HitRate_Value;
-		float num2 = 0f;
+		float buffBonus = hitRating * BuffStatRate.fAdd_HitRate_Rating + BuffStatRate.fAdd_HitRate_Value;
+		float globalBonus = 0f;
 		if (GlobalBuffStatRate != null)
 		{
-			num2 = GlobalBuffStatRate.fAdd_HitRateValue;
+			globalBonus = GlobalBuffStatRate.fAdd_HitRateValue;
 		}
-		float num3 = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num3 = hitRating * ConstellationBuffInfo.Stat.fAdd_HitRateRating;
+			constellationBonus = hitRating * ConstellationBuffInfo.Stat.fAdd_HitRateRating;
 		}
-		return hitRating + num + num2 + num3;
+		return hitRating + buffBonus + globalBonus + constellationBonus;
 	}
 
 	public float GetResistPiercing()
 	{
 		float resistPiercing = Stat.ResistPiercing;
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = resistPiercing * ConstellationBuffInfo.Stat.fAdd_ResistPiercingRating;
+			constellationBonus = resistPiercing * ConstellationBuffInfo.Stat.fAdd_ResistPiercingRating;
 		}
-		return resistPiercing + resistPiercing * BuffStatRate.fAdd_ResistPiercingRating + BuffStatRate.fAdd_ResistPiercingValue + num;
+		return resistPiercing + resistPiercing * BuffStatRate.fAdd_ResistPiercingRating + BuffStatRate.fAdd_ResistPiercingValue + constellationBonus;
 	}
 
 	public float GetPiercing()
 	{
 		float piercing = Stat.Piercing;
-		float num = piercing * BuffStatRate.fAdd_PiercingRating + BuffStatRate.fAdd_PiercingValue;
-		float num2 = 0f;
-		float num3 = 0f;
+		float buffBonus = piercing * BuffStatRate.fAdd_PiercingRating + BuffStatRate.fAdd_PiercingValue;
+		float globalBonus = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num3 = piercing * ConstellationBuffInfo.Stat.fAdd_PiercingRating;
+			constellationBonus = piercing * ConstellationBuffInfo.Stat.fAdd_PiercingRating;
 		}
 		if (GlobalBuffStatRate != null)
 		{
-			num2 = GlobalBuffStatRate.fAdd_PiercingValue;
+			globalBonus = GlobalBuffStatRate.fAdd_PiercingValue;
 		}
-		return piercing + num + num2 + num3;
+		return piercing + buffBonus + globalBonus + constellationBonus;
 	}
 
 	public float GetHitRating_Debuff()
 	{
 		float hitRating_Debuff = Stat.HitRating_Debuff;
-		float num = hitRating_Debuff * BuffStatRate.fAdd_HitRating_DebuffRating + BuffStatRate.fAdd_HitRating_Debuff_Value;
-		float num2 = 0f;
-		float num3 = 0f;
+		float buffBonus = hitRating_Debuff * BuffStatRate.fAdd_HitRating_DebuffRating + BuffStatRate.fAdd_HitRating_Debuff_Value;
+		float globalBonus = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num3 = hitRating_Debuff * ConstellationBuffInfo.Stat.fAdd_HitRatingDebuff;
+			constellationBonus = hitRating_Debuff * ConstellationBuffInfo.Stat.fAdd_HitRatingDebuff;
 		}
 		if (GlobalBuffStatRate != null)
 		{
-			num2 = GlobalBuffStatRate.fAdd_HitRating_DebuffValue;
+			globalBonus = GlobalBuffStatRate.fAdd_HitRating_DebuffValue;
 		}
-		return hitRating_Debuff + num + num2 + num3;
+		return hitRating_Debuff + buffBonus + globalBonus + constellationBonus;
 	}
 
 	public float GetResistRating_Debuff()
 	{
 		float resist_Debuff = Stat.Resist_Debuff;
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = resist_Debuff * ConstellationBuffInfo.Stat.fAdd_ResistHitRatingDebuff;
+			constellationBonus = resist_Debuff * ConstellationBuffInfo.Stat.fAdd_ResistHitRatingDebuff;
 		}
-		return resist_Debuff + resist_Debuff * BuffStatRate.fAdd_Resist_DebuffRate + BuffStatRate.fAdd_Resist_Debuff_Value + num;
+		return resist_Debuff + resist_Debuff * BuffStatRate.fAdd_Resist_DebuffRate + BuffStatRate.fAdd_Resist_Debuff_Value + constellationBonus;
 	}
 
 	/// <summary>
@@ -4448,24 +4448,24 @@ public class Unit : AIPath
 	/// </summary>
 	public float GetAddSummonTimeRate()
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float largestRate = 0f;
+		float mostNegativeRate = 0f;
 		for (int i = 0; i < Buffer.Count; i++)
 		{
-			float num3 = Buffer[i].GetAddSummonTime_Rating();
-			if (num3 > 0f)
+			float rate = Buffer[i].GetAddSummonTime_Rating();
+			if (rate > 0f)
 			{
-				if (num < num3)
+				if (largestRate < rate)
 				{
-					num = num3;
+					largestRate = rate;
 				}
 			}
-			else if (num3 < 0f && num2 > num3)
+			else if (rate < 0f && mostNegativeRate > rate)
 			{
-				num2 = num3;
+				mostNegativeRate = rate;
 			}
 		}
-		return num + num2;
+		return largestRate + mostNegativeRate;
 	}
 
 	public virtual float GetDefense()
@@ -4512,93 +4512,93 @@ public class Unit : AIPath
 
 	public float GetResistCriticalStrike()
 	{
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = ConstellationBuffInfo.Stat.fAdd_ResistCriticalStrikeValue;
+			constellationBonus = ConstellationBuffInfo.Stat.fAdd_ResistCriticalStrikeValue;
 		}
-		return Stat.ResistCriticalStrike + BuffStatRate.fAdd_Resist_CriticalStrike_Value + num;
+		return Stat.ResistCriticalStrike + BuffStatRate.fAdd_Resist_CriticalStrike_Value + constellationBonus;
 	}
 
 	public float GetResistCriticalStrikeRating()
 	{
 		float resistCriticalStrikeRating = Stat.ResistCriticalStrikeRating;
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = resistCriticalStrikeRating * ConstellationBuffInfo.Stat.fAdd_ResistCriticalStrikeRateRating;
+			constellationBonus = resistCriticalStrikeRating * ConstellationBuffInfo.Stat.fAdd_ResistCriticalStrikeRateRating;
 		}
-		return resistCriticalStrikeRating + resistCriticalStrikeRating * BuffStatRate.fAdd_Resist_CriticalStrikeRate_Rating + BuffStatRate.fAdd_Resist_CriticalStrikeRate_Value + num;
+		return resistCriticalStrikeRating + resistCriticalStrikeRating * BuffStatRate.fAdd_Resist_CriticalStrikeRate_Rating + BuffStatRate.fAdd_Resist_CriticalStrikeRate_Value + constellationBonus;
 	}
 
 	public float GetResistFreezing()
 	{
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
+			constellationBonus = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
 		}
-		return Stat.ResistFreezing + BuffStatRate.fAdd_ResistFreezing_Value + num;
+		return Stat.ResistFreezing + BuffStatRate.fAdd_ResistFreezing_Value + constellationBonus;
 	}
 
 	public float GetResistParalysis()
 	{
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
+			constellationBonus = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
 		}
-		return Stat.ResistParalysis + BuffStatRate.fAdd_ResistParalysis_Value + num;
+		return Stat.ResistParalysis + BuffStatRate.fAdd_ResistParalysis_Value + constellationBonus;
 	}
 
 	public float GetResistPetrifaction()
 	{
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
+			constellationBonus = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
 		}
-		return Stat.ResistPetrifaction + BuffStatRate.fAdd_ResistPetrifaction_Value + num;
+		return Stat.ResistPetrifaction + BuffStatRate.fAdd_ResistPetrifaction_Value + constellationBonus;
 	}
 
 	public float GetResistStun()
 	{
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
+			constellationBonus = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
 		}
-		return Stat.ResistStun + BuffStatRate.fAdd_ResistStun_Value + num;
+		return Stat.ResistStun + BuffStatRate.fAdd_ResistStun_Value + constellationBonus;
 	}
 
 	public float GetResistDistract()
 	{
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
+			constellationBonus = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
 		}
-		return Stat.ResistDistract + BuffStatRate.fAdd_ResistDistract_Value + num;
+		return Stat.ResistDistract + BuffStatRate.fAdd_ResistDistract_Value + constellationBonus;
 	}
 
 	public float GetResistAirborne()
 	{
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
+			constellationBonus = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
 		}
-		return Stat.ResistAirborne + BuffStatRate.fAdd_ResistAirborne_Value + num;
+		return Stat.ResistAirborne + BuffStatRate.fAdd_ResistAirborne_Value + constellationBonus;
 	}
 
 	public float GetResistOppression()
 	{
-		float num = 0f;
+		float constellationBonus = 0f;
 		if (ConstellationBuffInfo != null)
 		{
-			num = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
+			constellationBonus = ConstellationBuffInfo.Stat.fAdd_ResistStateRating;
 		}
-		return Stat.ResistOppression + BuffStatRate.fAdd_ResistOppression_Value + num;
+		return Stat.ResistOppression + BuffStatRate.fAdd_ResistOppression_Value + constellationBonus;
 	}
 
 	public float GetResistCrowdControl(ECrowdControl cc)
@@ -4631,15 +4631,15 @@ public class Unit : AIPath
 	/// </summary>
 	public void ChangeLimitMaxHP(out float InCurMaxHPRate, float InMaxHPRate, float InLimitSubHPVal)
 	{
-		double num = GetHP() / GetMaxHP();
+		double hpRatio = GetHP() / GetMaxHP();
 		if (InLimitSubHPVal > 0f)
 		{
-			float num2 = 0f;
-			double num3 = GetHP() - (double)InLimitSubHPVal;
-			num2 = ((!(num3 >= 0.0)) ? (1f - (float)(num3 / GetHP())) : ((float)(num3 / GetHP()) - 1f));
-			if (Mathf.Abs(InMaxHPRate) > Mathf.Abs(num2))
+			float limitRate = 0f;
+			double hpAfterCut = GetHP() - (double)InLimitSubHPVal;
+			limitRate = ((!(hpAfterCut >= 0.0)) ? (1f - (float)(hpAfterCut / GetHP())) : ((float)(hpAfterCut / GetHP()) - 1f));
+			if (Mathf.Abs(InMaxHPRate) > Mathf.Abs(limitRate))
 			{
-				InCurMaxHPRate = num2;
+				InCurMaxHPRate = limitRate;
 			}
 			else
 			{
@@ -4653,7 +4653,7 @@ public class Unit : AIPath
 		// Rates are refreshed before the delta is added on top.
 		UpdateBuffer();
 		BuffStatRate.fAdd_MaxHPRating += InCurMaxHPRate;
-		SetHP(GetMaxHP() * num);
+		SetHP(GetMaxHP() * hpRatio);
 	}
 
 	/// <summary>
@@ -4661,8 +4661,8 @@ public class Unit : AIPath
 	/// </summary>
 	public void ChangeMaxHP()
 	{
-		double num = GetHP() / GetMaxHP();
+		double hpRatio = GetHP() / GetMaxHP();
 		UpdateBuffer();
-		SetHP(GetMaxHP() * num);
+		SetHP(GetMaxHP() * hpRatio);
 	}
 }
