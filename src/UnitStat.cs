@@ -795,12 +795,7 @@ public class UnitStat
 				// added, so repeated options across sets accumulate.
 				if (dicEquips.ContainsKey(option))
 				{
-					Dictionary<eITEMOPTION, float> dictionary;
-					Dictionary<eITEMOPTION, float> dictionary2 = (dictionary = dicEquips);
-					eITEMOPTION key;
-					eITEMOPTION key2 = (key = option);
-					float num = dictionary[key];
-					dictionary2[key2] = num + heroEquipSetOption_Slot[i].StatOptions[j].Value;
+					dicEquips[option] += heroEquipSetOption_Slot[i].StatOptions[j].Value;
 				}
 				else
 				{
