@@ -821,88 +821,88 @@ public class UnitStat
 		ResCreature resCreature = Singleton<ResourceManager>.instance.GetResCreature(resIndex);
 		// Transcend levels count as ordinary levels for every level-scaled formula below.
 		Level = hInfo.level + hInfo.transcendLevel;
-		float num = Utility.Math.GetCalcStat(resCreature.AttackPower, Level, Grade) + hInfo.GetStatMasteryValue(EUnitStat.ATK);
+		float statValue = Utility.Math.GetCalcStat(resCreature.AttackPower, Level, Grade) + hInfo.GetStatMasteryValue(EUnitStat.ATK);
 		// Level is cast to int here, so a fractional level affects the curve above but not the
 		// tier bonus.
-		num += GetUnitDeathKnightStatValue(EUnitStat.ATK, resCreature, hInfo.DeathKnightLevel, (int)Level, hInfo.grade);
+		statValue += GetUnitDeathKnightStatValue(EUnitStat.ATK, resCreature, hInfo.DeathKnightLevel, (int)Level, hInfo.grade);
 		// The percentage bonus multiplies the sum of curve, mastery and tier bonuses, and the flat
 		// gear value is added after it. Example: 1000 base with 0.1 and +50 gives 1150. Swapping
 		// the two steps would also scale the flat bonus.
-		num += num * ((!dicEquips.ContainsKey(eITEMOPTION.ATK_PERCENT)) ? 0f : dicEquips[eITEMOPTION.ATK_PERCENT]);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.ATK)) ? 0f : dicEquips[eITEMOPTION.ATK]);
-		AttackPower = num;
+		statValue += statValue * ((!dicEquips.ContainsKey(eITEMOPTION.ATK_PERCENT)) ? 0f : dicEquips[eITEMOPTION.ATK_PERCENT]);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.ATK)) ? 0f : dicEquips[eITEMOPTION.ATK]);
+		AttackPower = statValue;
 		// The floor values are fixed fractions of the stats just computed, so each must be set
 		// after its own stat.
 		MinAttackPower = AttackPower * Singleton<ResourceManager>.instance.balanceData.fMinAttackLevel;
-		num = Utility.Math.GetCalcStat(resCreature.Defense, Level, Grade) + hInfo.GetStatMasteryValue(EUnitStat.DEF);
-		num += GetUnitDeathKnightStatValue(EUnitStat.DEF, resCreature, hInfo.DeathKnightLevel, (int)Level, hInfo.grade);
-		num += num * ((!dicEquips.ContainsKey(eITEMOPTION.DEF_PERCENT)) ? 0f : dicEquips[eITEMOPTION.DEF_PERCENT]);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.DEF)) ? 0f : dicEquips[eITEMOPTION.DEF]);
-		Defense = num;
+		statValue = Utility.Math.GetCalcStat(resCreature.Defense, Level, Grade) + hInfo.GetStatMasteryValue(EUnitStat.DEF);
+		statValue += GetUnitDeathKnightStatValue(EUnitStat.DEF, resCreature, hInfo.DeathKnightLevel, (int)Level, hInfo.grade);
+		statValue += statValue * ((!dicEquips.ContainsKey(eITEMOPTION.DEF_PERCENT)) ? 0f : dicEquips[eITEMOPTION.DEF_PERCENT]);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.DEF)) ? 0f : dicEquips[eITEMOPTION.DEF]);
+		Defense = statValue;
 		MinDefense = Defense * Singleton<ResourceManager>.instance.balanceData.fMinDefenseLevel;
-		double num2 = Utility.Math.GetCalcStat_ToDouble(resCreature.HP, Level, Grade) + (double)hInfo.GetStatMasteryValue(EUnitStat.HP);
-		num2 += (double)GetUnitDeathKnightStatValue(EUnitStat.HP, resCreature, hInfo.DeathKnightLevel, (int)Level, hInfo.grade);
+		double hpValue = Utility.Math.GetCalcStat_ToDouble(resCreature.HP, Level, Grade) + (double)hInfo.GetStatMasteryValue(EUnitStat.HP);
+		hpValue += (double)GetUnitDeathKnightStatValue(EUnitStat.HP, resCreature, hInfo.DeathKnightLevel, (int)Level, hInfo.grade);
 		// The percent is a float multiplied into a double. Example: 2000 HP with 0.25 gives 2500
 		// before flat HP is added.
-		num2 += num2 * (float)((!dicEquips.ContainsKey(eITEMOPTION.HP_PERCENT)) ? 0f : dicEquips[eITEMOPTION.HP_PERCENT]);
-		num2 += (double)((!dicEquips.ContainsKey(eITEMOPTION.HP)) ? 0f : dicEquips[eITEMOPTION.HP]);
-		MaxHP = num2;
+		hpValue += hpValue * (float)((!dicEquips.ContainsKey(eITEMOPTION.HP_PERCENT)) ? 0f : dicEquips[eITEMOPTION.HP_PERCENT]);
+		hpValue += (double)((!dicEquips.ContainsKey(eITEMOPTION.HP)) ? 0f : dicEquips[eITEMOPTION.HP]);
+		MaxHP = hpValue;
 		// Recomputing stats always refills current HP to the new maximum.
 		HP = MaxHP;
 		// Uses the freshly set MaxHP, so it must stay after line 821.
 		MinMaxHP = MaxHP * (double)Singleton<ResourceManager>.instance.balanceData.fMinHP;
-		num = resCreature.ResistPiercing + hInfo.GetStatMasteryValue(EUnitStat.RESIST_PIERCING);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.RESIST_PIERCING)) ? 0f : dicEquips[eITEMOPTION.RESIST_PIERCING]);
-		ResistPiercing = num;
-		num = resCreature.Resist_Debuff + hInfo.GetStatMasteryValue(EUnitStat.RESIST_DEBUFF);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.RESIST_DEBUFF)) ? 0f : dicEquips[eITEMOPTION.RESIST_DEBUFF]);
-		Resist_Debuff = num;
-		num = resCreature.BloodSuck + hInfo.GetStatMasteryValue(EUnitStat.BLOODSUCK);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.BLOODSUCK)) ? 0f : dicEquips[eITEMOPTION.BLOODSUCK]);
-		BloodSuck = num;
-		num = resCreature.HPRegen + hInfo.GetStatMasteryValue(EUnitStat.HP_REGEN);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.HP_REGEN)) ? 0f : dicEquips[eITEMOPTION.HP_REGEN]);
+		statValue = resCreature.ResistPiercing + hInfo.GetStatMasteryValue(EUnitStat.RESIST_PIERCING);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.RESIST_PIERCING)) ? 0f : dicEquips[eITEMOPTION.RESIST_PIERCING]);
+		ResistPiercing = statValue;
+		statValue = resCreature.Resist_Debuff + hInfo.GetStatMasteryValue(EUnitStat.RESIST_DEBUFF);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.RESIST_DEBUFF)) ? 0f : dicEquips[eITEMOPTION.RESIST_DEBUFF]);
+		Resist_Debuff = statValue;
+		statValue = resCreature.BloodSuck + hInfo.GetStatMasteryValue(EUnitStat.BLOODSUCK);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.BLOODSUCK)) ? 0f : dicEquips[eITEMOPTION.BLOODSUCK]);
+		BloodSuck = statValue;
+		statValue = resCreature.HPRegen + hInfo.GetStatMasteryValue(EUnitStat.HP_REGEN);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.HP_REGEN)) ? 0f : dicEquips[eITEMOPTION.HP_REGEN]);
 		// The per-value rate is divided by 120. Example: a combined regen of 60 stores 0.5.
-		HPRegen = num / 120f;
-		num = resCreature.ManaRegen + hInfo.GetStatMasteryValue(EUnitStat.MP_REGEN);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.MP_REGEN)) ? 0f : dicEquips[eITEMOPTION.MP_REGEN]);
-		ManaRegen = num / 120f;
-		num = resCreature.CriticalStrike + hInfo.GetStatMasteryValue(EUnitStat.CRITICAL);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.CRITICAL)) ? 0f : dicEquips[eITEMOPTION.CRITICAL]);
-		CriticalStrike = num;
-		num = resCreature.ResistCriticalStrike + hInfo.GetStatMasteryValue(EUnitStat.RESIST_CRITICAL);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.RESIST_CRITICAL)) ? 0f : dicEquips[eITEMOPTION.RESIST_CRITICAL]);
-		ResistCriticalStrike = num;
-		num = resCreature.CriticalStrikeRating + hInfo.GetStatMasteryValue(EUnitStat.CRITICAL_RATE);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.CRITICAL_RATE)) ? 0f : dicEquips[eITEMOPTION.CRITICAL_RATE]);
-		CriticalStrikeRating = num;
-		num = resCreature.ResistCriticalStrikeRating + hInfo.GetStatMasteryValue(EUnitStat.RESIST_CRITICAL_RATE);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.RESIST_CRITICAL_RATE)) ? 0f : dicEquips[eITEMOPTION.RESIST_CRITICAL_RATE]);
-		ResistCriticalStrikeRating = num;
-		num = resCreature.HitRating + hInfo.GetStatMasteryValue(EUnitStat.HIT_RATING);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.HIT_RATING)) ? 0f : dicEquips[eITEMOPTION.HIT_RATING]);
-		HitRating = num;
-		num = resCreature.Evasion + hInfo.GetStatMasteryValue(EUnitStat.EVASION);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.EVASION)) ? 0f : dicEquips[eITEMOPTION.EVASION]);
-		Evasion = num;
-		num = resCreature.Piercing + hInfo.GetStatMasteryValue(EUnitStat.PIERCING);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.PIERCING)) ? 0f : dicEquips[eITEMOPTION.PIERCING]);
-		Piercing = num;
-		num = resCreature.HitRating_Debuff + hInfo.GetStatMasteryValue(EUnitStat.HIT_RATING_DEBUFF);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.HIT_RATING_DEBUFF)) ? 0f : dicEquips[eITEMOPTION.HIT_RATING_DEBUFF]);
-		HitRating_Debuff = num;
-		num = resCreature.FightBack + hInfo.GetStatMasteryValue(EUnitStat.FIGHTBACK);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.FIGHTBACK)) ? 0f : dicEquips[eITEMOPTION.FIGHTBACK]);
-		FightBack = num;
-		num = resCreature.AttackSpeed + hInfo.GetStatMasteryValue(EUnitStat.ATK_SPEED);
-		num += ((!dicEquips.ContainsKey(eITEMOPTION.ATK_SPEED)) ? 0f : dicEquips[eITEMOPTION.ATK_SPEED]);
-		AttackSpeed = num;
+		HPRegen = statValue / 120f;
+		statValue = resCreature.ManaRegen + hInfo.GetStatMasteryValue(EUnitStat.MP_REGEN);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.MP_REGEN)) ? 0f : dicEquips[eITEMOPTION.MP_REGEN]);
+		ManaRegen = statValue / 120f;
+		statValue = resCreature.CriticalStrike + hInfo.GetStatMasteryValue(EUnitStat.CRITICAL);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.CRITICAL)) ? 0f : dicEquips[eITEMOPTION.CRITICAL]);
+		CriticalStrike = statValue;
+		statValue = resCreature.ResistCriticalStrike + hInfo.GetStatMasteryValue(EUnitStat.RESIST_CRITICAL);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.RESIST_CRITICAL)) ? 0f : dicEquips[eITEMOPTION.RESIST_CRITICAL]);
+		ResistCriticalStrike = statValue;
+		statValue = resCreature.CriticalStrikeRating + hInfo.GetStatMasteryValue(EUnitStat.CRITICAL_RATE);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.CRITICAL_RATE)) ? 0f : dicEquips[eITEMOPTION.CRITICAL_RATE]);
+		CriticalStrikeRating = statValue;
+		statValue = resCreature.ResistCriticalStrikeRating + hInfo.GetStatMasteryValue(EUnitStat.RESIST_CRITICAL_RATE);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.RESIST_CRITICAL_RATE)) ? 0f : dicEquips[eITEMOPTION.RESIST_CRITICAL_RATE]);
+		ResistCriticalStrikeRating = statValue;
+		statValue = resCreature.HitRating + hInfo.GetStatMasteryValue(EUnitStat.HIT_RATING);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.HIT_RATING)) ? 0f : dicEquips[eITEMOPTION.HIT_RATING]);
+		HitRating = statValue;
+		statValue = resCreature.Evasion + hInfo.GetStatMasteryValue(EUnitStat.EVASION);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.EVASION)) ? 0f : dicEquips[eITEMOPTION.EVASION]);
+		Evasion = statValue;
+		statValue = resCreature.Piercing + hInfo.GetStatMasteryValue(EUnitStat.PIERCING);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.PIERCING)) ? 0f : dicEquips[eITEMOPTION.PIERCING]);
+		Piercing = statValue;
+		statValue = resCreature.HitRating_Debuff + hInfo.GetStatMasteryValue(EUnitStat.HIT_RATING_DEBUFF);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.HIT_RATING_DEBUFF)) ? 0f : dicEquips[eITEMOPTION.HIT_RATING_DEBUFF]);
+		HitRating_Debuff = statValue;
+		statValue = resCreature.FightBack + hInfo.GetStatMasteryValue(EUnitStat.FIGHTBACK);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.FIGHTBACK)) ? 0f : dicEquips[eITEMOPTION.FIGHTBACK]);
+		FightBack = statValue;
+		statValue = resCreature.AttackSpeed + hInfo.GetStatMasteryValue(EUnitStat.ATK_SPEED);
+		statValue += ((!dicEquips.ContainsKey(eITEMOPTION.ATK_SPEED)) ? 0f : dicEquips[eITEMOPTION.ATK_SPEED]);
+		AttackSpeed = statValue;
 		MinAttackSpeed = AttackSpeed * Singleton<ResourceManager>.instance.balanceData.fMinAttackSpeed;
 		// Skill enhancements come only from gear; creature data and mastery add nothing.
-		num = ((!dicEquips.ContainsKey(eITEMOPTION.SK_ENHANCE_DMG)) ? 0f : dicEquips[eITEMOPTION.SK_ENHANCE_DMG]);
-		SkillEnhance_DMG = num;
-		num = ((!dicEquips.ContainsKey(eITEMOPTION.SK_ENHANCE_HEAL)) ? 0f : dicEquips[eITEMOPTION.SK_ENHANCE_HEAL]);
-		SkillEnhance_Heal = num;
+		statValue = ((!dicEquips.ContainsKey(eITEMOPTION.SK_ENHANCE_DMG)) ? 0f : dicEquips[eITEMOPTION.SK_ENHANCE_DMG]);
+		SkillEnhance_DMG = statValue;
+		statValue = ((!dicEquips.ContainsKey(eITEMOPTION.SK_ENHANCE_HEAL)) ? 0f : dicEquips[eITEMOPTION.SK_ENHANCE_HEAL]);
+		SkillEnhance_Heal = statValue;
 	}
 
 	public static string GetDisplayStatName(EUnitStat stat)
@@ -920,25 +920,25 @@ public class UnitStat
 	public static float GetUnitStatValue(EUnitStat stat, ResCreature rc, int Level, int Grade = -1)
 	{
 		float result = 0f;
-		float num = Grade;
-		if (num < 0f)
+		float effectiveGrade = Grade;
+		if (effectiveGrade < 0f)
 		{
-			num = rc.Grade;
+			effectiveGrade = rc.Grade;
 		}
 		switch (stat)
 		{
 		case EUnitStat.ATK:
-			result = Utility.Math.GetCalcStat(rc.AttackPower, Level, num);
+			result = Utility.Math.GetCalcStat(rc.AttackPower, Level, effectiveGrade);
 			break;
 		case EUnitStat.DEF:
-			result = Utility.Math.GetCalcStat(rc.Defense, Level, num);
+			result = Utility.Math.GetCalcStat(rc.Defense, Level, effectiveGrade);
 			break;
 		case EUnitStat.MP_REGEN:
 			result = rc.ManaRegen;
 			break;
 		case EUnitStat.HP:
 			// The double HP curve is narrowed to float for this shared return type.
-			result = (float)Utility.Math.GetCalcStat_ToDouble(rc.HP, Level, num);
+			result = (float)Utility.Math.GetCalcStat_ToDouble(rc.HP, Level, effectiveGrade);
 			break;
 		case EUnitStat.CRITICAL:
 			result = rc.CriticalStrike;
@@ -1086,10 +1086,10 @@ public class UnitStat
 		{
 			float result = 0f;
 			// A negative grade uses the creature's own grade, matching GetUnitStatValue.
-			float num = Grade;
-			if (num < 0f)
+			float effectiveGrade = Grade;
+			if (effectiveGrade < 0f)
 			{
-				num = rc.Grade;
+				effectiveGrade = rc.Grade;
 			}
 			// A creature group with no growth table gets no bonus. The result stays 0 rather than
 			// failing.
@@ -1098,34 +1098,34 @@ public class UnitStat
 				List<ResDeathKnightGrowth> list = Singleton<ResourceManager>.instance.dicDeathKnightGrowthInfo[rc.GroupID];
 				// Levels beyond the configured tier count are clamped, so an oversized level
 				// applies every tier once and never indexes past the list.
-				int num2 = Mathf.Min(InDeathKnightLevel, list.Count);
-				float num3 = 0f;
+				int tierCount = Mathf.Min(InDeathKnightLevel, list.Count);
+				float runningBase = 0f;
 				// Base value for this tier chain: the same level/grade curve UpdateStat uses for
 				// the stat. Any branch that is not ATK or DEF is treated as HP.
-				num3 = ((stat == EUnitStat.ATK) ? Utility.Math.GetCalcStat(rc.AttackPower, Level, num) : ((stat != EUnitStat.DEF) ? ((float)Utility.Math.GetCalcStat_ToDouble(rc.HP, Level, num)) : Utility.Math.GetCalcStat(rc.Defense, Level, num)));
-				float num4 = 0f;
+				runningBase = ((stat == EUnitStat.ATK) ? Utility.Math.GetCalcStat(rc.AttackPower, Level, effectiveGrade) : ((stat != EUnitStat.DEF) ? ((float)Utility.Math.GetCalcStat_ToDouble(rc.HP, Level, effectiveGrade)) : Utility.Math.GetCalcStat(rc.Defense, Level, effectiveGrade)));
+				float tierBonus = 0f;
 				// Tiers apply in list order and compound. A tier with unit 1 is a fraction of the
 				// running total, and any other unit is a flat amount that also raises the base for
 				// later tiers. Example: base 100, tier one +10 flat, tier two 0.1 relative gives
 				// 10 + 11 = 21.
-				for (int i = 0; i < num2; i++)
+				for (int i = 0; i < tierCount; i++)
 				{
 					switch (stat)
 					{
 					case EUnitStat.ATK:
-						num4 = ((list[i].iAtkUnit != 1) ? list[i].fAtkUP : (num3 * list[i].fAtkUP));
-						result += num4;
-						num3 += num4;
+						tierBonus = ((list[i].iAtkUnit != 1) ? list[i].fAtkUP : (runningBase * list[i].fAtkUP));
+						result += tierBonus;
+						runningBase += tierBonus;
 						break;
 					case EUnitStat.DEF:
-						num4 = ((list[i].iDefUnit != 1) ? list[i].fDefUP : (num3 * list[i].fDefUP));
-						result += num4;
-						num3 += num4;
+						tierBonus = ((list[i].iDefUnit != 1) ? list[i].fDefUP : (runningBase * list[i].fDefUP));
+						result += tierBonus;
+						runningBase += tierBonus;
 						break;
 					case EUnitStat.HP:
-						num4 = ((list[i].iHPUnit != 1) ? list[i].fHPUP : (num3 * list[i].fHPUP));
-						result += num4;
-						num3 += num4;
+						tierBonus = ((list[i].iHPUnit != 1) ? list[i].fHPUP : (runningBase * list[i].fHPUP));
+						result += tierBonus;
+						runningBase += tierBonus;
 						break;
 					}
 				}
@@ -1145,11 +1145,11 @@ public class UnitStat
 		if (Singleton<ResourceManager>.instance.dicDeathKnightGrowthInfo.ContainsKey(rc.GroupID))
 		{
 			List<ResDeathKnightGrowth> list = Singleton<ResourceManager>.instance.dicDeathKnightGrowthInfo[rc.GroupID];
-			int num = Mathf.Min(InDeathKnightLevel, list.Count);
+			int tierCount = Mathf.Min(InDeathKnightLevel, list.Count);
 			// Replacements chain: each tier compares against the index produced by the earlier
 			// tiers, so one skill can be swapped several times. Only one of the two slots can
 			// match per tier, and slot 1 wins when both would.
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < tierCount; i++)
 			{
 				if (list[i].iPreSkillIndex1 == result)
 				{
