@@ -47,25 +47,25 @@ class NetWork_GuildWar_DefencPartyLoad : NetWork_Base
 		{
 			for (int i = 0; i < field.Count; i++)
 			{
-				int num = 0;
-				long num2 = 0L;
-				int num3 = 0;
-				int num4 = 0;
-				field[i].GetField(ref num, packet_string.party_slot, null);
-				field[i].GetField(ref num2, packet_string.hero_seq, null);
-				field[i].GetField(ref num3, packet_string.is_leader, null);
-				field[i].GetField(ref num4, packet_string.is_bot, null);
+				int slot = 0;
+				long heroSeq = 0L;
+				int isLeader = 0;
+				int isBot = 0;
+				field[i].GetField(ref slot, packet_string.party_slot, null);
+				field[i].GetField(ref heroSeq, packet_string.hero_seq, null);
+				field[i].GetField(ref isLeader, packet_string.is_leader, null);
+				field[i].GetField(ref isBot, packet_string.is_bot, null);
 				// Server slots are 1-based; convert to the array index.
-				num--;
+				slot--;
 				// Slots beyond ten are skipped, but slot 0 would give -1 and is not guarded.
-				if (this.heros.Length > num)
+				if (this.heros.Length > slot)
 				{
-					if (num3 > 0)
+					if (isLeader > 0)
 					{
-						this.leader_uid = num2;
+						this.leader_uid = heroSeq;
 					}
-					this.heros[num] = num2;
-					this.is_bots[num] = (num4 > 0);
+					this.heros[slot] = heroSeq;
+					this.is_bots[slot] = (isBot > 0);
 				}
 			}
 		}
