@@ -82,11 +82,11 @@ class NetWork_GuildWarEnd : NetWork_Base
 			// Points gained are the difference between the stored total before and after the
 			// reply, e.g. 1200 to 1250 gives 50.
 			this.iGetGuildPoint = Singleton<AccountInfo>.instance.account.Raidpoint - raidpoint;
-			int num = 0;
+			int remainStarCount = 0;
 			// raidpoint is reused here to hold the star count of this battle.
 			field.GetField(ref raidpoint, packet_string.star_count, null);
-			field.GetField(ref num, packet_string.star, null);
-			this.iRemainStarCount = num;
+			field.GetField(ref remainStarCount, packet_string.star, null);
+			this.iRemainStarCount = remainStarCount;
 			// Collectors bank the stars as saved guild points; every other role gets them as stars
 			// earned.
 			if (Singleton<AccountInfo>.instance.account.GuildWarRoll != eGuildWarRoll.Collector)
