@@ -54,13 +54,13 @@ class NetWork_GuildWarStart : NetWork_Base
 			JSONObject field = root.GetField(packet_string.info);
 			if (field != null)
 			{
-				int num = 0;
-				field.GetField(ref num, packet_string.now_played_count, null);
+				int playedCount = 0;
+				field.GetField(ref playedCount, packet_string.now_played_count, null);
 				// Remaining attacks are the maximum less the count played, e.g. 5 - 2 = 3.
-				Singleton<AccountInfo>.instance.account.GuildWarRemainCount = UIGuildWar.Max_Atk_Count - num;
-				string s2 = string.Empty;
-				field.GetField(ref s2, packet_string.start_time, null);
-				if (!DateTime.TryParse(s2, out Singleton<AccountInfo>.instance.EnemyParty.DtRecvTime))
+				Singleton<AccountInfo>.instance.account.GuildWarRemainCount = UIGuildWar.Max_Atk_Count - playedCount;
+				string startTime = string.Empty;
+				field.GetField(ref startTime, packet_string.start_time, null);
+				if (!DateTime.TryParse(startTime, out Singleton<AccountInfo>.instance.EnemyParty.DtRecvTime))
 				{
 					// Without a readable start time the server time becomes the base that the
 					// battle start timer measures from.
