@@ -50,9 +50,9 @@ public class NetWork_GuildWar_LoadApplyMember : NetWork_Base
 				field[i].GetField(ref guildWarRequestMember.last_atk_count, packet_string.last_att_count, null);
 				field[i].GetField(ref guildWarRequestMember.power, packet_string.power_guage, null);
 				field[i].GetField(ref guildWarRequestMember.hero_index, packet_string.leader_hero_index, null);
-				int num = 0;
+				int leaderDeathKnightFloor = 0;
 				// This value is read but not stored on the member.
-				field[i].GetField(ref num, packet_string.leader_deathknight_floor, null);
+				field[i].GetField(ref leaderDeathKnightFloor, packet_string.leader_deathknight_floor, null);
 				JSONObject field2 = field[i].GetField(packet_string.hero);
 				if (field2 != null && field2.Count > 0)
 				{
