@@ -65,24 +65,24 @@ class NetWork_GuildWar_LoadAttackParty : NetWork_Base
 				field.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.iLevel, packet_string.level, null);
 				// One dictionary is shared by every hero; items are added after the heroes point
 				// to it.
-				Dictionary<long, EquipmentInfo> dictionary = new Dictionary<long, EquipmentInfo>();
+				Dictionary<long, EquipmentInfo> sharedItems = new Dictionary<long, EquipmentInfo>();
 				JSONObject field2 = field.GetField(packet_string.hero_info);
 				if (field2 != null)
 				{
 					for (int i = 0; i < field2.Count; i++)
 					{
-						int num = 0;
-						field2[i].GetField(ref num, packet_string.party_slot, null);
+						int slot = 0;
+						field2[i].GetField(ref slot, packet_string.party_slot, null);
 						JSONObject field3 = field2[i].GetField(packet_string.hero);
 						if (field3 != null)
 						{
 							HeroInfo heroInfo = RecvNetData.ReadHeroData(field3);
 							// Slots are 1-based; a slot of 0 or one past the seq array would throw
 							// here.
-							Singleton<AccountInfo>.instance.EnemyParty.HeroSeq[num - 1] = heroInfo.uid;
+							Singleton<AccountInfo>.instance.EnemyParty.HeroSeq[slot - 1] = heroInfo.uid;
 							// A hero uid repeated in the reply throws on Add.
 							Singleton<AccountInfo>.instance.EnemyParty.Heroes.Add(heroInfo.uid, heroInfo);
-							heroInfo.DicItems = dictionary;
+							heroInfo.DicItems = sharedItems;
 							heroInfo.SlotNum = 1;
 						}
 					}
@@ -94,7 +94,7 @@ class NetWork_GuildWar_LoadAttackParty : NetWork_Base
 					{
 						EquipmentInfo equipmentInfo = RecvNetData.ReadItemData(field4[j]);
 						// A repeated item uid throws on Add.
-						dictionary.Add(equipmentInfo.uid, equipmentInfo);
+						sharedItems.Add(equipmentInfo.uid, equipmentInfo);
 					}
 				}
 				JSONObject field5 = field.GetField(packet_string.Kavala);
