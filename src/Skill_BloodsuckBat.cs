@@ -161,7 +161,7 @@ public class Skill_BloodsuckBat : Skill
 		{
 			return false;
 		}
-		int num = 0;
+		int lowHpAllyCount = 0;
 		// The AI fires when at least two allies are at or below fActiveHPPercent, or with a random
 		// roll when only one is.
 		for (int i = 0; i < this.GC.GetCurrentAreaUnitNum(); i++)
@@ -170,18 +170,18 @@ public class Skill_BloodsuckBat : Skill
 			if (this.Owner.IsCanTarget(currentAreaUnit, true, true, false, true, false))
 			{
 				// This divides before casting, so an HP of 400 out of 1000 gives 0.4.
-				float num2 = (float)(currentAreaUnit.GetHP() / currentAreaUnit.GetMaxHP());
-				if (num2 <= this.fActiveHPPercent)
+				float hpRatio = (float)(currentAreaUnit.GetHP() / currentAreaUnit.GetMaxHP());
+				if (hpRatio <= this.fActiveHPPercent)
 				{
-					num++;
+					lowHpAllyCount++;
 				}
 			}
 		}
-		if (num >= 2)
+		if (lowHpAllyCount >= 2)
 		{
 			return true;
 		}
-		if (num > 0)
+		if (lowHpAllyCount > 0)
 		{
 			if (Utility.Math.IsInRandom(0.6f, 1f))
 			{
@@ -273,8 +273,8 @@ public class Skill_BloodsuckBat : Skill
 		}
 		if (this.fTickTime > 0f)
 		{
-			float num = 0f;
-			// num holds the largest HP loss caught in this frame, and it stays 0 on frames with no
+			float healAmount = 0f;
+			// healAmount holds the largest HP loss caught in this frame, and it stays 0 on frames with no
 			// tick, so no heal happens then.
 			this.bShowDamageHud = true;
 			// Only one tick is processed per frame, even if several intervals have passed.
@@ -289,10 +289,10 @@ public class Skill_BloodsuckBat : Skill
 					this.GC.Attack(this.Owner, target, this, 1f);
 					// The loss is measured from the HP before and after the hit, so it already
 					// includes mitigation and stops at the HP that remained.
-					float num2 = (float)(hp - target.GetHP());
-					if (num < num2)
+					float hpLoss = (float)(hp - target.GetHP());
+					if (healAmount < hpLoss)
 					{
-						num = num2;
+						healAmount = hpLoss;
 					}
 					// SmartIterator decides the step, because an attack can remove the target from
 					// the list.
@@ -301,15 +301,15 @@ public class Skill_BloodsuckBat : Skill
 				this.fTickTime += this.fTickSeconds;
 				this.iCurCount++;
 			}
-			num *= this.fHealRate;
-			if (num > 0f)
+			healAmount *= this.fHealRate;
+			if (healAmount > 0f)
 			{
 				for (int j = 0; j < this.GC.GetCurrentAreaUnitNum(); j++)
 				{
 					Unit currentAreaUnit = this.GC.GetCurrentAreaUnit(j);
 					if (this.Owner.IsCanTarget(currentAreaUnit, true, true, false, true, false))
 					{
-						this.GC.Heal(this.Owner, currentAreaUnit, num, this, null);
+						this.GC.Heal(this.Owner, currentAreaUnit, healAmount, this, null);
 						Effect effect = null;
 						if (this.iHealEffect > 0)
 						{
