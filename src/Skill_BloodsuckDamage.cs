@@ -77,12 +77,12 @@ public class Skill_BloodsuckDamage : Skill
 		{
 			// For example, 200 damage with a bloodsuck of 0.1 and an fRate of 0.5 deals 10 extra
 			// damage.
-			float f = fDamage * Attacker.GetBloodSuck() * this.fRate;
-			float fOrigDamage2 = f;
-			bool flag = false;
-			bool flag2 = false;
-			bool flag3 = false;
-			Victim.TakeDamage(this.Owner, ref f, ref flag, ref flag3, ref flag2, this, ref fOrigDamage2, 0, true);
+			float extraDamage = fDamage * Attacker.GetBloodSuck() * this.fRate;
+			float extraOrigDamage = extraDamage;
+			bool extraCrit = false;
+			bool extraPiercing = false;
+			bool extraEvasion = false;
+			Victim.TakeDamage(this.Owner, ref extraDamage, ref extraCrit, ref extraEvasion, ref extraPiercing, this, ref extraOrigDamage, 0, true);
 		}
 		return true;
 	}
