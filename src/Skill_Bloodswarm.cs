@@ -74,18 +74,18 @@ public class Skill_Bloodswarm : Skill
 		this.fForSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel);
 		this.fRadius = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, (double)fSkillLevel);
 		this.fRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, (double)fSkillLevel) * 0.01f;
-		int num = 0;
-		if (int.TryParse(this.Res_Skill.Param4, out num))
+		int effectIndex = 0;
+		if (int.TryParse(this.Res_Skill.Param4, out effectIndex))
 		{
-			this.iEffIndex_Swam = num;
+			this.iEffIndex_Swam = effectIndex;
 		}
 		if (this.iEffIndex_Swam > 0)
 		{
 			base.PrecacheEffect(this.iEffIndex_Swam, 1);
 		}
-		if (int.TryParse(this.Res_Skill.Param5, out num))
+		if (int.TryParse(this.Res_Skill.Param5, out effectIndex))
 		{
-			this.iEffIndex_Shield = num;
+			this.iEffIndex_Shield = effectIndex;
 		}
 		if (this.iEffIndex_Shield > 0)
 		{
@@ -101,48 +101,48 @@ public class Skill_Bloodswarm : Skill
 
 	public override void Action()
 	{
-		Dictionary<Unit, int> dictionary = new Dictionary<Unit, int>();
+		Dictionary<Unit, int> targetedCount = new Dictionary<Unit, int>();
 		for (int i = 0; i < this.GC.GetCurrentAreaUnitNum(); i++)
 		{
 			Unit currentAreaUnit = this.GC.GetCurrentAreaUnit(i);
 			if (this.Owner.IsCanTarget(currentAreaUnit, true, true, false, true, false))
 			{
-				dictionary.Add(currentAreaUnit, 0);
+				targetedCount.Add(currentAreaUnit, 0);
 			}
 		}
-		Unit unit = null;
+		Unit mostTargetedAlly = null;
 		// This counts how many enemies currently target each ally and keeps the ally with the
 		// most. On a tie, the earlier one stays.
 		for (int j = 0; j < this.GC.GetCurrentAreaUnitNum(); j++)
 		{
-			Unit currentAreaUnit2 = this.GC.GetCurrentAreaUnit(j);
-			if (this.Owner.IsCanTarget(currentAreaUnit2, false, true, false, true, false) && currentAreaUnit2.unitTarget != null && currentAreaUnit2.unitTarget.GetTeamIndex() == this.Owner.GetTeamIndex())
+			Unit enemy = this.GC.GetCurrentAreaUnit(j);
+			if (this.Owner.IsCanTarget(enemy, false, true, false, true, false) && enemy.unitTarget != null && enemy.unitTarget.GetTeamIndex() == this.Owner.GetTeamIndex())
 			{
 				// The ContainsKey check skips targets that the ally filter rejected.
-				if (dictionary.ContainsKey(currentAreaUnit2.unitTarget))
+				if (targetedCount.ContainsKey(enemy.unitTarget))
 				{
-					dictionary[currentAreaUnit2.unitTarget]++;
-					if (unit == null)
+					targetedCount[enemy.unitTarget]++;
+					if (mostTargetedAlly == null)
 					{
-						unit = currentAreaUnit2.unitTarget;
+						mostTargetedAlly = enemy.unitTarget;
 					}
-					else if (dictionary[unit] < dictionary[currentAreaUnit2.unitTarget])
+					else if (targetedCount[mostTargetedAlly] < targetedCount[enemy.unitTarget])
 					{
-						unit = currentAreaUnit2.unitTarget;
+						mostTargetedAlly = enemy.unitTarget;
 					}
 				}
 			}
 		}
 		// With no targeted ally, base.Action is skipped so the skill is not used.
-		if (unit == null)
+		if (mostTargetedAlly == null)
 		{
-			dictionary.Clear();
+			targetedCount.Clear();
 			return;
 		}
-		this.TargetAlly = unit;
+		this.TargetAlly = mostTargetedAlly;
 		// The centre is captured once, so the zone does not follow the ally afterwards.
-		this.vCenterPos = unit.GetFeetPosition();
-		dictionary.Clear();
+		this.vCenterPos = mostTargetedAlly.GetFeetPosition();
+		targetedCount.Clear();
 		base.Action();
 	}
 
@@ -211,8 +211,8 @@ public class Skill_Bloodswarm : Skill
 				if (currentAreaUnit.GetTeamIndex() == this.Owner.GetTeamIndex())
 				{
 					Skill.TargetElement targetElement = this.FindTarget(currentAreaUnit);
-					float num = Vector3.Distance(this.vCenterPos, currentAreaUnit.GetFeetPosition());
-					if (num <= this.fRadius)
+					float distance = Vector3.Distance(this.vCenterPos, currentAreaUnit.GetFeetPosition());
+					if (distance <= this.fRadius)
 					{
 						if (targetElement == null)
 						{
