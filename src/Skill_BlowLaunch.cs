@@ -49,20 +49,20 @@ public class Skill_BlowLaunch : Skill
 	{
 		base.SetParameters(fSkillLevel);
 		this.fArrowDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel) * 0.01f;
-		float num;
-		if (float.TryParse(this.Res_Skill.Param2, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
+		float dashSpeed;
+		if (float.TryParse(this.Res_Skill.Param2, NumberStyles.Float, CultureInfo.InvariantCulture, out dashSpeed))
 		{
-			this.fDashSpeed = num;
+			this.fDashSpeed = dashSpeed;
 		}
-		int num2;
-		if (int.TryParse(this.Res_Skill.Param3, out num2))
+		int effectIndex;
+		if (int.TryParse(this.Res_Skill.Param3, out effectIndex))
 		{
-			this.iEffIndex_Arrow = num2;
+			this.iEffIndex_Arrow = effectIndex;
 		}
 		base.PrecacheEffect(this.iEffIndex_Arrow, 1);
-		if (int.TryParse(this.Res_Skill.Param4, out num2))
+		if (int.TryParse(this.Res_Skill.Param4, out effectIndex))
 		{
-			this.iEffIndex_Dmg = num2;
+			this.iEffIndex_Dmg = effectIndex;
 		}
 		base.PrecacheEffect(this.iEffIndex_Dmg, 1);
 		// The chain starts from this bone. When the bone is not found, the owner's centre is used
@@ -176,20 +176,20 @@ public class Skill_BlowLaunch : Skill
 		{
 			return;
 		}
-		Vector3 a = this.TargetEnemy.GetFeetPosition() - this.Owner.GetFeetPosition();
+		Vector3 toTarget = this.TargetEnemy.GetFeetPosition() - this.Owner.GetFeetPosition();
 		// The dash stops short of the target by half the attack range plus both radii. For
 		// example, a distance of 10 with range 4 and radii 1 and 1 gives a stop point 6 along the
 		// line.
-		float radius = a.magnitude - (this.Owner.GetAttackRange() * 0.5f + this.Owner.GetRadius() + this.TargetEnemy.GetRadius());
-		Vector3 b = this.Owner.GetFeetPosition() + a.normalized * radius;
-		Vector3 vector = Vector3.zero;
-		float radius2 = 5f;
+		float dashDistance = toTarget.magnitude - (this.Owner.GetAttackRange() * 0.5f + this.Owner.GetRadius() + this.TargetEnemy.GetRadius());
+		Vector3 stopPoint = this.Owner.GetFeetPosition() + toTarget.normalized * dashDistance;
+		Vector3 freePoint = Vector3.zero;
+		float snapRadius = 5f;
 		// The stop point snaps to the nearest free position within 5 units, when one is found.
-		if (this.Owner.GetNearestPositionTarget(b, ref vector, radius2, true, false))
+		if (this.Owner.GetNearestPositionTarget(stopPoint, ref freePoint, snapRadius, true, false))
 		{
-			b = vector;
+			stopPoint = freePoint;
 		}
-		this.Owner.Dash(b, 0f, DashController.eCurveType.Basic, this.fDashSpeed, new Unit.delegate_Dash(this.DashEnd_Callback), null, null);
+		this.Owner.Dash(stopPoint, 0f, DashController.eCurveType.Basic, this.fDashSpeed, new Unit.delegate_Dash(this.DashEnd_Callback), null, null);
 	}
 
 	public override bool CalcSkillDamage(Unit Attacker, Unit Victim, ref float fDamage, ref bool IsCritical, ref bool bEvasion, out int iStep, ref float fOrigDamage)
