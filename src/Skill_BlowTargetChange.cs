@@ -32,10 +32,10 @@ public class Skill_BlowTargetChange : Skill
 	{
 		base.SetParameters(fSkillLevel);
 		this.fDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel) * 0.01f;
-		int num;
-		if (int.TryParse(this.Res_Skill.Param2, out num))
+		int effectIndex;
+		if (int.TryParse(this.Res_Skill.Param2, out effectIndex))
 		{
-			this.iEffectDamage = num;
+			this.iEffectDamage = effectIndex;
 		}
 	}
 

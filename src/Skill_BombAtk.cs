@@ -60,14 +60,14 @@ public class Skill_BombAtk : Skill
 		this.fBombSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, (double)fSkillLevel);
 		this.fBombRadius = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, (double)fSkillLevel);
 		this.fBombDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param4, (double)fSkillLevel) * 0.01f;
-		int num = 0;
-		if (int.TryParse(this.Res_Skill.Param5, out num))
+		int effectIndex = 0;
+		if (int.TryParse(this.Res_Skill.Param5, out effectIndex))
 		{
-			this.iEffectBombing = num;
+			this.iEffectBombing = effectIndex;
 		}
-		if (int.TryParse(this.Res_Skill.Param6, out num))
+		if (int.TryParse(this.Res_Skill.Param6, out effectIndex))
 		{
-			this.iEffectExplosionBomb = num;
+			this.iEffectExplosionBomb = effectIndex;
 		}
 		base.PrecacheEffect(this.iEffectBombing, 1);
 		base.PrecacheEffect(this.iEffectExplosionBomb, 1);
