@@ -92,8 +92,8 @@ public class Skill_TimerShield : Skill
 			return false;
 		}
 		// AI casts only at or below 75% HP.
-		float num = (float)(Owner.GetHP() / Owner.GetMaxHP());
-		if (num <= 0.75f)
+		float hpRatio = (float)(Owner.GetHP() / Owner.GetMaxHP());
+		if (hpRatio <= 0.75f)
 		{
 			return Utility.Math.IsInRandom(0.9f, 1f);
 		}
