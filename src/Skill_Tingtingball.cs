@@ -253,8 +253,8 @@ public class Skill_Tingtingball : Skill
 	{
 		// Earlier bounces deal more. With 3 targets and rate 1.0, the shares are 3/6, 2/6 and 1/6
 		// of the total.
-		float num = fDamageRate * ((float)(PickUnitList.Count - (iCurTargetIndex - 1)) / fSumDamageRate);
-		fDamage *= GetSkillDamageRate_AddedProperty(Victim, num, out iStep);
+		float bounceDamageRate = fDamageRate * ((float)(PickUnitList.Count - (iCurTargetIndex - 1)) / fSumDamageRate);
+		fDamage *= GetSkillDamageRate_AddedProperty(Victim, bounceDamageRate, out iStep);
 		// Every victim receives the stat debuff, which times out in Tick.
 		AddTarget(Victim);
 		return true;
