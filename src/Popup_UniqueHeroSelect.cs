@@ -186,22 +186,22 @@ public class Popup_UniqueHeroSelect : SingletonUiInterface
 			// The shared builder is cleared before and after each use because other code writes to
 			// it too.
 			Utility.Game.sharedSB.Length = 0;
-			Transform transform = this.WrapContent.transform;
+			Transform wrapParent = this.WrapContent.transform;
 			UnityEngine.Object prefab_UIHeroInfo = UIHeroInfo.GetPrefab_UIHeroInfo();
 			for (int i = 0; i < 6; i++)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(prefab_UIHeroInfo) as GameObject;
+				GameObject heroIconObject = UnityEngine.Object.Instantiate(prefab_UIHeroInfo) as GameObject;
 				Utility.Game.sharedSB.AppendFormat("heroInfo_{0:D3}", i);
-				gameObject.name = Utility.Game.sharedSB.ToString();
+				heroIconObject.name = Utility.Game.sharedSB.ToString();
 				Utility.Game.sharedSB.Length = 0;
-				Transform transform2 = gameObject.transform;
-				transform2.parent = transform;
-				transform2.localPosition = Vector3.zero;
-				transform2.localRotation = Quaternion.identity;
-				transform2.localScale = Vector3.one;
-				UIHeroInfo component = gameObject.GetComponent<UIHeroInfo>();
-				component.OnSelectedHero += new UIHeroInfo.SelectCallback(this.OnCallbackSelectHero);
-				this.uiHeroIconList.Add(component);
+				Transform iconTransform = heroIconObject.transform;
+				iconTransform.parent = wrapParent;
+				iconTransform.localPosition = Vector3.zero;
+				iconTransform.localRotation = Quaternion.identity;
+				iconTransform.localScale = Vector3.one;
+				UIHeroInfo heroIcon = heroIconObject.GetComponent<UIHeroInfo>();
+				heroIcon.OnSelectedHero += new UIHeroInfo.SelectCallback(this.OnCallbackSelectHero);
+				this.uiHeroIconList.Add(heroIcon);
 			}
 		}
 		this.WrapContent.SortAlphabetically();
@@ -312,8 +312,8 @@ public class Popup_UniqueHeroSelect : SingletonUiInterface
 	{
 		// Eight equipment positions, mapped one-based onto eITEMSLOT in the same order as
 		// uiEquipmentList.
-		int num = 8;
-		for (int i = 0; i < num; i++)
+		int equipSlotCount = 8;
+		for (int i = 0; i < equipSlotCount; i++)
 		{
 			EquipmentInfo equipmentInfo = this.selectedHeroInfo.GetEquipmentInfo((eITEMSLOT)(i + 1), UIHeroMngMain.iSelectedEquipSlotNum);
 			if (equipmentInfo != null)
