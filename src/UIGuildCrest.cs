@@ -72,12 +72,12 @@ public class UIGuildCrest : UnityEngine.MonoBehaviour
     Utility.Game.sharedSB.Length = 0;
     // The attack budget is 20 times Max_Atk_Count, e.g. 20 × 3 = 60; 45 attacks taken leave 15
     // remaining.
-    int num1 = 20 * UIGuildWar.Max_Atk_Count;
-    int num2 = num1 - attackCount;
-    this.LbRemainAttackCount.text = Utility.Game.GetCountFormat(num2, num1, false);
+    int attackBudget = 20 * UIGuildWar.Max_Atk_Count;
+    int remainingAttacks = attackBudget - attackCount;
+    this.LbRemainAttackCount.text = Utility.Game.GetCountFormat(remainingAttacks, attackBudget, false);
     // Turns red at zero or when more attacks are counted than the budget, since the remainder can
     // go negative.
-    this.LbRemainAttackCount.color = num2 > 0 ? UnityEngine.Color.white : UnityEngine.Color.red;
+    this.LbRemainAttackCount.color = remainingAttacks > 0 ? UnityEngine.Color.white : UnityEngine.Color.red;
     Utility.Game.sharedSB.Length = 0;
   }
 
