@@ -79,16 +79,16 @@ public class Popup_PlusItemReward : SingletonUiInterface
 		base.OpenWindow(result);
 		// Only as many rewards as there are icon slots are shown; extra entries in itemList are
 		// dropped, and an empty list hides every slot.
-		int num = Mathf.Min(itemList.Length, this.SpItemIcon.Length);
-		int num2 = 0;
-		for (int i = 0; i < num; i++)
+		int shownCount = Mathf.Min(itemList.Length, this.SpItemIcon.Length);
+		int filledCount = 0;
+		for (int i = 0; i < shownCount; i++)
 		{
 			this.UpdateReward(i, itemList[i]);
-			num2++;
+			filledCount++;
 		}
 		// Slots past the last reward are hidden so a reused popup does not keep showing items from
 		// an earlier opening.
-		for (int j = num2; j < this.SpItemIcon.Length; j++)
+		for (int j = filledCount; j < this.SpItemIcon.Length; j++)
 		{
 			this.SetEmptyReward(j);
 		}
@@ -115,17 +115,17 @@ public class Popup_PlusItemReward : SingletonUiInterface
 			// creature, so RefIndex must resolve to a creature.
 			if (resItem.Type == ResItem.eType.Hero)
 			{
-				ResCreature resCreature = Singleton<ResourceManager>.instance.GetResCreature(resItem.RefIndex);
-				this.SpGrade[index].spriteName = Utility.Game.GetGradeStarOfSprite(HeroInfo.GetHeroBirthGrade(resCreature.Index), 0, resCreature.Type);
+				ResCreature heroCreature = Singleton<ResourceManager>.instance.GetResCreature(resItem.RefIndex);
+				this.SpGrade[index].spriteName = Utility.Game.GetGradeStarOfSprite(HeroInfo.GetHeroBirthGrade(heroCreature.Index), 0, heroCreature.Type);
 				this.SpGrade[index].AdjustBaseSize();
-				this.SpSlotLine[index].spriteName = Utility.Game.GetHeroSlotLineOfSprite(resCreature.Race);
-				this.SpSlotBG[index].spriteName = Utility.Game.GetHeroSlotOfSprite(resCreature.Constellation);
+				this.SpSlotLine[index].spriteName = Utility.Game.GetHeroSlotLineOfSprite(heroCreature.Race);
+				this.SpSlotBG[index].spriteName = Utility.Game.GetHeroSlotOfSprite(heroCreature.Constellation);
 			}
 			else if (resItem.Type == ResItem.eType.Soulstone)
 			{
-				ResCreature resCreature2 = Singleton<ResourceManager>.instance.GetResCreature(resItem.RefIndex);
-				this.SpSlotLine[index].spriteName = Utility.Game.GetHeroSlotLineOfSprite(resCreature2.Race);
-				this.SpSlotBG[index].spriteName = Utility.Game.GetHeroSlotOfSprite(resCreature2.Constellation);
+				ResCreature soulstoneCreature = Singleton<ResourceManager>.instance.GetResCreature(resItem.RefIndex);
+				this.SpSlotLine[index].spriteName = Utility.Game.GetHeroSlotLineOfSprite(soulstoneCreature.Race);
+				this.SpSlotBG[index].spriteName = Utility.Game.GetHeroSlotOfSprite(soulstoneCreature.Constellation);
 				// Soulstones carry no grade, so the star sprite is hidden rather than left showing
 				// a previous reward's grade.
 				this.SpGrade[index].cachedGameObject.SetActive(false);
