@@ -89,18 +89,18 @@ public class UIGuildMember : MonoBehaviour
 		// In Manage mode the button kicks the member and is hidden on your own row; in Info mode
 		// it is the leave button on your own row and a blank visit button on others.
 		LbUserOut.cachedGameObject.SetActive(true);
-		bool flag = uid == Singleton<NetWorkObject>.instance.m_UserSeq;
+		bool isSelf = uid == Singleton<NetWorkObject>.instance.m_UserSeq;
 		if (uiType == EUIType.Manage)
 		{
 			VisitIcon.SetActive(false);
-			UserVist.SetActive(!flag);
+			UserVist.SetActive(!isSelf);
 			LbUserOut.text = Localization.Get(LocKeys.GuildKick);
 		}
 		else
 		{
-			VisitIcon.SetActive(!flag);
+			VisitIcon.SetActive(!isSelf);
 			UserVist.SetActive(true);
-			LbUserOut.text = ((!flag) ? string.Empty : Localization.Get(LocKeys.GuildOut));
+			LbUserOut.text = ((!isSelf) ? string.Empty : Localization.Get(LocKeys.GuildOut));
 		}
 		SpArenaRank.spriteName = Utility.Game.GetArenaLeagueMarkSprite((ResArenaLeague.eLeague)data.ArenaRank);
 		if (data.RaidRank <= 0)
