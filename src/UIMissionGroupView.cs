@@ -101,14 +101,14 @@ public class UIMissionGroupView : MonoBehaviour
 		}
 		// Real indices are zero or negative here, so the absolute value is the index into the
 		// group list.
-		int num = Mathf.Abs(realIndex);
-		if (num >= this._missionGroups.Count)
+		int dataIndex = Mathf.Abs(realIndex);
+		if (dataIndex >= this._missionGroups.Count)
 		{
 			return;
 		}
 		UIMissionGroup uimissionGroup = this._items[wrapIndex];
-		uimissionGroup.dataIndex = num;
-		uimissionGroup.Set(this._missionGroups[num]);
+		uimissionGroup.dataIndex = dataIndex;
+		uimissionGroup.Set(this._missionGroups[dataIndex]);
 		// Selection is matched by group index, not by row, because pooled rows are reused for
 		// different data.
 		uimissionGroup.IsSelected = ((this._selectedGroupIndex != uimissionGroup.missionGroup.index) ? false : true);

@@ -114,13 +114,13 @@ public class UIMissionView : MonoBehaviour
 		{
 			return;
 		}
-		int num = Mathf.Abs(realIndex);
-		if (num >= this._missions.Count)
+		int dataIndex = Mathf.Abs(realIndex);
+		if (dataIndex >= this._missions.Count)
 		{
 			return;
 		}
 		UIMission uimission = this._items[wrapIndex];
-		uimission.Set(this._missionGroup, this._missions[num]);
+		uimission.Set(this._missionGroup, this._missions[dataIndex]);
 	}
 
 	private void _CreateScrollViewItems()
