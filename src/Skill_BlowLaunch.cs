@@ -220,19 +220,19 @@ public class Skill_BlowLaunch : Skill
 	{
 		if (this.dragableTextures != null)
 		{
-			Vector3 a;
+			Vector3 chainStart;
 			if (this.bone != null)
 			{
-				a = this.bone.position;
+				chainStart = this.bone.position;
 			}
 			else
 			{
-				a = this.Owner.GetCenterPosition();
+				chainStart = this.Owner.GetCenterPosition();
 			}
 			// This assumes TargetEnemy is still set. The callers check that first.
-			Vector3 vector = this.TargetEnemy.GetCenterPosition() - a;
-			Quaternion rotation = Quaternion.FromToRotation(Vector3.forward, vector);
-			float magnitude = vector.magnitude;
+			Vector3 toTarget = this.TargetEnemy.GetCenterPosition() - chainStart;
+			Quaternion rotation = Quaternion.FromToRotation(Vector3.forward, toTarget);
+			float magnitude = toTarget.magnitude;
 			this.fOffset += Time.deltaTime;
 			for (int i = 0; i < this.dragableTextures.Length; i++)
 			{
@@ -241,7 +241,7 @@ public class Skill_BlowLaunch : Skill
 					this.dragableTextures[i].gameObject.SetActive(true);
 				}
 				this.dragableTextures[i].cachedTransform.rotation = rotation;
-				this.dragableTextures[i].cachedTransform.position = a;
+				this.dragableTextures[i].cachedTransform.position = chainStart;
 				this.dragableTextures[i].Dist = magnitude;
 			}
 			for (int j = 0; j < this.dragableRenderers.Length; j++)
