@@ -44,16 +44,16 @@ class NetWork_GuildWarEnd : NetWork_Base
 		base.packet.Add(packet_string.target_seq, target_seq);
 		base.packet.Add(packet_string.star_count, star_count);
 		int slotCount = Singleton<AccountInfo>.instance.PartyManager.party.GetSlotCount();
-		long[] array = new long[slotCount];
-		for (int i = 0; i < array.Length; i++)
+		long[] heroSeqs = new long[slotCount];
+		for (int i = 0; i < heroSeqs.Length; i++)
 		{
-			array[i] = Singleton<AccountInfo>.instance.PartyManager.party.GetPartySlotUID(i, true);
+			heroSeqs[i] = Singleton<AccountInfo>.instance.PartyManager.party.GetPartySlotUID(i, true);
 		}
 		Utility.Game.sharedSB.Length = 0;
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < heroSeqs.Length; j++)
 		{
 			Utility.Game.sharedSB.AppendFormat(packet_string.array_hero_seq_, j + 1);
-			base.packet.Add(Utility.Game.sharedSB.ToString(), array[j]);
+			base.packet.Add(Utility.Game.sharedSB.ToString(), heroSeqs[j]);
 			Utility.Game.sharedSB.Length = 0;
 		}
 

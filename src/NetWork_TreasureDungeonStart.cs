@@ -14,16 +14,16 @@ internal class NetWork_TreasureDungeonStart : NetWork_Base
 		int slotCount = Singleton<AccountInfo>.instance.PartyManager.party.GetSlotCount();
 		// One entry is made per party slot, including empty slots, and keys are numbered from 1 in
 		// slot order.
-		long[] array = new long[slotCount];
-		for (int i = 0; i < array.Length; i++)
+		long[] heroSeqs = new long[slotCount];
+		for (int i = 0; i < heroSeqs.Length; i++)
 		{
-			array[i] = Singleton<AccountInfo>.instance.PartyManager.party.GetPartySlotUID(i, true);
+			heroSeqs[i] = Singleton<AccountInfo>.instance.PartyManager.party.GetPartySlotUID(i, true);
 		}
 		Utility.Game.sharedSB.Length = 0;
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < heroSeqs.Length; j++)
 		{
 			Utility.Game.sharedSB.AppendFormat(packet_string.array_hero_seq_, j + 1);
-			packet.Add(Utility.Game.sharedSB.ToString(), array[j]);
+			packet.Add(Utility.Game.sharedSB.ToString(), heroSeqs[j]);
 			Utility.Game.sharedSB.Length = 0;
 		}
 		Singleton<NetWorkObject>.instance.Send(this);
