@@ -75,21 +75,21 @@ internal class NetWork_TreasureDungeon_Enter : NetWork_Base
 			field2[j].GetField(ref friendInfo_Simple.heroDeathKnightLevel, packet_string.leader_deathknight_floor);
 			// Each friend's floor array has the same length as the player's own, so both can be
 			// compared slot for slot.
-			int[] array = new int[Singleton<AccountInfo>.instance.stage.treasureStage.Length];
-			for (int k = 0; k < array.Length; k++)
+			int[] dungeonLevels = new int[Singleton<AccountInfo>.instance.stage.treasureStage.Length];
+			for (int k = 0; k < dungeonLevels.Length; k++)
 			{
 				sb.Length = 0;
 				sb.AppendFormat(packet_string.array_dg_type_level_, k + 1);
-				field2[j].GetField(ref array[k], sb.ToString());
+				field2[j].GetField(ref dungeonLevels[k], sb.ToString());
 				sb.Length = 0;
 			}
 			sb.Length = 0;
 			sb.AppendFormat(packet_string.array_dg_type_level_, 10);
 			// This overwrites the last slot with the key-10 value, which replaces whatever the
 			// loop read there.
-			field2[j].GetField(ref array[array.Length - 1], sb.ToString());
+			field2[j].GetField(ref dungeonLevels[dungeonLevels.Length - 1], sb.ToString());
 			NetDataManager.FriendList.Add(friendInfo_Simple);
-			NetDataManager.FriendStageList.Add(array);
+			NetDataManager.FriendStageList.Add(dungeonLevels);
 		}
 		if (netCallback != null)
 		{
