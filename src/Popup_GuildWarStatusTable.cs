@@ -90,10 +90,10 @@ public class Popup_GuildWarStatusTable : SingletonUiInterface
         long uid = listGuilds[this._guildIndexWillBeDisplayed[index]].uid;
         // The first record is the selected guild attacking the opponent, the second is the
         // opponent attacking it, which the row treats as defence.
-        GuildWarStatusInfo.Record guildWarAttackRecord1 = uiGuildWar.GetGuildWarAttackRecord(guildUid, uid);
-        GuildWarStatusInfo.Record guildWarAttackRecord2 = uiGuildWar.GetGuildWarAttackRecord(uid, guildUid);
+        GuildWarStatusInfo.Record attackRecord = uiGuildWar.GetGuildWarAttackRecord(guildUid, uid);
+        GuildWarStatusInfo.Record defenceRecord = uiGuildWar.GetGuildWarAttackRecord(uid, guildUid);
         GuildCrestInfo guildCrestInfo = listGuilds[this._guildIndexWillBeDisplayed[index]];
-        this.uiRows[index].SetData(guildCrestInfo, guildWarAttackRecord1, guildWarAttackRecord2);
+        this.uiRows[index].SetData(guildCrestInfo, attackRecord, defenceRecord);
       }
       for (int length = this._guildIndexWillBeDisplayed.Count; length < this.uiRows.Length; ++length)
         this.uiRows[length].gameObject.SetActive(false);
