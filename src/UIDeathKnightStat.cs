@@ -169,21 +169,21 @@ public class UIDeathKnightStat : MonoBehaviour
 		// levels uses 65.
 		int iLevel = iHeroLevel + iHeroTranscendLevel;
 
-        float value = UnitStat.GetUnitStatValue(UnitStat.EUnitStat.ATK, resCharInfo, iLevel, iHeroGrade);
-        float value2 = UnitStat.GetUnitStatValue(UnitStat.EUnitStat.DEF, resCharInfo, iLevel, iHeroGrade);
-        float value3 = UnitStat.GetUnitStatValue(UnitStat.EUnitStat.HP, resCharInfo, iLevel, iHeroGrade);
+        float atkValue = UnitStat.GetUnitStatValue(UnitStat.EUnitStat.ATK, resCharInfo, iLevel, iHeroGrade);
+        float defValue = UnitStat.GetUnitStatValue(UnitStat.EUnitStat.DEF, resCharInfo, iLevel, iHeroGrade);
+        float hpValue = UnitStat.GetUnitStatValue(UnitStat.EUnitStat.HP, resCharInfo, iLevel, iHeroGrade);
 
         // The base column already includes the bonus from the owned upgrade level.
         if (iHeroDeathLevel > 0)
         {
-            value += UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.ATK, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
-            value2 += UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.DEF, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
-            value3 += UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.HP, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
+            atkValue += UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.ATK, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
+            defValue += UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.DEF, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
+            hpValue += UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.HP, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
         }
 
-        LbOriStat[0].text = Utility.Game.GetCurStatFormatString(value);
-        LbOriStat[1].text = Utility.Game.GetCurStatFormatString(value2);
-        LbOriStat[2].text = Utility.Game.GetCurStatFormatString(value3);
+        LbOriStat[0].text = Utility.Game.GetCurStatFormatString(atkValue);
+        LbOriStat[1].text = Utility.Game.GetCurStatFormatString(defValue);
+        LbOriStat[2].text = Utility.Game.GetCurStatFormatString(hpValue);
     }
 
     private void UpdatePlusStat()
@@ -192,9 +192,9 @@ public class UIDeathKnightStat : MonoBehaviour
         {
 			int iLevel = iHeroLevel + iHeroTranscendLevel;
 			
-            float value = UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.ATK, resCharInfo, iCurDeathKngihtLevel, iLevel, iHeroGrade);
-            float value2 = UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.DEF, resCharInfo, iCurDeathKngihtLevel, iLevel, iHeroGrade);
-            float value3 = UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.HP, resCharInfo, iCurDeathKngihtLevel, iLevel, iHeroGrade);
+            float atkValue = UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.ATK, resCharInfo, iCurDeathKngihtLevel, iLevel, iHeroGrade);
+            float defValue = UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.DEF, resCharInfo, iCurDeathKngihtLevel, iLevel, iHeroGrade);
+            float hpValue = UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.HP, resCharInfo, iCurDeathKngihtLevel, iLevel, iHeroGrade);
 
             // For owned upgrades the plus column shows only the gain over the current level and is
             // blank at that level itself.
@@ -202,13 +202,13 @@ public class UIDeathKnightStat : MonoBehaviour
             {
                 if (iCurDeathKngihtLevel != iHeroDeathLevel)
                 {
-                    value -= UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.ATK, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
-                    value2 -= UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.DEF, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
-                    value3 -= UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.HP, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
+                    atkValue -= UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.ATK, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
+                    defValue -= UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.DEF, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
+                    hpValue -= UnitStat.GetUnitDeathKnightStatValue(UnitStat.EUnitStat.HP, resCharInfo, iHeroDeathLevel, iLevel, iHeroGrade);
 
-                    LbPlusStat[0].text = Utility.Game.GetPlusStatFormatString(value);
-                    LbPlusStat[1].text = Utility.Game.GetPlusStatFormatString(value2);
-                    LbPlusStat[2].text = Utility.Game.GetPlusStatFormatString(value3);
+                    LbPlusStat[0].text = Utility.Game.GetPlusStatFormatString(atkValue);
+                    LbPlusStat[1].text = Utility.Game.GetPlusStatFormatString(defValue);
+                    LbPlusStat[2].text = Utility.Game.GetPlusStatFormatString(hpValue);
                 }
                 else
                 {
@@ -219,9 +219,9 @@ public class UIDeathKnightStat : MonoBehaviour
             }
             else
             {
-	            LbPlusStat[0].text = Utility.Game.GetPlusStatFormatString(value);
-    	        LbPlusStat[1].text = Utility.Game.GetPlusStatFormatString(value2);
-        	    LbPlusStat[2].text = Utility.Game.GetPlusStatFormatString(value3);
+	            LbPlusStat[0].text = Utility.Game.GetPlusStatFormatString(atkValue);
+    	        LbPlusStat[1].text = Utility.Game.GetPlusStatFormatString(defValue);
+        	    LbPlusStat[2].text = Utility.Game.GetPlusStatFormatString(hpValue);
 			}
         }
         else
