@@ -32,10 +32,9 @@ public class Popup_GuildWarStatusTable : SingletonUiInterface
     }
     public static bool IsInstanceOpened()
     {
-        bool flag = true;
         // Open means the instance exists and its GameObject is active; a destroyed or hidden popup
         // counts as closed.
-        return (UnityEngine.Object) null != (UnityEngine.Object) Popup_GuildWarStatusTable.s_Instance && flag == Popup_GuildWarStatusTable.s_Instance.cachedGameObject.activeSelf;
+        return null != Popup_GuildWarStatusTable.s_Instance && Popup_GuildWarStatusTable.s_Instance.cachedGameObject.activeSelf;
     }
 
     /// <summary>
