@@ -19,9 +19,9 @@ public class Popup_GuildWarStatusTable : SingletonUiInterface
       {
         // Lazily finds an existing popup in the scene, and only if none exists instantiates the
         // prefab from the guild-war bundle and runs Init once.
-        if ((UnityEngine.Object) Popup_GuildWarStatusTable.s_Instance == (UnityEngine.Object) null)
+        if (Popup_GuildWarStatusTable.s_Instance == null)
           Popup_GuildWarStatusTable.s_Instance = UnityEngine.Object.FindObjectOfType(typeof (Popup_GuildWarStatusTable)) as Popup_GuildWarStatusTable;
-        if ((UnityEngine.Object) Popup_GuildWarStatusTable.s_Instance == (UnityEngine.Object) null)
+        if (Popup_GuildWarStatusTable.s_Instance == null)
         {
           UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(ResourceManager.LoadData<UnityEngine.GameObject>(AssetBundleNames.UIGuildWar, typeof (Popup_GuildWarStatusTable).Name, ResourceManager.StringKeys.ext, false));
           Popup_GuildWarStatusTable.s_Instance = gameObject.GetComponent(typeof (Popup_GuildWarStatusTable)) as Popup_GuildWarStatusTable;
@@ -120,7 +120,7 @@ public class Popup_GuildWarStatusTable : SingletonUiInterface
       UIGuildWar uiGuildWar = (UIGuildWar) MainLobbyController.mc.GetUI(eUI.UI_GUILDWAR);
       // UIGuildWar may be absent when the popup outlives the lobby screen; refresh then does
       // nothing.
-      if (!((UnityEngine.Object) null != (UnityEngine.Object) uiGuildWar))
+      if (!(null != uiGuildWar))
         return;
       uiGuildWar.RefreshStatusTableData();
     }

@@ -25,7 +25,7 @@ public class UIGWRequest_Member : UnityEngine.MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) this.mGo == (UnityEngine.Object) null)
+      if (this.mGo == null)
         this.mGo = this.gameObject;
       return this.mGo;
     }
@@ -80,7 +80,7 @@ public class UIGWRequest_Member : UnityEngine.MonoBehaviour
   private void UpdateSelectButton()
   {
     // Rows without select widgets still track selection but skip the button update.
-    if ((UnityEngine.Object) this.BtSelect == (UnityEngine.Object) null || (UnityEngine.Object) this.LbSelect == (UnityEngine.Object) null)
+    if (this.BtSelect == null || this.LbSelect == null)
       return;
     if (this.isSelected)
     {

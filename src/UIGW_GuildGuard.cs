@@ -22,7 +22,7 @@ public class UIGW_GuildGuard : UnityEngine.MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) this.mGo == (UnityEngine.Object) null)
+      if (this.mGo == null)
         this.mGo = this.gameObject;
       return this.mGo;
     }

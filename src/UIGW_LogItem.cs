@@ -45,7 +45,7 @@ public class UIGW_LogItem : UnityEngine.MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) this.mGo == (UnityEngine.Object) null)
+      if (this.mGo == null)
         this.mGo = this.gameObject;
       return this.mGo;
     }

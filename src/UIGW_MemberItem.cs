@@ -43,7 +43,7 @@ public class UIGW_MemberItem : UnityEngine.MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) this.mGo == (UnityEngine.Object) null)
+      if (this.mGo == null)
         this.mGo = this.gameObject;
       return this.mGo;
     }

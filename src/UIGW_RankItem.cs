@@ -18,7 +18,7 @@ public class UIGW_RankItem : UnityEngine.MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) this.mGo == (UnityEngine.Object) null)
+      if (this.mGo == null)
         this.mGo = this.gameObject;
       return this.mGo;
     }
@@ -33,7 +33,7 @@ public class UIGW_RankItem : UnityEngine.MonoBehaviour
     Utility.Game.sharedSB.Length = 0;
     // A rank of 0 or below leaves rank label, colour and line sprite untouched, so a reused row
     // keeps its previous rank visuals.
-    if (RankInfo.rank <= 0 || !((UnityEngine.Object) this.LbRank != (UnityEngine.Object) null))
+    if (RankInfo.rank <= 0 || !(this.LbRank != null))
       return;
     this.LbRank.text = RankInfo.rank.ToString();
     switch (RankInfo.rank)
@@ -51,7 +51,7 @@ public class UIGW_RankItem : UnityEngine.MonoBehaviour
         this.LbRank.gradientBottom = (UnityEngine.Color) new UnityEngine.Color32((byte) 94, (byte) 64, (byte) 0, byte.MaxValue);
         break;
     }
-    if (!((UnityEngine.Object) this.SpRankLine != (UnityEngine.Object) null))
+    if (!(this.SpRankLine != null))
       return;
     // Rank is zero-padded to two digits, e.g. rank 7 gives "ui_rank_07" and rank 12 gives
     // "ui_rank_12"; that sprite must exist in the atlas.
