@@ -66,7 +66,7 @@ public class SimpleSlider : MonoBehaviour {
             if (FullDelegate != null) {
 				// Counts whole units reached so far; each newly crossed unit fires FullDelegate
 				// once, even when one step crosses several.
-				int SliderFullCount = (int)(fillDelta/(float)1);
+				int SliderFullCount = (int)(fillDelta/1);
                 if (OldSliderFullCount != SliderFullCount)
 				{
 					for(int i=0;i<(SliderFullCount-OldSliderFullCount);i++)

@@ -123,11 +123,11 @@ public class Skill_BloodsuckBat : Skill
 	{
 		base.SetParameters(fSkillLevel);
 		// Table percentages are scaled by 0.01, so a Param3 of 40 gives a tick rate of 0.4.
-		this.iMaxCount = (int)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel);
-		this.fTickSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, (double)fSkillLevel);
-		this.fTickDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, (double)fSkillLevel) * 0.01f;
-		this.fDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param4, (double)fSkillLevel) * 0.01f;
-		this.fHealRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param8, (double)fSkillLevel) * 0.01f;
+		this.iMaxCount = (int)MathEvaluator.Evaluate(this.Res_Skill.Param1, fSkillLevel);
+		this.fTickSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, fSkillLevel);
+		this.fTickDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, fSkillLevel) * 0.01f;
+		this.fDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param4, fSkillLevel) * 0.01f;
+		this.fHealRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param8, fSkillLevel) * 0.01f;
 		this.iCurCount = 0;
 		// TryParse writes 0 into the field when it fails, so the defaults must be restored
 		// explicitly.

@@ -27,7 +27,7 @@ public class Skill_BloodsuckDamage : Skill
 	public override void SetParameters(float fSkillLevel)
 	{
 		base.SetParameters(fSkillLevel);
-		this.fRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel) * 0.01f;
+		this.fRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, fSkillLevel) * 0.01f;
 	}
 
 	public override void Init(ResSkill rs, Skill.ESkillType InType, string strAnim, Unit InOwner, GameController InGC, float fSkillLevel)

@@ -71,9 +71,9 @@ public class Skill_Bloodswarm : Skill
 	public override void SetParameters(float fSkillLevel)
 	{
 		base.SetParameters(fSkillLevel);
-		this.fForSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel);
-		this.fRadius = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, (double)fSkillLevel);
-		this.fRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, (double)fSkillLevel) * 0.01f;
+		this.fForSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, fSkillLevel);
+		this.fRadius = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, fSkillLevel);
+		this.fRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, fSkillLevel) * 0.01f;
 		int effectIndex = 0;
 		if (int.TryParse(this.Res_Skill.Param4, out effectIndex))
 		{

@@ -48,7 +48,7 @@ public class Skill_BlowLaunch : Skill
 	public override void SetParameters(float fSkillLevel)
 	{
 		base.SetParameters(fSkillLevel);
-		this.fArrowDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel) * 0.01f;
+		this.fArrowDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, fSkillLevel) * 0.01f;
 		float dashSpeed;
 		if (float.TryParse(this.Res_Skill.Param2, NumberStyles.Float, CultureInfo.InvariantCulture, out dashSpeed))
 		{

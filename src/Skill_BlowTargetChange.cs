@@ -31,7 +31,7 @@ public class Skill_BlowTargetChange : Skill
 	public override void SetParameters(float fSkillLevel)
 	{
 		base.SetParameters(fSkillLevel);
-		this.fDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel) * 0.01f;
+		this.fDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, fSkillLevel) * 0.01f;
 		int effectIndex;
 		if (int.TryParse(this.Res_Skill.Param2, out effectIndex))
 		{

@@ -56,10 +56,10 @@ public class Skill_BombAtk : Skill
 	public override void SetParameters(float fSkillLevel)
 	{
 		base.SetParameters(fSkillLevel);
-		this.fDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, (double)fSkillLevel) * 0.01f;
-		this.fBombSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, (double)fSkillLevel);
-		this.fBombRadius = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, (double)fSkillLevel);
-		this.fBombDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param4, (double)fSkillLevel) * 0.01f;
+		this.fDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param1, fSkillLevel) * 0.01f;
+		this.fBombSeconds = (float)MathEvaluator.Evaluate(this.Res_Skill.Param2, fSkillLevel);
+		this.fBombRadius = (float)MathEvaluator.Evaluate(this.Res_Skill.Param3, fSkillLevel);
+		this.fBombDamageRate = (float)MathEvaluator.Evaluate(this.Res_Skill.Param4, fSkillLevel) * 0.01f;
 		int effectIndex = 0;
 		if (int.TryParse(this.Res_Skill.Param5, out effectIndex))
 		{

@@ -33,7 +33,7 @@ public class UIDeathKnight_Hero : MonoBehaviour {
 		// 소환 가능여부;
 		if (InInfo == null || InInfo.DeathKnightLevel <= 0) {
 			if (cachedGameObject.activeSelf == false) cachedGameObject.SetActive(true);
-			if (uiEnchantMoveOnClick != null) uiEnchantMoveOnClick.SetPadding(new Vector3(0, (float)145, 0));
+			if (uiEnchantMoveOnClick != null) uiEnchantMoveOnClick.SetPadding(new Vector3(0, 145, 0));
 
 			UpdateHeroData(InDeathKnightCtrl, InInfo, InGroupIndex);
 			// Reposition runs after the active change so the table lays out the current children.
@@ -43,7 +43,7 @@ public class UIDeathKnight_Hero : MonoBehaviour {
 			// Hiding before Reposition lets the table close the gap left by this card.
 			if (cachedGameObject.activeSelf) cachedGameObject.SetActive(false);
 			ControlTable.Reposition();
-			if (uiEnchantMoveOnClick != null) uiEnchantMoveOnClick.SetPadding(new Vector3(0, (float)220, 0));
+			if (uiEnchantMoveOnClick != null) uiEnchantMoveOnClick.SetPadding(new Vector3(0, 220, 0));
 		}
 	}
 
