@@ -61,57 +61,57 @@ internal class NetWork_TreasureDungeonEnd : NetWork_Base
 
 	public override void Recv(string Packet)
 	{
-		JSONObject jSONObject = JSONObject.Create(Packet);
+		JSONObject json = JSONObject.Create(Packet);
 		int _result = 0;
-		jSONObject.GetField(ref _result, packet_string.result);
+		json.GetField(ref _result, packet_string.result);
 		if (_result != 0)
 		{
 			ErrorResult((ErrorCode)_result);
 			return;
 		}
-		JSONObject field = jSONObject.GetField(packet_string.treasuredungeon);
-		field.GetField(ref IncGold, packet_string.addgold);
-		field.GetField(ref IncCrystal, packet_string.addcrystal);
-		field.GetField(ref IncKey, packet_string.addkey);
-		field.GetField(ref iPlaytime, packet_string.time);
-		JSONObject field2 = field.GetField(packet_string.levelup);
-		if (field2 != null)
+		JSONObject clear = json.GetField(packet_string.treasuredungeon);
+		clear.GetField(ref IncGold, packet_string.addgold);
+		clear.GetField(ref IncCrystal, packet_string.addcrystal);
+		clear.GetField(ref IncKey, packet_string.addkey);
+		clear.GetField(ref iPlaytime, packet_string.time);
+		JSONObject levelup = clear.GetField(packet_string.levelup);
+		if (levelup != null)
 		{
 			// The level is saved before it is overwritten so a change can be detected; the
 			// level-up popup and score refresh run only when it differs.
 			int level = Singleton<AccountInfo>.instance.account.Level;
-			field2.GetField(ref Singleton<AccountInfo>.instance.account.Exp, packet_string.exp);
-			field2.GetField(ref Singleton<AccountInfo>.instance.account.Level, packet_string.level);
+			levelup.GetField(ref Singleton<AccountInfo>.instance.account.Exp, packet_string.exp);
+			levelup.GetField(ref Singleton<AccountInfo>.instance.account.Level, packet_string.level);
 			int _gold = 0;
 			int _crystal = 0;
 			int _item_key = 0;
-			field2.GetField(ref _gold, packet_string.addgold);
-			field2.GetField(ref _item_key, packet_string.addkey);
-			field2.GetField(ref _crystal, packet_string.addcrystal);
+			levelup.GetField(ref _gold, packet_string.addgold);
+			levelup.GetField(ref _item_key, packet_string.addkey);
+			levelup.GetField(ref _crystal, packet_string.addcrystal);
 			int _value = 0;
-			field2.GetField(ref _value, packet_string.add_as_point);
+			levelup.GetField(ref _value, packet_string.add_as_point);
 			if (level != Singleton<AccountInfo>.instance.account.Level)
 			{
-				field2.GetField(ref Singleton<AccountInfo>.instance.account.AccountScorePoint, packet_string.as_point);
+				levelup.GetField(ref Singleton<AccountInfo>.instance.account.AccountScorePoint, packet_string.as_point);
 				Singleton<AccountInfo>.instance.account.UpdateMaxValue();
 				Popup_AccountLevelUp.instance.SetData(Singleton<AccountInfo>.instance.account.Level, _item_key, _gold, _crystal, _value);
 			}
 		}
 		int _item = 0;
 		int _first_item = 0;
-		field.GetField(ref _item, packet_string.item_type);
-		JSONObject field3 = field.GetField(packet_string.item_info);
-		field.GetField(ref _first_item, packet_string.first_item_type);
-		JSONObject field4 = field.GetField(packet_string.first_item_info);
-		GetItem = RecvNetData.RecvItem((ResItem.eType)_item, field3);
-		FirstClearItem = RecvNetData.RecvItem((ResItem.eType)_first_item, field4);
-		JSONObject field5 = field.GetField(packet_string.hero_info);
+		clear.GetField(ref _item, packet_string.item_type);
+		JSONObject itemInfo = clear.GetField(packet_string.item_info);
+		clear.GetField(ref _first_item, packet_string.first_item_type);
+		JSONObject firstItemInfo = clear.GetField(packet_string.first_item_info);
+		GetItem = RecvNetData.RecvItem((ResItem.eType)_item, itemInfo);
+		FirstClearItem = RecvNetData.RecvItem((ResItem.eType)_first_item, firstItemInfo);
+		JSONObject heroes = clear.GetField(packet_string.hero_info);
 		// Entries with a non-positive sequence, or for heroes this account does not hold, are
 		// skipped.
-		for (int i = 0; i < field5.Count; i++)
+		for (int i = 0; i < heroes.Count; i++)
 		{
 			long _hero_uid = 0L;
-			field5[i].GetField(ref _hero_uid, packet_string.hero_seq);
+			heroes[i].GetField(ref _hero_uid, packet_string.hero_seq);
 			if (_hero_uid <= 0)
 			{
 				continue;
@@ -120,60 +120,60 @@ internal class NetWork_TreasureDungeonEnd : NetWork_Base
 			{
 				int _set_exp = 0;
 				int _level = 0;
-				field5[i].GetField(ref _set_exp, packet_string.hero_now_exp);
-				field5[i].GetField(ref _level, packet_string.hero_now_level);
+				heroes[i].GetField(ref _set_exp, packet_string.hero_now_exp);
+				heroes[i].GetField(ref _level, packet_string.hero_now_level);
 				HeroInfo heroInfo = Singleton<AccountInfo>.instance.Heroes[_hero_uid];
 				heroInfo.exp = _set_exp;
 				heroInfo.level = _level;
 			}
 		}
-		field.GetField(ref Singleton<AccountInfo>.instance.account.Gold, packet_string.now_gold);
-		RecvNetData.ReadCrystalInfo(field);
-		RecvNetData.ReadGameKeyInfo(field);
+		clear.GetField(ref Singleton<AccountInfo>.instance.account.Gold, packet_string.now_gold);
+		RecvNetData.ReadCrystalInfo(clear);
+		RecvNetData.ReadGameKeyInfo(clear);
 		int _val = 0;
-		field.GetField(ref _val, packet_string.Lucky);
+		clear.GetField(ref _val, packet_string.Lucky);
 		IsLucky = _val > 0;
 		int is_get_item_mail = 0;
 		int is_fitem_mail = 0;
-		field.GetField(ref is_get_item_mail, packet_string.bmsg);
+		clear.GetField(ref is_get_item_mail, packet_string.bmsg);
 		if (is_get_item_mail == 1)
 		{
-			field.GetField(ref iGetItemMail, packet_string.msg_idx);
+			clear.GetField(ref iGetItemMail, packet_string.msg_idx);
 		}
-		field.GetField(ref is_fitem_mail, packet_string.bfmsg);
+		clear.GetField(ref is_fitem_mail, packet_string.bfmsg);
 		if (is_fitem_mail == 1)
 		{
-			field.GetField(ref iFirstItemMail, packet_string.fmsg_idx);
+			clear.GetField(ref iFirstItemMail, packet_string.fmsg_idx);
 		}
-		JSONObject field6 = jSONObject.GetField(packet_string.my_tdg_info);
+		JSONObject myDungeons = json.GetField(packet_string.my_tdg_info);
 		int val = 0;
-		jSONObject.GetField(ref val, packet_string.is_newrecord);
+		json.GetField(ref val, packet_string.is_newrecord);
 		isNewRecord = val > 0;
 		int is_clear = 0;
 		IsClearData = false;
 		// The last entry of the dungeon info is left out here; the remaining entries map by
 		// position to the per-type floor arrays.
-		for (int j = 0; j < field6.Count - 1; j++)
+		for (int j = 0; j < myDungeons.Count - 1; j++)
 		{
-			field6[j].GetField(ref is_clear, packet_string.is_dg_clear);
+			myDungeons[j].GetField(ref is_clear, packet_string.is_dg_clear);
 			if (is_clear > 0)
 			{
 				IsClearData = is_clear > 0;
 			}
 			sb.Length = 0;
 			sb.AppendFormat(packet_string.array_dg_type_level_, j + 1);
-			field6[j].GetField(ref Singleton<AccountInfo>.instance.stage.treasureStage[j], sb.ToString());
+			myDungeons[j].GetField(ref Singleton<AccountInfo>.instance.stage.treasureStage[j], sb.ToString());
 			sb.Length = 0;
 			sb.AppendFormat(packet_string.array_dg_type_max_level_, j + 1);
-			field6[j].GetField(ref Singleton<AccountInfo>.instance.stage.treasureClearedStage[j], sb.ToString());
+			myDungeons[j].GetField(ref Singleton<AccountInfo>.instance.stage.treasureClearedStage[j], sb.ToString());
 		}
 		sb.Length = 0;
 		sb.Length = 0;
 		// The final slot of the floor array is read from entry 3 using key number 10, not from its
 		// position in the loop.
 		sb.AppendFormat(packet_string.array_dg_type_level_, 10);
-		field6[3].GetField(ref Singleton<AccountInfo>.instance.stage.treasureStage[Singleton<AccountInfo>.instance.stage.treasureStage.Length - 1], sb.ToString());
-		Singleton<AccountInfo>.instance.AddRewardables(jSONObject);
+		myDungeons[3].GetField(ref Singleton<AccountInfo>.instance.stage.treasureStage[Singleton<AccountInfo>.instance.stage.treasureStage.Length - 1], sb.ToString());
+		Singleton<AccountInfo>.instance.AddRewardables(json);
 		// The callback fires only after the account and stage state have been updated.
 		if (netCallback != null)
 		{
