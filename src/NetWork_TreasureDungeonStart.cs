@@ -31,29 +31,29 @@ internal class NetWork_TreasureDungeonStart : NetWork_Base
 
 	public override void Recv(string Packet)
 	{
-		JSONObject jSONObject = JSONObject.Create(Packet);
+		JSONObject json = JSONObject.Create(Packet);
 		int _result = 0;
-		jSONObject.GetField(ref _result, packet_string.result);
+		json.GetField(ref _result, packet_string.result);
 		if (_result != 0)
 		{
 			ErrorResult((ErrorCode)_result);
 			return;
 		}
-		RecvNetData.ReadBigBossBattleNoti(jSONObject);
-		RecvNetData.ReadGameKeyInfo(jSONObject);
-		JSONObject field = jSONObject.GetField(packet_string.treasuredungeon);
+		RecvNetData.ReadBigBossBattleNoti(json);
+		RecvNetData.ReadGameKeyInfo(json);
+		JSONObject mode = json.GetField(packet_string.treasuredungeon);
 		// The area count is fixed at 3, and the loop below expects the reply to hold keys for
 		// areas 1 to 3.
 		Singleton<AccountInfo>.instance.BattleGain.SetMaxArea(3);
 		for (int i = 0; i < 3; i++)
 		{
-			JSONObject field2 = field.GetField(Utility.Game.AppendForamtString(packet_string.array_area_, (i + 1).ToString()));
+			JSONObject area = mode.GetField(Utility.Game.AppendForamtString(packet_string.array_area_, (i + 1).ToString()));
 			BattleGainInfo.AreaInfo areaInfo = Singleton<AccountInfo>.instance.BattleGain.GetAreaInfo(i);
-			field2.GetField(ref areaInfo.iExp, packet_string.exp);
-			field2.GetField(ref areaInfo.iGold, packet_string.gold);
-			field2.GetField(ref areaInfo.iLuckyGold, packet_string.lucky_gold);
-			field2.GetField(ref areaInfo.iCrystal, packet_string.crystal);
-			field2.GetField(ref areaInfo.iKey, packet_string.key);
+			area.GetField(ref areaInfo.iExp, packet_string.exp);
+			area.GetField(ref areaInfo.iGold, packet_string.gold);
+			area.GetField(ref areaInfo.iLuckyGold, packet_string.lucky_gold);
+			area.GetField(ref areaInfo.iCrystal, packet_string.crystal);
+			area.GetField(ref areaInfo.iKey, packet_string.key);
 		}
 		if (netCallback != null)
 		{
