@@ -26,24 +26,24 @@ public class NetWork_TreasureDungeonRank : NetWork_Base
 
 	public override void Recv(string Packet)
 	{
-		JSONObject jSONObject = JSONObject.Create(Packet);
+		JSONObject json = JSONObject.Create(Packet);
 		int _result = 0;
-		jSONObject.GetField(ref _result, packet_string.result);
+		json.GetField(ref _result, packet_string.result);
 		if (_result != 0)
 		{
 			ErrorResult((ErrorCode)_result, Packet);
 			return;
 		}
-		JSONObject field = jSONObject.GetField(packet_string.treasuredungeon);
-		if (field != null)
+		JSONObject ranking = json.GetField(packet_string.treasuredungeon);
+		if (ranking != null)
 		{
-			JSONObject field2 = field.GetField(packet_string.my_tdg_info);
+			JSONObject myRecord = ranking.GetField(packet_string.my_tdg_info);
 			// A missing or JSON-null record resets the stored floor to -1 and the time to NoData,
 			// so old values never carry over.
-			if (field2 != null && !field2.IsNull)
+			if (myRecord != null && !myRecord.IsNull)
 			{
-				field2.GetField(ref Singleton<AccountInfo>.instance.stage.treasureHellClearedStage, packet_string.floor);
-				field2.GetField(ref Singleton<AccountInfo>.instance.stage.treasureHellClearedTime, packet_string.time);
+				myRecord.GetField(ref Singleton<AccountInfo>.instance.stage.treasureHellClearedStage, packet_string.floor);
+				myRecord.GetField(ref Singleton<AccountInfo>.instance.stage.treasureHellClearedTime, packet_string.time);
 			}
 			else
 			{
@@ -57,24 +57,24 @@ public class NetWork_TreasureDungeonRank : NetWork_Base
 			// The shared list is reused and always cleared, so a reply with no entries leaves it
 			// empty instead of stale.
 			NetDataManager.TreasureHellRankList.Clear();
-			JSONObject jSONObject2 = field.GetField(packet_string.info);
-			if (jSONObject2 != null && !jSONObject2.IsNull)
+			JSONObject ranks = ranking.GetField(packet_string.info);
+			if (ranks != null && !ranks.IsNull)
 			{
-				for (int i = 0; i < jSONObject2.Count; i++)
+				for (int i = 0; i < ranks.Count; i++)
 				{
 					TreasureHellRankInfo treasureHellRankInfo = new TreasureHellRankInfo();
-					jSONObject2[i].GetField(ref treasureHellRankInfo.iRank, packet_string.rank);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.UserSeq, packet_string.user_seq);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.DbIndex, packet_string.db_index);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.iHeroIndex, packet_string.hero_index);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.iHeroGrade, packet_string.hero_grade);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.iHeroLevel, packet_string.hero_level);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.iHeroDeathKnightLevel, packet_string.deathknight_floor);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.iLevel, packet_string.level);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.strNickName, packet_string.nickname);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.strGuildName, packet_string.guildname);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.iFloor, packet_string.floor);
-					jSONObject2[i].GetField(ref treasureHellRankInfo.lTime, packet_string.time);
+					ranks[i].GetField(ref treasureHellRankInfo.iRank, packet_string.rank);
+					ranks[i].GetField(ref treasureHellRankInfo.UserSeq, packet_string.user_seq);
+					ranks[i].GetField(ref treasureHellRankInfo.DbIndex, packet_string.db_index);
+					ranks[i].GetField(ref treasureHellRankInfo.iHeroIndex, packet_string.hero_index);
+					ranks[i].GetField(ref treasureHellRankInfo.iHeroGrade, packet_string.hero_grade);
+					ranks[i].GetField(ref treasureHellRankInfo.iHeroLevel, packet_string.hero_level);
+					ranks[i].GetField(ref treasureHellRankInfo.iHeroDeathKnightLevel, packet_string.deathknight_floor);
+					ranks[i].GetField(ref treasureHellRankInfo.iLevel, packet_string.level);
+					ranks[i].GetField(ref treasureHellRankInfo.strNickName, packet_string.nickname);
+					ranks[i].GetField(ref treasureHellRankInfo.strGuildName, packet_string.guildname);
+					ranks[i].GetField(ref treasureHellRankInfo.iFloor, packet_string.floor);
+					ranks[i].GetField(ref treasureHellRankInfo.lTime, packet_string.time);
 					NetDataManager.TreasureHellRankList.Add(treasureHellRankInfo);
 				}
 				// Entries are sorted by rank after loading, so the server's order does not matter.
