@@ -37,9 +37,9 @@ internal class NetWork_Visit_User : NetWork_Base
 
 	public override void Recv(string Packet)
 	{
-		JSONObject jSONObject = JSONObject.Create(Packet);
+		JSONObject json = JSONObject.Create(Packet);
 		int _result = 0;
-		jSONObject.GetField(ref _result, packet_string.result);
+		json.GetField(ref _result, packet_string.result);
 		if (_result != 0)
 		{
 			ErrorResult((ErrorCode)_result);
@@ -51,32 +51,32 @@ internal class NetWork_Visit_User : NetWork_Base
 		{
 			VisitInfo = new VisitUserInfo();
 		}
-		JSONObject field = jSONObject.GetField(packet_string.user_info);
-		JSONObject field2 = field.GetField(packet_string.AccountInfo);
-		field2.GetField(ref VisitInfo.UserSeq, packet_string.user_seq);
-		field2.GetField(ref VisitInfo.Level, packet_string.level);
-		field2.GetField(ref VisitInfo.Nickname, packet_string.nickname);
-		field2.GetField(ref VisitInfo.GuildSeq, packet_string.guild_seq);
-		field2.GetField(ref VisitInfo.GuildName, packet_string.guild_name);
-		JSONObject field3 = field.GetField(packet_string.item_list);
+		JSONObject userInfo = json.GetField(packet_string.user_info);
+		JSONObject accountInfo = userInfo.GetField(packet_string.AccountInfo);
+		accountInfo.GetField(ref VisitInfo.UserSeq, packet_string.user_seq);
+		accountInfo.GetField(ref VisitInfo.Level, packet_string.level);
+		accountInfo.GetField(ref VisitInfo.Nickname, packet_string.nickname);
+		accountInfo.GetField(ref VisitInfo.GuildSeq, packet_string.guild_seq);
+		accountInfo.GetField(ref VisitInfo.GuildName, packet_string.guild_name);
+		JSONObject items = userInfo.GetField(packet_string.item_list);
 		// With an empty item list, Items is not replaced and keeps the previous visit's
 		// dictionary, which the heroes below then share.
-		if (field3.Count > 0)
+		if (items.Count > 0)
 		{
-			VisitInfo.Items = new Dictionary<long, EquipmentInfo>(field3.Count);
-			for (int i = 0; i < field3.Count; i++)
+			VisitInfo.Items = new Dictionary<long, EquipmentInfo>(items.Count);
+			for (int i = 0; i < items.Count; i++)
 			{
-				EquipmentInfo equipmentInfo = RecvNetData.ReadItemData(field3[i]);
+				EquipmentInfo equipmentInfo = RecvNetData.ReadItemData(items[i]);
 				// Add throws on a repeated item uid, while heroes below use the indexer, so a
 				// later duplicate replaces the earlier one.
 				VisitInfo.Items.Add(equipmentInfo.uid, equipmentInfo);
 			}
 		}
-		JSONObject field4 = field.GetField(packet_string.hero_list);
-		VisitInfo.Heroes = new Dictionary<long, HeroInfo>(field4.Count);
-		for (int j = 0; j < field4.Count; j++)
+		JSONObject heroes = userInfo.GetField(packet_string.hero_list);
+		VisitInfo.Heroes = new Dictionary<long, HeroInfo>(heroes.Count);
+		for (int j = 0; j < heroes.Count; j++)
 		{
-			HeroInfo heroInfo = RecvNetData.ReadHeroData(field4[j]);
+			HeroInfo heroInfo = RecvNetData.ReadHeroData(heroes[j]);
 			// Every hero shares the visited player's one item dictionary.
 			heroInfo.DicItems = VisitInfo.Items;
 			VisitInfo.Heroes[heroInfo.uid] = heroInfo;
