@@ -57,26 +57,26 @@ class NetWork_GuildWar_LoadAttackParty : NetWork_Base
 		}
 		else
 		{
-			JSONObject field = root.GetField(packet_string.info);
-			if (field != null)
+			JSONObject info = root.GetField(packet_string.info);
+			if (info != null)
 			{
-				field.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.iPower, packet_string.power_guage, null);
-				field.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.lLeaderHeroSeq, packet_string.leader_hero_seq, null);
-				field.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.iLevel, packet_string.level, null);
+				info.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.iPower, packet_string.power_guage, null);
+				info.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.lLeaderHeroSeq, packet_string.leader_hero_seq, null);
+				info.GetField(ref Singleton<AccountInfo>.instance.EnemyParty.iLevel, packet_string.level, null);
 				// One dictionary is shared by every hero; items are added after the heroes point
 				// to it.
 				Dictionary<long, EquipmentInfo> sharedItems = new Dictionary<long, EquipmentInfo>();
-				JSONObject field2 = field.GetField(packet_string.hero_info);
-				if (field2 != null)
+				JSONObject heroes = info.GetField(packet_string.hero_info);
+				if (heroes != null)
 				{
-					for (int i = 0; i < field2.Count; i++)
+					for (int i = 0; i < heroes.Count; i++)
 					{
 						int slot = 0;
-						field2[i].GetField(ref slot, packet_string.party_slot, null);
-						JSONObject field3 = field2[i].GetField(packet_string.hero);
-						if (field3 != null)
+						heroes[i].GetField(ref slot, packet_string.party_slot, null);
+						JSONObject hero = heroes[i].GetField(packet_string.hero);
+						if (hero != null)
 						{
-							HeroInfo heroInfo = RecvNetData.ReadHeroData(field3);
+							HeroInfo heroInfo = RecvNetData.ReadHeroData(hero);
 							// Slots are 1-based; a slot of 0 or one past the seq array would throw
 							// here.
 							Singleton<AccountInfo>.instance.EnemyParty.HeroSeq[slot - 1] = heroInfo.uid;
@@ -87,24 +87,24 @@ class NetWork_GuildWar_LoadAttackParty : NetWork_Base
 						}
 					}
 				}
-				JSONObject field4 = field.GetField(packet_string.item_info);
-				if (field4 != null)
+				JSONObject items = info.GetField(packet_string.item_info);
+				if (items != null)
 				{
-					for (int j = 0; j < field4.Count; j++)
+					for (int j = 0; j < items.Count; j++)
 					{
-						EquipmentInfo equipmentInfo = RecvNetData.ReadItemData(field4[j]);
+						EquipmentInfo equipmentInfo = RecvNetData.ReadItemData(items[j]);
 						// A repeated item uid throws on Add.
 						sharedItems.Add(equipmentInfo.uid, equipmentInfo);
 					}
 				}
-				JSONObject field5 = field.GetField(packet_string.Kavala);
-				if (field5 != null)
+				JSONObject kavala = info.GetField(packet_string.Kavala);
+				if (kavala != null)
 				{
-					for (int k = 0; k < field5.Count; k++)
+					for (int k = 0; k < kavala.Count; k++)
 					{
 						int grade;
 						int skillLevel;
-						RecvNetData.ReadKavalaData(field5[k], out grade, out skillLevel);
+						RecvNetData.ReadKavalaData(kavala[k], out grade, out skillLevel);
 						Singleton<AccountInfo>.instance.EnemyParty.Kabbalah.AddSkill(grade, skillLevel, 0);
 					}
 				}
