@@ -38,33 +38,33 @@ public class NetWork_GuildWar_LoadApplyMember : NetWork_Base
 		}
 		// The list is cleared even when the reply has no info, leaving it empty.
 		this.ListMembers.Clear();
-		JSONObject field = root.GetField(packet_string.info);
-		if (field != null)
+		JSONObject members = root.GetField(packet_string.info);
+		if (members != null)
 		{
-			for (int i = 0; i < field.Count; i++)
+			for (int i = 0; i < members.Count; i++)
 			{
 				GuildWarRequestMember guildWarRequestMember = new GuildWarRequestMember();
-				field[i].GetField(ref guildWarRequestMember.uid, packet_string.user_seq, null);
-				field[i].GetField(ref guildWarRequestMember.name, packet_string.nickname, null);
-				field[i].GetField(ref guildWarRequestMember.account_level, packet_string.level, null);
-				field[i].GetField(ref guildWarRequestMember.last_atk_count, packet_string.last_att_count, null);
-				field[i].GetField(ref guildWarRequestMember.power, packet_string.power_guage, null);
-				field[i].GetField(ref guildWarRequestMember.hero_index, packet_string.leader_hero_index, null);
+				members[i].GetField(ref guildWarRequestMember.uid, packet_string.user_seq, null);
+				members[i].GetField(ref guildWarRequestMember.name, packet_string.nickname, null);
+				members[i].GetField(ref guildWarRequestMember.account_level, packet_string.level, null);
+				members[i].GetField(ref guildWarRequestMember.last_atk_count, packet_string.last_att_count, null);
+				members[i].GetField(ref guildWarRequestMember.power, packet_string.power_guage, null);
+				members[i].GetField(ref guildWarRequestMember.hero_index, packet_string.leader_hero_index, null);
 				int leaderDeathKnightFloor = 0;
 				// This value is read but not stored on the member.
-				field[i].GetField(ref leaderDeathKnightFloor, packet_string.leader_deathknight_floor, null);
-				JSONObject field2 = field[i].GetField(packet_string.hero);
-				if (field2 != null && field2.Count > 0)
+				members[i].GetField(ref leaderDeathKnightFloor, packet_string.leader_deathknight_floor, null);
+				JSONObject heroes = members[i].GetField(packet_string.hero);
+				if (heroes != null && heroes.Count > 0)
 				{
-					guildWarRequestMember.DefenceParty = new GuildWarRequestMember.DefenceHeroInfo[field2.Count];
-					for (int j = 0; j < field2.Count; j++)
+					guildWarRequestMember.DefenceParty = new GuildWarRequestMember.DefenceHeroInfo[heroes.Count];
+					for (int j = 0; j < heroes.Count; j++)
 					{
-						field2[j].GetField(ref guildWarRequestMember.DefenceParty[j].slot, packet_string.party_slot, null);
-						field2[j].GetField(ref guildWarRequestMember.DefenceParty[j].index, packet_string.hero_index, null);
-						field2[j].GetField(ref guildWarRequestMember.DefenceParty[j].grade, packet_string.grade, null);
-						field2[j].GetField(ref guildWarRequestMember.DefenceParty[j].level, packet_string.level, null);
-						field2[j].GetField(ref guildWarRequestMember.DefenceParty[j].is_leader, packet_string.is_leader, null);
-						field2[j].GetField(ref guildWarRequestMember.DefenceParty[j].deathknightLevel, packet_string.deathknight_floor, null);
+						heroes[j].GetField(ref guildWarRequestMember.DefenceParty[j].slot, packet_string.party_slot, null);
+						heroes[j].GetField(ref guildWarRequestMember.DefenceParty[j].index, packet_string.hero_index, null);
+						heroes[j].GetField(ref guildWarRequestMember.DefenceParty[j].grade, packet_string.grade, null);
+						heroes[j].GetField(ref guildWarRequestMember.DefenceParty[j].level, packet_string.level, null);
+						heroes[j].GetField(ref guildWarRequestMember.DefenceParty[j].is_leader, packet_string.is_leader, null);
+						heroes[j].GetField(ref guildWarRequestMember.DefenceParty[j].deathknightLevel, packet_string.deathknight_floor, null);
 					}
 					// Heroes are put in ascending slot order whatever order the server sends.
 					Array.Sort<GuildWarRequestMember.DefenceHeroInfo>(guildWarRequestMember.DefenceParty, (GuildWarRequestMember.DefenceHeroInfo h1, GuildWarRequestMember.DefenceHeroInfo h2) => h1.slot - h2.slot);
