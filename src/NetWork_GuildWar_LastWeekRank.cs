@@ -28,19 +28,19 @@ class NetWork_GuildWar_LastWeekRank : NetWork_Base
 			this.ErrorResult((ErrorCode)result, Packet);
 			return;
 		}
-		JSONObject field = root.GetField(packet_string.info);
-		if (field != null)
+		JSONObject info = root.GetField(packet_string.info);
+		if (info != null)
 		{
 			// The guild's own rank and points are read straight into the popup instance.
-			field.GetField(ref Popup_GuildWarRank.instance.TotalRank, packet_string.rank, null);
-			field.GetField(ref Popup_GuildWarRank.instance.TotalPoint, packet_string.guildwar_point, null);
+			info.GetField(ref Popup_GuildWarRank.instance.TotalRank, packet_string.rank, null);
+			info.GetField(ref Popup_GuildWarRank.instance.TotalPoint, packet_string.guildwar_point, null);
 			// The list is cleared before filling, so a reply without a ranking list leaves it
 			// empty.
 			Popup_GuildWarRank.instance.TotalRanks.Clear();
-			JSONObject field2 = field.GetField(packet_string.guildwar_rank);
-			if (field2 != null)
+			JSONObject ranks = info.GetField(packet_string.guildwar_rank);
+			if (ranks != null)
 			{
-				for (int i = 0; i < field2.Count; i++)
+				for (int i = 0; i < ranks.Count; i++)
 				{
 					// At most 100 entries are kept; any further rows are ignored.
 					if (Popup_GuildWarRank.instance.TotalRanks.Count >= 100)
@@ -48,9 +48,9 @@ class NetWork_GuildWar_LastWeekRank : NetWork_Base
 						break;
 					}
 					UIGW_RankItem.SGW_Rank sGW_Rank = new UIGW_RankItem.SGW_Rank();
-					field2[i].GetField(ref sGW_Rank.rank, packet_string.rank, null);
-					field2[i].GetField(ref sGW_Rank.name, packet_string.guild_name, null);
-					field2[i].GetField(ref sGW_Rank.score, packet_string.guildwar_point, null);
+					ranks[i].GetField(ref sGW_Rank.rank, packet_string.rank, null);
+					ranks[i].GetField(ref sGW_Rank.name, packet_string.guild_name, null);
+					ranks[i].GetField(ref sGW_Rank.score, packet_string.guildwar_point, null);
 					Popup_GuildWarRank.instance.TotalRanks.Add(sGW_Rank);
 				}
 			}
