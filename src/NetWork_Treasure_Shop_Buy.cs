@@ -16,24 +16,24 @@ internal class NetWork_Treasure_Shop_Buy : NetWork_Base
 
 	public override void Recv(string Packet)
 	{
-		JSONObject jSONObject = JSONObject.Create(Packet);
+		JSONObject json = JSONObject.Create(Packet);
 		int _result = 0;
-		jSONObject.GetField(ref _result, packet_string.result);
+		json.GetField(ref _result, packet_string.result);
 		if (_result != 0)
 		{
 			ErrorResult((ErrorCode)_result);
 			return;
 		}
-		RecvNetData.ReadCrystalInfo(jSONObject);
-		jSONObject.GetField(ref Singleton<AccountInfo>.instance.account.Gold, packet_string.gold);
+		RecvNetData.ReadCrystalInfo(json);
+		json.GetField(ref Singleton<AccountInfo>.instance.account.Gold, packet_string.gold);
 		int _item = 0;
-		jSONObject.GetField(ref _item, packet_string.item_type);
-		JSONObject field = jSONObject.GetField(packet_string.item_info);
-		RecvNetData.RecvItem((ResItem.eType)_item, field);
-		RecvNetData.ReadGameKeyInfo(jSONObject);
-		RecvNetData.ReadBattleStoneInfo(jSONObject);
+		json.GetField(ref _item, packet_string.item_type);
+		JSONObject itemInfo = json.GetField(packet_string.item_info);
+		RecvNetData.RecvItem((ResItem.eType)_item, itemInfo);
+		RecvNetData.ReadGameKeyInfo(json);
+		RecvNetData.ReadBattleStoneInfo(json);
 		// Rewardables are added before the popup is shown, so the popup includes this purchase.
-		Singleton<AccountInfo>.instance.AddRewardables(jSONObject);
+		Singleton<AccountInfo>.instance.AddRewardables(json);
 		Singleton<AccountInfo>.instance.ShowPopupRewardable();
 		if (netCallback != null)
 		{

@@ -22,17 +22,17 @@ internal class NetWork_Treasure_Shop_Load : NetWork_Base
 
 	public override void Recv(string Packet)
 	{
-		JSONObject jSONObject = JSONObject.Create(Packet);
+		JSONObject json = JSONObject.Create(Packet);
 		int _result = 0;
-		jSONObject.GetField(ref _result, packet_string.result);
+		json.GetField(ref _result, packet_string.result);
 		if (_result != 0)
 		{
 			ErrorResult((ErrorCode)_result);
 			return;
 		}
-		RecvNetData.ReadCrystalInfo(jSONObject);
+		RecvNetData.ReadCrystalInfo(json);
 		string input = string.Empty;
-		jSONObject.GetField(ref input, packet_string.init_time);
+		json.GetField(ref input, packet_string.init_time);
 		// An unparsable refresh time becomes DateTime.MaxValue.
 		if (!DateTime.TryParse(input, out Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime))
 		{
@@ -43,24 +43,24 @@ internal class NetWork_Treasure_Shop_Load : NetWork_Base
 		if (Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime != DateTime.MaxValue)
 			Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime = Singleton<AccountInfo>.instance.TreasureShop.DtNextRefreshTime.AddMinutes(Singleton<ResourceManager>.instance.GetResTreasureShop().iRefreshMinute);
 		Singleton<AccountInfo>.instance.TreasureShop.NewListBuffer();
-		JSONObject field = jSONObject.GetField(packet_string.product_list);
-		for (int i = 0; i < field.Count; i++)
+		JSONObject products = json.GetField(packet_string.product_list);
+		for (int i = 0; i < products.Count; i++)
 		{
 			short _slot = 0;
-			field[i].GetField(ref _slot, packet_string.product_slot);
+			products[i].GetField(ref _slot, packet_string.product_slot);
 			// Server slots start at 1, so slot 1 maps to ProductList[0]; slot 0 or a slot past the
 			// buffer would fall outside the list.
 			STreasureShopProduct sTreasureShopProduct = Singleton<AccountInfo>.instance.TreasureShop.ProductList[_slot - 1];
 			sTreasureShopProduct.iSlotNum = _slot;
 			short value = 0;
-			field[i].GetField(ref value, packet_string.is_sell);
+			products[i].GetField(ref value, packet_string.is_sell);
 			sTreasureShopProduct.bIsBuy = Convert.ToBoolean(value);
-			field[i].GetField(ref value, packet_string.is_sell);
-			field[i].GetField(ref sTreasureShopProduct.iItemIndex, packet_string.item_index);
+			products[i].GetField(ref value, packet_string.is_sell);
+			products[i].GetField(ref sTreasureShopProduct.iItemIndex, packet_string.item_index);
 			int _value = 0;
-			field[i].GetField(ref _value, packet_string.consume_type);
+			products[i].GetField(ref _value, packet_string.consume_type);
 			sTreasureShopProduct.eConsume = (eConsumeType)_value;
-			field[i].GetField(ref sTreasureShopProduct.iPrice, packet_string.price);
+			products[i].GetField(ref sTreasureShopProduct.iPrice, packet_string.price);
 			ResItem resItem = Singleton<ResourceManager>.instance.GetResItem(sTreasureShopProduct.iItemIndex);
 			if (resItem.Type == ResItem.eType.Item)
 			{
@@ -68,7 +68,7 @@ internal class NetWork_Treasure_Shop_Load : NetWork_Base
 				// numbered bonus options.
 				sTreasureShopProduct.eInfo = new EquipmentInfo(1L, sTreasureShopProduct.iItemIndex);
 				int _value2 = 0;
-				field[i].GetField(ref _value2, packet_string.option_type_main);
+				products[i].GetField(ref _value2, packet_string.option_type_main);
 				sTreasureShopProduct.eInfo.GetMainOption().SetOptionValue(_value2, Singleton<ResourceManager>.instance.GetItemMainStatValue(sTreasureShopProduct.eInfo.grade, sTreasureShopProduct.eInfo.enchant, (eITEMOPTION)_value2, false));
 				for (int j = 0; j < EquipmentInfo.NumBonusOption; j++)
 				{
@@ -77,16 +77,16 @@ internal class NetWork_Treasure_Shop_Load : NetWork_Base
 					// The builder must be empty here; each read resets it right after use so the
 					// next key is formed cleanly.
 					sb.AppendFormat(packet_string.array_option_type_, j + 1);
-					field[i].GetField(ref _value3, sb.ToString());
+					products[i].GetField(ref _value3, sb.ToString());
 					sb.Length = 0;
 					sb.AppendFormat(packet_string.array_option_value_, j + 1);
-					field[i].GetField(ref _value4, sb.ToString());
+					products[i].GetField(ref _value4, sb.ToString());
 					sb.Length = 0;
 					sTreasureShopProduct.eInfo.GetBonusOption(j).SetOptionValue(_value3, (float)_value4);
 				}
 			}
 		}
-		Singleton<AccountInfo>.instance.AddRewardables(jSONObject);
+		Singleton<AccountInfo>.instance.AddRewardables(json);
 		Singleton<AccountInfo>.instance.ShowPopupRewardable();
 		if (netCallback != null)
 		{
