@@ -16,9 +16,9 @@ internal class NetWork_WareHouseInHero : NetWork_Base
 
 	public override void Recv(string Packet)
 	{
-		JSONObject jSONObject = JSONObject.Create(Packet);
+		JSONObject json = JSONObject.Create(Packet);
 		int _result = 0;
-		jSONObject.GetField(ref _result, packet_string.result);
+		json.GetField(ref _result, packet_string.result);
 		if (_result != 0)
 		{
 			ErrorResult((ErrorCode)_result);
@@ -27,9 +27,9 @@ internal class NetWork_WareHouseInHero : NetWork_Base
 		long _hero_uid = 0L;
 		// The hero removed is the one named in the reply, not the one sent; if it is not held,
 		// Remove does nothing.
-		jSONObject.GetField(ref _hero_uid, packet_string.hero_seq);
+		json.GetField(ref _hero_uid, packet_string.hero_seq);
 		Singleton<AccountInfo>.instance.Heroes.Remove(_hero_uid);
-		jSONObject.GetField(ref Singleton<AccountInfo>.instance.account.Arenapoint, packet_string.arena_point);
+		json.GetField(ref Singleton<AccountInfo>.instance.account.Arenapoint, packet_string.arena_point);
 		if (netCallback != null)
 		{
 			netCallback((ErrorCode)_result);
