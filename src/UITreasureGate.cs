@@ -54,13 +54,14 @@ public class UITreasureGate : MonoBehaviour
 		// counts to next month's date. For example, with reset day 5: on the 5th it counts to the
 		// 5th of next month, and on the 3rd to the 5th of this month. A day past the target
 		// month's length is clamped to that month's last day.
-		if( AccountInfo.ServerTime.Day >= Mathf.Min(ReleaseDays, DateTime.DaysInMonth(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month)) )
+		int thisMonthDay = Mathf.Min(ReleaseDays, DateTime.DaysInMonth(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month));
+		if( AccountInfo.ServerTime.Day >= thisMonthDay )
 		{
 			DateTime NextMonth = AccountInfo.ServerTime.AddMonths(1);
 			releaseDate = new DateTime(NextMonth.Year, NextMonth.Month, Mathf.Min(ReleaseDays, DateTime.DaysInMonth(NextMonth.Year, NextMonth.Month)), 0, 0, 1);
 		}
 		else
-			releaseDate = new DateTime(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month, Mathf.Min(ReleaseDays, DateTime.DaysInMonth(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month)), 0, 0, 1);
+			releaseDate = new DateTime(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month, thisMonthDay, 0, 0, 1);
 		
 		TimeSpan ts = releaseDate.Subtract( AccountInfo.ServerTime );
 		Utility.Game.sharedSB.Length = 0;

@@ -310,14 +310,15 @@ public class UITreasure_WorldMap : MonoBehaviour
             // The reset happens at 00:00:01 on iInitDay. On or after that day it rolls to next
             // month, so day 15 seen on the 20th points to the 15th of next month. A day past the
             // target month's length is clamped to that month's last day.
-            if (AccountInfo.ServerTime.Day >= Mathf.Min(iInitDay, DateTime.DaysInMonth(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month)))
+            int thisMonthDay = Mathf.Min(iInitDay, DateTime.DaysInMonth(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month));
+            if (AccountInfo.ServerTime.Day >= thisMonthDay)
             {
                 DateTime temp = AccountInfo.ServerTime.AddMonths(1);
                 InitTime = new DateTime(temp.Year, temp.Month, Mathf.Min(iInitDay, DateTime.DaysInMonth(temp.Year, temp.Month)), 0, 0, 1);
             }
             else
             {
-                InitTime = new DateTime(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month, Mathf.Min(iInitDay, DateTime.DaysInMonth(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month)), 0, 0, 1);
+                InitTime = new DateTime(AccountInfo.ServerTime.Year, AccountInfo.ServerTime.Month, thisMonthDay, 0, 0, 1);
             }
             TimeSpan LeftTime = InitTime.Subtract(AccountInfo.ServerTime);
             LbInitTimer.text = Utility.Game.GetTimeFormatEx(LeftTime, true, Localization.Get(LocKeys.AfterInit));
