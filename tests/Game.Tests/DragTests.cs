@@ -8,16 +8,23 @@ using static GameHost;
 /// and the creator screen's dodge mini game whose pig is dragged; against the server stand-in.</summary>
 public class DragTests
 {
-	[Fact]
-	public void MiniGame_FromTheCreator_APigDraggedUnderAFallingNameEndsTheRound_ClosedAndShownAgainTheNextStartsAtZero()
+	// The creator screen opened from the lobby and its mini game button tapped.
+	static KvGameMain OpenMiniGame(out UICreator creator)
 	{
 		MainLobbyController mc = Lobby();
 		mc.OpenMenu(eUI.UI_CREATOR, null, true);
 		Frames(10);
-		var creator = (UICreator)mc.GetUI(eUI.UI_CREATOR);
+		creator = (UICreator)mc.GetUI(eUI.UI_CREATOR);
 		creator.OnClickMiniGame();
 		Frames(2);
-		KvGameMain game = creator.GetComponentInChildren<KvGameMain>();
+		return creator.GetComponentInChildren<KvGameMain>();
+	}
+
+	[Fact]
+	public void MiniGame_FromTheCreator_APigDraggedUnderAFallingNameEndsTheRound_ClosedAndShownAgainTheNextStartsAtZero()
+	{
+		UICreator creator;
+		KvGameMain game = OpenMiniGame(out creator);
 		Transform start = game.transform.Find("BtStart"), pig = game.transform.Find("Pig");
 		Assert.True(start.gameObject.activeSelf);
 		start.gameObject.SendMessage("OnClick");
@@ -50,13 +57,8 @@ public class DragTests
 	[Fact]
 	public void MiniGame_ALostRoundStartedAgain_CountsFromZero()
 	{
-		MainLobbyController mc = Lobby();
-		mc.OpenMenu(eUI.UI_CREATOR, null, true);
-		Frames(10);
-		var creator = (UICreator)mc.GetUI(eUI.UI_CREATOR);
-		creator.OnClickMiniGame();
-		Frames(2);
-		KvGameMain game = creator.GetComponentInChildren<KvGameMain>();
+		UICreator creator;
+		KvGameMain game = OpenMiniGame(out creator);
 		Transform start = game.transform.Find("BtStart"), pig = game.transform.Find("Pig");
 		Tap(game, "BtStart", 1);
 		KvBlock falling = null;

@@ -238,17 +238,25 @@ public class HeroTests
 		Assert.False(popup.BtSell.isEnabled);
 	}
 
+	// The hero tab's earring tapped and its enchant popup opened, with gold enough.
+	static Popup_EquipmentsEnchant EnchantEarring(out EquipmentInfo earring)
+	{
+		UIHeroMngMain main = HeroTab(2);
+		EquipmentInfo piece = Singleton<AccountInfo>.instance.Items[101];
+		earring = piece;
+		Singleton<AccountInfo>.instance.account.Gold = 100000;
+		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
+		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == piece).SendMessage("OnClick");
+		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickEnchant();
+		return Popup_EquipmentsEnchant.instance;
+	}
+
 	// The earring (no bonus option yet) enchanted +1 to +2: the reply opens its first bonus option, ATK +5.
 	[Fact]
 	public void Enchant_ThatOpensABonusOption_ShowsItAndTheConfirmComesBack()
 	{
-		UIHeroMngMain main = HeroTab(2);
-		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];
-		Singleton<AccountInfo>.instance.account.Gold = 100000;
-		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
-		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
-		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickEnchant();
-		Popup_EquipmentsEnchant popup = Popup_EquipmentsEnchant.instance;
+		EquipmentInfo earring;
+		Popup_EquipmentsEnchant popup = EnchantEarring(out earring);
 		Assert.Equal(eITEMOPTION.NONE, earring.GetBonusOption(0).option);
 
 		Assert.Equal(ErrorCode.SUCCESS, Tap(popup.OnClickCofirm, PacketCode.COMM_PROTOCOL_HERO_ITEM_ENCHANT));
@@ -265,13 +273,8 @@ public class HeroTests
 	[Fact]
 	public void Enchant_RefusedByTheServer_TheConfirmComesBackAndTheBlockerCloses()
 	{
-		UIHeroMngMain main = HeroTab(2);
-		EquipmentInfo earring = Singleton<AccountInfo>.instance.Items[101];
-		Singleton<AccountInfo>.instance.account.Gold = 100000;
-		main.HeroStateWindow.EquipInfo.GetComponentInChildren<UIEquipSet>().OnClick();
-		main.HeroStateWindow.EquipInfo.GetComponentsInChildren<UIEquipments>().First(e => e.eInfo == earring).SendMessage("OnClick");
-		Singleton_AssetUI<Popup_EquipmentsInfo>.instance.OnClickEnchant();
-		Popup_EquipmentsEnchant popup = Popup_EquipmentsEnchant.instance;
+		EquipmentInfo earring;
+		Popup_EquipmentsEnchant popup = EnchantEarring(out earring);
 
 		popup.OnClickCofirm();
 		Assert.False(popup.BtConfirm.activeSelf);

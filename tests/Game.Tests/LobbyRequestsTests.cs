@@ -66,15 +66,23 @@ public class LobbyRequestsTests
 		Assert.True(Popup_Mission.instance.lbHasNoMission.gameObject.activeSelf);
 	}
 
-	[Fact]
-	public void QuestReward_AddsItsGold_AndShowsTheQuestTaken()
+	// The quest popup opened from the lobby, at its done quest's row; complete is the row's taken mark.
+	static UIQuest DoneQuest(out GameObject complete)
 	{
-		using var server = new Replies("lobbyrequests");
 		EnterLobby().lobby.OnClickQuest();
 		const string row = "Popup_Quest(Clone)/WrapContent/quest_000";
 		Frames(200, () => Label(row + "/LbQulify") == "(1/1)");
 		UIQuest quest = GameObject.Find(row).GetComponent<UIQuest>();
-		GameObject complete = (GameObject)typeof(UIQuest).GetField("Complete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(quest);
+		complete = (GameObject)typeof(UIQuest).GetField("Complete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(quest);
+		return quest;
+	}
+
+	[Fact]
+	public void QuestReward_AddsItsGold_AndShowsTheQuestTaken()
+	{
+		using var server = new Replies("lobbyrequests");
+		GameObject complete;
+		UIQuest quest = DoneQuest(out complete);
 		Assert.False(complete.activeSelf);
 
 		quest.OnClickTake();
@@ -90,11 +98,8 @@ public class LobbyRequestsTests
 	public void QuestReward_RefusedLeavesTheQuestUntaken()
 	{
 		using var server = new Replies("lobbyrequests");
-		EnterLobby().lobby.OnClickQuest();
-		const string row = "Popup_Quest(Clone)/WrapContent/quest_000";
-		Frames(200, () => Label(row + "/LbQulify") == "(1/1)");
-		UIQuest quest = GameObject.Find(row).GetComponent<UIQuest>();
-		GameObject complete = (GameObject)typeof(UIQuest).GetField("Complete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(quest);
+		GameObject complete;
+		UIQuest quest = DoneQuest(out complete);
 
 		quest.OnClickTake();
 		Reply(PacketCode.COMM_PROTOCOL_QUEST_REWARD, (int)ErrorCode.ERROR_ALREADY_MAX_COUNT);
