@@ -195,14 +195,14 @@ public class UIArenaCupUserItem : MonoBehaviour
     }
 
     /// <summary>
-    /// The enemy party is always cleared, but filled and the party screen opened only when detail
-    /// info exists; the error code is not checked.
+    /// The enemy party is always cleared, but filled and the party screen opened only when the
+    /// server accepted the target and detail info exists; a refusal has shown its message already.
     /// </summary>
     private void NetSelectTarget(ErrorCode Code)
     {
         Singleton<AccountInfo>.instance.EnemyParty.Clear();
 
-        if(UserInfo.DetailInfo != null)
+        if(Code == ErrorCode.SUCCESS && UserInfo.DetailInfo != null)
         {
             Singleton<AccountInfo>.instance.EnemyParty.InitParty(EnemyPartyInfo.eEnemyParty.ArenaCup);
             Singleton<AccountInfo>.instance.EnemyParty.Heroes = UserInfo.DetailInfo.DicHeros;

@@ -42,4 +42,27 @@ public class ArenaCupRoundTests
 			Assert.False(Singleton<AccountInfo>.instance.PartyManager.party.ExistPartySlot(8, true));
 		}
 	}
+
+	// A second fight against Rival, refused by the server: its message shows and the cup party screen stays shut, though Rival's party of the first is still held.
+	[Fact]
+	public void ArenaCup_AFightTheServerRefusesOpensNoPartyScreen()
+	{
+		using (new Replies("cup"))
+		{
+			MainLobbyController mc = Lobby();
+			mc.lobby.OnClick_ArenaCup();
+			Frames(60);
+			UIArenaCupUserItem rival = ((UIArenaCupMng)mc.GetUI(eUI.UI_ARENA_CUP)).UserGrid.GetComponentsInChildren<UIArenaCupUserItem>().First(r => r.GetComponentsInChildren<UILabel>().Any(l => l.text == "Rival"));
+			rival.OnClick_Fight();
+			Frames(60);
+			Click("MainLobby/TopInfo/ReturnButton");
+			Frames(10);
+			Assert.Equal(eUI.UI_ARENA_CUP, MainLobbyController.GetCurrentUI());
+			rival.OnClick_Fight();   // sent with the party version of the first (1): refused, no attacks left
+			Frames(60);
+
+			Assert.Equal(NetWork_Base.GetNetErrorMessage(ErrorCode.ERROR_ALREADY_MAX_COUNT), Message());
+			Assert.Equal(eUI.UI_ARENA_CUP, MainLobbyController.GetCurrentUI());
+		}
+	}
 }
