@@ -140,6 +140,8 @@ public class UIGuildMng : MonoBehaviour, IManagerUI
 
 	public void CloseUI(bool bDontDestroy)
 	{ 
+		gInfo = null;
+
 		if (!bDontDestroy)
 		{
 			memberLists.Clear();
@@ -147,8 +149,6 @@ public class UIGuildMng : MonoBehaviour, IManagerUI
 			GuildBorad.ClearObject();
 			GuildHistory.ClearObject();
 			GuildFind.ClearObject();
-
-			gInfo = null;
 
 			// A forced garbage collection after dropping the lists and board, history and find
 			// objects. It runs only on a full close.

@@ -102,6 +102,22 @@ public class GuildRequestsTests
 	}
 
 	[Fact]
+	public void GuildVisit_TheMenuKeptOnClose_OpensAgainOnThePlayersOwnFindTab()
+	{
+		MainLobbyController mc = Lobby();
+		mc.MapController2D.OnClickGuildMng();
+		Frames(30);
+		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
+		guild.GuildFind.transform.Find("WrapContent/guild_001").GetComponent<UIGuildList>().OnClick_Visit();   // Night Watch
+		Frames(60);
+		guild.CloseUI(true);
+		mc.OpenMenu(eUI.UI_GUILD);
+		Frames(30);
+		Assert.True(guild.GuildFind.gameObject.activeSelf);
+		Assert.False(guild.GuildInfo.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void GuildJoinReq_AGuildThatAsks_LeavesThePlayerOutUntilAccepted()
 	{
 		Lobby();
