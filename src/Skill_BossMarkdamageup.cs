@@ -2,8 +2,8 @@ using UnityEngine;
 using Utility;
 
 /// <summary>
-/// Boss passive that stacks marks on units the owner hits with normal attacks. Each mark adds one
-/// copy of the original damage; an evaded hit removes marks instead.
+/// Boss passive that stacks marks on units the owner hits with normal attacks. Each mark adds
+/// fIncDamageRate of the original damage; an evaded hit removes marks instead.
 /// </summary>
 public class Skill_BossMarkdamageup : Skill
 {
@@ -97,8 +97,8 @@ public class Skill_BossMarkdamageup : Skill
 
             if (target != null)
             {
-                // For example, 3 marks on a 100 original damage adds 300 to the hit.
-                fDamage += target.iOverlapCount * fOrigDamage;
+                // For example, 3 marks at a 10% rate on a 100 original damage add 30 to the hit.
+                fDamage += target.iOverlapCount * fOrigDamage * fIncDamageRate;
             }
         }
         return true;
