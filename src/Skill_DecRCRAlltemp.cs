@@ -52,7 +52,7 @@ public class Skill_DecRCRAlltemp : Skill
         return Utility.Math.IsInRandom(0.9f, 1f);
     }
 
-    public override float GetAddResistCriticalStrikeRate_Rating(Unit ut)
+    public override float GetAddResistCriticalStrikeRate_Value(Unit ut)
     {
         return fDecRate;
     }
