@@ -27,9 +27,8 @@ public class Skill_DecHPRAlltemp : Skill
 	{
 		base.SetParameters(fSkillLevel);
 		fForSeconds	 = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param1, fSkillLevel);
-		// Negated with no percent scaling, so Param2 is a flat counterattack reduction; e.g. 3
-		// becomes -3.
-		fDecRate	 = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel) * -1.0f;
+		// Negated and scaled by Unit.fRegenDivision like the other regen skills; e.g. 120 becomes -1.
+		fDecRate	 = (float)Utility.MathEvaluator.Evaluate(Res_Skill.Param2, fSkillLevel) * -1.0f / Unit.fRegenDivision;
 
 		int nEffect;
 		// A missing or non-numeric Param3 leaves iEffectBuff at 0, which means no visual effect.
@@ -48,7 +47,7 @@ public class Skill_DecHPRAlltemp : Skill
 		return Utility.Math.IsInRandom(0.90f, 1.00f);
 	}
 
-	public override float	GetAddFightBack_Value(Unit ut)
+	public override float	GetAddHpRegen_Value(Unit ut)
 	{
 		return fDecRate;
 	}
