@@ -17,11 +17,11 @@ namespace Pathfinding
 
 		[System.Obsolete ("Use PathPool<T>.GetPath instead")]
 		public NewABPath( Vector3 start, Vector3 end, Unit inOwner, GameController inGC, Unit inTarget, OnPathDelegate callbackDelegate ) {
+			Reset();
+
 			Owner = inOwner;
 			GC = inGC;
 			Target = inTarget;
-
-			Reset();
 
 			callback = callbackDelegate;
 			UpdateStartEnd( start, end );
