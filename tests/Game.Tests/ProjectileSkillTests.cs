@@ -149,6 +149,60 @@ public class ProjectileSkillTests
 	}
 
 	[Fact]
+	public void BossMark_EachMarkAddsItsRateOfTheOriginalDamage()
+	{
+		GameController gc = StartStory();
+		Unit goblin = Team(gc, 1)[0], hero = Team(gc, 0)[0];
+		goblin.stat.CriticalStrikeRating = 0f;   // plain hits, neither evaded nor piercing
+		goblin.stat.Piercing = 0f;
+		hero.stat.Evasion = 0f;
+		var got = Record(new[] { hero }, sk => sk == null);
+		gc.Attack(goblin, hero, null);
+		float plain = got[hero];
+		Carry<Skill_BossMarkdamageup>(goblin, "10", "1", "1");   // Param1 10% of the original damage a mark, a mark a hit
+		Frames(1);   // its start puts it in the goblin's buffer
+		got.Clear();
+
+		gc.Attack(goblin, hero, null);
+		Assert.Equal(plain + goblin.GetAttackPower() * 0.1f, got[hero], 1);
+	}
+
+	// Story stage 1001 with both sides in one area, a hero's buffs freshly summed.
+	static void StartFight(out Unit goblin, out Unit hero)
+	{
+		GameController gc = StartStory();
+		goblin = Team(gc, 1)[0];
+		hero = Team(gc, 0)[0];
+		Frames(30 * 60, () => gc.battleState == GameController.BattleState.BattleBegin);   // the heroes in the goblins' area
+		hero.UpdateBuffer();
+	}
+
+	[Fact]
+	public void TimedCriticalResistDebuff_LowersTheResistanceByItsPercent()
+	{
+		StartFight(out Unit goblin, out Unit hero);
+		float resist = hero.GetResistCriticalStrikeRating();
+
+		Carry<Skill_DecRCRAlltemp>(goblin, "10", "20").Action();   // 10 s, 20 percent: 0.2 off
+		hero.UpdateBuffer();
+
+		Assert.Equal(resist - 0.2f, hero.GetResistCriticalStrikeRating(), 3);
+	}
+
+	[Fact]
+	public void TimedRegenDebuff_LowersTheRegen_NotTheFightBack()
+	{
+		StartFight(out Unit goblin, out Unit hero);
+		float regen = hero.GetHPRegen();
+
+		Carry<Skill_DecHPRAlltemp>(goblin, "10", "30").Action();   // 10 s, 30 regen points off
+		hero.UpdateBuffer();
+
+		Assert.Equal(regen - 30f / Unit.fRegenDivision, hero.GetHPRegen(), 3);
+		Assert.Equal(0f, hero.BuffStatRate.fAdd_FightBackValue);
+	}
+
+	[Fact]
 	public void BloodPact_OnAMeleeOwner_CastsWithoutItsBullet()
 	{
 		GameController gc = StartStory();
