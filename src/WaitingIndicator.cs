@@ -86,9 +86,9 @@ public class WaitingIndicator : Singleton_AssetUI<WaitingIndicator>
         else if (fDelayTime <= 0f && indicatorShowTime <= 0f && !SpLoading.cachedGameObject.activeSelf)
             SpLoading.cachedGameObject.SetActive(true);
 
-        // Dictionary.Add throws if the same PacketCode is already pending, so a code must not be
-        // sent twice before RecvProtocol.
-        SendedPacket.Add(Protocol, true);
+        // A code sent again before its reply (a retry) stays one pending entry, which its first
+        // reply clears.
+        SendedPacket[Protocol] = true;
         OpenWindow();
 
         SpIndicator.color = bTcpSend ? Color.yellow : Color.red;

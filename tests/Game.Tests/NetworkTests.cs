@@ -55,6 +55,21 @@ public class NetworkTests
     }
 
     [Fact]
+    public void TheSameRequestSentAgainBeforeItsReplyIsSent_AndTheRepliesCloseTheWaitingIndicator()
+    {
+        Lobby();
+        int sent = Singleton<NetWorkObject>.instance.PacketNum;
+        NetWork_DayCheck request = (NetWork_DayCheck)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_DAY_CHECK, null, 5f);
+        request.Send();
+        request.Send();   // a retry before the first reply
+
+        Assert.Equal(sent + 2, Singleton<NetWorkObject>.instance.PacketNum);
+        Settle();
+        Frames(1);
+        Assert.False(WaitingIndicator.PlayIndicator || Singleton_AssetUI<WaitingIndicator>.instance.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void AFailedRequest_ClosesTheWaitingIndicator_AndItsMessageReadsAsWords()
     {
         Lobby();
