@@ -59,11 +59,9 @@ internal class NetWork_Visit_User : NetWork_Base
 		accountInfo.GetField(ref VisitInfo.GuildSeq, packet_string.guild_seq);
 		accountInfo.GetField(ref VisitInfo.GuildName, packet_string.guild_name);
 		JSONObject items = userInfo.GetField(packet_string.item_list);
-		// With an empty item list, Items is not replaced and keeps the previous visit's
-		// dictionary, which the heroes below then share.
+		VisitInfo.Items = new Dictionary<long, EquipmentInfo>(items.Count);
 		if (items.Count > 0)
 		{
-			VisitInfo.Items = new Dictionary<long, EquipmentInfo>(items.Count);
 			for (int i = 0; i < items.Count; i++)
 			{
 				EquipmentInfo equipmentInfo = RecvNetData.ReadItemData(items[i]);

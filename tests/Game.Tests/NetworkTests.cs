@@ -31,6 +31,20 @@ public class NetworkTests
     }
 
     [Fact]
+    public void AVisitToAPlayerWithNoItemsKeepsNoneOfTheEarlierVisitsItems()
+    {
+        NetWork_Visit_User visit = (NetWork_Visit_User)Singleton<NetWorkObject>.instance.GetPacket(PacketCode.COMM_PROTOCOL_VISIT_USER);
+        Singleton<NetWorkObject>.instance.RecvParser(NetWorkObject.EncodePacket("{\"result\":0,\"protocol\":" + (int)PacketCode.COMM_PROTOCOL_VISIT_USER
+            + ",\"user_info\":{\"AccountInfo\":{\"user_seq\":2002},\"item_list\":[{\"item_seq\":301,\"item_index\":11011}],\"hero_list\":[]}}"), false);
+        Assert.True(visit.VisitInfo.Items.ContainsKey(301));
+
+        Reply(PacketCode.COMM_PROTOCOL_VISIT_USER);   // Rival (2001): two heroes, no items
+
+        Assert.Empty(visit.VisitInfo.Items);
+        Assert.Same(visit.VisitInfo.Items, visit.VisitInfo.Heroes[201].DicItems);
+    }
+
+    [Fact]
     public void ASentRequestOpensTheWaitingIndicatorWithItsWaitTime_ATapMeanwhileIsRefused_TheReplyClosesIt()
     {
         Lobby();
