@@ -28,9 +28,7 @@ public class TreasureDataStorage : MonoBehaviour
         TreasureMapsHell = new ResTreasureMap();
         var enumerator = dicDatas.GetEnumerator();
         int iCnt = 0;
-        // iCnt also advances on the Hard entry, so a normal type that follows Hard lands one slot
-        // later and leaves an earlier slot null; more than three normal keys would overflow the
-        // array.
+        // iCnt counts the normal types only, so the Hard entry takes no normal slot.
         while( enumerator.MoveNext() )
         {
             if (enumerator.Current.Key == ResTreasureMap.eTreasureDungeonType.Hard)
@@ -53,9 +51,8 @@ public class TreasureDataStorage : MonoBehaviour
                 {
                     TreasureMapsNormal[iCnt].Datas[i] = enumerator.Current.Value[i];
                 }
+                iCnt++;
             }
-            
-            iCnt++;
         }
     }
 

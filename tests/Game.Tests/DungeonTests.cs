@@ -231,6 +231,21 @@ public class DungeonTests
 		Assert.Equal(-1, AccountInfo.instance.stage.treasureHellClearedStage);   // no record of the player's own
 	}
 
+	// The maps set from a server dictionary that holds the hell maps before the three normal tracks.
+	[Fact]
+	public void Treasure_MapsSetWithTheHellEntryFirstFillTheNormalSlotsInTheirOrder()
+	{
+		var maps = new System.Collections.Generic.Dictionary<ResTreasureMap.eTreasureDungeonType, System.Collections.Generic.List<STreasureMapData>>();
+		foreach (var type in new[] { ResTreasureMap.eTreasureDungeonType.Hard, ResTreasureMap.eTreasureDungeonType.Alliance, ResTreasureMap.eTreasureDungeonType.Nature, ResTreasureMap.eTreasureDungeonType.Emperor })
+			maps[type] = new System.Collections.Generic.List<STreasureMapData> { new STreasureMapData() };
+		TreasureDataStorage storage = new GameObject().AddComponent<TreasureDataStorage>();
+
+		storage.SetTreasureMap(maps);
+
+		Assert.Equal(maps.Keys.Skip(1), storage.TreasureMapsNormal.Select(m => m.DGType));
+		Assert.Single(storage.TreasureMapsHell.Datas);
+	}
+
 	// The laboratory's resource rows after the load reply, by the item each researches.
 	static UILab_Resource LabRow(UILaboratory ui, int item)
 	{
