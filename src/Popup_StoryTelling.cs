@@ -64,6 +64,12 @@ public class Popup_StoryTelling : SingletonUiInterface
 	public void OnDestroy()
 	{
 		s_Instance = null;
+		// The voice copies that Start made go with the popup.
+		for (int i = 0; i < contents.Count; ++i)
+		{
+			if (contents[i].audioSource != null)
+				Destroy(contents[i].audioSource.gameObject);
+		}
 	}
 
 	protected virtual void Awake()
@@ -94,6 +100,9 @@ public class Popup_StoryTelling : SingletonUiInterface
         cachedGameObject.SetActive(false);
         PageStop();
 		Singleton<MusicManager>.instance.PlayMusic(Singleton<MusicManager>.instance.lastMusicName, 1.0f);
+		// Let go as a popup closed without bLive is, so the next open makes it afresh and its Start
+		// plays the story again from the first page.
+		Destroy(cachedGameObject);
     }
 	void FadeIn()
 	{
