@@ -521,6 +521,9 @@ public class Popup_UniqueHeroSelect : SingletonUiInterface
 			{
 				this.OnSelectCompleteHero(this.selectedHeroInfo);
 			}
+			// The window is let go at this close, so the next step's pick, opened from the close's
+			// callback, gets a fresh window rather than this one.
+			Popup_UniqueHeroSelect.s_Instance = null;
 			base.CloseWindow(true, false, false);
 			if (Popup_EquipmentsSlotInfo.IsOpen)
 			{

@@ -230,6 +230,31 @@ public class HeroRequestsTests
 		Assert.Equal(5000, AccountInfo.instance.account.Gold);
 	}
 
+	// Two heroes of the line can become its knight and two can pay: the target's picker, then from its complete the price's
+	// picker, which stays open for its pick; its complete brings the contract's confirm.
+	[Fact]
+	public void DeathKnightContract_ThePricesPickerOpenedByTheTargetsPickStaysOpen()
+	{
+		Lobby();
+		new NetWork_LoadHeroInfo().Recv("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":5,\"hero_index\":133001001,\"grade\":6,\"level\":60}," +
+			"{\"hero_seq\":7,\"hero_index\":133001001,\"grade\":6,\"level\":60},{\"hero_seq\":6,\"hero_index\":130011002,\"grade\":3,\"level\":1}," +
+			"{\"hero_seq\":8,\"hero_index\":130011002,\"grade\":3,\"level\":1}]}");
+		AccountInfo.instance.account.Gold = 10000;
+		MainLobbyController.mc.OpenMenu(eUI.UI_DEATH_KNIGHT);
+		Frames(3);
+		UIDeathKnightMain ui = (UIDeathKnightMain)MainLobbyController.mc.GetUI(eUI.UI_DEATH_KNIGHT);
+		ui.OnClickDeathKnightControl();
+		ui.OnClickDeathKnightEvolution();
+		Frames(3);
+		Popup_UniqueHeroSelect.instance.OnClickSelectComplete();
+		Frames(3);
+
+		Assert.True(Popup_UniqueHeroSelect.instance.gameObject.activeInHierarchy);
+		Assert.Equal(130011002, Popup_UniqueHeroSelect.instance.GetComponentsInChildren<UIHeroInfo>().First(i => i.hInfo != null).hInfo.heroIndex);
+		Popup_UniqueHeroSelect.instance.OnClickSelectComplete();
+		Assert.Equal(Localization.Get(LocKeys.DK_EvolutionConfirm), Box.Desc);
+	}
+
 	// The essence conversion popup from the death knight screen (10 low essence make one middle).
 	[Fact]
 	public void EssenceConversion_NineLowMakeNothing_TenLowMakeOneMiddle()
