@@ -124,6 +124,12 @@ public class Popup_UniqueHeroSelect : SingletonUiInterface
 			this.hInfoList.Reverse();
 		}
 		this.OpenWindow(result);
+		// This overload is the one that allows confirming a choice, so the complete button is
+		// shown, before the selection so that its usability check runs.
+		if (!this.BtSelectComplete.cachedGameObject.activeSelf)
+		{
+			this.BtSelectComplete.cachedGameObject.SetActive(true);
+		}
 		if (InSelectedHeroInfo == null)
 		{
 			this.OnCallbackSelectHero(InHeroInfoList[0]);
@@ -131,12 +137,6 @@ public class Popup_UniqueHeroSelect : SingletonUiInterface
 		else
 		{
 			this.OnCallbackSelectHero(InSelectedHeroInfo);
-		}
-		// This overload is the one that allows confirming a choice, so the complete button is
-		// shown.
-		if (!this.BtSelectComplete.cachedGameObject.activeSelf)
-		{
-			this.BtSelectComplete.cachedGameObject.SetActive(true);
 		}
 		this.ScrollView.ResetPosition();
 	}

@@ -222,6 +222,24 @@ public class HeroTests
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
+	// The first slot's only hero falls short: its button opens the picker to browse, without the complete button. Closed, and the
+	// second slot's button tapped in the same frame (as the command files tap): the picker offers the complete for its usable hero.
+	[Fact]
+	public void CombinePicker_OpenedToPickAfterABrowse_ChecksThePickedHero()
+	{
+		Lobby();
+		Singleton<AccountInfo>.instance.Heroes[1].grade = 2;   // the first slot asks for grade 3
+		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
+		combine.uiMaterialHeroInfoList[0].BtModify.SendMessage("OnClick");
+		Assert.False(Popup_UniqueHeroSelect.instance.BtSelectComplete.gameObject.activeSelf);
+		Popup_UniqueHeroSelect.instance.OnClick_Close();
+
+		combine.uiMaterialHeroInfoList[1].BtModify.SendMessage("OnClick");
+
+		Assert.True(Popup_UniqueHeroSelect.instance.BtSelectComplete.isEnabled);
+		Assert.Equal(Localization.Get(LocKeys.HeroCombine_SelectHero), Popup_UniqueHeroSelect.instance.LbSelectComplete.text);
+	}
+
 	[Fact]
 	public void EquipmentSell_NotOfferedForALockedPiece()
 	{
