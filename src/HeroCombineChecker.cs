@@ -323,12 +323,9 @@ public class HeroCombineChecker
             }
             else if (MaterialHeroList[i].OwnHeroes.Count == 1)
             {// 만족하는 영웅이 정확하게 하나일 경우
-                // The single candidate is assigned and then cleared again two lines below, so
-                // after this branch hInfo is always null.
-                MaterialHeroList[i].hInfo = MaterialHeroList[i].OwnHeroes[0];
-
-                MaterialHeroList[i].State = EMaterialState.UsableExistHero;
-                MaterialHeroList[i].hInfo = null;
+                // The single candidate is assigned as a pick would assign it, so a held hero or one
+                // wearing equipment reports that state.
+                SetMaterialHero(i + 1, MaterialHeroList[i].OwnHeroes[0]);
             }
             else
             {

@@ -222,6 +222,17 @@ public class HeroTests
 		Assert.Equal(sent, Singleton<NetWorkObject>.instance.PacketNum);
 	}
 
+	// Each of the recipe's two slots has one owned hero that qualifies: the slot takes it and the combine is offered.
+	[Fact]
+	public void CombineScreen_ASlotWithOneQualifyingHeroTakesIt()
+	{
+		Lobby();
+		UIHeroCombine combine = Open<UIHeroCombine>(eUI.UI_HERO_COMBINE);
+
+		Assert.Equal(Localization.Get(LocKeys.HeroCobmine_UsableExistHero), combine.uiMaterialHeroInfoList[0].LbState.text);
+		Assert.True(combine.BtHeroCombineRun.gameObject.activeSelf);
+	}
+
 	// The first slot's only hero falls short: its button opens the picker to browse, without the complete button. Closed, and the
 	// second slot's button tapped in the same frame (as the command files tap): the picker offers the complete for its usable hero.
 	[Fact]
