@@ -110,6 +110,11 @@ public class Popup_PlusItemReward : SingletonUiInterface
 		ResItem resItem = Singleton<ResourceManager>.instance.GetResItem(itemIndex);
 		if (resItem != null)
 		{
+			// A slot, frame or grade hidden at an earlier opening is shown again; the type below
+			// hides what it lacks.
+			this.GmItems[index].SetActive(true);
+			this.SpSlotLine[index].cachedGameObject.SetActive(true);
+			this.SpGrade[index].cachedGameObject.SetActive(true);
 			this.SpItemIcon[index].spriteName = resItem.IconName;
 			// Heroes and soulstones take their slot frame and background from the referenced
 			// creature, so RefIndex must resolve to a creature.
@@ -164,8 +169,7 @@ public class Popup_PlusItemReward : SingletonUiInterface
 
 	private void SetEmptyReward(int index)
 	{
-		// This only hides slots; nothing here shows them again, so a hidden slot stays hidden on
-		// later openings.
+		// Hides the slot; UpdateReward shows it again when a later opening fills it.
 		if (this.GmItems[index].activeSelf)
 		{
 			this.GmItems[index].SetActive(false);
