@@ -83,15 +83,22 @@ public class GuildRequestsTests
 		Assert.False(Row(manage, "member_000").activeSelf);
 	}
 
-	[Fact]
-	public void GuildJoinReq_AGuildThatTakesMembersAutomatically_TakesThePlayerAtOnce()
+	// The guild menu from the lobby's map, with Night Watch visited from its find tab.
+	static UIGuildMng VisitNightWatch(out MainLobbyController mc)
 	{
-		MainLobbyController mc = Lobby();
+		mc = Lobby();
 		mc.MapController2D.OnClickGuildMng();
 		Frames(30);
 		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
-		guild.GuildFind.transform.Find("WrapContent/guild_001").GetComponent<UIGuildList>().OnClick_Visit();   // Night Watch
+		guild.GuildFind.transform.Find("WrapContent/guild_001").GetComponent<UIGuildList>().OnClick_Visit();
 		Frames(60);
+		return guild;
+	}
+
+	[Fact]
+	public void GuildJoinReq_AGuildThatTakesMembersAutomatically_TakesThePlayerAtOnce()
+	{
+		var guild = VisitNightWatch(out _);
 		guild.GuildInfo.OnClick_JoinGuild();
 		Frames(10);
 		Confirm();
@@ -104,12 +111,7 @@ public class GuildRequestsTests
 	[Fact]
 	public void GuildVisit_TheMenuKeptOnClose_OpensAgainOnThePlayersOwnFindTab()
 	{
-		MainLobbyController mc = Lobby();
-		mc.MapController2D.OnClickGuildMng();
-		Frames(30);
-		var guild = (UIGuildMng)mc.GetUI(eUI.UI_GUILD);
-		guild.GuildFind.transform.Find("WrapContent/guild_001").GetComponent<UIGuildList>().OnClick_Visit();   // Night Watch
-		Frames(60);
+		var guild = VisitNightWatch(out MainLobbyController mc);
 		guild.CloseUI(true);
 		mc.OpenMenu(eUI.UI_GUILD);
 		Frames(30);

@@ -199,19 +199,25 @@ public class HeroRequestsTests
 		Assert.Equal(before, Sent);
 	}
 
-	// The death knight screen for hero seq 5 (130001001 awakened three times, grade 6, level 60) with hero seq 6
-	// (130011002, the contract's price), its contract panel open.
-	[Fact]
-	public void DeathKnightContract_RefusedWithoutItsGold_TheHeroBecomesTheLinesDeathKnight()
+	// The death knight screen for hero seq 5 (130001001 awakened three times, grade 6, level 60) and the other heroes given,
+	// its contract panel open.
+	static UIDeathKnightMain DeathKnightContract(string heroes, int gold)
 	{
 		Lobby();
-		new NetWork_LoadHeroInfo().Recv("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":5,\"hero_index\":133001001,\"grade\":6,\"level\":60}," +
-			"{\"hero_seq\":6,\"hero_index\":130011002,\"grade\":3,\"level\":1}]}");
-		AccountInfo.instance.account.Gold = 4999;
+		new NetWork_LoadHeroInfo().Recv("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":5,\"hero_index\":133001001,\"grade\":6,\"level\":60}," + heroes + "]}");
+		AccountInfo.instance.account.Gold = gold;
 		MainLobbyController.mc.OpenMenu(eUI.UI_DEATH_KNIGHT);
 		Frames(3);
 		UIDeathKnightMain ui = (UIDeathKnightMain)MainLobbyController.mc.GetUI(eUI.UI_DEATH_KNIGHT);
 		ui.OnClickDeathKnightControl();
+		return ui;
+	}
+
+	// Hero seq 6 (130011002) is the contract's price.
+	[Fact]
+	public void DeathKnightContract_RefusedWithoutItsGold_TheHeroBecomesTheLinesDeathKnight()
+	{
+		UIDeathKnightMain ui = DeathKnightContract("{\"hero_seq\":6,\"hero_index\":130011002,\"grade\":3,\"level\":1}", 4999);
 		int before = Sent;
 		ui.OnClickDeathKnightEvolution();
 		Assert.Equal(Localization.Get(LocKeys.DK_EvolutionErr4), Box.Desc);
@@ -235,15 +241,8 @@ public class HeroRequestsTests
 	[Fact]
 	public void DeathKnightContract_ThePricesPickerOpenedByTheTargetsPickStaysOpen()
 	{
-		Lobby();
-		new NetWork_LoadHeroInfo().Recv("{\"result\":0,\"HeroInfo\":[{\"hero_seq\":5,\"hero_index\":133001001,\"grade\":6,\"level\":60}," +
-			"{\"hero_seq\":7,\"hero_index\":133001001,\"grade\":6,\"level\":60},{\"hero_seq\":6,\"hero_index\":130011002,\"grade\":3,\"level\":1}," +
-			"{\"hero_seq\":8,\"hero_index\":130011002,\"grade\":3,\"level\":1}]}");
-		AccountInfo.instance.account.Gold = 10000;
-		MainLobbyController.mc.OpenMenu(eUI.UI_DEATH_KNIGHT);
-		Frames(3);
-		UIDeathKnightMain ui = (UIDeathKnightMain)MainLobbyController.mc.GetUI(eUI.UI_DEATH_KNIGHT);
-		ui.OnClickDeathKnightControl();
+		UIDeathKnightMain ui = DeathKnightContract("{\"hero_seq\":7,\"hero_index\":133001001,\"grade\":6,\"level\":60},{\"hero_seq\":6,\"hero_index\":130011002,\"grade\":3,\"level\":1}," +
+			"{\"hero_seq\":8,\"hero_index\":130011002,\"grade\":3,\"level\":1}", 10000);
 		ui.OnClickDeathKnightEvolution();
 		Frames(3);
 		Popup_UniqueHeroSelect.instance.OnClickSelectComplete();
